@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitModel : MonoBehaviour {
+
+	public string UnitNameId;
+	public float RemoveTimeAfterDie;
+}

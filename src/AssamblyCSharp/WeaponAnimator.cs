@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WeaponAnimator : MonoBehaviour {
+    [SerializeField]
+    public Animator m_WeaponAnimator;
+}

@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+
+public class SkillMonsterAshenBash: BaseMobSkill
+{	
+	public SkillMonsterAshenBash(GEUnit unit) : base(unit)
+	{
+		
+	}
+	
+    protected override void StartSkillLogic()
+    {
+        base.StartSkillLogic();
+        m_logicSteps.Clear();
+                
+        m_logicSteps.Enqueue(StepDamage);
+        
+        m_unit.SetAnimatorTrigger("Skill");
+    }
+    
+    private void StepDamage()
+    {
+        DoImpact();
+        
+        if (m_unit != null)
+        {
+            m_unit.Stats.CurrentUltiloadAmount += m_ultimateBonus + UnityEngine.Random.Range(-10, 10);
+        }
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DarkHealTargetHelper : MonoBehaviour
+{
+    [SerializeField]
+    public LineConnector m_target;
+}

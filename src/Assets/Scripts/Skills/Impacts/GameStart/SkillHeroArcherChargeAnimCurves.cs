@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SkillHeroArcherChargeAnimCurves : MonoBehaviour
+{
+    // SkillHeroArcherCharge
+    public AnimationCurve m_ChargeCurve;
+}

@@ -1,0 +1,22 @@
+using System.Collections;
+
+public class FSMStateChangeLane : FSMStateBase
+{
+    private GEUnit m_unit;
+
+    public FSMStateChangeLane(FSM master) : base(master, true)
+    {
+        if (m_master != null)
+        {
+            m_unit = m_master.Unit;
+        }
+    }
+
+    // ================================================
+    public override IEnumerator Enter()
+    {
+        m_unit.Stats.SetState(UnitState.ChangeLane);
+
+        yield break;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkillHeroWarriorChargeSkillAnimCurves : MonoBehaviour {
+	public AnimationCurve m_ChargeCurve;
+	public AnimationCurve m_EaseOutCurve;
+}

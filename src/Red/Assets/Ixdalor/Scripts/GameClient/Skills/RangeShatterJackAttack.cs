@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RangeShatterJackAttack : RangeBaseAttack
+{
+    public RangeShatterJackAttack(GEUnit unit) : base(unit)
+    {
+    }
+}

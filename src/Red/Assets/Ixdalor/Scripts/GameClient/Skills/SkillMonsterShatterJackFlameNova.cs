@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class SkillMonsterShatterJackFlameNova : BaseMobSkill
+{
+    public SkillMonsterShatterJackFlameNova(GEUnit unit) : base(unit)
+    {
+        SetCooldownTimer(4.0f);
+    }
+
+    protected override void StartSkillLogic()
+    {
+        base.StartSkillLogic();
+
+        m_logicSteps.Clear();
+        m_logicSteps.Enqueue(StepDamage);
+        m_unit.SetAnimatorTrigger("FlameNova");
+    }
+
+    private void StepDamage()
+    {
+        DoImpact();
+        if(m_unit != null)
+        {
+            m_unit.Stats.CurrentUltiloadAmount += m_ultimateBonus + Random.Range(-10, 10);
+        }
+    }
+}

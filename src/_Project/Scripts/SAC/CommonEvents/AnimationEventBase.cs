@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Base class for animation events.
+/// </summary>
+public abstract class AnimationEventBase : MonoBehaviour
+{}
