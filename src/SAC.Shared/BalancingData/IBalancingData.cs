@@ -1,0 +1,7 @@
+namespace SAC.Shared.BalancingData
+{
+	public interface IBalancingData
+	{
+		string NameId { get; }
+	}
+}

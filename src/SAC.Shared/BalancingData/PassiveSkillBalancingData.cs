@@ -1,0 +1,11 @@
+using SAC.Shared.Enums;
+
+namespace SAC.Shared.BalancingData
+{
+	public class PassiveSkillBalancingData : IBalancingData
+	{
+		public string NameId { get; set; }
+		public string IconName { get; set; }
+		public SpiritSlot SkillSlot { get; set; }
+	}
+}

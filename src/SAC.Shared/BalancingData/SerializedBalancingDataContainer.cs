@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace SAC.Shared.BalancingData
+{
+	public class SerializedBalancingDataContainer
+	{
+		public Dictionary<string, string> AllBalancingData { get; set; }
+	}
+}

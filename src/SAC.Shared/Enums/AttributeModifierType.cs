@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum AttributeModifierType
+	{
+		Flat,
+		PercentileIncreaseAdditive,
+		FlatIncrease,
+		Percent
+	}
+}

@@ -1,0 +1,11 @@
+namespace SAC.Shared.Enums
+{
+	public enum BattleEndReason
+	{
+		Escaped,
+		Surrender,
+		Lost,
+		Won,
+		WIN = Won
+	}
+}

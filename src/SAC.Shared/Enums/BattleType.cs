@@ -1,0 +1,9 @@
+namespace SAC.Shared.Enums
+{
+	public enum BattleType
+	{
+		PvP,
+		Dungeon,
+		Stage
+	}
+}

@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum ConditionTargets
+	{
+		Enemies,
+		Self,
+		Friends,
+		FriendsNotSelf
+	}
+}

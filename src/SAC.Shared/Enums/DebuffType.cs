@@ -1,0 +1,11 @@
+namespace SAC.Shared.Enums
+{
+	public enum DebuffType
+	{
+		None,
+		ShadowStrike,
+		Freeze,
+		Stun,
+		Slow
+	}
+}

@@ -1,0 +1,7 @@
+namespace SAC.Shared.Enums
+{
+	public enum DialogPositionType
+	{
+		one
+	}
+}

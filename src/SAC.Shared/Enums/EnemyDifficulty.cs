@@ -1,0 +1,11 @@
+namespace SAC.Shared.Enums
+{
+	public enum EnemyDifficulty
+	{
+		None,
+		LowerEnemy,
+		HigherEnemy,
+		HighestEnemy,
+		Easy
+	}
+}

@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum EventType
+	{
+		Combat,
+		Shop,
+		UserDefined,
+		Blitz
+	}
+}

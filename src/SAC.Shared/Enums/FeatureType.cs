@@ -1,0 +1,41 @@
+namespace SAC.Shared.Enums
+{
+	public enum FeatureType
+	{
+		Messages,
+		Friends,
+		Worldmap,
+		Upgrade,
+		Gacha,
+		Pvp,
+		Dungeon,
+		Shop,
+		Leaderboard,
+		Expedition,
+		Inventory,
+		Forge,
+		Evolve,
+		Hardmode,
+		Hell,
+		Hell2,
+		BlackMarket,
+		Harvest,
+		Skills,
+		Daily,
+		Mission,
+		ActiveSkills,
+		Campaign,
+		CampaignElite,
+		CampaignVeteran,
+		Friendship,
+		Mailbox,
+		Quests,
+		Rankings,
+		SkillPoints,
+		Spirit,
+		EnhanceUpgrade,
+		Evolution,
+		UnlockVeteranDifficulty,
+		UnlockEliteDifficulty
+	}
+}

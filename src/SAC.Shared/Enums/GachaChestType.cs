@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum GachaChestType
+	{
+		Bronze,
+		Silver,
+		Gold,
+		None
+	}
+}

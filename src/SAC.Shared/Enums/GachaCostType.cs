@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum GachaCostType
+	{
+		Diamond,
+		Free,
+		Key,
+		Gold
+	}
+}

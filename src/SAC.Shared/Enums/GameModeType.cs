@@ -1,0 +1,8 @@
+namespace SAC.Shared.Enums
+{
+	public enum GameModeType
+	{
+		PvP,
+		PvE
+	}
+}

@@ -1,0 +1,30 @@
+namespace SAC.Shared.Enums
+{
+	public enum ImpactType
+	{
+		FinishingBlow,
+		ShatteringStrike,
+		ToxicStrike,
+		BlessedStrike,
+		ConfuseEnemies,
+		Spawn,
+		Revive,
+		RangeAttack,
+		MeleeAttack,
+		MeleeSpiderAttack,
+		RangeSpiderAttack,
+		RangeGremlinAttack,
+		RestoreHealth,
+		ApplyBuffEffect,
+		ApplyDebuffEffect,
+		GlobalDebuffRemove,
+		DispellBuff,
+		CancelSkill,
+		ResetCooldowns,
+		Ulti,
+		SpawnGremlins,
+		SpawnAshens,
+		PlaySkillAnim,
+		Summon
+	}
+}

@@ -1,0 +1,12 @@
+namespace SAC.Shared.Enums
+{
+	public enum InventorySortType
+	{
+		Consumables,
+		Resources,
+		Equipment,
+		UnitEquippedInventory,
+		EquippedInventory,
+		NewInventory
+	}
+}

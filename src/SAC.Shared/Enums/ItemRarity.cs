@@ -1,0 +1,13 @@
+namespace SAC.Shared.Enums
+{
+	public enum ItemRarity
+	{
+		Common = 0,
+		Uncommon,
+		Rare,
+		Epic,
+		Legendary,
+		Artifact,
+		COMMON = Common
+	}
+}

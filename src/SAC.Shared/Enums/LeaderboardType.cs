@@ -1,0 +1,13 @@
+namespace SAC.Shared.Enums
+{
+	public enum LeaderboardType
+	{
+		PowerRanking,
+		PvpRanking,
+		MasterRanking,
+		CombatPower,
+		Mastery,
+		PvpRank,
+		Leaderboard_PvP
+	}
+}

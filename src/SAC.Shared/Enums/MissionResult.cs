@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum MissionResult
+	{
+		Claimed,
+		MetaMissionClaimed,
+		IncreaseCurrentAmount,
+		NotifyMissionRewardClaimed
+	}
+}

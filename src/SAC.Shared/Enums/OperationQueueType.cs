@@ -1,0 +1,8 @@
+namespace SAC.Shared.Enums
+{
+	public enum OperationQueueType
+	{
+		Inventory,
+		None
+	}
+}

@@ -1,0 +1,7 @@
+namespace SAC.Shared.Enums
+{
+	public enum PassiveAttribute
+	{
+		StunableStopSlowRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum PvPSkillTrigger
+	{
+		EnemiesInSkillArea,
+		HasTarget,
+		LowHealth,
+		HasDebuffsOrHasBeenPositioned
+	}
+}

@@ -1,0 +1,6 @@
+namespace SAC.Shared.Enums
+{
+	public enum PvPaiSkillType
+	{
+	}
+}

@@ -1,0 +1,42 @@
+namespace SAC.Shared.Enums
+{
+	public enum RESTResultEnum
+	{
+		Success = 0,
+		Unspecified,
+		CriticalServerError,
+		SignatureError,
+		GCMChecksumError,
+		InternalError,
+		AndroidRefreshTokenExpired,
+		BalancingVersionExpired,
+		GeneralServerError,
+		AndroidRefreshTokenFailed,
+		UserBannedFromGame,
+		TermsOfUseNotAccepted,
+		PvpDisabled,
+		ServerMaintenance,
+		ForcedUpdate,
+		RESTResult_BalancingOutdated,
+		NotFound,
+		SYSTEM_ERROR,
+		DATABASE_SHORT_TIMEOUT_ERROR,
+		SESSION_EXPIRED,
+		ApiVersionExpired,
+		DATA_NOT_FOUND_ERROR,
+		DATABASE_INTERNAL_ERROR,
+		SIGNATURE_CHECK_ERROR,
+		SERVER_NOT_BEHIND_LOAD_BALANCER,
+		INVALID_TOKEN,
+		RESTValidationFailed,
+		InAppPurchaseSuccesful,
+		ACTION_MAY_NOT_BE_PERFORMED,
+		ERR_GENERAL,
+		SUCCESS = Success,
+		OK = Success,
+		Ok = Success,
+		RESTResult_OK = Success,
+		RESULT_OK = Success,
+		ACTION_SUCCEEDED = Success
+	}
+}

@@ -1,0 +1,9 @@
+namespace SAC.Shared.Enums
+{
+	public enum RequirementType
+	{
+		CHARACTER_LEVEL,
+		VIP,
+		MainQuestPart
+	}
+}

@@ -1,0 +1,9 @@
+namespace SAC.Shared.Enums
+{
+	public enum ScaleAttribute
+	{
+		AttackPower,
+		CurrentHealth,
+		MaxHealth
+	}
+}

@@ -1,0 +1,12 @@
+namespace SAC.Shared.Enums
+{
+	public enum ShopCategoryType
+	{
+		MISCELLANOUS,
+		DEALS,
+		CURRENCY,
+		NORMAL,
+		Vendor,
+		Currency = CURRENCY
+	}
+}

@@ -1,0 +1,33 @@
+namespace SAC.Shared.Enums
+{
+	public enum SkillBuffType
+	{
+		FocusMark,
+		Slowed,
+		DoT,
+		Bless,
+		DarkHeal,
+		Poison,
+		Bleeding,
+		Frozen,
+		Stunned,
+		AttackPower,
+		Health,
+		Armor,
+		MagicResistance,
+		MagicDamage,
+		PhysicalDamage,
+		Lifesteal,
+		AttackSpeed,
+		MagicShield,
+		PhysicalShield,
+		BolsterShield,
+		PhasingShield,
+		Root,
+		Taunt,
+		Silenced,
+		Crippled,
+		Immune,
+		ShatterArmor
+	}
+}

@@ -1,0 +1,40 @@
+namespace SAC.Shared.Enums
+{
+	public enum SkillTargetType
+	{
+		AllMovingEnemiesFront,
+		AllEnemies,
+		AllMovingEnemies,
+		AoeEnemy,
+		ClosestRow,
+		AllFriendlyUnits,
+		PlayerUnits,
+		AllAlliedFriends,
+		Self,
+		None,
+		ConditionTarget,
+		AllEnemy,
+		AOEAttack,
+		AllEnemyExceptBackmarkers,
+		Backmarker,
+		NearestEnemyMelee,
+		NearestEnemyRanged,
+		NearestEnemyTargetLane,
+		NearestEnemyRangedExcludingBackmarker,
+		AllEnemiesSwitchOrder,
+		NearestEnemyTargetMelee,
+		Caster,
+		SingleTargetFriend,
+		AllyWithQuantest,
+		AllyWithTheWject,
+		AllyBackmarkerAndTaunt,
+		Random_OneNearestEnemy,
+		Player_OneNearestEnemy,
+		InFrontOfUnitInSameLane,
+		AllMonsters,
+		FrontUnit,
+		EnemyUnitsInRange,
+		EnemyCloseNeutral,
+		VanguardEnemy
+	}
+}

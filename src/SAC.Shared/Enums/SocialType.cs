@@ -1,0 +1,10 @@
+namespace SAC.Shared.Enums
+{
+	public enum SocialType
+	{
+		Facebook,
+		Gamecenter,
+		Googleplay,
+		None
+	}
+}

@@ -1,0 +1,11 @@
+namespace SAC.Shared.Enums
+{
+	public enum SpawnType
+	{
+		All,
+		Static,
+		StaticAddChance,
+		Unique,
+		Normal
+	}
+}

@@ -1,0 +1,9 @@
+namespace SAC.Shared.Enums
+{
+	public enum SpiritSlot
+	{
+		Armor,
+		Count,
+		NonSpiritSkill
+	}
+}

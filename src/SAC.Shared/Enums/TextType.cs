@@ -1,0 +1,34 @@
+namespace SAC.Shared.Enums
+{
+	public enum TextType
+	{
+		BlockDmg,
+		CriticalBlock,
+		Critical,
+		Dodge,
+		Default,
+		EnemyOutgoingDmg,
+		FriendOutgoingDmg,
+		FriendOutgoingCrit,
+		EnemyOutgoingCrit,
+		ParticleText_Missed,
+		ParticleText_Debuff_Damage,
+		ParticleText_Healthpoints,
+		Miss,
+		Health,
+		Normal,
+		Enemy,
+		Friend,
+		CriticalEnemy,
+		Debuff,
+		Buff,
+		NO_TYPE,
+		ANGRY,
+		CURSE,
+		FOE_DAMAGE,
+		FRIEND_DAMAGE,
+		FOE_CRITICAL,
+		FRIEND_CRITICAL,
+		HEAL
+	}
+}

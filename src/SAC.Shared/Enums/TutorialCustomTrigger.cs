@@ -1,0 +1,11 @@
+namespace SAC.Shared.Enums
+{
+	public enum TutorialCustomTrigger
+	{
+		NoTrigger,
+		FirstMultiplayerBattle,
+		FirstDailyMissionClaimable,
+		EnoughSpiritSoulsForSpirit,
+		EnoughPvPPointsToClaim
+	}
+}

@@ -1,0 +1,6 @@
+namespace SAC.Shared.Models
+{
+	public class CharacterLevelData
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SAC.Shared.Models
+{
+	public enum ContentUpdateType
+	{
+		Add,
+		Remove,
+		Change
+	}
+}

@@ -1,0 +1,11 @@
+namespace SAC.Shared.Models
+{
+	public enum InventoryItemType
+	{
+		Resource,
+		Armor,
+		Weapon,
+		Accessoire,
+		Fubead
+	}
+}

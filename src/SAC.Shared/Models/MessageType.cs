@@ -1,0 +1,11 @@
+namespace SAC.Shared.Models
+{
+	public enum MessageType
+	{
+		Achievement,
+		Questmasterholiday,
+		Message,
+		Gift,
+		Request
+	}
+}

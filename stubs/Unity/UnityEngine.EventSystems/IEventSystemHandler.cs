@@ -1,0 +1,7 @@
+// Stand-in for Unity's IEventSystemHandler (UnityEngine.EventSystems), written from what the game calls.
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler
+	{
+	}
+}
