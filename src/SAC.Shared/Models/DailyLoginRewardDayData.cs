@@ -2,5 +2,6 @@ namespace SAC.Shared.Models
 {
 	public class DailyLoginRewardDayData
 	{
+		public long ClaimTime { get; set; }
 	}
 }

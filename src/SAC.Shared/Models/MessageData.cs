@@ -1,6 +1,16 @@
+using System.Collections.Generic;
+
 namespace SAC.Shared.Models
 {
 	public class MessageData
 	{
+		public string MessageId { get; set; }
+		public int Type { get; set; }
+		public string Sender { get; set; }
+		public string Text { get; set; }
+		public long SendTime { get; set; }
+		public long LifeTime { get; set; }
+		public bool IsRead { get; set; }
+		public List<InventoryData> Attach { get; set; }
 	}
 }

@@ -2,5 +2,6 @@ namespace SAC.Shared.Models
 {
 	public class SocialRequestsData
 	{
+		public long LastAskStaminaTimestamp { get; set; }
 	}
 }

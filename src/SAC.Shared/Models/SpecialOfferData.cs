@@ -2,5 +2,7 @@ namespace SAC.Shared.Models
 {
 	public class SpecialOfferData
 	{
+		public string Character { get; set; }
+		public long OfferActivationTimeStamp { get; set; }
 	}
 }

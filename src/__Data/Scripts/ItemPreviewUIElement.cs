@@ -1,5 +1,5 @@
 using Chimera.UI;
-using InventoryBlind;
+using static InventoryBlind;
 using SAC.Shared.Models;
 using UnityEngine;
 

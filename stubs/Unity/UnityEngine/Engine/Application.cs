@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability { get; set; } = StandInSettings.GetEnum("internetReachability", NetworkReachability.ReachableViaLocalAreaNetwork);
 
-		public static Func<string, bool> levelExists { get; set; }
-
 		public static void OpenURL(string url)
 		{
 			Console.WriteLine("[Application] OpenURL " + url);
@@ -33,7 +31,7 @@ namespace UnityEngine
 
 		public static bool CanStreamedLevelBeLoaded(string levelName)
 		{
-			return levelExists != null && levelExists(levelName);
+			return SceneManagement.SceneManager.IsRegistered(levelName);
 		}
 
 		public static void Quit()

@@ -12,6 +12,8 @@ namespace UnityEngine
 
 		public bool isPaused { get; private set; }
 
+		public float time { get; set; }
+
 		public int particleCount { get { return m_particles.Length; } }
 
 		public LimitVelocityOverLifetimeModule limitVelocityOverLifetime
@@ -35,6 +37,13 @@ namespace UnityEngine
 		{
 			isPlaying = false;
 			isPaused = false;
+		}
+
+		public void Simulate(float t)
+		{
+			time = t;
+			isPlaying = false;
+			isPaused = true;
 		}
 
 		public void Clear()

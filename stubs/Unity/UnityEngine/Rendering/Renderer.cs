@@ -17,12 +17,6 @@ namespace UnityEngine
 			set { m_materials = value != null ? (Material[])value.Clone() : new Material[0]; }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return materials; }
-			set { materials = value; }
-		}
-
 		public Material material
 		{
 			get

@@ -8,7 +8,5 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-		public TextureWrapMode wrapMode { get; set; }
 	}
 }

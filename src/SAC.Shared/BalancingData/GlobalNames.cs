@@ -1,0 +1,7 @@
+namespace SAC.Shared.BalancingData
+{
+	public static class GlobalNames
+	{
+		public const string CharacterMaxLevel = "CharacterMaxLevel";
+	}
+}

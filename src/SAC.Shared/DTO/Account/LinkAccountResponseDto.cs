@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Account
+{
+	public class LinkAccountResponseDto : BaseResponseDTO
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace SAC.Shared.DTO
+{
+	public class BattleStartResponseDTO : BaseResponseDTO
+	{
+		public byte[] StageLootInventoryBlob { get; set; }
+	}
+}

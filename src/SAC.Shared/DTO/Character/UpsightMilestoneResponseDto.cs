@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Character
+{
+	public class UpsightMilestoneResponseDto : BaseResponseDTO
+	{
+	}
+}

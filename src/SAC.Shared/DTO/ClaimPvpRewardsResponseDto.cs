@@ -1,0 +1,10 @@
+using SAC.Shared.Models;
+
+namespace SAC.Shared.DTO
+{
+	public class ClaimPvpRewardsResponseDto : BaseResponseDTO
+	{
+		public CharacterData Character { get; set; }
+		public byte[] InventoryBlob { get; set; }
+	}
+}

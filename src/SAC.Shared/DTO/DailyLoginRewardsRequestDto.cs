@@ -1,0 +1,7 @@
+namespace SAC.Shared.DTO
+{
+	public class DailyLoginRewardsRequestDto : BaseRequestDTO
+	{
+		public string AccountId { get; set; }
+	}
+}

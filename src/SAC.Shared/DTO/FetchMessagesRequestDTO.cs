@@ -1,0 +1,8 @@
+namespace SAC.Shared.DTO
+{
+	public class FetchMessagesRequestDTO : BaseRequestDTO
+	{
+		public string AccountId { get; set; }
+		public string CharacterId { get; set; }
+	}
+}

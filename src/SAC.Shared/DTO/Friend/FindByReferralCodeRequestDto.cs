@@ -1,0 +1,7 @@
+namespace SAC.Shared.DTO.Friend
+{
+	public class FindByReferralCodeRequestDto : BaseRequestDTO
+	{
+		public string ReferralCode { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Friend
+{
+	public class SendResourcesResponseDto : BaseResponseDTO
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using SAC.Shared.Models;
+
+namespace SAC.Shared.DTO
+{
+	public class FusionEvolveResponseDto : BaseResponseDTO
+	{
+		public CharacterData Character { get; set; }
+		public byte[] InventoryBlob { get; set; }
+	}
+}

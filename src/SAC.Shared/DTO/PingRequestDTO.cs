@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO
+{
+	public class PingRequestDTO : BaseRequestDTO
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Player
+{
+	public class GetPlayerVipResponseDto : BaseResponseDTO
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Shop
+{
+	public class ActivateSpecialOfferResponseDto : BaseResponseDTO
+	{
+	}
+}

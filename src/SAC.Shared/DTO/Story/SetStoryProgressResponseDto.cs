@@ -1,0 +1,6 @@
+namespace SAC.Shared.DTO.Story
+{
+	public class SetStoryProgressResponseDto : BaseResponseDTO
+	{
+	}
+}

@@ -1,6 +1,0 @@
-namespace SAC.Shared.Models
-{
-	public class InventoryDataPackage
-	{
-	}
-}

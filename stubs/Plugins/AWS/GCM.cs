@@ -1,0 +1,14 @@
+// Stand-in for the AWS Unity examples' GCM (AWSSDK.Examples): no Google Cloud Messaging here; answers the registration id named by the setting gcmRegistrationId, else none.
+using System;
+using UnityEngine;
+
+namespace AWSSDK.Examples
+{
+	public static class GCM
+	{
+		public static void Register(Action<string> onRegisterCallback, params string[] senderIds)
+		{
+			onRegisterCallback(StandInSettings.Get("gcmRegistrationId", null));
+		}
+	}
+}

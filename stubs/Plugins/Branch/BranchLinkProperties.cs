@@ -1,0 +1,19 @@
+// Stand-in for the Branch SDK's BranchLinkProperties: how a link was made and shared.
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+public class BranchLinkProperties
+{
+	public List<string> tags = new List<string>();
+
+	public string feature = string.Empty;
+
+	public string channel = string.Empty;
+
+	public Dictionary<string, string> controlParams = new Dictionary<string, string>();
+
+	public string ToJsonString()
+	{
+		return JsonConvert.SerializeObject(this);
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the ForceTouchPlugin's NativeTouchExtraData: the pressure of a touch.
+public struct NativeTouchExtraData
+{
+	public float force;
+
+	public float maxforce;
+}
