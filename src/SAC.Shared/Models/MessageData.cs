@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace SAC.Shared.Models
 {
 	public class MessageData
@@ -11,6 +9,6 @@ namespace SAC.Shared.Models
 		public long SendTime { get; set; }
 		public long LifeTime { get; set; }
 		public bool IsRead { get; set; }
-		public List<InventoryData> Attach { get; set; }
+		public byte[] Attach { get; set; }
 	}
 }

@@ -9,9 +9,9 @@ namespace SAC.Shared.Models
 		public string TransactionReceipt { get; set; }
 		public string OriginalJson { get; set; }
 		public string Signature { get; set; }
-		public string PurchaseState { get; set; }
+		public int PurchaseState { get; set; }
 		public PaymentPlatform PaymentPlatform { get; set; }
-		public decimal RealAmount { get; set; }
+		public float RealAmount { get; set; }
 		public string RealCurrency { get; set; }
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Branch SDK's BranchLinkProperties: how a link was made and shared.
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using System.Text.Json;
 
 public class BranchLinkProperties
 {
@@ -14,6 +14,6 @@ public class BranchLinkProperties
 
 	public string ToJsonString()
 	{
-		return JsonConvert.SerializeObject(this);
+		return JsonSerializer.Serialize(this, new JsonSerializerOptions { IncludeFields = true });
 	}
 }

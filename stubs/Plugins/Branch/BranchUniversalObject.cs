@@ -1,6 +1,6 @@
 // Stand-in for the Branch SDK's BranchUniversalObject: the content a link points to.
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using System.Text.Json;
 
 public class BranchUniversalObject
 {
@@ -10,6 +10,6 @@ public class BranchUniversalObject
 
 	public string ToJsonString()
 	{
-		return JsonConvert.SerializeObject(this);
+		return JsonSerializer.Serialize(this, new JsonSerializerOptions { IncludeFields = true });
 	}
 }

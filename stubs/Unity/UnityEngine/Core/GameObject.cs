@@ -43,6 +43,11 @@ namespace UnityEngine
 			get { return m_transform; }
 		}
 
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
 		public string tag { get; set; }
 
 		public int layer { get; set; }

@@ -10,6 +10,19 @@ namespace UnityEngine
 			return (T)CreateInstance(typeof(T));
 		}
 
+		public static ScriptableObject CreateInstance(string className)
+		{
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(className);
+				if (type != null)
+				{
+					return CreateInstance(type);
+				}
+			}
+			return null;
+		}
+
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Chimera.Config;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 public abstract class BaseRenderTextureSetup: MonoBehaviour

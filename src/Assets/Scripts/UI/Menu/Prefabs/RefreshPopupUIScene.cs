@@ -22,7 +22,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using UnityEngineInternal;
 
 public class RefreshPopupUIScene : BaseUIScene
 {

@@ -1,0 +1,10 @@
+namespace Chimera.Library.Components.DotNet.Interfaces
+{
+	public enum HttpMethods
+	{
+		GET,
+		POST,
+		PUT,
+		DELETE
+	}
+}
