@@ -3,6 +3,7 @@ using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using UnityEngine;
 using UnityEngine.UI;
+using SAC.Shared.Models;
 
 public class ItemInfoBoxBlind : MonoBehaviour
 {

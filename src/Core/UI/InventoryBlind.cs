@@ -9,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using InventoryData = SAC.Shared.Models.InventoryData;
+using SAC.Shared.Models;
 public class InventoryBlind : MonoBehaviour
 {
 

@@ -12,6 +12,7 @@ using SAC.Client.HTTP;
 using SAC.Shared.Network.Payload;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
+using SAC.Shared.Enums;
 
 
 public class SocialDataController

@@ -5,6 +5,7 @@ using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
 using TMPro;
 using UnityEngine;
+using SAC.Shared.Enums;
 
 public class UpgradeUIItemList : MonoBehaviour {
     #region Fields

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Chimera.UI;
 using SAC.Shared.Models;
 using UnityEngine;
+using SAC.Shared.Enums;
 
 /// <summary>
 /// A service, which handles the display of popup types

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Tweaking;
 using UnityEngine;
 using UnityEngine.UI;
+using SAC.Shared.Enums;
 
 public class GachaChestRotator : MonoBehaviour
 {

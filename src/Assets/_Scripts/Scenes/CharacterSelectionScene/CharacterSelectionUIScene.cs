@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Chimera.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using SAC.Shared.Enums;
 
 /// <summary>
 /// Provides UI interactions for the <see cref="CharacterSelectionScene"/>.

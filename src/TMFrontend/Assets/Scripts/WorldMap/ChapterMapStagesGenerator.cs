@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using SAC.Shared.Enums;
 
 public class ChapterMapStagesGenerator : MonoBehaviour
 {

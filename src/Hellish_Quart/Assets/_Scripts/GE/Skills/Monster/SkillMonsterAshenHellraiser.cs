@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using SAC.Shared.Enums;
 
 public class SkillMonsterAshenHellraiser : BaseMobSkill
 {

@@ -1,6 +1,7 @@
 using Chimera.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using SAC.Shared.Enums;
 
 /// <summary>
 /// Script for the information screen shown after loosing a battle.

@@ -1,0 +1,9 @@
+namespace Chimera.Library.Components.Interfaces
+{
+	public interface ICompressionService
+	{
+		byte[] Compress(byte[] data);
+
+		byte[] Decompress(byte[] data);
+	}
+}

@@ -1,0 +1,9 @@
+public enum InvitationApp
+{
+	Facebook,
+	FacebookShare,
+	Twitter,
+	Whatsapp,
+	EMail,
+	SMS
+}

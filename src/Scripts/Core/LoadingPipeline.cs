@@ -1,0 +1,47 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadingPipeline : MonoBehaviour
+{
+	public void LoadScene(string sceneName, Action onSceneLoaded = null, bool loadAsync = true)
+	{
+		if (loadAsync)
+		{
+			StartCoroutine(LoadSceneAsync(sceneName, onSceneLoaded));
+			return;
+		}
+
+		SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+		if (onSceneLoaded != null)
+		{
+			onSceneLoaded();
+		}
+	}
+
+	public void UnloadScene(string sceneName)
+	{
+		GameObject sceneRoot = GameObject.Find(sceneName);
+		if (sceneRoot == null)
+		{
+			DebugLog.Warn(GetType(), "Scene " + sceneName + " is not loaded.");
+			return;
+		}
+		Destroy(sceneRoot);
+	}
+
+	private IEnumerator LoadSceneAsync(string sceneName, Action onSceneLoaded)
+	{
+		AsyncOperation loadOperation = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
+		while (!loadOperation.isDone)
+		{
+			yield return null;
+		}
+
+		if (onSceneLoaded != null)
+		{
+			onSceneLoaded();
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public enum ProgressType
+{
+	Progress,
+	Fade
+}

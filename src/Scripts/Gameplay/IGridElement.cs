@@ -1,0 +1,6 @@
+public interface IGridElement
+{
+	float GetZPosition();
+
+	float GetSize();
+}

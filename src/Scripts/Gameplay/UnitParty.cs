@@ -1,0 +1,8 @@
+public enum UnitParty
+{
+	Hero,
+	Friend,
+	Friendlies = Friend,
+	Monster,
+	PvPEnemy
+}

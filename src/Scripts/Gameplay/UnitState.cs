@@ -1,0 +1,13 @@
+public enum UnitState
+{
+	None,
+	Undefined = None,
+	Idle,
+	MoveForward,
+	MoveBackward,
+	MeleeAttack,
+	RangeAttack,
+	UseSkill,
+	UseSkillWithMotion,
+	ChangeLane
+}

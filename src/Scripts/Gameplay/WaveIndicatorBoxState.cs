@@ -1,0 +1,8 @@
+public enum WaveIndicatorBoxState
+{
+	None,
+	Done,
+	ToDo,
+	Current,
+	CurrentDone
+}

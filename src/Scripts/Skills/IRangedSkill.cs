@@ -1,0 +1,4 @@
+public interface IRangedSkill
+{
+	float SkillRange { get; }
+}

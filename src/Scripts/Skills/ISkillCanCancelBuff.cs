@@ -1,0 +1,4 @@
+public interface ISkillCanCancelBuff
+{
+	void SetBuffForCancel(GEUnit target, BuffEffect buff);
+}

@@ -1,0 +1,6 @@
+public enum CamAnimType
+{
+	Damage_Flash,
+	Enemy_Intro,
+	Victory
+}

@@ -1,0 +1,9 @@
+public enum VFXTrigger
+{
+	Start,
+	Movement,
+	Impact,
+	Logic,
+	Projectile,
+	ProjectileImpact
+}

@@ -1,0 +1,6 @@
+public enum VisualEffectRotation
+{
+	Projectile,
+	Target,
+	Custom
+}

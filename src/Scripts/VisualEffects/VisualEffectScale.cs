@@ -1,0 +1,6 @@
+public enum VisualEffectScale
+{
+	Original,
+	Custom,
+	Target
+}

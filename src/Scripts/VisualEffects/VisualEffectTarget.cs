@@ -1,0 +1,5 @@
+public enum VisualEffectTarget
+{
+	Target,
+	Self
+}

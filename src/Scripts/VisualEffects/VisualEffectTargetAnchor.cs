@@ -1,0 +1,6 @@
+public enum VisualEffectTargetAnchor
+{
+	AboveHead,
+	Body,
+	BodyRoot
+}

@@ -1,0 +1,658 @@
+// Game server stand-in: what each endpoint that SacWebClient registers does, in the plainest way.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using SAC.Shared.DTO;
+using SAC.Shared.DTO.Account;
+using SAC.Shared.DTO.Character;
+using SAC.Shared.DTO.Expedition;
+using SAC.Shared.DTO.Friend;
+using SAC.Shared.DTO.Leaderboard;
+using SAC.Shared.DTO.Player;
+using SAC.Shared.DTO.Shop;
+using SAC.Shared.DTO.Story;
+using SAC.Shared.Enums;
+using SAC.Shared.Models;
+
+namespace GameServerStub
+{
+	public class Endpoints
+	{
+		private readonly Dictionary<string, KeyValuePair<Type, Func<BaseRequestDTO, BaseResponseDTO>>> m_handlers = new Dictionary<string, KeyValuePair<Type, Func<BaseRequestDTO, BaseResponseDTO>>>();
+		private readonly AccountState m_state;
+		private readonly Random m_random = new Random();
+		private string m_battleStage;
+		private CharacterData m_battleCharacter;
+		private List<InventoryData> m_battleLoot;
+		private CharacterBundleData m_pvpEnemy;
+
+		public Endpoints(AccountState state, Func<AssetInfoResponseDTO> listAssets)
+		{
+			m_state = state;
+			Seed d = state.Data;
+			On<PingRequestDTO>("ping", r => new PingResponseDTO());
+			On<MaintenanceCheckRequestDTO>("maintenance", r => new MaintenanceCheckResponseDTO { MaintenanceStatus = false });
+			On<AssetInfoRequestDTO>("assets/list", r => listAssets());
+			On<AccountRequestDto>("account", Login);
+			On<LinkAccountRequestDto>("account/link", r =>
+			{
+				d.Account.FacebookId = r.FacebookId != 0 ? r.FacebookId : d.Account.FacebookId;
+				d.Account.TwitterId = r.TwitterId != 0 ? r.TwitterId : d.Account.TwitterId;
+				d.Account.GamecenterId = r.GamecenterId ?? d.Account.GamecenterId;
+				d.Account.GooglePlayId = r.GooglePlayId ?? d.Account.GooglePlayId;
+				d.Account.PublisherId = r.PublisherId ?? d.Account.PublisherId;
+				return new LinkAccountResponseDto();
+			});
+			On<EquipCharacterRequestDTO>("character/equip", Equip);
+			On<SkillUpgradeRequestDTO>("character/skillupgrades", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				foreach (KeyValuePair<string, int> upgrade in r.SkillsToUpgrade ?? new Dictionary<string, int>())
+				{
+					InventoryData skill = state.Item(c, upgrade.Key);
+					state.Spend(c, InventorySubType.SkillPoint, upgrade.Value);
+					skill.Value += upgrade.Value;
+				}
+				return new SkillUpgradeResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<CharactersRequestDto>("characters", r => new CharactersResponseDto { Characters = Bundles(r.AccountAndCharacter) });
+			On<SetStoryProgressRequestDto>("character/setstoryprogress", r =>
+			{
+				state.Character(r.CharacterId).CharacterStatsData.LastStoryStepFinished = r.LastStoryStepFinished;
+				return new SetStoryProgressResponseDto();
+			});
+			On<UpsightMilestoneRequestDto>("character/upsightmilestone", r =>
+			{
+				state.Character(r.CharacterId).CharacterStatsData.UpsightMilestones.Add(r.MilestoneName);
+				return new UpsightMilestoneResponseDto();
+			});
+			On<AddInventoryRequestDTO>("inventory/add", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				state.Add(c, r.InventoryListToAdd);
+				return new AddInventoryResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<SellInventoryItemRequestDTO>("shop/sellinventoryitems", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				foreach (KeyValuePair<string, int> sale in r.InventoryItemsToSell ?? new Dictionary<string, int>())
+				{
+					int value;
+					int name = state.Item(c, sale.Key).Name;
+					state.Remove(c, sale.Key, sale.Value);
+					state.Earn(c, InventorySubType.Gold, (d.SellValues.TryGetValue(name, out value) ? value : 1) * sale.Value);
+				}
+				return new SellInventoryItemResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<BuyShopOfferRequestDTO>("shop/buyshopoffer", BuyShopOffer);
+			On<GetShopOfferLootRequestDto>("shop/getshopofferloot", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				if (!string.IsNullOrEmpty(r.RestockShopCategoryId))
+				{
+					int restocks;
+					d.Restocks[r.RestockShopCategoryId] = (d.Restocks.TryGetValue(r.RestockShopCategoryId, out restocks) ? restocks : 0) + 1;
+				}
+				return new GetShopOfferLootResponseDto
+				{
+					InventoryBlob = state.Blob(c),
+					ShopOfferLoot = d.ShopOffers.Where(o => o.Value.Loot != null).ToDictionary(o => o.Key, o => o.Value.Loot),
+					NumberOfRestocks = d.Restocks,
+					Timers = c.Timers
+				};
+			});
+			On<ClaimPurchaseEventRequestDto>("shop/claimpurchaseevent", r =>
+			{
+				throw AccountState.Wrong("unknown purchase event '" + r.PurchaseEventNameId + "'");
+			});
+			On<InAppPurchaseRequestDto>("shop/iap", r =>
+			{
+				throw new GameServerException(RESTResultEnum.GeneralServerError, "app-store purchases are not paid on the stand-in", "popup_notification_txt_inapppurchase_failed");
+			});
+			On<ActivateSpecialOfferRequestDto>("shop/activatespecialoffer", r =>
+			{
+				state.Character(r.CharacterId);
+				foreach (string offer in r.SpecialOfferNameIds ?? new List<string>())
+				{
+					if (!d.SpecialOffers.ContainsKey(offer))
+					{
+						d.SpecialOffers[offer] = AccountState.Now;
+					}
+				}
+				return new ActivateSpecialOfferResponseDto();
+			});
+			On<BattleStartRequestDTO>("battle/start", BattleStart);
+			On<BattleEndRequestDTO>("battle/end", BattleEnd);
+			On<GachaRequestDto>("gacha/use", Gacha);
+			On<GetAllMissionsRequestDto>("mission/getall", r =>
+			{
+				state.Character(r.CharacterId);
+				return new GetAllMissionsResponseDto();
+			});
+			On<MissionFinishedRequestDto>("mission/finished", MissionFinished);
+			On<FetchMessagesRequestDTO>("message/getall", r =>
+			{
+				state.Character(r.CharacterId);
+				return new FetchMessagesResponseDTO { Messages = d.Messages.Where(m => m.LifeTime <= 0 || m.SendTime + m.LifeTime > AccountState.Now).ToList() };
+			});
+			On<OpenMessagesRequestDTO>("message/open", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				foreach (string id in r.MessagesId ?? new string[0])
+				{
+					MessageData message = AccountState.Find(d.Messages, m => m.MessageId == id, "message '" + id + "'");
+					if (!message.IsRead)
+					{
+						message.IsRead = true;
+						state.Add(c, AccountState.Items(message.Attach));
+					}
+				}
+				return new OpenMessagesResponseDTO { InventoryBlob = state.Blob(c) };
+			});
+			On<FusionEnhanceRequestDto>("fusion/enhance", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				InventoryData target = state.Item(c, r.ItemToEnhance);
+				foreach (string id in r.FusionItems ?? new List<string>())
+				{
+					InventoryData material = state.Item(c, id);
+					if (material == target)
+					{
+						throw AccountState.Wrong("an item cannot enhance itself");
+					}
+					target.FusionXp += Math.Max(1, material.FusionXp);
+					state.Remove(c, id, material.Value);
+				}
+				return new FusionEnhanceResponseDto { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<FusionEvolveRequestDto>("fusion/evolve", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				InventoryData item = state.Item(c, r.ItemToEvolve);
+				int next;
+				if (!d.Evolutions.TryGetValue(item.Name, out next))
+				{
+					throw AccountState.Wrong("item '" + item.Id + "' cannot evolve");
+				}
+				item.Name = next;
+				item.FusionXp = 0;
+				return new FusionEvolveResponseDto { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<FusionForgeRequestDto>("fusion/forge", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				InventoryData blueprint = state.Item(c, r.BlueprintItemId);
+				CatalogEntry recipe = AccountState.Entry(d.Forge, blueprint.Name, "blueprint");
+				int amount = Math.Max(1, r.Amount);
+				state.Spend(c, recipe.CostType, recipe.Cost * amount);
+				state.Remove(c, blueprint.Id, amount);
+				state.Add(c, recipe.Items, amount);
+				return new FusionForgeResponseDto { InventoryBlob = state.Blob(c) };
+			});
+			On<PvpRequestDto>("pvp/enemies", r =>
+			{
+				state.Character(r.CharacterId);
+				List<CharacterBundleData> e = d.PvpEnemies;
+				return new PvpResponseDto
+				{
+					Enemies = new List<PvpEnemyData>
+					{
+						new PvpEnemyData
+						{
+							LowerEnemy = Key(e[0]), HigherEnemy = Key(e[1]), HighestEnemy = Key(e[2]),
+							LowerCharacterBundle = e[0], HigherCharacterBundle = e[1], HighestCharacterBundle = e[2]
+						}
+					}
+				};
+			});
+			On<PvpStartRequestDto>("pvp/start", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				m_pvpEnemy = AccountState.Find(d.PvpEnemies, b => b.AccountId == r.EnemyAccountId && b.Character.CharacterId == r.EnemyCharacterId, "pvp enemy");
+				c.CharacterStatsData.NumberOfPvpTriesToday++;
+				return new PvpStartResponseDto();
+			});
+			On<PvpEndRequestDto>("pvp/end", PvpEnd);
+			On<ClaimPvpRewardsRequestDto>("pvp/claim", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				CharacterStatsData stats = c.CharacterStatsData;
+				foreach (string id in r.Rewards ?? new List<string>())
+				{
+					CatalogEntry reward = AccountState.Entry(d.PvpRewards, id, "pvp reward");
+					if (stats.PvpRewardsClaimed.Contains(id) || stats.PvpRewardPoints < reward.Points)
+					{
+						throw AccountState.Wrong("pvp reward '" + id + "' is claimed or not reached");
+					}
+					stats.PvpRewardsClaimed.Add(id);
+					state.Add(c, reward.Items);
+				}
+				return new ClaimPvpRewardsResponseDto { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<PvpResultsRequestDto>("pvp/results", r =>
+			{
+				state.Character(r.CharacterId);
+				return new PvpResultsResponseDto { PvpResults = d.PvpResults };
+			});
+			On<GetPvpRanksRequestDto>("pvp/ranks", r => new GetPvpRanksResponseDto { Ranks = Bundles(r.AccountAndCharacter).Select(b => Rank(b, b.Character.PvpRank)).ToList() });
+			On<DailyLoginRewardsRequestDto>("dailyloginrewards", r => new DailyLoginRewardsResponseDto { DailyLoginRewards = d.DailyLoginRewards });
+			On<ClaimDailyLoginRewardRequestDto>("dailyloginrewards/claim", r =>
+			{
+				Dictionary<string, DailyLoginRewardDayData> days = d.DailyLoginRewards.Days;
+				if (days.Values.Any(day => day.ClaimTime / 86400 == AccountState.Now / 86400))
+				{
+					throw AccountState.Wrong("today's login reward is already claimed");
+				}
+				CatalogEntry reward = d.DailyRewards[days.Count % d.DailyRewards.Count];
+				days[(days.Count + 1).ToString()] = new DailyLoginRewardDayData { ClaimTime = AccountState.Now };
+				d.Messages.Add(new MessageData { MessageId = "daily_" + days.Count, Type = (int)MessageType.Gift, Sender = "dailyloginreward", SendTime = AccountState.Now, Attach = AccountState.Blob(reward.Items) });
+				return new ClaimDailyLoginRewardResponseDto();
+			});
+			On<PlayerNameRequestDto>("player/name", r =>
+			{
+				if (string.IsNullOrWhiteSpace(r.PlayerName))
+				{
+					throw AccountState.Wrong("empty player name");
+				}
+				d.PlayerName = r.PlayerName.Trim();
+				return new PlayerNameResponseDto();
+			});
+			On<TutorialTaskFinishedRequestDto>("player/tutorial", r =>
+			{
+				if (!d.TutorialProgress.Contains(r.FinishedTutorialTask))
+				{
+					d.TutorialProgress.Add(r.FinishedTutorialTask);
+				}
+				return new TutorialTaskFinishedResponseDto();
+			});
+			On<GetPlayerVipRequestDto>("player/vip", r => new GetPlayerVipResponseDto());
+			On<ExpeditionStartRequestDto>("expedition/start", r =>
+			{
+				CharacterData c = state.Character(r.CharacterId);
+				CharacterStatsData stats = c.CharacterStatsData;
+				CatalogEntry expedition = AccountState.Entry(d.Expeditions, r.ExpeditionNameId, "expedition");
+				if (stats.CurrentExpedition != null && stats.CurrentExpedition.Status != ExpeditionStatus.Claimed)
+				{
+					throw AccountState.Wrong("an expedition is still running");
+				}
+				state.Spend(c, expedition.CostType, expedition.Cost);
+				stats.CurrentExpedition = new ExpeditionData { NameId = r.ExpeditionNameId, StartTime = AccountState.Now, Status = ExpeditionStatus.Started, Rewards = expedition.Items };
+				return new ExpeditionStartResponseDto { CurrentExpedition = stats.CurrentExpedition };
+			});
+			On<ExpeditionUpdateRequestDto>("expedition/update", r => new ExpeditionUpdateResponseDto { CharacterData = UpdateExpedition(r.CharacterId) });
+			On<ClaimExpeditionRequestDto>("expedition/claim", r =>
+			{
+				CharacterData c = UpdateExpedition(r.CharacterId);
+				ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
+				if (expedition == null || expedition.Status != ExpeditionStatus.Finished)
+				{
+					throw AccountState.Wrong("no finished expedition to claim");
+				}
+				expedition.Status = ExpeditionStatus.Claimed;
+				state.Add(c, expedition.Rewards);
+				return new ClaimExpeditionResponseDto { Character = c, InventoryBlob = state.Blob(c) };
+			});
+			On<LeaderboardTopRanksRequestDto>("leaderboard/topranks", TopRanks);
+			On<InviteFriendRequestDto>("friend/add", r =>
+			{
+				FriendBundleData player = AccountState.Find(d.OtherPlayers, p => p.CharacterBundle.AccountId == r.FriendId || p.FacebookId.ToString() == r.FriendId, "player '" + r.FriendId + "'");
+				player.FriendStatus = FriendStatus.OutgoingRequest;
+				d.OtherPlayers.Remove(player);
+				d.Friends.Add(player);
+				return new InviteFriendResponseDto();
+			});
+			On<AcceptFriendRequestDto>("friend/accept", r =>
+			{
+				foreach (FriendBundleData friend in (r.Friends ?? new List<string>()).Select(state.Friend).ToList())
+				{
+					if (friend.FriendStatus != FriendStatus.IncomingRequest)
+					{
+						throw AccountState.Wrong("no friend request from '" + friend.CharacterBundle.AccountId + "'");
+					}
+					friend.FriendStatus = FriendStatus.Friend;
+				}
+				return new AcceptFriendResponseDto();
+			});
+			On<DeclineFriendRequestDto>("friend/decline", r =>
+			{
+				foreach (FriendBundleData friend in (r.FriendIds ?? new List<string>()).Select(state.Friend).ToList())
+				{
+					friend.FriendStatus = FriendStatus.Suggested;
+					d.Friends.Remove(friend);
+					d.OtherPlayers.Add(friend);
+				}
+				return new DeclineFriendResponseDto();
+			});
+			On<SendResourcesRequestDto>("friend/sendresources", r =>
+			{
+				foreach (FriendBundleData friend in (r.FriendIds ?? new List<string>()).Select(state.Friend).ToList())
+				{
+					friend.LastKeySendTimestamp = AccountState.Now;
+				}
+				return new SendResourcesResponseDto();
+			});
+			On<AskStaminaRequestDto>("friend/askstamina", r => new AskStaminaResponseDto());
+			On<GiveStaminaRequestDto>("friend/givestamina", r =>
+			{
+				(r.Friends ?? new List<string>()).Select(state.Friend).ToList();
+				return new GiveStaminaResponseDto();
+			});
+			On<GetFriendsRequestDto>("friend/getfriends", r => new GetFriendsResponseDto { Friends = d.Friends, NumberOfFriendReferalCodesUsed = d.UsedReferralCodes.Count });
+			On<FindFacebookFriendsRequestDto>("friend/findfbfriends", r => new FindFacebookFriendsResponseDto
+			{
+				FacebookFriends = d.Friends.Concat(d.OtherPlayers).Where(p => p.FacebookId != 0 && (r.FacebookIds ?? new List<string>()).Contains(p.FacebookId.ToString()))
+					.ToDictionary(p => p.FacebookId.ToString(), p => p)
+			});
+			On<GetSuggestedFriendsRequestDto>("friend/getsuggestedfriends", r => new GetSuggestedFriendsResponseDto { SuggestedFriends = d.OtherPlayers });
+			On<FindByReferralCodeRequestDto>("friend/findbyreferralcode", FindByReferralCode);
+			On<InviteRewardRequestDto>("friend/invitereward", r =>
+			{
+				string accountId;
+				if (r.ReferralCode == null || !d.ReferralCodes.TryGetValue(r.ReferralCode, out accountId) || d.UsedReferralCodes.Contains(r.ReferralCode))
+				{
+					throw AccountState.Wrong("unknown or used referral code '" + r.ReferralCode + "'");
+				}
+				d.UsedReferralCodes.Add(r.ReferralCode);
+				return new InviteRewardResponseDto();
+			});
+		}
+
+		public bool Has(string path)
+		{
+			return m_handlers.ContainsKey(path);
+		}
+
+		public BaseRequestDTO Read(string path, string body)
+		{
+			BaseRequestDTO request = (BaseRequestDTO)JsonConvert.DeserializeObject(body, m_handlers[path].Key);
+			if (request == null)
+			{
+				throw AccountState.Wrong("empty request");
+			}
+			return request;
+		}
+
+		public BaseResponseDTO Answer(string path, BaseRequestDTO request)
+		{
+			return m_handlers[path].Value(request);
+		}
+
+		private void On<TRequest>(string path, Func<TRequest, BaseResponseDTO> handler) where TRequest : BaseRequestDTO
+		{
+			m_handlers[path] = new KeyValuePair<Type, Func<BaseRequestDTO, BaseResponseDTO>>(typeof(TRequest), r => handler((TRequest)r));
+		}
+
+		private BaseResponseDTO Login(AccountRequestDto r)
+		{
+			AccountData account = m_state.Data.Account;
+			if (!string.IsNullOrEmpty(r.AccountId) && r.AccountId != account.AccountId)
+			{
+				throw AccountState.Wrong("unknown account '" + r.AccountId + "'");
+			}
+			if (!r.AppMaximize || string.IsNullOrEmpty(account.Usertoken))
+			{
+				account.Usertoken = Guid.NewGuid().ToString("N");
+				account.TokenExpiresAt = AccountState.Now + 86400;
+			}
+			account.Culture = string.IsNullOrEmpty(r.Culture) ? account.Culture : r.Culture;
+			return new AccountResponseDto { Account = account, IsNewAccount = false };
+		}
+
+		private BaseResponseDTO Equip(EquipCharacterRequestDTO r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			IEnumerable<string> ids = (r.EquippedItems ?? new Dictionary<InventorySubType, string>()).Values
+				.Concat((r.EquippedSkills ?? new Dictionary<SkillSlot, string>()).Values)
+				.Concat((r.EquippedSpirits ?? new Dictionary<SpiritSlot, string>()).Values);
+			foreach (string id in ids.Where(i => !string.IsNullOrEmpty(i)))
+			{
+				m_state.Item(c, id);
+			}
+			c.EquippedItems = r.EquippedItems ?? c.EquippedItems;
+			c.EquippedSkills = r.EquippedSkills ?? c.EquippedSkills;
+			c.EquippedSpirits = r.EquippedSpirits ?? c.EquippedSpirits;
+			return new EquipCharacterResponseDTO();
+		}
+
+		private BaseResponseDTO BuyShopOffer(BuyShopOfferRequestDTO r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			CatalogEntry offer = AccountState.Entry(m_state.Data.ShopOffers, r.ShopOfferNameId, "shop offer");
+			if (offer.CostType == InventorySubType.RealMoney)
+			{
+				throw AccountState.Wrong("shop offer '" + r.ShopOfferNameId + "' is sold through the app store only");
+			}
+			m_state.Spend(c, offer.CostType, offer.Cost);
+			m_state.Add(c, offer.Items);
+			KeyValuePair<int, long> bought;
+			Dictionary<string, KeyValuePair<int, long>> history = c.CharacterStatsData.BoughtShopOffer;
+			history[r.ShopOfferNameId] = new KeyValuePair<int, long>((history.TryGetValue(r.ShopOfferNameId, out bought) ? bought.Key : 0) + 1, AccountState.Now);
+			return new BuyShopOfferResponseDTO { Character = c, InventoryBlob = m_state.Blob(c), VipData = m_state.Data.Vip, PurchaseEvents = new Dictionary<string, PurchaseEventData>() };
+		}
+
+		private BaseResponseDTO BattleStart(BattleStartRequestDTO r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			CatalogEntry stage;
+			if (string.IsNullOrEmpty(r.Stage) || !m_state.Data.Stages.TryGetValue(r.Stage, out stage))
+			{
+				stage = AccountState.Entry(m_state.Data.Stages, "default", "stage");
+			}
+			int runs = Math.Max(1, r.BlitzAmount);
+			m_state.Spend(c, stage.CostType, stage.Cost * runs);
+			m_battleStage = r.Stage;
+			m_battleCharacter = c;
+			m_battleLoot = new List<InventoryData>();
+			for (int i = 0; i < runs; i++)
+			{
+				m_battleLoot.AddRange(stage.Items);
+			}
+			return new BattleStartResponseDTO { StageLootInventoryBlob = AccountState.Blob(m_battleLoot) };
+		}
+
+		private BaseResponseDTO BattleEnd(BattleEndRequestDTO r)
+		{
+			if (m_battleCharacter == null || m_battleStage != r.Stage)
+			{
+				throw AccountState.Wrong("no battle was started on stage '" + r.Stage + "'");
+			}
+			CharacterData c = m_battleCharacter;
+			m_battleCharacter = null;
+			foreach (KeyValuePair<string, int> consumed in r.ConsumedItems ?? new Dictionary<string, int>())
+			{
+				m_state.Remove(c, consumed.Key, consumed.Value);
+			}
+			if (r.Reason == BattleEndReason.Won)
+			{
+				m_state.Add(c, m_battleLoot);
+				StageStatsData stats;
+				if (!c.CharacterStatsData.MapProgress.TryGetValue(r.Stage, out stats))
+				{
+					stats = new StageStatsData { StarsByChapterDifficulty = new Dictionary<ChapterDifficulty, int>() };
+					c.CharacterStatsData.MapProgress[r.Stage] = stats;
+				}
+				int stars;
+				stats.StarsByChapterDifficulty[ChapterDifficulty.Normal] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(ChapterDifficulty.Normal, out stars) ? stars : 0);
+				stats.NumberOfTriesToday++;
+			}
+			return new BattleEndResponseDTO { Character = c, InventoryBlob = m_state.Blob(c) };
+		}
+
+		private BaseResponseDTO Gacha(GachaRequestDto r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			CatalogEntry gacha = AccountState.Entry(m_state.Data.Gachas, r.GachaNameId, "gacha");
+			int amount = Math.Max(1, r.Amount);
+			if (string.IsNullOrEmpty(r.AdId))
+			{
+				m_state.Spend(c, gacha.CostType, gacha.Cost * amount);
+			}
+			List<InventoryData> won = new List<InventoryData>();
+			for (int i = 0; i < amount; i++)
+			{
+				won.AddRange(m_state.Add(c, new[] { gacha.Items[m_random.Next(gacha.Items.Count)] }));
+			}
+			int opened;
+			c.CharacterStatsData.OpenedGacha[r.GachaNameId] = (c.CharacterStatsData.OpenedGacha.TryGetValue(r.GachaNameId, out opened) ? opened : 0) + amount;
+			return new GachaResponseDto { Character = c, InventoryBlob = m_state.Blob(c), GachaLootBlob = AccountState.Blob(won) };
+		}
+
+		private BaseResponseDTO MissionFinished(MissionFinishedRequestDto r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			foreach (KeyValuePair<string, MissionResult> finished in r.FinishedMissions ?? new List<KeyValuePair<string, MissionResult>>())
+			{
+				MissionData mission;
+				if (!c.ActiveMissions.TryGetValue(finished.Key, out mission))
+				{
+					mission = new MissionData();
+					c.ActiveMissions[finished.Key] = mission;
+				}
+				if (finished.Value == MissionResult.IncreaseCurrentAmount)
+				{
+					mission.Amount++;
+				}
+				else if (finished.Value == MissionResult.Claimed || finished.Value == MissionResult.MetaMissionClaimed)
+				{
+					if (mission.IsClaimed)
+					{
+						throw AccountState.Wrong("mission '" + finished.Key + "' is already claimed");
+					}
+					mission.IsClaimed = true;
+					CatalogEntry reward;
+					if (m_state.Data.Missions.TryGetValue(finished.Key, out reward))
+					{
+						m_state.Add(c, reward.Items);
+					}
+				}
+			}
+			return new MissionFinishedResponseDto { Character = c, InventoryBlob = m_state.Blob(c) };
+		}
+
+		private BaseResponseDTO PvpEnd(PvpEndRequestDto r)
+		{
+			CharacterData c = m_state.Character(r.CharacterId);
+			CharacterBundleData enemy = m_pvpEnemy;
+			if (enemy == null || enemy.AccountId != r.EnemyAccountId || enemy.Character.CharacterId != r.EnemyCharacterId)
+			{
+				throw AccountState.Wrong("no pvp fight was started against '" + r.EnemyAccountId + "'");
+			}
+			m_pvpEnemy = null;
+			int rankChange = 0;
+			if (r.Win)
+			{
+				c.CharacterStatsData.TotalPvpWins++;
+				c.CharacterStatsData.PvpRewardPoints += m_state.Data.PvpWinPoints;
+				if (enemy.Character.PvpRank < c.PvpRank)
+				{
+					rankChange = c.PvpRank - enemy.Character.PvpRank;
+					int rank = c.PvpRank;
+					c.PvpRank = enemy.Character.PvpRank;
+					enemy.Character.PvpRank = rank;
+				}
+			}
+			m_state.Data.PvpResults.Insert(0, new PvpResultData { EnemyCharacterId = r.EnemyCharacterId, PlayerName = enemy.PlayerName, Level = enemy.Character.Level, PvpTime = AccountState.Now, RankChange = rankChange, Win = r.Win });
+			return new PvpEndResponseDto { Character = c, InventoryBlob = m_state.Blob(c) };
+		}
+
+		private CharacterData UpdateExpedition(string characterId)
+		{
+			CharacterData c = m_state.Character(characterId);
+			ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
+			if (expedition != null && expedition.Status == ExpeditionStatus.Started
+				&& AccountState.Now >= expedition.StartTime + AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition").Duration)
+			{
+				expedition.Status = ExpeditionStatus.Finished;
+			}
+			return c;
+		}
+
+		private BaseResponseDTO TopRanks(LeaderboardTopRanksRequestDto r)
+		{
+			CharacterBundleData own = m_state.Bundle(m_state.Character(r.CharacterId));
+			Func<CharacterData, int> score;
+			switch (r.LeaderboardType)
+			{
+				case LeaderboardType.PvpRanking:
+				case LeaderboardType.PvpRank:
+				case LeaderboardType.Leaderboard_PvP:
+					score = c => -c.PvpRank;
+					break;
+				case LeaderboardType.MasterRanking:
+				case LeaderboardType.Mastery:
+					score = c => c.Mastery;
+					break;
+				default:
+					score = c => c.CombatPower;
+					break;
+			}
+			List<CharacterBundleData> board = m_state.OtherBundles().Where(b => b.Character.CharacterId == r.CharacterId).GroupBy(b => b.AccountId).Select(g => g.First())
+				.Concat(new[] { own }).OrderByDescending(b => score(b.Character)).ToList();
+			return new LeaderboardTopRanksResponseDto
+			{
+				Ranks = board.Select((b, i) => Rank(b, i + 1)).ToList(),
+				CharacterRank = board.IndexOf(own) + 1,
+				CharacterTrend = 0
+			};
+		}
+
+		private BaseResponseDTO FindByReferralCode(FindByReferralCodeRequestDto r)
+		{
+			string accountId;
+			if (r.ReferralCode == null || !m_state.Data.ReferralCodes.TryGetValue(r.ReferralCode, out accountId))
+			{
+				return new FindByReferralCodeResponseDto { FoundReferralCode = false };
+			}
+			FriendBundleData player = m_state.Player(accountId);
+			return new FindByReferralCodeResponseDto
+			{
+				FoundReferralCode = true,
+				AccountId = accountId,
+				PlayerName = player.CharacterBundle.PlayerName,
+				CharacterData = player.CharacterBundle.Character,
+				InventoryBlob = player.CharacterBundle.InventoryBlob,
+				FacebookId = player.FacebookId,
+				GamecenterId = player.GamecenterId,
+				GooglePlayId = player.GooglePlayId,
+				LastOnlineTimestamp = player.LastOnlineTimestamp,
+				WarriorLevel = player.CharacterBundle.Character.CharacterId == "Warrior" ? player.CharacterBundle.Character.Level : 0,
+				ArcherLevel = player.CharacterBundle.Character.CharacterId == "Archer" ? player.CharacterBundle.Character.Level : 0,
+				SeraphimLevel = player.CharacterBundle.Character.CharacterId == "Seraphim" ? player.CharacterBundle.Character.Level : 0
+			};
+		}
+
+		private List<CharacterBundleData> Bundles(List<KeyValuePair<string, string>> wanted)
+		{
+			if (wanted == null || wanted.Count == 0)
+			{
+				return m_state.Data.Characters.Select(m_state.Bundle).ToList();
+			}
+			List<CharacterBundleData> known = m_state.Data.Characters.Select(m_state.Bundle).Concat(m_state.OtherBundles()).ToList();
+			return wanted.Select(w => known.FirstOrDefault(b => b.AccountId == w.Key && b.Character.CharacterId == w.Value)).Where(b => b != null).ToList();
+		}
+
+		private static KeyValuePair<string, string> Key(CharacterBundleData bundle)
+		{
+			return new KeyValuePair<string, string>(bundle.AccountId, bundle.Character.CharacterId);
+		}
+
+		private static LeaderboardRankData Rank(CharacterBundleData bundle, int rank)
+		{
+			CharacterData c = bundle.Character;
+			return new LeaderboardRankData
+			{
+				AccountId = bundle.AccountId,
+				CharacterId = c.CharacterId,
+				Playername = bundle.PlayerName,
+				Level = c.Level,
+				ChampionLevel = c.ChampionLevel,
+				Combatpower = c.CombatPower,
+				Mastery = c.Mastery,
+				PvpWins = c.CharacterStatsData != null ? c.CharacterStatsData.TotalPvpWins : 0,
+				Rank = rank,
+				Trend = 0
+			};
+		}
+	}
+}

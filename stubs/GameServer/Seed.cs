@@ -1,0 +1,36 @@
+// Game server stand-in: the one account it keeps in memory, as read from seed.json.
+using System.Collections.Generic;
+using SAC.Shared.Models;
+
+namespace GameServerStub
+{
+	public class Seed
+	{
+		public AccountData Account { get; set; }
+		public string PlayerName { get; set; }
+		public List<string> TutorialProgress { get; set; }
+		public PlayerVipData Vip { get; set; }
+		public List<CharacterData> Characters { get; set; }
+		public List<MessageData> Messages { get; set; }
+		public List<FriendBundleData> Friends { get; set; }
+		public List<FriendBundleData> OtherPlayers { get; set; }
+		public Dictionary<string, string> ReferralCodes { get; set; }
+		public List<string> UsedReferralCodes { get; set; }
+		public List<CharacterBundleData> PvpEnemies { get; set; }
+		public List<PvpResultData> PvpResults { get; set; }
+		public DailyLoginRewardData DailyLoginRewards { get; set; }
+		public Dictionary<string, long> SpecialOffers { get; set; }
+		public Dictionary<string, int> Restocks { get; set; }
+		public Dictionary<string, CatalogEntry> ShopOffers { get; set; }
+		public Dictionary<string, CatalogEntry> Gachas { get; set; }
+		public Dictionary<string, CatalogEntry> Stages { get; set; }
+		public Dictionary<string, CatalogEntry> Expeditions { get; set; }
+		public Dictionary<string, CatalogEntry> Missions { get; set; }
+		public Dictionary<string, CatalogEntry> PvpRewards { get; set; }
+		public List<CatalogEntry> DailyRewards { get; set; }
+		public Dictionary<int, int> SellValues { get; set; }
+		public Dictionary<int, int> Evolutions { get; set; }
+		public Dictionary<int, CatalogEntry> Forge { get; set; }
+		public int PvpWinPoints { get; set; }
+	}
+}
