@@ -1,6 +1,4 @@
 using Chimera.UI;
-using LocaModels;
-using SACGame;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using TMPro;
@@ -152,7 +150,7 @@ public class SpiritInfoStageListElement : MonoBehaviour
 						{
 							InitializeBattlePreparation(stageBalancingData);
 						});
-					}, null, null, autoHide: true, LoadingScreenType.Worldmap);
+					}, null, null, showLoadingUi: true, LoadingScreenType.Worldmap);
 				});
 			}
 		});

@@ -6,8 +6,6 @@ using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using SAC.Shared.Services.UnitAttributeSystem;
-using SACGame.CharacterInventory.CharacterSlots;
-using SACGame.EquipmentInventory;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -84,7 +82,7 @@ public class TutorialIntroUIScene : BaseUIScene
 		}, null, delegate
 		{
 			m_root.AudioManager.FadeAmbientVolumeOverTime(1f);
-		}, autoHide: true, LoadingScreenType.Battle);
+		}, showLoadingUi: true, LoadingScreenType.Battle);
 	}
 
 	public void FadeOutAndStopMusic(float fadeOutDuration)

@@ -54,7 +54,7 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 
 	private void InitializeInfoBoxes()
 	{
-		m_selectedItemContainer.InitializeInfoBox(m_itemToUpgrade, new InventoryBlind.InventoryBlindSettings(selected: true, displayValue: true, displayTitle: true, displayBonuses: true, displaySprite: true));
+		m_selectedItemContainer.InitializeInfoBox(m_itemToUpgrade, new InventoryBlind.InventoryBlindSettings(true, true, true, true, true));
 		if (!(m_selectedItemDataPackage.m_ItemBalancingData is EquipmentBalancingData equipmentBalancingData))
 		{
 			return;
@@ -69,7 +69,7 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 				Type = m_itemToUpgrade.Type,
 				Subtype = m_itemToUpgrade.Subtype
 			};
-			m_resultItemContainer.InitializeInfoBox(m_resulItem, new InventoryBlind.InventoryBlindSettings(selected: true, displayValue: true, displayTitle: true, displayBonuses: true, displaySprite: true));
+			m_resultItemContainer.InitializeInfoBox(m_resulItem, new InventoryBlind.InventoryBlindSettings(true, true, true, true, true));
 		}
 	}
 

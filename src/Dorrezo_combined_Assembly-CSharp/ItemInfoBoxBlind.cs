@@ -121,7 +121,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 		{
 			return;
 		}
-		ItemRarity itemRarity = (m_inventoryDataPackage.m_ItemBalancingData == null) ? ItemRarity.Common : m_inventoryDataPackage.m_ItemBalancingData.Rarity;
+		ItemRarity itemRarity = (m_inventoryDataPackage.m_ItemBalancingData == null) ? ItemRarity.Common : (ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity;
 		string stringPart = string.Empty;
 		string item = string.Empty;
 		if (m_rarityColorAssignments.TryGetValue(itemRarity, out stringPart))
@@ -150,7 +150,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 				text += ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower();
 			}
 			text = DIContainer.LocaService.Tr(text);
-			m_txtItemDesc.text = ((m_inventoryDataPackage.m_ItemBalancingData != null && m_inventoryDataPackage.m_ItemBalancingData.Rarity >= ItemRarity.Common) ? (item + " - " + text) : text);
+			m_txtItemDesc.text = ((m_inventoryDataPackage.m_ItemBalancingData != null && (ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity >= ItemRarity.Common) ? (item + " - " + text) : text);
 		}
 	}
 
@@ -167,7 +167,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			}
 			if (m_inventoryDataPackage.m_InventoryData.IsEquipment())
 			{
-				if (m_inventoryDataPackage.m_ItemBalancingData.Rarity > ItemRarity.Common)
+				if ((ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity > ItemRarity.Common)
 				{
 					int num = (int)(m_inventoryDataPackage.m_ItemBalancingData.Rarity - 1) * 10;
 					empty = DIContainer.LocaService.Tr("txt_fusion_level") + " " + m_inventoryDataPackage.m_InventoryData.Value + "/" + num;

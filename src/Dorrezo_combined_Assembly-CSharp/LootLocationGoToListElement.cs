@@ -2,6 +2,7 @@ using System;
 using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
+using SacGame;
 
 public class LootLocationGoToListElement : MonoBehaviour
 {

@@ -248,7 +248,7 @@ public class FriendlistBlind : MonoBehaviour
             ShopOfferBalancingData shopOfferBalancingData = DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("RefreshFriendCharacter");
             bool hadSale = false;
             KeyValuePair<InventorySubType, float> finalPrice = DIContainer.ShopHelper.GetPrice(m_root.Character.GetFullCharacterData(), m_root.Inventory.GetAllDataUnsorted(), shopOfferBalancingData, default(KeyValuePair<InventorySubType, float>),
-                m_friendBundleData.RefreshFriendCharacterAmount, ref hadSale);
+                m_friendBundleData.RefreshFriendCharacterAmount, out hadSale);
 
             m_refreshButtonCurrencyAmount.text = DIContainer.FormattingHelper.FormatNumberToDK((int)finalPrice.Value);
 

@@ -13,12 +13,15 @@ namespace GameServerStub
 	{
 		public const string ErrorLocaIdent = "txt_server_error";
 
-		public AccountState(Seed seed)
+		public AccountState(Seed seed, Balancing balancing)
 		{
 			Data = seed;
+			Balancing = balancing;
 		}
 
 		public Seed Data { get; private set; }
+
+		public Balancing Balancing { get; private set; }
 
 		public static long Now
 		{
@@ -102,10 +105,19 @@ namespace GameServerStub
 
 		public void Earn(CharacterData character, InventorySubType currency, int amount)
 		{
+			if (amount <= 0)
+			{
+				return;
+			}
 			InventoryData stack = character.Inventory.Find(i => i.Subtype == (int)currency && i.IsStackable());
 			if (stack == null)
 			{
-				Add(character, new[] { new InventoryData { Type = (int)InventoryType.Currency, Subtype = (int)currency, Value = amount } });
+				InventoryData item = Catalog.Currency(Data, Balancing, currency, amount);
+				if (item == null)
+				{
+					throw Wrong("cannot hand out " + amount + " " + currency);
+				}
+				Add(character, new[] { item });
 				return;
 			}
 			stack.Value += amount;

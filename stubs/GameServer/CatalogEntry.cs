@@ -13,5 +13,6 @@ namespace GameServerStub
 		public int Points { get; set; }
 		public string Loot { get; set; }
 		public List<InventoryData> Items { get; set; }
+		public Dictionary<string, int> Chances { get; set; }
 	}
 }

@@ -240,13 +240,13 @@ namespace GameServerStub
 			On<ClaimDailyLoginRewardRequestDto>("dailyloginrewards/claim", r =>
 			{
 				Dictionary<string, DailyLoginRewardDayData> days = d.DailyLoginRewards.Days;
-				if (days.Values.Any(day => day.ClaimTime / 86400 == AccountState.Now / 86400))
+				int day = Enumerable.Range(0, d.DailyRewards.Count).FirstOrDefault(i => days[i.ToString()].ClaimTime == 0, -1);
+				if (day < 0 || days.Values.Any(c => c.ClaimTime / 86400 == AccountState.Now / 86400))
 				{
-					throw AccountState.Wrong("today's login reward is already claimed");
+					throw AccountState.Wrong("today's login reward is already claimed or all are claimed");
 				}
-				CatalogEntry reward = d.DailyRewards[days.Count % d.DailyRewards.Count];
-				days[(days.Count + 1).ToString()] = new DailyLoginRewardDayData { ClaimTime = AccountState.Now };
-				d.Messages.Add(new MessageData { MessageId = "daily_" + days.Count, Type = (int)MessageType.Gift, Sender = "dailyloginreward", SendTime = AccountState.Now, Attach = AccountState.Blob(reward.Items) });
+				days[day.ToString()].ClaimTime = AccountState.Now;
+				d.Messages.Add(new MessageData { MessageId = "daily_" + day, Type = (int)MessageType.Gift, Sender = "dailyloginreward", SendTime = AccountState.Now, Attach = AccountState.Blob(d.DailyRewards[day].Items) });
 				return new ClaimDailyLoginRewardResponseDto();
 			});
 			On<PlayerNameRequestDto>("player/name", r =>
@@ -434,11 +434,7 @@ namespace GameServerStub
 		private BaseResponseDTO BattleStart(BattleStartRequestDTO r)
 		{
 			CharacterData c = m_state.Character(r.CharacterId);
-			CatalogEntry stage;
-			if (string.IsNullOrEmpty(r.Stage) || !m_state.Data.Stages.TryGetValue(r.Stage, out stage))
-			{
-				stage = AccountState.Entry(m_state.Data.Stages, "default", "stage");
-			}
+			CatalogEntry stage = AccountState.Entry(m_state.Data.Stages, r.Stage, "stage");
 			int runs = Math.Max(1, r.BlitzAmount);
 			m_state.Spend(c, stage.CostType, stage.Cost * runs);
 			m_battleStage = r.Stage;
@@ -447,6 +443,7 @@ namespace GameServerStub
 			for (int i = 0; i < runs; i++)
 			{
 				m_battleLoot.AddRange(stage.Items);
+				m_battleLoot.AddRange(stage.Chances.Where(c => m_random.Next(100) < c.Value).Select(c => m_state.Balancing.Loot(c.Key)));
 			}
 			return new BattleStartResponseDTO { StageLootInventoryBlob = AccountState.Blob(m_battleLoot) };
 		}
@@ -484,6 +481,10 @@ namespace GameServerStub
 			CharacterData c = m_state.Character(r.CharacterId);
 			CatalogEntry gacha = AccountState.Entry(m_state.Data.Gachas, r.GachaNameId, "gacha");
 			int amount = Math.Max(1, r.Amount);
+			if (gacha.Items.Count == 0)
+			{
+				throw AccountState.Wrong("gacha '" + r.GachaNameId + "' has no loot");
+			}
 			if (string.IsNullOrEmpty(r.AdId))
 			{
 				m_state.Spend(c, gacha.CostType, gacha.Cost * amount);

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
@@ -22,10 +23,13 @@ namespace GameServerStub
 	{
 		public const int DefaultPort = 5080;
 		public const string AssetsPath = "assets";
+		public const int AssetVersion = 1;
 
 		private static readonly HashSet<string> s_openEndpoints = new HashSet<string> { "ping", "maintenance", "account", "assets/list" };
 
 		private readonly HttpListener m_listener = new HttpListener();
+		private readonly Dictionary<string, DownloadableAssetInfo> m_assets = new Dictionary<string, DownloadableAssetInfo>();
+		private readonly Dictionary<string, byte[]> m_assetFiles = new Dictionary<string, byte[]>();
 		private readonly Endpoints m_endpoints;
 		private readonly string m_dataDir;
 		private readonly Task m_loop;
@@ -34,7 +38,15 @@ namespace GameServerStub
 		{
 			Port = port;
 			m_dataDir = dataDir;
-			State = new AccountState(JsonConvert.DeserializeObject<Seed>(File.ReadAllText(seedFile)));
+			Balancing balancing = new Balancing(Path.Combine(dataDir, "Balancing"));
+			Seed seed = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(seedFile));
+			Catalog.Fill(seed, balancing);
+			State = new AccountState(seed, balancing);
+			AddAsset(typeof(SerializedBalancingDataContainer).Name + ".bytes", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new SerializedBalancingDataContainer { AllBalancingData = balancing.AllBalancingData })));
+			foreach (string file in Directory.Exists(Path.Combine(dataDir, "Loca")) ? Directory.GetFiles(Path.Combine(dataDir, "Loca"), "*.json").OrderBy(f => f, StringComparer.Ordinal) : Enumerable.Empty<string>())
+			{
+				AddAsset(Path.GetFileNameWithoutExtension(file) + ".bytes", File.ReadAllBytes(file));
+			}
 			m_endpoints = new Endpoints(State, ListAssets);
 			m_listener.Prefixes.Add(BaseUrl);
 			m_listener.Start();
@@ -212,27 +224,31 @@ namespace GameServerStub
 			}
 		}
 
+		private void AddAsset(string name, byte[] data)
+		{
+			string versionizedName = Path.GetFileNameWithoutExtension(name) + "_" + AssetVersion + Path.GetExtension(name);
+			m_assets[name] = new DownloadableAssetInfo { VersionizedFileName = versionizedName, VersionNumber = AssetVersion, Crc32 = 0 };
+			m_assetFiles[versionizedName] = data;
+		}
+
 		private AssetInfoResponseDTO ListAssets()
 		{
-			AssetInfoResponseDTO assets = new AssetInfoResponseDTO { AssetFilesMap = new Dictionary<string, DownloadableAssetInfo>() };
-			foreach (string file in Directory.Exists(m_dataDir) ? Directory.GetFiles(m_dataDir).OrderBy(f => f, StringComparer.Ordinal) : Enumerable.Empty<string>())
+			return new AssetInfoResponseDTO
 			{
-				string name = Path.GetFileName(file);
-				assets.AssetFilesMap[name] = new DownloadableAssetInfo { VersionizedFileName = name, VersionNumber = 1, Crc32 = 0 };
-				assets.AccumulatedSize += new FileInfo(file).Length;
-			}
-			return assets;
+				AssetFilesMap = new Dictionary<string, DownloadableAssetInfo>(m_assets),
+				AccumulatedSize = m_assetFiles.Values.Sum(f => (long)f.Length)
+			};
 		}
 
 		private void ServeAsset(HttpListenerContext context, string name)
 		{
-			string file = Path.Combine(m_dataDir, Uri.UnescapeDataString(name));
-			if (name.Contains("..") || name.Contains("/") || !File.Exists(file))
+			byte[] data;
+			if (!m_assetFiles.TryGetValue(Uri.UnescapeDataString(name), out data))
 			{
 				context.Response.StatusCode = 404;
 				return;
 			}
-			Write(context.Response, "application/octet-stream", File.ReadAllBytes(file));
+			Write(context.Response, "application/octet-stream", data);
 		}
 
 		private static void Write(HttpListenerResponse response, string contentType, byte[] data)

@@ -1,5 +1,7 @@
-// Game server stand-in: the one account it keeps in memory, as read from seed.json.
+// Game server stand-in: the one account it keeps in memory, as read from seed.json, and the catalog built from the balancing data.
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using SAC.Shared.Enums;
 using SAC.Shared.Models;
 
 namespace GameServerStub
@@ -21,16 +23,28 @@ namespace GameServerStub
 		public DailyLoginRewardData DailyLoginRewards { get; set; }
 		public Dictionary<string, long> SpecialOffers { get; set; }
 		public Dictionary<string, int> Restocks { get; set; }
-		public Dictionary<string, CatalogEntry> ShopOffers { get; set; }
-		public Dictionary<string, CatalogEntry> Gachas { get; set; }
-		public Dictionary<string, CatalogEntry> Stages { get; set; }
-		public Dictionary<string, CatalogEntry> Expeditions { get; set; }
-		public Dictionary<string, CatalogEntry> Missions { get; set; }
-		public Dictionary<string, CatalogEntry> PvpRewards { get; set; }
-		public List<CatalogEntry> DailyRewards { get; set; }
-		public Dictionary<int, int> SellValues { get; set; }
-		public Dictionary<int, int> Evolutions { get; set; }
-		public Dictionary<int, CatalogEntry> Forge { get; set; }
+		public Dictionary<InventorySubType, string> Currencies { get; set; }
+		public Dictionary<string, List<string>> Pools { get; set; }
 		public int PvpWinPoints { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> ShopOffers { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> Gachas { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> Stages { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> Expeditions { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> Missions { get; set; }
+		[JsonIgnore]
+		public Dictionary<string, CatalogEntry> PvpRewards { get; set; }
+		[JsonIgnore]
+		public List<CatalogEntry> DailyRewards { get; set; }
+		[JsonIgnore]
+		public Dictionary<int, int> SellValues { get; set; }
+		[JsonIgnore]
+		public Dictionary<int, int> Evolutions { get; set; }
+		[JsonIgnore]
+		public Dictionary<int, CatalogEntry> Forge { get; set; }
 	}
 }

@@ -1,8 +1,5 @@
 using Chimera.Library.Components.Unity3D;
 using Chimera.UI;
-using LitJson;
-using SAC.Module.Core.Assets;
-using SAC.Module.Core.Audio;
 using SAC.Shared.Communication;
 using SAC.Shared.Models;
 using TMPro;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Chimera.UI;
-using SAC.Module.Core.Assets;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using TMPro;

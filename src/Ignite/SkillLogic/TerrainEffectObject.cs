@@ -51,7 +51,7 @@ public class TerrainEffectObject : MonoBehaviour
 	}
 	
 	// if setToUnit = null then set object to m_transform's location, else set object to setToUnit.
-	public void Init(TerrainEffectBalancingData terrainEffectData, bool effectToMonster, Battlefield battlefield, GEUnit unit, int skillLevel, Transform setToUnit)
+	public void Init(TerrainEffectBalancingData terrainEffectData, bool effectToMonster, Battlefield battlefield, GEUnit unit, int skillLevel, Transform setToUnit = null)
 	{
 		m_caster = unit;
 		

@@ -9,6 +9,6 @@ namespace SAC.Shared.BalancingData
 		public string LocaIdent { get; set; }
 		public int Rarity { get; set; }
 		public int SellValue { get; set; }
-		public ResourceType ResourceType { get; set; }
+		public InventorySubType ResourceType { get; set; }
 	}
 }

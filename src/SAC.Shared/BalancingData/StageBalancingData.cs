@@ -11,7 +11,7 @@ namespace SAC.Shared.BalancingData
 		public ChapterDifficulty Difficulty { get; set; }
 		public int StageNumber { get; set; }
 		public int StageLevel { get; set; }
-		public int StageSize { get; set; }
+		public StageSize StageSize { get; set; }
 		public bool IsLastStageOfChapter { get; set; }
 		public int StaminaCost { get; set; }
 		public int Chances { get; set; }
@@ -26,5 +26,6 @@ namespace SAC.Shared.BalancingData
 		public Dictionary<string, int> VariableChest { get; set; }
 		public int MinNumberOfChest { get; set; }
 		public int MaxNumberOfChest { get; set; }
+		public string StoryDialog { get; set; }
 	}
 }

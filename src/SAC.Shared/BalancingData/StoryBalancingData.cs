@@ -5,6 +5,7 @@ namespace SAC.Shared.BalancingData
 	public class StoryBalancingData : IBalancingData
 	{
 		public string NameId { get; set; }
+		public string DialogNameId { get; set; }
 		public int DialogOrderNumber { get; set; }
 		public int DialogStepPosition { get; set; }
 		public DialogPositionType ScreenPosition { get; set; }

@@ -2,6 +2,6 @@ namespace SAC.Shared.Enums
 {
 	public enum LootSubType
 	{
-		FriendReputation
+		FriendReputation = (int)InventorySubType.FRIENDREPUTATION
 	}
 }

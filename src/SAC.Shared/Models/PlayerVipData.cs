@@ -1,11 +1,13 @@
+using System.Collections.Generic;
+
 namespace SAC.Shared.Models
 {
 	public class PlayerVipData
 	{
 		public int Diamonds { get; set; }
-		public long RefillStaminaTimestamp { get; set; }
-		public long RefreshSkillPointsTimestamp { get; set; }
-		public long ResetLimitedTriesVeteranTimestamp { get; set; }
-		public long ResetLimitedTriesEliteTimestamp { get; set; }
+		public List<long> RefillStaminaTimestamp { get; set; }
+		public List<long> RefreshSkillPointsTimestamp { get; set; }
+		public List<long> ResetLimitedTriesVeteranTimestamp { get; set; }
+		public List<long> ResetLimitedTriesEliteTimestamp { get; set; }
 	}
 }

@@ -11,7 +11,7 @@ namespace SAC.Shared.Models
 		public string Signature { get; set; }
 		public int PurchaseState { get; set; }
 		public PaymentPlatform PaymentPlatform { get; set; }
-		public float RealAmount { get; set; }
+		public double RealAmount { get; set; }
 		public string RealCurrency { get; set; }
 	}
 }

@@ -25,7 +25,6 @@ public static class ControllerContainer
 	private static SpecialOfferController s_specialOfferController;
 	private static GachaDataController s_gachaData;
 	private static LeaderboardDataController s_leaderboardData;
-	private static ResetController s_resetController;
 
 	public static AccountController Account
 	{
@@ -124,7 +123,7 @@ public static class ControllerContainer
 
 	public static HarvestController Harvest
 	{
-		get { return s_harvest ?? (s_harvest = new HarvestController(DIContainer.TimeSynchronizationService, DIContainer.Logger)); }
+		get { return s_harvest ?? (s_harvest = new HarvestController(DIContainer.TimingService, DIContainer.Logger)); }
 	}
 
 	public static DungeonDataController DungeonController
@@ -152,8 +151,24 @@ public static class ControllerContainer
 		get { return s_leaderboardData ?? (s_leaderboardData = new LeaderboardDataController()); }
 	}
 
-	public static ResetController ResetController
+	public static void ResetController()
 	{
-		get { return s_resetController ?? (s_resetController = new ResetController()); }
+		s_shopData = null;
+		s_friendData = null;
+		s_skillData = null;
+		s_missionDataController = null;
+		s_stageData = null;
+		s_pvPData = null;
+		s_event = null;
+		s_inventoryData = null;
+		s_attentionData = null;
+		s_messageData = null;
+		s_battleData = null;
+		s_harvest = null;
+		s_dungeonController = null;
+		s_dailyReward = null;
+		s_specialOfferController = null;
+		s_gachaData = null;
+		s_leaderboardData = null;
 	}
 }

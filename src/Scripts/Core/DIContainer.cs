@@ -23,7 +23,7 @@ public static class DIContainer
 	private static HashService s_hashService;
 	private static SacBalancingDataService s_balancingProvider;
 	private static ClientConfig s_clientConfig;
-	private static TimeSynchronizationServiceImpl s_timeSynchronizationService;
+	private static TimeSynchronizationServiceImpl s_timingService;
 	private static IInternetConnectionChecker s_internetConnectionChecker;
 	private static SacWebClient s_sacWebClient;
 	private static SACAssetLoader s_assetLoader;
@@ -53,7 +53,7 @@ public static class DIContainer
 	private static AnalyticsHelper s_analyticsHelper;
 	private static LocaParsing s_locaParsing;
 	private static AchievementService s_achievementService;
-	private static FacebookService s_facebookService;
+	private static SAC.Shared.Services.FacebookService.FacebookService s_facebookService;
 	private static IAnalyticsSystem s_analyticsSystem;
 	private static LocalNotificationService s_localNotificationService;
 	private static IWebProxy s_systemProxy;
@@ -95,21 +95,21 @@ public static class DIContainer
 			return s_sacWebClient ?? (s_sacWebClient = new SacWebClient(
 				new ChWebServiceClient(SACServerConfiguration.GameServerBaseUrl, Logger),
 				Logger,
-				TimeSynchronizationService,
+				TimingService,
 				DIContainerConfiguration.ClientVersionNumber(),
 				SACServerConfiguration.ThreeFigureStoreVersion,
 				InternetConnectionChecker));
 		}
 	}
 
-	public static TimingHelper TimingService
+	public static TimeSynchronizationServiceImpl TimingService
 	{
-		get { return s_timingHelper ?? (s_timingHelper = new TimingHelper()); }
+		get { return s_timingService ?? (s_timingService = new TimeSynchronizationServiceImpl()); }
 	}
 
 	public static TimingHelper TimingHelper
 	{
-		get { return TimingService; }
+		get { return s_timingHelper ?? (s_timingHelper = new TimingHelper()); }
 	}
 
 	public static PopupService PopupService
@@ -222,14 +222,9 @@ public static class DIContainer
 		get { return s_achievementService ?? (s_achievementService = new AchievementService()); }
 	}
 
-	public static FacebookService FacebookService
+	public static SAC.Shared.Services.FacebookService.FacebookService FacebookService
 	{
-		get { return s_facebookService ?? (s_facebookService = new FacebookService()); }
-	}
-
-	internal static TimeSynchronizationServiceImpl TimeSynchronizationService
-	{
-		get { return s_timeSynchronizationService ?? (s_timeSynchronizationService = new TimeSynchronizationServiceImpl()); }
+		get { return s_facebookService ?? (s_facebookService = new SAC.Shared.Services.FacebookService.FacebookService()); }
 	}
 
 	public static LocaLoader GetLocaLoader()
@@ -259,7 +254,7 @@ public static class DIContainer
 
 	public static IAnalyticsSystem GetAnalyticsSystem()
 	{
-		return s_analyticsSystem ?? (s_analyticsSystem = new AnalyticsSystem());
+		return s_analyticsSystem ?? (s_analyticsSystem = new AnalyticsSystemNullImpl());
 	}
 
 	public static LocalNotificationService GetLocalNotificationService()

@@ -5,6 +5,8 @@ using UnityEngine.SceneManagement;
 
 public class LoadingPipeline : MonoBehaviour
 {
+	public event Action<string> OnSceneChange;
+
 	public void LoadScene(string sceneName, Action onSceneLoaded = null, bool loadAsync = true)
 	{
 		if (loadAsync)
@@ -14,10 +16,7 @@ public class LoadingPipeline : MonoBehaviour
 		}
 
 		SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
-		if (onSceneLoaded != null)
-		{
-			onSceneLoaded();
-		}
+		OnSceneLoaded(sceneName, onSceneLoaded);
 	}
 
 	public void UnloadScene(string sceneName)
@@ -37,6 +36,16 @@ public class LoadingPipeline : MonoBehaviour
 		while (!loadOperation.isDone)
 		{
 			yield return null;
+		}
+
+		OnSceneLoaded(sceneName, onSceneLoaded);
+	}
+
+	private void OnSceneLoaded(string sceneName, Action onSceneLoaded)
+	{
+		if (OnSceneChange != null)
+		{
+			OnSceneChange(sceneName);
 		}
 
 		if (onSceneLoaded != null)

@@ -1,6 +1,5 @@
 using Chimera.Events;
 using Chimera.UI;
-using Com.A9.SAC.Chimera.Extensions;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.Enums;

@@ -1,4 +1,6 @@
 public interface ISkillCanCancelBuff
 {
 	void SetBuffForCancel(GEUnit target, BuffEffect buff);
+
+	void CancelSkillBuff();
 }

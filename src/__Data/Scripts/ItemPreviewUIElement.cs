@@ -47,12 +47,7 @@ public class ItemPreviewUIElement : BaseUIElement
         bool canApplyFilter = m_root.Registry.GetMonoBehaviour<UIRoot>().CurrentState == "Menu_BattlePreparation";
 
         bool isSmallVersionActive = m_inventoryInfoPopup.Initialize(inventoryData, inventoryBlindSettings,
-                                                                    navigationData: null,
-                                                                    showFilterButton: false,
-                                                                    hideBlindData: true,
-                                                                    canApplyFilter: canApplyFilter,
-                                                                    onExpandButton: null, 
-                                                                    onSmallExpandButton: null);
+                                                                    closeCallback: null, showCloseButton: false, isPreviewTooltip: true, isNoSkillAllowed: false);
 
         InitializePosition(positionOfPrefab, isSmallVersionActive);
     }

@@ -77,7 +77,7 @@ public class LevelProgress : MonoBehaviour
         }
     }
 
-    public void Initialize(bool isChampionLevel, bool isInBattleResult, Action xpBarDisplayFinishedCallback)
+    public void Initialize(bool isChampionLevel, bool isInBattleResult, Action xpBarDisplayFinishedCallback = null)
     {
         m_isChampionLevel = isChampionLevel;
         m_xpBarDisplayFinishedCallback = xpBarDisplayFinishedCallback;

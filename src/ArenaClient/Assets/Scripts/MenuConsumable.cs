@@ -100,7 +100,7 @@ public class MenuConsumable : MonoBehaviour
 		}
 		foreach (GEUnit item in targets)
 		{
-			skillLogicImpact.SingleHit(item, 1f, critical: false);
+			skillLogicImpact.SingleHit(item, 1f, crit: false);
 			if (skillLogicImpact.SkillImpactBalancing != null)
 			{
 				StartVfxForSkillImpact(item, skillLogicImpact.SkillImpactBalancing);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

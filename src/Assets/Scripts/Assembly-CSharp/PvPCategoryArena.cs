@@ -1,7 +1,6 @@
 using Chimera.UI;
 using SAC.Shared.Models;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using SAC.Shared.DTO;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using Chimera.UI;
-using UI;
 using UnityEngine;
 using Balancing = SAC.Shared.BalancingData;
 

@@ -7,8 +7,6 @@ using Chimera.UI;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using SAC.Client.Models;
-using SAC.Client.HTTP;
 using SAC.Shared.Network.Payload;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
@@ -196,7 +194,7 @@ public class SocialDataController
     }
     #endregion
 
-    public bool IsLoggedInWithAchievementService(bool alsoCheckLinkedId)
+    public bool IsLoggedInWithAchievementService(bool alsoCheckLinkedId = true)
     {
         string currentSocialId = ControllerContainer.Account.GetSocialIdFromAccountData(DIContainer.AchievementService.GetSocialType());
         
@@ -210,7 +208,7 @@ public class SocialDataController
         return isLoggedIn;
     }
 
-    public bool IsLoggedInWithFacebook(bool alsoCheckLinkedId)
+    public bool IsLoggedInWithFacebook(bool alsoCheckLinkedId = true)
     {
         string currentSocialId = ControllerContainer.Account.GetSocialIdFromAccountData(SocialType.Facebook);
 
@@ -383,7 +381,7 @@ public class SocialDataController
     // SOCIAL AVATAR
     #region Social Avatar
 
-    public void SetSocialAvatar(MonoBehaviour sourceMonoBehaviour, RawImage avatar, Text socialFriendLocalizedText, FriendBundleData friendBundleData = null)
+    public void SetSocialAvatar(MonoBehaviour sourceMonoBehaviour, RawImage avatar, Text socialFriendLocalizedText = null, FriendBundleData friendBundleData = null)
     {
         if (m_socialAvatarCache == null)
         {

@@ -25,7 +25,7 @@ public class TargetingService
     private HashSet<SkillTargetType> m_tauntExcludedTargetTypes;
     #region Public Interface
 
-    public List<GEUnit> GetTargets(SkillTargetType skillTargetingType, GEUnit source, BaseSkill skill, bool includeDead)
+    public List<GEUnit> GetTargets(SkillTargetType skillTargetingType, GEUnit source, BaseSkill skill = null, bool includeDead = false)
     {
         List<GEUnit> result = new List<GEUnit>();
         if (source == null || skillTargetingType == SkillTargetType.None) return result;
@@ -436,7 +436,7 @@ public class TargetingService
         return Mathf.Abs(currentTarget.GetZPosition() - source.GetZPosition()) <= m_root.Balancing.MeleeAttackRange(source, currentTarget);
     }
 
-    public List<GEUnit> GetPlayerAndAllFriends(bool includeDead)
+    public List<GEUnit> GetPlayerAndAllFriends(bool includeDead = false)
     {
         List<GEUnit> friendFightersAndPlayer = CalculateTargets(new TargetSetting()
         {

@@ -3,6 +3,7 @@ using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using SacGame;
 
 public class PauseUIScene : BaseUIScene
 {
@@ -75,7 +76,7 @@ public class PauseUIScene : BaseUIScene
         }
         else if (m_root.Gamestate.CurrentBattleType == BattleType.PvP)
         {
-            m_root.GoToCamp();
+            m_root.GoToCamp(null, true);
         }
         else
         {

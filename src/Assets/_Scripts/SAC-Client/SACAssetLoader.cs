@@ -1,4 +1,3 @@
-using LitJson;
 using SAC.Shared;
 using SAC.Shared.DTO;
 using SAC.Shared.Models;

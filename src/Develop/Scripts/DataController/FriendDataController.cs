@@ -183,7 +183,7 @@ public class FriendDataController
 
         for (int i = 0; i < m_root.Gamestate.CurrentStageLoot.Count; i++)
         {
-            if (m_root.Gamestate.CurrentStageLoot[i].Subtype == LootSubType.FriendReputation)
+            if (m_root.Gamestate.CurrentStageLoot[i].Subtype == (int)LootSubType.FriendReputation)
             {
                 for (int j = 0; j < m_root.Gamestate.SelectedAllies.Length; j++)
                 {

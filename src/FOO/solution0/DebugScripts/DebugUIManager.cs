@@ -1,5 +1,4 @@
 using FyberPlugin;
-using FyberPlugin.Editor;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using UnityEngine.SceneManagement;
 using System.Linq;
 using Chimera.Library.Components.Interfaces;
 using Facebook.Unity;
-using Facebook.Unity.Editor;
 using UnityEngine.UI;
 
 using Tutorial;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Facebook.Unity;
-using LitJson;
 using SAC.Shared.Models;
 using SAC.Shared.Enums;
 using UnityEngine;

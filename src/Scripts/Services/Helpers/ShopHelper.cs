@@ -21,10 +21,6 @@ public class ShopHelper
 		{
 			return false;
 		}
-		if (!DIContainer.RequirementService.IsRequirementFulfilled(shopOfferBalancingData.Requirement, characterData, inventory))
-		{
-			return false;
-		}
 		if (!shopOfferBalancingData.DiscountPrice.Equals(default(KeyValuePair<InventorySubType, float>)))
 		{
 			finalPrice = shopOfferBalancingData.DiscountPrice;

@@ -1,4 +1,3 @@
-using Sac.ClientGeneric;
 using SAC.Shared.BalancingData;
 using TMPro;
 using UnityEngine;

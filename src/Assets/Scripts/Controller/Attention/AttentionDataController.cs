@@ -6,7 +6,6 @@ using SAC.Shared.Controller.Messaging;
 using SAC.Shared.DTO;
 using SAC.Shared.Messaging.Serialization;
 using SAC.Shared.Models;
-using SACSharedClient;
 using UnityEngine;
 
 public class AttentionDataController

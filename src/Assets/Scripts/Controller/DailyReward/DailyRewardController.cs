@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using Chimera.UI;
-using Game.Dto;
 using Newtonsoft.Json;
 using SAC.Shared.DTO;
 using SAC.Shared.Models;
-using SACSharedClient;
 using UnityEngine;
 
 public class DailyRewardController

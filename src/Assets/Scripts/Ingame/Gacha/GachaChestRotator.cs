@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Tweaking;
 using UnityEngine;
 using UnityEngine.UI;
 using SAC.Shared.Enums;

@@ -1,4 +1,3 @@
-using Tweaking;
 using UnityEngine;
 
 public class GachaScene : MonoBehaviour

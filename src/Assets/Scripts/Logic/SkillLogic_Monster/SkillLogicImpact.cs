@@ -69,7 +69,7 @@ public class SkillLogicImpact
 
 	#region Functions
 
-    public void SingleHit(GEUnit target, float chainValue, bool crit = false, BaseSkill skill = null)
+    public void SingleHit(GEUnit target, float chainValue = 1.0f, bool crit = false, BaseSkill skill = null)
     {
 		this.Impact(target, chainValue, crit, skill);
     }

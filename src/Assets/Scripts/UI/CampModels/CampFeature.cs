@@ -5,6 +5,7 @@ using SAC.Shared.Models;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
+using SacGame;
 
 [DisallowMultipleComponent]
 [RequireComponent(typeof(AnimatedButton))]

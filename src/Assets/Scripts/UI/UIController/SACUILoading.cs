@@ -1,15 +1,12 @@
 using Chimera.Library.Logging;
 using Chimera.UI;
-using SELNOZO.Pvp.ModelSerialization;
-using SELNOZO.Serialization;
-using SELNOZO.Steam.Cloud;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UiController.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using SacGame;
 
 /// <summary>
 /// Controls switching between multiple scenes in a Ui context

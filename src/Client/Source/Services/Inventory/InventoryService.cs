@@ -4,7 +4,6 @@ using SAC.Shared.Enums;
 using SAC.Shared.ModelBuilders.Averagers;
 using SAC.Shared.Models;
 using SAC.Shared.Services.UnitAttributeSystem;
-using SAC.UnitController;
 using System;
 using System.Collections.Generic;
 

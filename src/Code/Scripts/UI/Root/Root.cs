@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FyberPlugin;
-using LitJson;
 using SAC.Shared.Api.Analytic.Model;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Constants;
@@ -15,13 +14,11 @@ using SAC.Shared.DTO.Mission;
 using SAC.Shared.DTO.Statistic;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using SAC.Client.Common.Splash;
 using SAC.Shared.DTO.Arena;
 using SAC.Shared.DTO.Mail;
 using SAC.Shared.Utils;
 using SAC.Shared.Api.Battlefield.Model;
 using SAC.Shared.Api.Battlefield.Enum;
-using SAC.Client.Common.DynamicText;
 using Chimera.DevTools.DevTools.InputHandling;
 using Chimera.Library.Components.Unity3D.Datetime;
 using Chimera.Library.Components.Unity3D.Datetime.Dto;
@@ -650,7 +647,7 @@ public class Root : MonoBehaviour
             DIContainer.SACWebClient.AppMaximize((response) =>
             {
 
-            }, ControllerContainer.Account.GetAccountId());
+            }, ControllerContainer.Account.GetAccountId(), string.Empty, string.Empty);
         }
 
         #endregion

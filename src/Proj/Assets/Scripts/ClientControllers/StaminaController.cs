@@ -1,6 +1,5 @@
 using System;
 using Chimera;
-using SAC.Client.Models;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
 using SAC.Shared.Payload;

@@ -1276,7 +1276,7 @@ public class GEUnit : MonoBehaviour, IGridElement
         }
     }
 
-    public void AddBuffEffect(BuffEffect buffEffect, BuffValues buffValues, bool showVisuals)
+    public void AddBuffEffect(BuffEffect buffEffect, BuffValues buffValues, bool showVisuals = true)
     {
         m_buffManager.AddBuffEffect(buffEffect, buffValues, showVisuals);
 
@@ -1342,7 +1342,7 @@ public class GEUnit : MonoBehaviour, IGridElement
         }
     }
 
-    public void AddDebuffEffect(BuffEffect buffEffect, BuffValues buffValues, int casterLevel, bool showVisuals)
+    public void AddDebuffEffect(BuffEffect buffEffect, BuffValues buffValues, int casterLevel, bool showVisuals = true)
     {
         // Call stunned event (used by brainwash) before getting affected by resilience
         if (buffEffect == BuffEffect.Stunned && Stats.OnUnitStunned != null)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SAC.Backend.Serializer;
 using SAC.Shared;
 using SAC.Shared.CurrencyData;
 using Assets;

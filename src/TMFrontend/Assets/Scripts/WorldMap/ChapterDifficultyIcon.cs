@@ -1,4 +1,3 @@
-using FluffyUnderware.Curvy.ThirdParty.libeverpolate;
 using SAC.Shared;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;

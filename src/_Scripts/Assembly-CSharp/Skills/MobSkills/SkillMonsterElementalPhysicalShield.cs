@@ -51,7 +51,7 @@ public class SkillMonsterElementalPhysicalShield : BaseMobSkill, IAoeSkillWithTa
   /// <returns>A list of units, which are in the aoe radius.</returns>
   public List<GEUnit> GetAoePlayerTargets()
   {
-    List<GEUnit> targets = this.DIContainer.Targeting.GetTargets(SAC.Shared.Enums.SkillTargetType.EnemyCloseNeutral, this.m_unit, null, false);
+    List<GEUnit> targets = DIContainer.Targeting.GetTargets(SAC.Shared.Enums.SkillTargetType.EnemyCloseNeutral, this.m_unit, null, false);
 
     // add all character that are in the aoe radius to the result list
     for (int index = targets.Count - 1; index >= 0; --index)

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SAC.Shared.Enums;
 using SAC.Shared.Client;
-using SACSharedClient;
 
 /// <summary>
 /// Projectile for range based attacks.
@@ -329,7 +328,7 @@ public class Projectile : MonoBehaviour
         transform.parent = projectile.transform.parent;
     }
 
-    public void Destroy(float delay)
+    public void Destroy(float delay = 0f)
     {
         Destroy(gameObject, delay);
     }

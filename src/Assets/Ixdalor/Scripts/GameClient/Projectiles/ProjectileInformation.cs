@@ -42,7 +42,7 @@ public class ProjectileInformation
     /// </summary>
     public Vector3 m_JustFlyToPosition;
 
-    public ProjectileInformation(Queue<GEUnit> targets, HashSet<GEUnit> evadingTargets, Action hitCallback, bool instantStart = true, Vector3 justFlyToPosition = default(Vector3))
+    public ProjectileInformation(Queue<GEUnit> targets, HashSet<GEUnit> evadingTargets = null, Action hitCallback = null, bool instantStart = true, Vector3 justFlyToPosition = default(Vector3))
     {
         m_Targets = targets;
         m_EvadingTargets = evadingTargets;

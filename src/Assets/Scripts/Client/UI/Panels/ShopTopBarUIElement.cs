@@ -86,7 +86,7 @@ public class ShopTopBarUIElement : MonoBehaviour
             }
   
             EventBalancingData purchaseEventForShopOffer = null;
-            if (DIContainer.EventHelper.TryGetActivePurchaseEventForShopOffer(shopOffersForCategory[i].NameId, m_root.Character.GetFullCharacterData(), m_root.Inventory.GetAllDataUnsorted(), ref ControllerContainer.Account.m_PurchaseEventData, ref purchaseEventForShopOffer))
+            if (DIContainer.EventHelper.TryGetActivePurchaseEventForShopOffer(shopOffersForCategory[i].NameId, m_root.Character.GetFullCharacterData(), m_root.Inventory.GetAllDataUnsorted(), ref ControllerContainer.Account.m_PurchaseEventData, out purchaseEventForShopOffer))
             {
                 m_announcerText.text = string.Format(DIContainer.LocaService.Tr("txt_announcer_shop_event_prefix"), DIContainer.LocaService.Tr(purchaseEventForShopOffer.Headline)); ;
                 isPurchaseEventOn = true;

@@ -330,7 +330,7 @@ public class CharacterController
 
         if (m_characterData.EquippedSkills.TryGetValue(skillSlot, out equippedSkillIdent))
         {
-            InventoryData inventoryData = m_inventoryController.GetInventoryByType((int)InventoryType.ActiveSkill).Find(
+            InventoryData inventoryData = m_inventoryController.GetInventoryByType(InventoryType.ActiveSkill).Find(
                 invData => invData.Id == equippedSkillIdent);
 
             if (inventoryData == null)
@@ -358,7 +358,7 @@ public class CharacterController
 
         if (m_characterData.EquippedSpirits.TryGetValue(spiritSlot, out equippedSpiritIdent))
         {
-            InventoryData inventoryData = m_inventoryController.GetInventoryByType((int)InventoryType.Spirit).Find(
+            InventoryData inventoryData = m_inventoryController.GetInventoryByType(InventoryType.Spirit).Find(
                 invData => invData.Id == equippedSpiritIdent);
 
             if (inventoryData == null)
@@ -436,7 +436,7 @@ public class CharacterController
     /// </summary>
     public int GetInventoryCapacity()
     {
-        InventoryData inventoryData = m_inventoryController.GetStackableInventoryDataBySubType((int)InventorySubType.InventorySlot);
+        InventoryData inventoryData = m_inventoryController.GetStackableInventoryDataBySubType(InventorySubType.InventorySlot);
 
         if (inventoryData == null)
         {

@@ -5,11 +5,8 @@ using System.Resources;
 
 using Chimera.UI;
 
-using DIContainerLogic;
 
-using LsuSpine;
 
-using SAC.Enums;
 
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO.Shop;

@@ -4,10 +4,7 @@ using System.Collections.Generic;
 
 using Chimera.UI;
 
-using DIContainerLogic;
 
-using LsuSpine;
-using LsuSpine.API;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;

@@ -1,4 +1,3 @@
-using Game.Dto;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Services.UnitAttributeSystem;
 using SAC.Shared.Models;

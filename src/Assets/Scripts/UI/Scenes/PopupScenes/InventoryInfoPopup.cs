@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Chimera.UI;
-using Cradle;
-using Assets.Scripts.GameplayLogic;
 using Assets.Scripts.UI;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Chimera.UI;
-using SAC.Client.Services;
 using SAC.Shared.BalancingData;
 using TMPro;
 using UnityEngine;

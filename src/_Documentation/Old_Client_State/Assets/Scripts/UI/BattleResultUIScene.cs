@@ -9,6 +9,7 @@ using SAC.Shared.Models;
 using SAC.Shared.Enums;
 using SAC.Shared.DTO;
 using UnityEngine.SocialPlatforms;
+using SacGame;
 
 /// <summary>
 /// UI scene that shows the result of a finished battle.

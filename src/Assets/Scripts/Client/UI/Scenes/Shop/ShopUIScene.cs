@@ -13,7 +13,6 @@ using UnityEngine.UI;
 using TMPro;
 using Chimera.UI;
 using Chimera.Library.Components.Interfaces;
-using DTO._3rd_Party.Facebook;
 
 public class ShopUIScene : BaseUIScene
 {
@@ -337,7 +336,7 @@ public class ShopUIScene : BaseUIScene
         return restocks;
     }
 
-    public void UpdateOfferInShopCategory(ShopCategoryBalancingData shopCategoryBalancingData, bool reinstantiateAllOffer)
+    public void UpdateOfferInShopCategory(ShopCategoryBalancingData shopCategoryBalancingData, bool reinstantiateAllOffer = false)
     {
         OnDiscountTimerChanged = null;
         UpdateTopBar(shopCategoryBalancingData);

@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Chimera.UI;
-using SAC.Client.Controller;
 using SAC.Shared.Enums;
 using SAC.Shared.DTO.Friend;
 using SAC.Shared.Models;

@@ -37,7 +37,7 @@ public class CurrencyTimer
     {
     }
 
-    public void Initialize(string maxCapBalancingId, int valueRefillTime, TimerType timerType, InventorySubType inventorySubtype)
+    public void Initialize(string maxCapBalancingId, int valueRefillTime, TimerType timerType, InventorySubType inventorySubtype = InventorySubType.Undefined)
     {
         m_root = Root.Instance;
 

@@ -99,7 +99,7 @@ public class InventoryContainer
         }
     }
 
-    public void ApplyTempUpdate(ContentUpdateType updateType, string dataIdent, InventoryData newInventoryData)
+    public void ApplyTempUpdate(ContentUpdateType updateType, string dataIdent, InventoryData newInventoryData = null)
     {
         if(m_content == null)
         {

@@ -361,7 +361,7 @@ public class ShopOfferUIElement : MonoBehaviour
 		}
 
 		EventBalancingData eventBalancingData = null;
-		if(DIContainer.EventHelper.TryGetActivePurchaseEventForShopOffer(m_shopOfferBalancingData.NameId, m_root.Character.GetFullCharacterData(), m_root.Inventory.GetAllDataUnsorted(), out ControllerContainer.Account.m_PurchaseEventData, out eventBalancingData))
+		if(DIContainer.EventHelper.TryGetActivePurchaseEventForShopOffer(m_shopOfferBalancingData.NameId, m_root.Character.GetFullCharacterData(), m_root.Inventory.GetAllDataUnsorted(), ref ControllerContainer.Account.m_PurchaseEventData, out eventBalancingData))
 		{
 			m_isEventActive = true;
 			m_activeEventBalancingData = eventBalancingData;

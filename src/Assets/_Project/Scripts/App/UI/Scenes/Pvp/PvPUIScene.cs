@@ -101,7 +101,7 @@ public class PvPUIScene : BaseUIScene
                 break;
 
             case PvPUiState.Rankings:
-                m_categoryRankings.Initialize(onInitializeFinishedCallback);
+                m_categoryRankings.Initialize(onInitializeFinishedCallback, LeaderboardType.PvpRanking);
                 break;
 
             default:

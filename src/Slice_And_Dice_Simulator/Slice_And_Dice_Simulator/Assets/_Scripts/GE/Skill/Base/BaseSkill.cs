@@ -592,7 +592,7 @@ public abstract class BaseSkill
     }
 
 
-    public List<GEUnit> GetEnemyTargets(bool includeDead)
+    public List<GEUnit> GetEnemyTargets(bool includeDead = false)
     {
         return DIContainer.Targeting.GetTargets(m_skillBalancingData.EnemyTargetType, m_unit, this, includeDead);
     }
@@ -642,7 +642,7 @@ public abstract class BaseSkill
     }
 
 
-    public void DoImpactToSingleEnemy(GEUnit enemy, float chainValue = 1)
+    public void DoImpactToSingleEnemy(GEUnit enemy, float skillRangeBasedDamageModifier = 1)
     {
         if (enemy == null || m_skillEnemyImpacts == null)
         {
@@ -664,7 +664,7 @@ public abstract class BaseSkill
 
                 if (enemy.Stats.CurrentHealth > 0 || impact.SkillImpactBalancing.ImpactType == ImpactType.Summon)
                 {
-                    impact.SingleHit(enemy, chainValue, false, this);
+                    impact.SingleHit(enemy, skillRangeBasedDamageModifier, false, this);
                 }
             }
         }

@@ -2,6 +2,7 @@ using Chimera.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using SAC.Shared.Enums;
+using SacGame;
 
 /// <summary>
 /// Script for the information screen shown after loosing a battle.

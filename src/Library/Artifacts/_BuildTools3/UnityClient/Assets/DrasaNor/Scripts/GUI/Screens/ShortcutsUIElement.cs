@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Chimera.UI;
-using SAC.SacUi2dToolkit;
 using SAC.Shared.Enums;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,0 +1,17 @@
+using Chimera.UI;
+
+public partial class SACUILoading
+{
+	private void InitializeUiScene<TSceneType>(IUiSceneParameters parameters)
+		where TSceneType : BaseUIScene
+	{
+		TSceneType uiScene = m_root.Registry.GetMonoBehaviour<TSceneType>();
+		if (uiScene == null)
+		{
+			DebugLog.Error(GetType(), "Ui scene is not loaded: " + typeof(TSceneType).Name);
+			return;
+		}
+
+		uiScene.Init(parameters);
+	}
+}

@@ -1,0 +1,6 @@
+namespace Chimera.AssetManagement
+{
+	public enum AssetLoadingStage
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Chimera.AssetManagement
+{
+	public enum LoadingType
+	{
+		FromWWW,
+		FromResources,
+		FromMemory,
+		FromBundle
+	}
+}

@@ -1,0 +1,8 @@
+namespace Chimera.UI
+{
+	public enum MenuState
+	{
+		Inactive,
+		Active
+	}
+}

@@ -1,0 +1,6 @@
+namespace Chimera.UI
+{
+	public enum TransitionActionType
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace Chimera.UI
+{
+	public enum UILoadingState
+	{
+		NotLoaded,
+		StartLoading,
+		Loading,
+		Loaded,
+		StartUnloading
+	}
+}

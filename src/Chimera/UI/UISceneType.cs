@@ -1,0 +1,9 @@
+namespace Chimera.UI
+{
+	public enum UISceneType
+	{
+		UIScene,
+		UIElement,
+		Overlay
+	}
+}

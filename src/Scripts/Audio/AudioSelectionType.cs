@@ -1,0 +1,6 @@
+public enum AudioSelectionType
+{
+	Weighted,
+	Random,
+	Cycle
+}

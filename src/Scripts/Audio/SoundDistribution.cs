@@ -1,0 +1,6 @@
+public enum SoundDistribution
+{
+	Music,
+	Loop,
+	Oneshot
+}

@@ -1,0 +1,7 @@
+public enum DeviceClassType
+{
+	None,
+	Low,
+	Mid,
+	High
+}

@@ -1,0 +1,9 @@
+public static class UnityBattlefieldController
+{
+	public enum BattlefieldLane
+	{
+		Front,
+		Second,
+		Back
+	}
+}

@@ -1,0 +1,6 @@
+public enum ClassSelection
+{
+	Seraphim,
+	Warrior,
+	Archer
+}

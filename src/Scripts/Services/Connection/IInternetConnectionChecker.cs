@@ -1,0 +1,6 @@
+using System;
+
+public interface IInternetConnectionChecker
+{
+	void CheckInternetConnection(Action<bool> resultCallback);
+}

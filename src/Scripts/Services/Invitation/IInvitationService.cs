@@ -1,0 +1,4 @@
+public interface IInvitationService
+{
+	void Invite(InvitationApp invitationApp);
+}

@@ -1,0 +1,7 @@
+public class LocalDailyRewardNotificationPlatformIndependent : LocalNotificationPlatformIndependent
+{
+	public override SacLocalNotificationType? NotificationType
+	{
+		get { return SacLocalNotificationType.DailyReward; }
+	}
+}

@@ -1,0 +1,7 @@
+public class LocalExpeditionNotificationPlatformIndependent : LocalNotificationPlatformIndependent
+{
+	public override SacLocalNotificationType? NotificationType
+	{
+		get { return SacLocalNotificationType.Expedition; }
+	}
+}

@@ -1,0 +1,7 @@
+public class LocalPurchaseEventNotificationPlatformIndependent : LocalNotificationPlatformIndependent
+{
+	public override SacLocalNotificationType? NotificationType
+	{
+		get { return SacLocalNotificationType.PurchaseEvent; }
+	}
+}

@@ -1,0 +1,7 @@
+public class LocalSpecialEventNotificationPlatformIndependent : LocalNotificationPlatformIndependent
+{
+	public override SacLocalNotificationType? NotificationType
+	{
+		get { return SacLocalNotificationType.SpecialEvent; }
+	}
+}

@@ -1,0 +1,7 @@
+public enum SacLocalNotificationType
+{
+	Expedition,
+	DailyReward,
+	SpecialEvent,
+	PurchaseEvent
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class CategorizedBaseUISceneTab : MonoBehaviour
+{
+	public abstract void Initialize(params object[] additionalArgs);
+}

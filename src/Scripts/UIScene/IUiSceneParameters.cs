@@ -1,0 +1,4 @@
+public interface IUiSceneParameters
+{
+	string NextUiScene { get; set; }
+}

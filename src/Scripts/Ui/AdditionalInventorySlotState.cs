@@ -1,0 +1,10 @@
+public enum AdditionalInventorySlotState
+{
+	None,
+	Unselected,
+	Blocked,
+	Selected,
+	Locked,
+	Add,
+	Deduct
+}

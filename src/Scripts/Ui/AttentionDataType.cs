@@ -1,0 +1,7 @@
+public enum AttentionDataType
+{
+	CategoryEternal,
+	LastWitnessedEvents,
+	LastWitnessedInventoryChange,
+	LastInventoryChange
+}

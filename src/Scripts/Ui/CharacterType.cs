@@ -1,0 +1,7 @@
+public enum CharacterType
+{
+	Hero,
+	FriendA,
+	FriendB,
+	PvPEnemy
+}

@@ -1,0 +1,6 @@
+public enum InfoPopupPositioning
+{
+	LeftRight,
+	BottomLeft_BottomRight,
+	Mid
+}

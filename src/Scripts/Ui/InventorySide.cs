@@ -1,0 +1,5 @@
+public enum InventorySide
+{
+	Left,
+	Right
+}

@@ -1,0 +1,6 @@
+public enum LeaderboardUiState
+{
+	Power,
+	PvP,
+	Master
+}

@@ -1,0 +1,8 @@
+public enum LoadingScreenType
+{
+	None,
+	Camp,
+	Worldmap,
+	Battle,
+	Dungeon
+}

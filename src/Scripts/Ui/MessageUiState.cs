@@ -1,0 +1,6 @@
+public enum MessageUiState
+{
+	Messages,
+	Requests,
+	General = Messages
+}

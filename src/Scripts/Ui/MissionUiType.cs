@@ -1,0 +1,6 @@
+public enum MissionUiType
+{
+	None,
+	Daily,
+	Quest
+}

@@ -1,0 +1,5 @@
+public enum NestedTooltipState
+{
+	CrystalLocation,
+	RuneRecipe
+}

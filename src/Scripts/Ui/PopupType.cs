@@ -1,0 +1,15 @@
+public enum PopupType
+{
+	AllySelection,
+	Blitz,
+	Confirmation,
+	DailyLoginReward,
+	FriendInfo,
+	LevelUp,
+	MissingCurrency,
+	Notification,
+	Rating,
+	Refresh,
+	Revive,
+	Incentive
+}

@@ -1,0 +1,6 @@
+public enum PvPUiState
+{
+	Arena,
+	Reward,
+	Rankings
+}

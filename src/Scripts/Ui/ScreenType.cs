@@ -1,0 +1,9 @@
+public enum ScreenType
+{
+	Inventory,
+	BattlePreparation,
+	BattleResult,
+	PvPArena,
+	Camp,
+	Placeholder
+}

@@ -1,0 +1,6 @@
+public enum SkillUIState
+{
+	Active,
+	Passive,
+	Spirits
+}

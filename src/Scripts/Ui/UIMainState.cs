@@ -1,0 +1,9 @@
+public enum UIMainState
+{
+	ApplicationStart,
+	StartUp,
+	Camp,
+	WorldMap,
+	Battle,
+	Gacha
+}
