@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevTools;
 using UnityEngine;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;

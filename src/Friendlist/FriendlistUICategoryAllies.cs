@@ -1,4 +1,3 @@
-using Chimera.Exceptions;
 using SAC.Shared;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;

@@ -1,10 +1,8 @@
-using Chimera.Exceptions;
 using Chimera.UI;
 using SAC.Shared;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.DTO.Friend;
-using SAC.Shared.DTO.Misc;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using System;

@@ -105,8 +105,8 @@ public class FriendlistSocialBlind : MonoBehaviour
 
     private void InviteFriendCallback(InviteFriendResponseDto addFriendResponse)
     {
-        ControllerContainer.FriendData.InviteFriend(m_socialFriendData.FriendData);
-        m_friendlistUiScene.RefreshFriendsFromServer();
+        ControllerContainer.FriendData.InviteFriend(m_socialFriendData.FriendData, false);
+        m_friendlistUiScene.RefreshFriendsFromServer(null, false);
         m_root.ReparentAndDestroy(this.gameObject, 0.1f);
     }
 }

@@ -159,7 +159,13 @@ namespace GameServerStub
 				AccountId = Data.Account.AccountId,
 				PlayerName = Data.PlayerName,
 				Character = character,
-				InventoryBlob = Blob(character)
+				InventoryBlob = Blob(character),
+				TutorialProgress = Data.TutorialProgress,
+				VipData = Data.Vip,
+				SocialData = Data.Social,
+				PurchaseEvents = Data.PurchaseEvents,
+				SpecialOffers = Data.SpecialOffers,
+				LastRealMoneyPurchasedTimestamp = Data.LastRealMoneyPurchasedTimestamp
 			};
 		}
 

@@ -80,6 +80,13 @@ namespace GameServerStub
 				Cost = b.GoldCost,
 				Items = balancing.Loots(balancing.All<LootBalancingData>().Where(l => l.ContentName == b.Product).Select(l => l.NameId).Take(1))
 			});
+			seed.Vip.RefillStaminaTimestamp = seed.Vip.RefillStaminaTimestamp ?? new List<long>();
+			seed.Vip.RefreshSkillPointsTimestamp = seed.Vip.RefreshSkillPointsTimestamp ?? new List<long>();
+			seed.Vip.ResetLimitedTriesVeteranTimestamp = seed.Vip.ResetLimitedTriesVeteranTimestamp ?? new List<long>();
+			seed.Vip.ResetLimitedTriesEliteTimestamp = seed.Vip.ResetLimitedTriesEliteTimestamp ?? new List<long>();
+			seed.Social = seed.Social ?? new SocialRequestsData();
+			seed.PurchaseEvents = seed.PurchaseEvents ?? new Dictionary<string, PurchaseEventData>();
+			seed.SpecialOffers = seed.SpecialOffers ?? new Dictionary<string, SpecialOfferData>();
 			foreach (CharacterData character in seed.Characters)
 			{
 				Complete(character, balancing);

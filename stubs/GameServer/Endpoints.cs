@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.DTO.Account;
 using SAC.Shared.DTO.Character;
@@ -104,7 +105,15 @@ namespace GameServerStub
 			});
 			On<ClaimPurchaseEventRequestDto>("shop/claimpurchaseevent", r =>
 			{
-				throw AccountState.Wrong("unknown purchase event '" + r.PurchaseEventNameId + "'");
+				CharacterData c = state.Character(r.CharacterId);
+				PurchaseEventData purchaseEvent;
+				if (r.PurchaseEventNameId == null || !d.PurchaseEvents.TryGetValue(r.PurchaseEventNameId, out purchaseEvent) || purchaseEvent.IsClaimed)
+				{
+					throw AccountState.Wrong("purchase event '" + r.PurchaseEventNameId + "' is not reached or already claimed");
+				}
+				purchaseEvent.IsClaimed = true;
+				state.Add(c, state.Balancing.Loots(state.Balancing.Get<EventBalancingData>(r.PurchaseEventNameId).CurrencyRewards));
+				return new ClaimPurchaseEventResponseDto { InventoryBlob = state.Blob(c), PurchaseEvents = d.PurchaseEvents };
 			});
 			On<InAppPurchaseRequestDto>("shop/iap", r =>
 			{
@@ -115,9 +124,13 @@ namespace GameServerStub
 				state.Character(r.CharacterId);
 				foreach (string offer in r.SpecialOfferNameIds ?? new List<string>())
 				{
+					if (!state.Balancing.Has<SpecialOfferBalancingData>(offer))
+					{
+						throw AccountState.Wrong("unknown special offer '" + offer + "'");
+					}
 					if (!d.SpecialOffers.ContainsKey(offer))
 					{
-						d.SpecialOffers[offer] = AccountState.Now;
+						d.SpecialOffers[offer] = new SpecialOfferData { Character = r.CharacterId, OfferActivationTimeStamp = AccountState.Now };
 					}
 				}
 				return new ActivateSpecialOfferResponseDto();
@@ -332,7 +345,11 @@ namespace GameServerStub
 				}
 				return new SendResourcesResponseDto();
 			});
-			On<AskStaminaRequestDto>("friend/askstamina", r => new AskStaminaResponseDto());
+			On<AskStaminaRequestDto>("friend/askstamina", r =>
+			{
+				d.Social.LastAskStaminaTimestamp = AccountState.Now;
+				return new AskStaminaResponseDto();
+			});
 			On<GiveStaminaRequestDto>("friend/givestamina", r =>
 			{
 				(r.Friends ?? new List<string>()).Select(state.Friend).ToList();
@@ -428,7 +445,15 @@ namespace GameServerStub
 			KeyValuePair<int, long> bought;
 			Dictionary<string, KeyValuePair<int, long>> history = c.CharacterStatsData.BoughtShopOffer;
 			history[r.ShopOfferNameId] = new KeyValuePair<int, long>((history.TryGetValue(r.ShopOfferNameId, out bought) ? bought.Key : 0) + 1, AccountState.Now);
-			return new BuyShopOfferResponseDTO { Character = c, InventoryBlob = m_state.Blob(c), VipData = m_state.Data.Vip, PurchaseEvents = new Dictionary<string, PurchaseEventData>() };
+			string category = m_state.Balancing.Get<ShopOfferBalancingData>(r.ShopOfferNameId).CategoryId;
+			foreach (EventBalancingData e in m_state.Balancing.All<EventBalancingData>().Where(e => (e.ActiveInShopOffers != null && e.ActiveInShopOffers.Contains(r.ShopOfferNameId)) || (!string.IsNullOrEmpty(e.ActiveInShopCategory) && e.ActiveInShopCategory == category)))
+			{
+				if (!m_state.Data.PurchaseEvents.ContainsKey(e.NameId))
+				{
+					m_state.Data.PurchaseEvents[e.NameId] = new PurchaseEventData { EventStartTimestamp = AccountState.Now };
+				}
+			}
+			return new BuyShopOfferResponseDTO { Character = c, InventoryBlob = m_state.Blob(c), VipData = m_state.Data.Vip, PurchaseEvents = m_state.Data.PurchaseEvents };
 		}
 
 		private BaseResponseDTO BattleStart(BattleStartRequestDTO r)

@@ -180,6 +180,11 @@ namespace GameServerStub
 				Console.Error.WriteLine("Game server stand-in: " + path + ": " + e.Result + ": " + e.Message);
 				response = new BaseResponseDTO { Result = e.Result, ErrorLocaIdent = e.LocaIdent };
 			}
+			catch (InvalidDataException e)
+			{
+				Console.Error.WriteLine("Game server stand-in: " + path + ": " + e.Message);
+				response = new BaseResponseDTO { Result = RESTResultEnum.GeneralServerError, ErrorLocaIdent = AccountState.ErrorLocaIdent };
+			}
 			catch (JsonException e)
 			{
 				Console.Error.WriteLine("Game server stand-in: " + path + ": unreadable request: " + e.Message);

@@ -21,7 +21,10 @@ namespace GameServerStub
 		public List<CharacterBundleData> PvpEnemies { get; set; }
 		public List<PvpResultData> PvpResults { get; set; }
 		public DailyLoginRewardData DailyLoginRewards { get; set; }
-		public Dictionary<string, long> SpecialOffers { get; set; }
+		public SocialRequestsData Social { get; set; }
+		public Dictionary<string, PurchaseEventData> PurchaseEvents { get; set; }
+		public Dictionary<string, SpecialOfferData> SpecialOffers { get; set; }
+		public long LastRealMoneyPurchasedTimestamp { get; set; }
 		public Dictionary<string, int> Restocks { get; set; }
 		public Dictionary<InventorySubType, string> Currencies { get; set; }
 		public Dictionary<string, List<string>> Pools { get; set; }

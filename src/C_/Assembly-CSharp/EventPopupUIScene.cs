@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
-using SAC.Shared.ViewModels.Shop;
 
 public class EventPopupUIScene : BaseUIScene
 {

@@ -5,7 +5,6 @@ using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.Enums;
 using SAC.Shared.DTO.Expedition;
-using SAC.Shared.DTO.UtilPanel;
 using SAC.Shared.Models;
 using SAC.Shared.Services;
 

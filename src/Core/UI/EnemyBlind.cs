@@ -1,6 +1,5 @@
 using Chimera.Library.Components.Unity3D;
 using Chimera.UI;
-using SAC.Shared.Communication;
 using SAC.Shared.Models;
 using TMPro;
 using UnityEngine;

@@ -12,5 +12,12 @@ namespace SAC.Shared.BalancingData
 		public string ButtonSpriteName { get; set; }
 		public Dictionary<int, string> ContentSlots { get; set; }
 		public Dictionary<int, string> IconSlots { get; set; }
+		public int DisplayPrio { get; set; }
+		public long DisplayEndTimestamp { get; set; }
+		public int DurationInMinutes { get; set; }
+		public string CampOfferIconName { get; set; }
+		public string LocaHeaderIdent { get; set; }
+		public string LocaDescIdent { get; set; }
+		public string LocaButtonIdent { get; set; }
 	}
 }

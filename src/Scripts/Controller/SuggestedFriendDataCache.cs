@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Chimera.Library.Components.DotNet;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using Chimera.library.extension;
 
 public class SuggestedFriendDataCache : DataCacheBase
 {

@@ -1,12 +1,9 @@
-using Chimera.Events;
 using Chimera.UI;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
 using SAC.Shared.Enums;
-using SAC.Shared.Helpers;
 using SAC.Shared.Models;
 using SAC.Shared.Services.UnitAttributeSystem;
-using SAC.Shared.Structs;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -229,7 +226,7 @@ public class BattlePreparationUIScene : BaseUIScene {
 			m_root.Character.GetCharacterName(),
 			m_stageId,
 			m_stageBalancing.Difficulty,
-			m_root.Gamestate.SelectedFriendIds, BattleType.Stage, IsDungeonStageSelected()
+			m_root.Gamestate.SelectedFriendIds, 0, IsDungeonStageSelected()
 				? m_sceneParameters.DungeonId
 				: string.Empty);
 	}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Chimera.UI;
 using SAC.Shared.BalancingData;
-using SAC.Shared.Client;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using TMPro;

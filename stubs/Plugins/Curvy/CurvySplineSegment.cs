@@ -22,6 +22,8 @@ namespace FluffyUnderware.Curvy
 
 		public float Distance { get; internal set; }
 
+		public float Length { get; internal set; }
+
 		public void Delete()
 		{
 			CurvyUISpline spline = GetComponentInParent<CurvyUISpline>();

@@ -32,6 +32,11 @@ namespace FluffyUnderware.Curvy
 
 		public float Length { get; private set; }
 
+		public int Count
+		{
+			get { return m_controlPoints.Count; }
+		}
+
 		public CurvySplineSegment this[int index]
 		{
 			get { return m_controlPoints[index]; }
@@ -54,9 +59,11 @@ namespace FluffyUnderware.Curvy
 			{
 				if (i > 0)
 				{
-					distance += Vector3.Distance(m_controlPoints[i - 1].localPosition, m_controlPoints[i].localPosition);
+					m_controlPoints[i - 1].Length = Vector3.Distance(m_controlPoints[i - 1].localPosition, m_controlPoints[i].localPosition);
+					distance += m_controlPoints[i - 1].Length;
 				}
 				m_controlPoints[i].Distance = distance;
+				m_controlPoints[i].Length = 0f;
 			}
 			Length = distance;
 		}

@@ -7,7 +7,6 @@ using Chimera.UI;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using SAC.Shared.Network.Payload;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
 using SAC.Shared.Enums;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Chimera.Library.Components.Interfaces;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Services;
-using SAC.Shared.Services.Interfaces;
 using UnityEngine;
 using ILogger = Chimera.Library.Components.Interfaces.ILogger;
 

@@ -9,9 +9,7 @@ using Chimera.Library.Components.Interfaces;
 using Facebook.Unity;
 using UnityEngine.UI;
 
-using Tutorial;
 using Assets.Scripts.Infrastructure;
-using Assets.Scripts.DataManagement;
 using com.adjust.sdk;
 using SAC.Shared.Services;
 using SAC.Shared.BalancingData;

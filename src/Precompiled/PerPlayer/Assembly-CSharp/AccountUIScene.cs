@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using Chimera.Facebook;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 

@@ -1,12 +1,17 @@
 using System.Collections.Generic;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using SAC.Shared.Models.CustomerData;
-using SAC.Shared.Models.FrontendModels;
 
 public class FriendDataCache : DataCacheBase
 {
     private Dictionary<FriendStatus, Dictionary<string, FriendBundleData>> m_cachedData;
+
+    public FriendDataCache() : base(300)
+    {
+        m_cachedData = new Dictionary<FriendStatus, Dictionary<string, FriendBundleData>>();
+        foreach (FriendStatus friendStatus in System.Enum.GetValues(typeof(FriendStatus)))
+            m_cachedData[friendStatus] = new Dictionary<string, FriendBundleData>();
+    }
 
     public void AddFriendDatasToCache(List<FriendBundleData> friendDatas, bool updateCacheExpiration = true)
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Chimera.Extensions;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
 using TMPro;

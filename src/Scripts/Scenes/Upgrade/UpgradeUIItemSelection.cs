@@ -1,6 +1,4 @@
 using System;
-using Chimera.API;
-using Chimera.Extensions;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Chimera.API;
-using Chimera.Extensions;
 using SAC.Shared.BalancingData;
 
 using SAC.Shared.Models;

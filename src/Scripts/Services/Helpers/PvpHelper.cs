@@ -40,7 +40,7 @@ public class PvpHelper
 		return HasEnoughPvpChancesToday(characterData, GetPvpStageBalancingData());
 	}
 
-	public Dictionary<InventorySubType, float> GetDailyRankReward(int rank)
+	public Dictionary<InventorySubType, float> GetDailyRankReward(long rank)
 	{
 		Dictionary<InventorySubType, float> reward = new Dictionary<InventorySubType, float>();
 		foreach (DailyRankRewardBalancingData rankReward in DIContainer.BalancingProvider.GetBalancingDataProvider<DailyRankRewardBalancingData>().GetBalancingDataList())

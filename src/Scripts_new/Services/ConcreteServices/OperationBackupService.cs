@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using Chimera.DBModels;
 
 public class OperationBackupService
 {

@@ -1,5 +1,3 @@
-using SAC.Shared.Communication.Requests;
-using SAC.Shared.Communication.Responses;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using System;

@@ -1,6 +1,4 @@
 using Chimera.UI;
-using SAC.Shared.Communication.Requests;
-using SAC.Shared.Communication.Responses;
 using SAC.Shared.Models;
 using System;
 using TMPro;

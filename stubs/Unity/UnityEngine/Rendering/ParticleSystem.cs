@@ -46,7 +46,7 @@ namespace UnityEngine
 			isPaused = true;
 		}
 
-		public void Clear()
+		public void Clear(bool withChildren = true)
 		{
 			m_particles = new Particle[0];
 		}

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using SAC.Shared.Controller.Messaging;
 using SAC.Shared.DTO;
-using SAC.Shared.Messaging.Serialization;
 using SAC.Shared.Models;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Chimera.Library.Extensions;
 
 public class CharacterDisplay : MonoBehaviour
 {

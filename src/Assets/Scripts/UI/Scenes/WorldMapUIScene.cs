@@ -1,5 +1,4 @@
 using Chimera.UI;
-using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;

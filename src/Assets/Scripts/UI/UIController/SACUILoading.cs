@@ -1,4 +1,3 @@
-using Chimera.Library.Logging;
 using Chimera.UI;
 using System;
 using System.Collections;

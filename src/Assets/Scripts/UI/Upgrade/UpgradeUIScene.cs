@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Chimera.GameLogic;
 using Chimera.UI;
-using Chimera.Utility;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Chimera.Config;
 using UnityEngine;
 using UnityEngine.UI;
 

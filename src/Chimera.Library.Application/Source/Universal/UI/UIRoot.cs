@@ -1,5 +1,4 @@
 using Chimera;
-using Chimera.Overlay;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Xml.Linq;
 using System.Security.Policy;
-using DevTools;
 
 
 namespace Chimera.UI

@@ -1,11 +1,7 @@
 using Chimera.Library.Components.Interfaces;
-using ChimeraDotNet.Communication;
-using ChimeraUnity.Utilities.Safety.Arguments;
 using FyberPlugin;
 using SAC.Shared.BalancingData;
-using SAC.Shared.Client.DTO;
 using SAC.Shared.Models;
-using SAC.Shared.Utilities;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using Chimera.Library.Components.Interfaces;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
-using SAC.Shared.ModelBuilders.Averagers;
 using SAC.Shared.Models;
 using SAC.Shared.Services.UnitAttributeSystem;
 using System;

@@ -3,25 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FyberPlugin;
-using SAC.Shared.Api.Analytic.Model;
 using SAC.Shared.BalancingData;
-using SAC.Shared.Constants;
 using SAC.Shared.DTO.Account;
-using SAC.Shared.DTO.BossRush;
 using SAC.Shared.DTO.Character;
-using SAC.Shared.DTO.Event;
-using SAC.Shared.DTO.Mission;
-using SAC.Shared.DTO.Statistic;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using SAC.Shared.DTO.Arena;
-using SAC.Shared.DTO.Mail;
-using SAC.Shared.Utils;
-using SAC.Shared.Api.Battlefield.Model;
-using SAC.Shared.Api.Battlefield.Enum;
-using Chimera.DevTools.DevTools.InputHandling;
-using Chimera.Library.Components.Unity3D.Datetime;
-using Chimera.Library.Components.Unity3D.Datetime.Dto;
 using Newtonsoft.Json;
 
 #if UNITY_ANDROID && !UNITY_EDITOR

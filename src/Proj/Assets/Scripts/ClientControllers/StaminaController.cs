@@ -2,7 +2,6 @@ using System;
 using Chimera;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Models;
-using SAC.Shared.Payload;
 using UnityEngine;
 using Chimera.Library.Components.Interfaces;
 

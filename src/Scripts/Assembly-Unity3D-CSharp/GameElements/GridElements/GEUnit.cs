@@ -974,7 +974,7 @@ public class GEUnit : MonoBehaviour, IGridElement
         TextType textType)
     {
         float damage = m_stats.MaxHealth * healthPercentage;
-        damage = DIContainer.Combat.AddCritDamageByChance(attacker.Stats, damage);
+        damage = DIContainer.Combat.AddCritDamageByChance(attacker.Stats, damage, false);
 
         ApplyDamage(damage, attacker, damageType, textType);
     }

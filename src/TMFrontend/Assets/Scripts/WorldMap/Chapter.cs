@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SAC.Shared;
-using SAC.Shared.CurrencyData;
 using Assets;
 using SAC.Shared.Enums;
-using DevTools;
 using UnityEngine;
 using FluffyUnderware.Curvy;
 using SAC.Shared.Models;

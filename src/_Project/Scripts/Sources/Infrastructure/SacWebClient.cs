@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using Assets.Scripts.Controller;
 using Chimera.Library.Components.DotNet.Interfaces;
 using Chimera.Library.Components.DotNet.Services;
 using Chimera.Library.Components.Interfaces;

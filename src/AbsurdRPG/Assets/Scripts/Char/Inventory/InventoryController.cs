@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Chimera.Library.Components.Interfaces;
-using Chimera.Framework.Extensions;
-using Chimera.Library.Extensions;
 using UnityEngine;
 using SAC.Shared.Models;
 using SAC.Shared.BalancingData;
@@ -309,7 +307,7 @@ public class InventoryController
 
     public bool SellInventory(InventoryData inventoryData)
     {
-        IItemBalancingData itemBalancingData = DIContainer.Inventory.GetInventoryBalancingData(inventoryData);
+        IItemBalancingData itemBalancingData = DIContainer.Inventory.GetInventoryBalancingData(inventoryData) as IItemBalancingData;
         if (itemBalancingData == null)
         {
             string nameID = DIContainer.BalancingProvider.DatabaseIdToNameId(inventoryData.Name);

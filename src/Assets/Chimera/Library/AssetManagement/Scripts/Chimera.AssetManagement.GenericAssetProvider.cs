@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Chimera.Library.Components.Interfaces;
-using DevTools;
 using UnityEngine;
 
 namespace Chimera.AssetManagement

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SAC.Shared.Enums;
-using SAC.Shared.Client;
 
 /// <summary>
 /// Projectile for range based attacks.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SAC.Shared.Utils;
 
 public class SkillHeroSeraphimJudgement : BaseSkillWithCooldown
 {

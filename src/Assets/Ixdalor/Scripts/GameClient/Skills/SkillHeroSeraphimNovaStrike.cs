@@ -1,6 +1,5 @@
 using UnityEngine;
 using SAC.Shared.Enums;
-using SAC.Shared.Utils;
 
 public class SkillHeroSeraphimNovaStrike : BaseSkillWithCooldown
 {

@@ -45,6 +45,7 @@ public class RefreshPopupUIScene : BaseUIScene
     {
         Stamina,
         SkillPoints,
+        Gold,
 
         LimitedStageTries,
         LimitedPvpTries,

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Chimera.library.extension;
 using Chimera.Library.Components.DotNet;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO.Shop;
 using SAC.Shared.Enums;
-using SAC.Shared.Extensions;
-using SAC.Shared.Messages;
 using SAC.Shared.Models;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SAC.Shared.BalancingLegacy;
 using SAC.Shared.Enums;
 
 public class BuffManagement

@@ -1,4 +1,3 @@
-using Chimera.Catalogs;
 using SAC.Shared.BalancingData;
 using System.Collections.Generic;
 using TMPro;

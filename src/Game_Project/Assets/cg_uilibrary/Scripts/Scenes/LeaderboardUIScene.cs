@@ -58,7 +58,7 @@ public class LeaderboardUIScene : BaseUIScene
 	{
 		if (m_characterSlotHandler != null)
 		{
-			m_characterSlotHandler.SetSetupActive(ScreenType.PvPArena);
+			m_characterSlotHandler.SetSetupActive(ScreenType.PvPArena, true);
 			m_characterSlotHandler.ReparentCharacter(CharacterType.Hero, ScreenType.PvPArena);
 		}
 	}

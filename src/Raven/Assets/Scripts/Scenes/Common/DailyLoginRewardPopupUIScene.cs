@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Chimera.Controllers;
-using Chimera.Interfaces.Components;
-using Chimera.Library.Components.Common;
-using Chimera.Extensions;
 using Chimera.Library.Components.Unity3D;
-using Chimera.Library.Components.Unity3D.Common;
-using Chimera.RavenCommon.Enums;
 using Chimera.UI;
 using SAC.Shared;
 using SAC.Shared.BalancingData;

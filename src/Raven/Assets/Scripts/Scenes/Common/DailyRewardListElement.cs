@@ -1,5 +1,4 @@
 using Chimera.Library.Components.Unity3D;
-using Chimera.Library.Components.Unity3D.Common;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using TMPro;

@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using Chimera.Library.Components.Unity3D.Common;
-using Chimera.RavenCommon.Event;
-using Chimera.RavenCommon.Event.Custom;
 using SAC.Shared;
 using UnityEngine;
 using UnityEngine.UI;

@@ -409,7 +409,7 @@ public class BattleResultUIScene : BaseUIScene
             // Cannot replay hidden stages and dungeon stages!
             bool isInteractable = 
                 m_root.Gamestate.CurrentBattleType != BattleType.Dungeon 
-                && stageBalancingData.StageSize == (int)StageSize.DEFAULT;
+                && stageBalancingData.StageSize == StageSize.DEFAULT;
 
             m_replayStageButton.interactable = isInteractable;
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SAC.Shared.Balancing;
 using SAC.Shared.Enums;
 
 public class MeleeBeholderAttack : RangeBaseAttack

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SAC.Shared.Balancing;
 
 public class SkillMonsterBeholderPhasingShield : BaseMobSkill
 {

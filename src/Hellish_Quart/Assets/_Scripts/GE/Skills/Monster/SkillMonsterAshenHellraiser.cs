@@ -89,7 +89,7 @@ public class SkillMonsterAshenHellraiser : BaseMobSkill
                 VisualEffectPlayer visualEffectPlayer = m_root.Registry.GetMonoBehaviour<VisualEffectPlayer>();
                 if (visualEffectPlayer)
                 {
-                    visualEffectPlayer.TryPlayEffectSetting(summonedUnit.gameObject, spawnEffectName);
+                    visualEffectPlayer.TryPlayEffectSetting(summonedUnit.gameObject, spawnEffectName, VFXTrigger.Start);
                 }
 
             }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Chimera.UI;
-using DevTools;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using SAC.Shared.Protocols.Commands;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SAC.Shared.Utils;
 
 public class SkillHeroSeraphimHolySmite : BaseSkill
 {    

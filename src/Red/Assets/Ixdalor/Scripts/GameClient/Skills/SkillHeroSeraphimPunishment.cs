@@ -1,5 +1,4 @@
 using UnityEngine;
-using SAC.Shared.Utils;
 
 /// <summary>
 /// Skill-logic implementation for the skill 'Punishment'.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SAC.Shared.Utils;
 
 public class SkillHeroSeraphimRayOfLight : BaseSkillWithCooldown
 {

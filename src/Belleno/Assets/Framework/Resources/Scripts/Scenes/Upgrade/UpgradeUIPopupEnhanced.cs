@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Chimera.API;
-using Chimera.Extensions;
 using Chimera.UI;
 using SAC.Shared.Models;
 using TMPro;

@@ -2,15 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Chimera.UI;
-using Chimera.Services;
 using SAC.Shared;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using SAC.Shared.DTO;
 using SAC.Shared.BalancingData;
 using UnityEngine.UI;
-using Spine.Unity;
-using SAC.Shared.Models.Skills;
 
 public class BattleUIScene : BaseUIScene
 {
