@@ -2,5 +2,34 @@ namespace SAC.Shared.Enums
 {
 	public enum MissionObjectiveType
 	{
+		EnemyKilled,
+		BossKilled,
+		NormalStageCompleted,
+		VeteranStageCompleted,
+		EliteStageCompleted,
+		ChapterCompleted,
+		PvPOpponentDefeated,
+		UpdatePvPRank,
+		StageBlitzed,
+		TakeAllyToBattle,
+		UpdateAllyAmount,
+		FriendInvitedToAllyList,
+		GiftSent,
+		ExpeditionStarted,
+		EnhanceItem,
+		MaxEnhanceItem,
+		EvolveItem,
+		ForgeItem,
+		SkillUpgrade,
+		BoughtGoldOffer,
+		OpenTreasureChest,
+		OpenSilverTreasureChest,
+		OpenGoldTreasureChest,
+		LevelUp,
+		LevelReached,
+		EquipRare,
+		EquipEpic,
+		EquipLegendary,
+		MissionsClaimed
 	}
 }

@@ -10,6 +10,7 @@ namespace UnityEngine
 		private RuntimeAnimatorController m_controller;
 		private string[] m_states = new string[0];
 		private float[] m_enteredAt = new float[0];
+		private float[] m_firedUpTo = new float[0];
 		private float m_extraTime;
 
 		public RuntimeAnimatorController runtimeAnimatorController
@@ -21,6 +22,8 @@ namespace UnityEngine
 				int count = value != null ? value.m_layers.Count : 0;
 				m_states = new string[count];
 				m_enteredAt = new float[count];
+				m_firedUpTo = new float[count];
+				EngineLoop.AddAnimator(this);
 				for (int i = 0; i < count; i++)
 				{
 					Enter(i, value.m_layers[i].DefaultState, 0f);
@@ -155,7 +158,44 @@ namespace UnityEngine
 		private void Enter(int layer, string state, float normalizedTime)
 		{
 			m_states[layer] = state;
+			m_firedUpTo[layer] = -1f;
 			m_enteredAt[layer] = Now - (speed != 0f ? normalizedTime * Length(layer, state) / speed : 0f);
+		}
+
+		internal void Tick()
+		{
+			for (int layer = 0; layer < m_states.Length; layer++)
+			{
+				FireEvents(layer);
+			}
+			Advance();
+			for (int layer = 0; layer < m_states.Length; layer++)
+			{
+				FireEvents(layer);
+			}
+		}
+
+		private void FireEvents(int layer)
+		{
+			string state = m_states[layer];
+			float length = Length(layer, state);
+			float elapsed = (Now - m_enteredAt[layer]) * speed;
+			if (length > 0f && elapsed > length)
+			{
+				elapsed = length;
+			}
+			float firedUpTo = m_firedUpTo[layer];
+			m_firedUpTo[layer] = elapsed;
+			foreach (RuntimeAnimatorController.EventEntry entry in m_controller.m_layers[layer].Events)
+			{
+				if (entry.State == state && entry.Time > firedUpTo && entry.Time <= elapsed)
+				{
+					foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+					{
+						EngineLoop.SendMessage(behaviour, entry.Function);
+					}
+				}
+			}
 		}
 
 		private float Length(int layer, string state)

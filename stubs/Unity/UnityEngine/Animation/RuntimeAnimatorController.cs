@@ -1,4 +1,4 @@
-// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions that the start sets up in place of an asset.
+// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions and animation events that the start sets up in place of an asset.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,6 +35,11 @@ namespace UnityEngine
 			layer.Transitions.Add(new Transition { From = fromState, To = toState, Condition = condition });
 		}
 
+		public void AddEvent(string layerName, string stateName, float time, string functionName)
+		{
+			FindLayer(layerName).Events.Add(new EventEntry { State = stateName, Time = time, Function = functionName });
+		}
+
 		private Layer FindLayer(string layerName)
 		{
 			return m_layers.Find(l => l.Name == layerName);
@@ -46,6 +51,14 @@ namespace UnityEngine
 			public string DefaultState;
 			public readonly Dictionary<string, float> StateLengths = new Dictionary<string, float>();
 			public readonly List<Transition> Transitions = new List<Transition>();
+			public readonly List<EventEntry> Events = new List<EventEntry>();
+		}
+
+		internal class EventEntry
+		{
+			public string State;
+			public float Time;
+			public string Function;
 		}
 
 		internal class Transition

@@ -15,6 +15,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		private static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
+		private static readonly List<Animator> s_animators = new List<Animator>();
 		private static readonly List<AsyncOperation> s_operations = new List<AsyncOperation>();
 		private static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
@@ -58,9 +59,30 @@ namespace UnityEngine
 			RunMessage("Update");
 			RunInvokes();
 			RunCoroutines(false);
+			RunAnimators();
 			RunMessage("LateUpdate");
 			RunCoroutines(true);
 			RunDestroys();
+		}
+
+		internal static void AddAnimator(Animator animator)
+		{
+			if (!s_animators.Contains(animator))
+			{
+				s_animators.Add(animator);
+			}
+		}
+
+		private static void RunAnimators()
+		{
+			s_animators.RemoveAll(animator => animator.m_destroyed);
+			foreach (Animator animator in s_animators.ToArray())
+			{
+				if (animator.isActiveAndEnabled)
+				{
+					animator.Tick();
+				}
+			}
 		}
 
 		private static void RunMessage(string message)

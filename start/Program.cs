@@ -1,0 +1,23 @@
+// The start: runs the game server stand-in on loopback, points the game at it, builds the boot scene and runs frames.
+using System;
+using GameServerStub;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		int frames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+		GameServer server = GameServer.Start(GameServer.PortFromSetting());
+		Environment.SetEnvironmentVariable("SAC_SERVER_URL", server.BaseUrl);
+		Boot.RegisterScenes();
+		Boot.BuildBootScene();
+		for (int i = 0; i < frames; i++)
+		{
+			EngineLoop.RunFrames(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		server.Stop();
+		return 0;
+	}
+}
