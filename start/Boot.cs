@@ -80,7 +80,12 @@ public static class Boot
 		{ "Overlay_Transparent", new[] { "UIOverlayPreviousStateHookedTransparent" } }
 	};
 
-	private static readonly string[] s_bootObjects = { "SACAssetProvider" };
+	private static readonly Dictionary<string, string[]> s_visibleEvents = new Dictionary<string, string[]>
+	{
+		{ "Menu_TutorialIntro", new[] { "3", "OnIntroFinished" } }
+	};
+
+	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler" };
 
 	public static void RegisterScenes()
 	{
@@ -149,6 +154,11 @@ public static class Boot
 		controller.AddLayer("Visibility", "Hidden");
 		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
 		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		string[] visibleEvent;
+		if (s_visibleEvents.TryGetValue(sceneRoot.name, out visibleEvent))
+		{
+			controller.AddEvent("Visibility", "Visible", float.Parse(visibleEvent[0], System.Globalization.CultureInfo.InvariantCulture), visibleEvent[1]);
+		}
 		Animator animator = sceneRoot.GetComponent<Animator>() ?? sceneRoot.AddComponent<Animator>();
 		animator.runtimeAnimatorController = controller;
 	}

@@ -17,6 +17,8 @@ public static class Program
 			EngineLoop.RunFrames(1);
 			System.Threading.Thread.Sleep(1);
 		}
+		Chimera.UI.UIRoot uiRoot = Root.Instance.Registry.GetMonoBehaviour<Chimera.UI.UIRoot>();
+		Console.WriteLine("UI state: " + (uiRoot != null ? uiRoot.CurrentState : "none"));
 		server.Stop();
 		return 0;
 	}
