@@ -1,0 +1,55 @@
+using System;
+using Chimera.UI;
+using UnityEngine;
+
+static class Game
+{
+	private static bool s_booted;
+
+	public static UIRoot UiRoot
+	{
+		get { return Root.Instance.Registry.GetMonoBehaviour<UIRoot>(); }
+	}
+
+	public static void BootReturningPlayer()
+	{
+		if (s_booted)
+		{
+			return;
+		}
+		s_booted = true;
+		GameServerStub.GameServer server = TestServer.Server;
+		PlayerPrefs.filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid() + ".json");
+		PlayerPrefs.SetInt("TutorialIntroSequenceCompleted", 1);
+		Boot.RegisterScenes();
+		Boot.BuildBootScene();
+		RunUntil(() => UiRoot != null && UiRoot.CurrentState == "Menu_CharacterSelection", 3000);
+	}
+
+	public static void ReachCamp()
+	{
+		if (Root.Instance == null)
+		{
+			BootReturningPlayer();
+			CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
+			selection.GuestLogin();
+			RunUntil(() => !string.IsNullOrEmpty(ControllerContainer.Account.GetAccountId()), 1000);
+			RunUntil(() => !UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 1000);
+			selection.StartWithCurrentCharacter();
+		}
+		else if (UiRoot.CurrentState != "Menu_Camp")
+		{
+			UiRoot.SwitchUiState("Menu_Camp");
+		}
+		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
+	}
+
+	public static void RunUntil(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			EngineLoop.RunFrames(1);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+}
