@@ -15,7 +15,7 @@ public static class Boot
 		{ "Menu_BattleResult", new[] { "BattleResultUIScene" } },
 		{ "Menu_Camp", new[] { "CampUIScene" } },
 		{ "Menu_CharacterSelection", new[] { "CharacterSelectionUIScene" } },
-		{ "Menu_Combat", new[] { "BattleUIScene" } },
+		{ "Menu_Combat", new[] { "BattleUIScene", "TutorialIntroSequenceController", "WaitForUserInput" } },
 		{ "Menu_Credits", new[] { "CreditsUIScene" } },
 		{ "Menu_Defeat", new[] { "BattleLostUIScene" } },
 		{ "Menu_DifficultySelection", new[] { "SacGame.DungeonDifficultyUiScene" } },
@@ -24,7 +24,7 @@ public static class Boot
 		{ "Menu_Expedition", new[] { "HarvestUIScene" } },
 		{ "Menu_Friends", new[] { "FriendlistUIScene" } },
 		{ "Menu_Gacha", new[] { "GachaUIScene" } },
-		{ "Menu_Inventory", new[] { "CharacterUIScene" } },
+		{ "Menu_Inventory", new[] { "CharacterUIScene", "UIElementAttributes" } },
 		{ "Menu_LanguageSelection", new[] { "LanguageSelectionUIScene" } },
 		{ "Menu_Leaderboards", new[] { "LeaderboardUIScene" } },
 		{ "Menu_Messages", new[] { "MessageUIScene" } },
@@ -70,7 +70,7 @@ public static class Boot
 		{ "Element_EnemyPreview", new[] { "EnemyPreviewUIElement" } },
 		{ "Element_ItemPreview", new[] { "ItemPreviewUIElement" } },
 		{ "Element_Loading", new[] { "LoadingUIScene" } },
-		{ "Element_LoadingSpinner", new[] { "BaseUIElement", "RotateLoadingSpinner" } },
+		{ "Element_LoadingSpinner", new[] { "BaseUIElement", "RotateLoadingSpinner", "Chimera.UI.BaseUIDisabler" } },
 		{ "Element_Resources", new[] { "ResourcesUIElement" } },
 		{ "Element_Shortcuts", new[] { "ShortcutsUIElement" } },
 		{ "Element_Tutorial", new[] { "TutorialUiElement" } },
@@ -82,19 +82,22 @@ public static class Boot
 
 	private static readonly Dictionary<string, string[]> s_visibleEvents = new Dictionary<string, string[]>
 	{
-		{ "Menu_TutorialIntro", new[] { "3", "OnIntroFinished" } }
+		{ "Menu_TutorialIntro", new[] { "3", "OnIntroFinished" } },
+		{ "Menu_EnemyIntro", new[] { "0.5", "TriggerEnemyIntroductionSkill", "2", "StartNextWave", "2", "SwitchUIToBattle" } }
 	};
 
 	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler" };
 
 	public static void RegisterScenes()
 	{
+		Prefabs.Register();
+		MenuScenes.Register();
 		SceneManager.RegisterScene("SplashScreen", "SplashScreen", AddSplashAnimation, typeof(SplashScreen));
 		SceneManager.RegisterScene("UIRoot", "UIRoot", SetLoadingInfos, typeof(UILoader), typeof(UIRoot));
 		SceneManager.RegisterScene("CharacterSelection", "CharacterSelection", typeof(CharacterSelectionScene));
 		SceneManager.RegisterScene("Camp", "Camp", typeof(Camp));
 		SceneManager.RegisterScene("Gacha", "Gacha", typeof(GachaScene));
-		SceneManager.RegisterScene("Battleground", "Battleground", typeof(Battlefield), typeof(CoreGameplay), typeof(EnemyFactory));
+		SceneManager.RegisterScene("Battleground", "Battleground", Prefabs.SetUpBattleground, typeof(Battlefield), typeof(CoreGameplay), typeof(EnemyFactory));
 		foreach (KeyValuePair<string, string[]> state in s_uiStates)
 		{
 			SceneManager.RegisterScene(state.Key, state.Key, AddVisibilityController, Array.ConvertAll(state.Value, GameType));
@@ -106,12 +109,14 @@ public static class Boot
 		GameObject root = new GameObject("Root");
 		root.SetActive(false);
 		Root component = root.AddComponent<Root>();
+		MenuScenes.SetUpAudio(component.AudioManager);
 		foreach (string type in s_bootObjects)
 		{
 			GameObject child = new GameObject(type);
 			child.transform.SetParent(root.transform, false);
 			child.AddComponent(GameType(type));
 		}
+		Prefabs.SetUpRoot(component);
 		root.SetActive(true);
 		return component;
 	}
@@ -157,9 +162,18 @@ public static class Boot
 		string[] visibleEvent;
 		if (s_visibleEvents.TryGetValue(sceneRoot.name, out visibleEvent))
 		{
-			controller.AddEvent("Visibility", "Visible", float.Parse(visibleEvent[0], System.Globalization.CultureInfo.InvariantCulture), visibleEvent[1]);
+			for (int i = 0; i < visibleEvent.Length; i += 2)
+			{
+				controller.AddEvent("Visibility", "Visible", float.Parse(visibleEvent[i], System.Globalization.CultureInfo.InvariantCulture), visibleEvent[i + 1]);
+			}
 		}
 		Animator animator = sceneRoot.GetComponent<Animator>() ?? sceneRoot.AddComponent<Animator>();
 		animator.runtimeAnimatorController = controller;
+		Prefabs.SetUpUiState(sceneRoot);
+		ShopScenes.SetUp(sceneRoot);
+		SocialScenes.SetUp(sceneRoot);
+		CampScenes.SetUp(sceneRoot);
+		InventoryScenes.SetUp(sceneRoot);
+		MenuScenes.SetUp(sceneRoot);
 	}
 }

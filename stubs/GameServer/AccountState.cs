@@ -57,7 +57,9 @@ namespace GameServerStub
 
 		public CharacterData Character(string characterId)
 		{
-			return Find(Data.Characters, c => c.CharacterId == characterId, "character '" + characterId + "'");
+			CharacterData character = Find(Data.Characters, c => c.CharacterId == characterId, "character '" + characterId + "'");
+			Regeneration.Settle(character, Balancing);
+			return character;
 		}
 
 		public InventoryData Item(CharacterData character, string itemId)
@@ -99,6 +101,11 @@ namespace GameServerStub
 			if (stack == null || stack.Value < amount)
 			{
 				throw Wrong("not enough " + currency + ": " + amount + " needed, " + (stack != null ? stack.Value : 0) + " owned");
+			}
+			Regeneration regeneration = Regeneration.Of(currency);
+			if (regeneration != null)
+			{
+				regeneration.Spending(character, Balancing);
 			}
 			stack.Value -= amount;
 		}
@@ -149,6 +156,7 @@ namespace GameServerStub
 
 		public byte[] Blob(CharacterData character)
 		{
+			Regeneration.Settle(character, Balancing);
 			return Blob(character.Inventory);
 		}
 

@@ -107,6 +107,9 @@ namespace GameServerStub
 					return InventoryType.Spirit;
 				case InventorySubType.Blueprint:
 					return InventoryType.Resources;
+				case InventorySubType.StaminaGain:
+				case InventorySubType.SkillGain:
+					return InventoryType.Timer;
 				default:
 					return InventoryType.Currency;
 			}

@@ -137,6 +137,13 @@ namespace GameServerStub
 			c.ProgressIdentsConfirmed = c.ProgressIdentsConfirmed ?? new List<string>();
 			c.ProgressIdentsUnconfirmed = c.ProgressIdentsUnconfirmed ?? new List<string>();
 			c.Timers = c.Timers ?? new Dictionary<TimerType, long>();
+			foreach (TimerType timer in Enum.GetValues(typeof(TimerType)))
+			{
+				if (!c.Timers.ContainsKey(timer))
+				{
+					c.Timers[timer] = c.CreationTime;
+				}
+			}
 			c.UnlockedFeatures = c.UnlockedFeatures ?? balancing.All<UserProgressBalancingData>()
 				.Where(p => int.TryParse(p.NameId, out int level) && level <= c.Level)
 				.SelectMany(p => p.UnlockedFeatures ?? new List<FeatureType>()).Distinct().ToList();

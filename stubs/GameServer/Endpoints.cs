@@ -93,7 +93,14 @@ namespace GameServerStub
 				if (!string.IsNullOrEmpty(r.RestockShopCategoryId))
 				{
 					int restocks;
-					d.Restocks[r.RestockShopCategoryId] = (d.Restocks.TryGetValue(r.RestockShopCategoryId, out restocks) ? restocks : 0) + 1;
+					d.Restocks.TryGetValue(r.RestockShopCategoryId, out restocks);
+					ShopCategoryBalancingData category = state.Balancing.Get<ShopCategoryBalancingData>(r.RestockShopCategoryId);
+					state.Spend(c, category.RestockPrice.Key, (int)(category.RestockPrice.Value + restocks * category.RestockPriceIncrease.Value));
+					d.Restocks[r.RestockShopCategoryId] = restocks + 1;
+					foreach (ShopOfferBalancingData offer in state.Balancing.All<ShopOfferBalancingData>().Where(o => o.CategoryId == r.RestockShopCategoryId))
+					{
+						c.CharacterStatsData.BoughtShopOffer.Remove(offer.NameId);
+					}
 				}
 				return new GetShopOfferLootResponseDto
 				{
@@ -147,7 +154,7 @@ namespace GameServerStub
 			On<FetchMessagesRequestDTO>("message/getall", r =>
 			{
 				state.Character(r.CharacterId);
-				return new FetchMessagesResponseDTO { Messages = d.Messages.Where(m => m.LifeTime <= 0 || m.SendTime + m.LifeTime > AccountState.Now).ToList() };
+				return new FetchMessagesResponseDTO { Messages = d.Messages.Where(m => m.LifeTime > AccountState.Now).ToList() };
 			});
 			On<OpenMessagesRequestDTO>("message/open", r =>
 			{
@@ -259,7 +266,7 @@ namespace GameServerStub
 					throw AccountState.Wrong("today's login reward is already claimed or all are claimed");
 				}
 				days[day.ToString()].ClaimTime = AccountState.Now;
-				d.Messages.Add(new MessageData { MessageId = "daily_" + day, Type = (int)MessageType.Gift, Sender = "dailyloginreward", SendTime = AccountState.Now, Attach = AccountState.Blob(d.DailyRewards[day].Items) });
+				d.Messages.Add(new MessageData { MessageId = "daily_" + day, Type = (int)MessageType.Gift, Sender = "dailyloginreward", SendTime = AccountState.Now, LifeTime = AccountState.Now + 7 * 86400, Attach = AccountState.Blob(d.DailyRewards[day].Items) });
 				return new ClaimDailyLoginRewardResponseDto();
 			});
 			On<PlayerNameRequestDto>("player/name", r =>
@@ -601,12 +608,9 @@ namespace GameServerStub
 			switch (r.LeaderboardType)
 			{
 				case LeaderboardType.PvpRanking:
-				case LeaderboardType.PvpRank:
-				case LeaderboardType.Leaderboard_PvP:
 					score = c => -c.PvpRank;
 					break;
 				case LeaderboardType.MasterRanking:
-				case LeaderboardType.Mastery:
 					score = c => c.Mastery;
 					break;
 				default:

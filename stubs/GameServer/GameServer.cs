@@ -47,6 +47,10 @@ namespace GameServerStub
 			{
 				AddAsset(Path.GetFileNameWithoutExtension(file) + ".bytes", File.ReadAllBytes(file));
 			}
+			foreach (string file in Directory.Exists(Path.Combine(dataDir, "AssetBundles")) ? Directory.GetFiles(Path.Combine(dataDir, "AssetBundles")).OrderBy(f => f, StringComparer.Ordinal) : Enumerable.Empty<string>())
+			{
+				AddAsset(Path.GetFileName(file), File.ReadAllBytes(file));
+			}
 			m_endpoints = new Endpoints(State, ListAssets);
 			m_listener.Prefixes.Add(BaseUrl);
 			m_listener.Start();

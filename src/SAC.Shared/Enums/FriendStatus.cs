@@ -2,20 +2,20 @@ namespace SAC.Shared.Enums
 {
 	public enum FriendStatus
 	{
-		MutualFriendship,
-		Friends,
-		Friend,
 		Empty,
+		Friend,
 		IncomingRequest,
 		OutgoingRequest,
 		Suggested,
-		Accepted,
-		NOT_FRIENDS,
-		PENDING_FRIEND_RECEIVED,
-		PENDING_FRIEND_SENT,
 		FACEBOOK_CONFIRMED,
 		CONFIRMED,
-		Recommended,
-		ACCEPTED = Accepted
+		Friends = Friend,
+		Accepted = Friend,
+		ACCEPTED = Friend,
+		MutualFriendship = Friend,
+		NOT_FRIENDS = Empty,
+		PENDING_FRIEND_RECEIVED = IncomingRequest,
+		PENDING_FRIEND_SENT = OutgoingRequest,
+		Recommended = Suggested
 	}
 }

@@ -2,7 +2,7 @@ namespace SAC.Shared.Enums
 {
 	public enum GenericInventoryType
 	{
-		ChampionToken,
-		CharacterXp
+		ChampionToken = InventorySubType.ChampionExperience,
+		CharacterXp = InventorySubType.Experience
 	}
 }

@@ -5,8 +5,8 @@ namespace SAC.Shared.Enums
 		Consumables,
 		Resources,
 		Equipment,
-		UnitEquippedInventory,
 		EquippedInventory,
-		NewInventory
+		NewInventory = Equipment,
+		UnitEquippedInventory = Resources
 	}
 }

@@ -5,9 +5,9 @@ namespace SAC.Shared.Enums
 		PowerRanking,
 		PvpRanking,
 		MasterRanking,
-		CombatPower,
-		Mastery,
-		PvpRank,
-		Leaderboard_PvP
+		CombatPower = PowerRanking,
+		Mastery = MasterRanking,
+		PvpRank = PvpRanking,
+		Leaderboard_PvP = PvpRanking
 	}
 }

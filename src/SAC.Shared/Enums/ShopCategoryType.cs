@@ -6,7 +6,7 @@ namespace SAC.Shared.Enums
 		DEALS,
 		CURRENCY,
 		NORMAL,
-		Vendor,
+		Vendor = NORMAL,
 		Currency = CURRENCY
 	}
 }

@@ -3,7 +3,6 @@ namespace SAC.Shared.Enums
 	public enum SkillTargetType
 	{
 		AllMovingEnemiesFront,
-		AllEnemies,
 		AllMovingEnemies,
 		AoeEnemy,
 		ClosestRow,
@@ -35,6 +34,7 @@ namespace SAC.Shared.Enums
 		FrontUnit,
 		EnemyUnitsInRange,
 		EnemyCloseNeutral,
-		VanguardEnemy
+		VanguardEnemy,
+		AllEnemies = AllEnemy
 	}
 }

@@ -19,14 +19,7 @@ namespace SAC.Shared.Models
 				case InventoryType.Hands:
 				case InventoryType.Armor:
 				case InventoryType.Jewelry:
-				case InventoryType.Weapon:
 				case InventoryType.Equipment:
-				case InventoryType.Attire:
-				case InventoryType.Relic:
-				case InventoryType.Accessory:
-				case InventoryType.Accessories:
-				case InventoryType.Boots:
-				case InventoryType.Chest:
 				case InventoryType.OffHand:
 				case InventoryType.HELMET:
 				case InventoryType.TALISMAN:
@@ -42,7 +35,6 @@ namespace SAC.Shared.Models
 			{
 				case InventoryType.Skill:
 				case InventoryType.Skills:
-				case InventoryType.ActiveSkill:
 				case InventoryType.PLAYERSKILL:
 				case InventoryType.Spirit:
 				case InventoryType.Spirits:
@@ -65,7 +57,6 @@ namespace SAC.Shared.Models
 				case InventoryType.Consumable:
 				case InventoryType.Resources:
 				case InventoryType.Resource:
-				case InventoryType.Material:
 				case InventoryType.UpgradeItem:
 					return true;
 				default:

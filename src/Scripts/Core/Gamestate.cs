@@ -9,7 +9,7 @@ public class Gamestate
 	private readonly List<Action> m_battleStartActions = new List<Action>();
 	private readonly List<Action<bool>> m_waitingForNextWaveChangedActions = new List<Action<bool>>();
 	private readonly Dictionary<string, float> m_timeScaleReasons = new Dictionary<string, float>();
-	private bool m_isWaitingForNextWave;
+	private bool m_isWaitingForNextWave = true;
 
 	public int m_CurrentWave;
 	public bool m_DisplayedDailyRewardPopupThisSession;

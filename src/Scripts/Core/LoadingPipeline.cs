@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -11,7 +10,7 @@ public class LoadingPipeline : MonoBehaviour
 	{
 		if (loadAsync)
 		{
-			StartCoroutine(LoadSceneAsync(sceneName, onSceneLoaded));
+			SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive).completed += operation => OnSceneLoaded(sceneName, onSceneLoaded);
 			return;
 		}
 
@@ -28,17 +27,6 @@ public class LoadingPipeline : MonoBehaviour
 			return;
 		}
 		Destroy(sceneRoot);
-	}
-
-	private IEnumerator LoadSceneAsync(string sceneName, Action onSceneLoaded)
-	{
-		AsyncOperation loadOperation = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-		while (!loadOperation.isDone)
-		{
-			yield return null;
-		}
-
-		OnSceneLoaded(sceneName, onSceneLoaded);
 	}
 
 	private void OnSceneLoaded(string sceneName, Action onSceneLoaded)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Chimera.AssetManagement;
 
 public static class SACServerConfiguration
 {
@@ -59,7 +60,15 @@ public static class SACServerConfiguration
 
 	public static List<AssetBundleMetaData> AssetBundleMetaDataList
 	{
-		get { return new List<AssetBundleMetaData>(); }
+		get
+		{
+			List<AssetBundleMetaData> bundles = new List<AssetBundleMetaData>();
+			foreach (AssetProviderCategory category in Enum.GetValues(typeof(AssetProviderCategory)))
+			{
+				bundles.Add(new AssetBundleMetaData { DefaultFilename = ("AssetProvider" + category + "_android.assetbundle").ToLowerInvariant(), AssetProviderCategory = category });
+			}
+			return bundles;
+		}
 	}
 
 	public static string CurrentEnvironment

@@ -3,5 +3,10 @@ public enum AttentionDataType
 	CategoryEternal,
 	LastWitnessedEvents,
 	LastWitnessedInventoryChange,
-	LastInventoryChange
+	LastInventoryChange,
+	ConsumableMerchant,
+	EquipmentMerchant,
+	ArenaShop,
+	AdventureShop,
+	Currency
 }

@@ -1,7 +1,7 @@
 public enum CharacterType
 {
-	Hero,
 	FriendA,
+	Hero,
 	FriendB,
 	PvPEnemy
 }

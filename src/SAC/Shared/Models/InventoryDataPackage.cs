@@ -11,6 +11,10 @@ namespace SAC.Shared.Models
 		public InventoryDataPackage(InventoryData inventoryData)
 		{
 			m_InventoryData = inventoryData;
+			if (inventoryData == null)
+			{
+				return;
+			}
 			m_InventoryName = DIContainer.BalancingProvider.DatabaseIdToNameId(inventoryData.Name);
 			m_ItemBalancingData = DIContainer.Inventory.GetItemBalancingData(inventoryData);
 		}

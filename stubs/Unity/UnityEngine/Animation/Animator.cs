@@ -1,12 +1,12 @@
-// Stand-in for Unity's Animator (UnityEngine), written from what the game calls: keeps its parameters and follows the states of its controller, animates nothing.
+// Stand-in for Unity's Animator (UnityEngine), written from what the game calls: keeps its parameters and follows the states of its controller; root motion moves the transform forward at the speed of the state's parameter, nothing else is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-		private readonly HashSet<string> m_triggers = new HashSet<string>();
+		private Dictionary<string, object> m_values = new Dictionary<string, object>();
+		private HashSet<string> m_triggers = new HashSet<string>();
 		private RuntimeAnimatorController m_controller;
 		private string[] m_states = new string[0];
 		private float[] m_enteredAt = new float[0];
@@ -162,6 +162,13 @@ namespace UnityEngine
 			m_enteredAt[layer] = Now - (speed != 0f ? normalizedTime * Length(layer, state) / speed : 0f);
 		}
 
+		internal void CopyFrom(Animator source)
+		{
+			m_values = new Dictionary<string, object>(source.m_values);
+			m_triggers = new HashSet<string>(source.m_triggers);
+			runtimeAnimatorController = source.m_controller;
+		}
+
 		internal void Tick()
 		{
 			for (int layer = 0; layer < m_states.Length; layer++)
@@ -172,6 +179,17 @@ namespace UnityEngine
 			for (int layer = 0; layer < m_states.Length; layer++)
 			{
 				FireEvents(layer);
+				MoveRoot(layer);
+			}
+		}
+
+		private void MoveRoot(int layer)
+		{
+			string speedParameter;
+			if (applyRootMotion && m_controller.m_layers[layer].RootMotions.TryGetValue(m_states[layer], out speedParameter))
+			{
+				float deltaTime = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+				transform.position += transform.forward * (Mathf.Max(0f, GetFloat(speedParameter)) * speed * deltaTime);
 			}
 		}
 

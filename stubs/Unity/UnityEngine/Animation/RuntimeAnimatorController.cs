@@ -1,4 +1,4 @@
-// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions and animation events that the start sets up in place of an asset.
+// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions, animation events and root motion speeds that the start sets up in place of an asset.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -40,6 +40,11 @@ namespace UnityEngine
 			FindLayer(layerName).Events.Add(new EventEntry { State = stateName, Time = time, Function = functionName });
 		}
 
+		public void AddRootMotion(string layerName, string stateName, string speedParameter)
+		{
+			FindLayer(layerName).RootMotions[stateName] = speedParameter;
+		}
+
 		private Layer FindLayer(string layerName)
 		{
 			return m_layers.Find(l => l.Name == layerName);
@@ -52,6 +57,7 @@ namespace UnityEngine
 			public readonly Dictionary<string, float> StateLengths = new Dictionary<string, float>();
 			public readonly List<Transition> Transitions = new List<Transition>();
 			public readonly List<EventEntry> Events = new List<EventEntry>();
+			public readonly Dictionary<string, string> RootMotions = new Dictionary<string, string>();
 		}
 
 		internal class EventEntry

@@ -23,6 +23,13 @@ namespace UnityEngine
 			{
 				asset.name = Path.GetFileName(path);
 			}
+			GameObject prefab = asset as GameObject;
+			if (prefab != null && prefab.transform.parent == null)
+			{
+				prefab.SetActive(false);
+				prefab.m_isAsset = true;
+				EngineLoop.RemoveRoot(prefab);
+			}
 			list.Add(asset);
 		}
 

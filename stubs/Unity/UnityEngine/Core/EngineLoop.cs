@@ -530,9 +530,20 @@ namespace UnityEngine
 			}
 		}
 
+		private static HashSet<Component> s_claimed = new HashSet<Component>();
+
 		internal static void InitSerializedFields(object target, GameObject go)
 		{
-			InitSerializedFields(target, go, 0);
+			HashSet<Component> outer = s_claimed;
+			s_claimed = new HashSet<Component>();
+			try
+			{
+				InitSerializedFields(target, go, 0);
+			}
+			finally
+			{
+				s_claimed = outer;
+			}
 		}
 
 		private static void InitSerializedFields(object target, GameObject go, int depth)
@@ -599,14 +610,16 @@ namespace UnityEngine
 			{
 				if (!typeof(Transform).IsAssignableFrom(type))
 				{
-					Component found = go.GetComponent(type) ?? FindInTree(go, type) ?? FindInTree(go.transform.root.gameObject, type);
+					Component found = FindInTree(go, type) ?? FindInTree(go.transform.root.gameObject, type);
 					if (found != null || type.IsAbstract || type.IsInterface)
 					{
 						return found;
 					}
 				}
 				GameObject child = NewChild(go, fieldName).gameObject;
-				return child.AddComponent(type);
+				Component created = child.AddComponent(type);
+				s_claimed.Add(created);
+				return created;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
@@ -625,10 +638,12 @@ namespace UnityEngine
 		{
 			foreach (GameObject child in Subtree(go))
 			{
-				Component found = child.GetComponent(type);
-				if (found != null)
+				foreach (Component found in child.m_components)
 				{
-					return found;
+					if (!found.m_destroyed && type.IsInstanceOfType(found) && s_claimed.Add(found))
+					{
+						return found;
+					}
 				}
 			}
 			return null;
@@ -642,6 +657,7 @@ namespace UnityEngine
 			if (lower.Contains("prefab") || lower.Contains("template"))
 			{
 				child.m_activeSelf = false;
+				child.m_isAsset = lower.Contains("prefab");
 			}
 			child.transform.SetParent(parent.transform, false);
 			return child.transform;

@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal bool m_activeSelf = true;
 		internal bool m_awoken;
 		internal bool m_dontDestroyOnLoad;
+		internal bool m_isAsset;
 		private Transform m_transform;
 
 		public GameObject() : this("New Game Object")

@@ -140,6 +140,7 @@ namespace UnityEngine
 			}
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject clone = CloneHierarchy(sourceGo, map);
+			clone.m_activeSelf |= sourceGo.m_isAsset;
 			clone.name = sourceGo.name + "(Clone)";
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
@@ -198,6 +199,7 @@ namespace UnityEngine
 					behaviour.m_started = false;
 				}
 				copy.AttachTo(clone);
+				(copy as Animator)?.CopyFrom((Animator)component);
 				map[component] = copy;
 			}
 			for (int i = 0; i < st.childCount; i++)

@@ -1,0 +1,61 @@
+// The start's inventory scenes: the parts that their prefabs hold (the inventory slot prefab, the equipment slots, the two item info popups).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using SAC.Shared.Enums;
+using UnityEngine;
+
+public static class InventoryScenes
+{
+	private const int EquipmentSlots = 8;
+
+	public static void SetUp(GameObject sceneRoot)
+	{
+		if (sceneRoot.name == "Menu_Inventory")
+		{
+			CharacterUIInventory inventory = sceneRoot.GetComponentInChildren<CharacterUIInventory>(true);
+			GameObject slot = new GameObject("InventorySlot");
+			slot.SetActive(false);
+			slot.AddComponent<InventoryBlind>();
+			Set(inventory, "m_inventorySlotPrefab", slot);
+			Set(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
+		}
+		else if (sceneRoot.name == "Popup_Inventory")
+		{
+			List<InventoryInfoPopup> popups = Children<InventoryInfoPopup>(sceneRoot, "InfoPopup", 2);
+			foreach (InventoryInfoPopup popup in popups)
+			{
+				AddAssignmentForAllSubtypes(popup);
+			}
+			Set(sceneRoot.GetComponent<InventoryPopupUIScene>(), "m_infoPopups", popups);
+		}
+	}
+
+	private static void AddAssignmentForAllSubtypes(InventoryInfoPopup popup)
+	{
+		Type type = typeof(InventoryInfoPopup).GetNestedType("InventoryTypeAssignment", BindingFlags.NonPublic);
+		object assignment = Activator.CreateInstance(type);
+		type.GetField("m_InventoryTypes").SetValue(assignment, new List<InventorySubType>((InventorySubType[])Enum.GetValues(typeof(InventorySubType))));
+		type.GetField("m_ObjectsToEnable").SetValue(assignment, new List<GameObject>());
+		IList assignments = (IList)typeof(InventoryInfoPopup).GetField("m_inventoryTypeAssignments", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+		assignments.Add(assignment);
+	}
+
+	private static List<T> Children<T>(GameObject parent, string name, int count) where T : Component
+	{
+		List<T> children = new List<T>();
+		for (int i = 0; i < count; i++)
+		{
+			GameObject child = new GameObject(name + i);
+			child.transform.SetParent(parent.transform, false);
+			children.Add(child.AddComponent<T>());
+		}
+		return children;
+	}
+
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}

@@ -1,0 +1,95 @@
+// The start's shop and VIP scenes: the parts that their prefabs hold (category slots, offer prefabs, panel animators, VIP perk rows).
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+public static class ShopScenes
+{
+	private const int ShopCategorySlots = 5;
+
+	public static void SetUp(GameObject sceneRoot)
+	{
+		if (sceneRoot.name == "Menu_Shop")
+		{
+			SetUpShop(sceneRoot);
+		}
+		else if (sceneRoot.name == "Menu_Vip")
+		{
+			SetUpVipPerks(sceneRoot.GetComponentInChildren<VipPerkDisplayElement>(true));
+		}
+	}
+
+	private static void SetUpShop(GameObject sceneRoot)
+	{
+		ShopUIScene shop = sceneRoot.GetComponent<ShopUIScene>();
+		SetField(shop, "m_categoriesAnimator", NewPanelAnimator(sceneRoot, "Categories", "Visible"));
+		SetField(shop, "m_currencyOfferAnimator", NewPanelAnimator(sceneRoot, "CurrencyOffers", "Hidden"));
+		SetField(shop, "m_vendorOfferAnimator", NewPanelAnimator(sceneRoot, "VendorOffers", "Hidden"));
+		SetField(shop, "m_currencyCategoryTopBar", NewPart<ShopTopBarUIElement>(sceneRoot, "CurrencyTopBar"));
+		SetField(shop, "m_vendorCategoryTopBar", NewPart<ShopTopBarUIElement>(sceneRoot, "VendorTopBar"));
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		prefabs.transform.SetParent(sceneRoot.transform, false);
+		GameObject currencyOffer = NewPart<ShopOfferUIElement>(prefabs, "CurrencyOffer").gameObject;
+		ShopOfferUIElement vendorOffer = NewPart<ShopOfferUIElement>(prefabs, "VendorOffer");
+		SetField(vendorOffer, "m_inventoryBlindPrefab", NewPart<InventoryBlind>(prefabs, "InventoryBlind").gameObject);
+		FieldInfo setupsField = typeof(ShopUIScene).GetField("m_shopCategoryElementSetups", BindingFlags.Instance | BindingFlags.NonPublic);
+		IList setups = (IList)setupsField.GetValue(shop);
+		for (int slot = 1; slot <= ShopCategorySlots; slot++)
+		{
+			ShopCategoryUIElement category = NewPart<ShopCategoryUIElement>(sceneRoot, "Category" + slot);
+			SetField(category, "m_currencyOfferPrefab", currencyOffer);
+			SetField(category, "m_vendorOfferPrefab", vendorOffer.gameObject);
+			object setup = Activator.CreateInstance(setupsField.FieldType.GetGenericArguments()[0], true);
+			SetField(setup, "slotIndex", slot);
+			SetField(setup, "shopCategoryUIElement", category);
+			setups.Add(setup);
+		}
+	}
+
+	private static void SetUpVipPerks(VipPerkDisplayElement display)
+	{
+		FieldInfo perksField = typeof(VipPerkDisplayElement).GetField("m_vipPerks", BindingFlags.Instance | BindingFlags.NonPublic);
+		IList perks = (IList)perksField.GetValue(display);
+		Type perkType = perksField.FieldType.GetGenericArguments()[0];
+		foreach (object type in Enum.GetValues(perkType.GetField("m_PerkType").FieldType))
+		{
+			object perk = Activator.CreateInstance(perkType, true);
+			GameObject perkObject = new GameObject(type.ToString());
+			perkObject.transform.SetParent(display.transform, false);
+			SetField(perk, "m_PerkType", type);
+			SetField(perk, "m_VipPerk", perkObject);
+			SetField(perk, "m_VipPerkNameText", NewPart<TMPro.TextMeshProUGUI>(perkObject, "Name"));
+			SetField(perk, "m_VipPerkBonusText", NewPart<TMPro.TextMeshProUGUI>(perkObject, "Bonus"));
+			SetField(perk, "m_VipPerkNameLocaIdent", "txt_vip_ui_perks_" + type.ToString().ToLowerInvariant());
+			perks.Add(perk);
+		}
+	}
+
+	private static Animator NewPanelAnimator(GameObject sceneRoot, string name, string startState)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Visibility", startState);
+		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		Animator animator = NewPart<Animator>(sceneRoot, name);
+		animator.runtimeAnimatorController = controller;
+		return animator;
+	}
+
+	private static T NewPart<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject part = new GameObject(name);
+		part.SetActive(false);
+		T component = part.AddComponent<T>();
+		part.transform.SetParent(parent.transform, false);
+		part.SetActive(true);
+		return component;
+	}
+
+	private static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}

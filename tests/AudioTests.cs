@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class AudioTests
+{
+	[Fact]
+	public void PlayingASoundAssetByNameUsesANewSourceWithTheAssetsClipAndVolume()
+	{
+		Game.ReachCamp();
+		AudioManager audio = Root.Instance.AudioManager;
+		List<AudioSource> before = new List<AudioSource>(audio.GetComponentsInChildren<AudioSource>());
+		audio.PlayFromAsset("Sfx_UI_Equip");
+		AudioSource played = null;
+		foreach (AudioSource source in audio.GetComponentsInChildren<AudioSource>())
+		{
+			if (!before.Contains(source))
+			{
+				played = source;
+			}
+		}
+		Assert.NotNull(played);
+		Assert.Equal("Sfx_UI_Equip_01", played.clip.name);
+		Assert.Equal(0.7f, played.volume, 3);
+		Assert.True(played.isPlaying);
+		Assert.False(played.loop);
+	}
+
+	[Fact]
+	public void ChangingTheMusicPlaysTheNewTrackAndFadesTheOldOneOut()
+	{
+		Game.ReachCamp();
+		AudioManager audio = Root.Instance.AudioManager;
+		FieldInfo crossfading = typeof(AudioManager).GetField("m_crossfadeInProgress", BindingFlags.Instance | BindingFlags.NonPublic);
+		Game.RunUntil(() => !(bool)crossfading.GetValue(audio), 300);
+		audio.PlayFromAsset("Mus_Boss");
+		Game.RunUntil(() => !(bool)crossfading.GetValue(audio), 300);
+		AudioSource[] music = audio.GetComponents<AudioSource>();
+		AudioSource old = System.Array.Find(music, s => s.isPlaying);
+		Assert.Equal("Mus_Boss_01", old.clip.name);
+		Assert.Single(music, s => s.isPlaying);
+		audio.PlayFromAsset("Mus_Battle");
+		AudioSource current = System.Array.Find(music, s => s != old);
+		Assert.Equal("Mus_Battle_01", current.clip.name);
+		Assert.Equal(0.8f, current.volume, 3);
+		Assert.True(current.isPlaying);
+		Assert.True(old.isPlaying);
+		Game.RunUntil(() => !old.isPlaying, 300);
+		Assert.False(old.isPlaying);
+		Assert.True(current.isPlaying);
+	}
+}

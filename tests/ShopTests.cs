@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Linq;
+using SAC.Shared.BalancingData;
+using SAC.Shared.Enums;
+using Xunit;
+
+public class ShopTests
+{
+	[Fact]
+	public void BuyingAVendorOfferForGoldListsTheCategoryOffersThenSpendsTheGoldAndAddsTheItem()
+	{
+		List<ShopOfferUIElement> offers = OpenCategory("ConsumableMerchant");
+		List<string> listed = DIContainer.BalancingProvider.GetBalancingDataProvider<ShopOfferBalancingData>().GetBalancingDataList()
+			.Where(o => o.CategoryId == "ConsumableMerchant").Select(o => o.NameId).ToList();
+		Assert.Equal(listed.OrderBy(n => n), offers.Select(o => o.ShopOfferBalancingData.NameId).OrderBy(n => n));
+		int gold = Amount(InventorySubType.Gold);
+		int potions = Amount(InventorySubType.Potion);
+		offers.Find(o => o.ShopOfferBalancingData.NameId == "Offer_Potion").OnBuyButtonPressed();
+		Game.RunUntil(() => Amount(InventorySubType.Gold) != gold, 300);
+		Assert.Equal(gold - 50, Amount(InventorySubType.Gold));
+		Assert.Equal(potions + 1, Amount(InventorySubType.Potion));
+	}
+
+	[Fact]
+	public void BuyingWithoutEnoughCurrencyOpensTheMissingCurrencyPopupAndSpendsNothing()
+	{
+		List<ShopOfferUIElement> offers = OpenCategory("EquipmentMerchant");
+		int diamonds = Amount(InventorySubType.Diamond);
+		offers.Find(o => o.ShopOfferBalancingData.NameId == "Offer_Sword_Archer").OnBuyButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_MissingCurrency", 300);
+		Game.RunUntil(() => false, 20);
+		Assert.Equal("Popup_MissingCurrency", Game.UiRoot.CurrentState);
+		Assert.Equal(diamonds, Amount(InventorySubType.Diamond));
+		Root.Instance.Registry.GetMonoBehaviour<MissingCurrencyPopupUIScene>().CloseMissingCurrencyPopup();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Shop", 300);
+	}
+
+	[Fact]
+	public void RestockingACategoryChargesItsRestockPriceAndRaisesTheNextOne()
+	{
+		OpenCategory("ConsumableMerchant");
+		ShopUIScene shop = Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>();
+		ShopCategoryBalancingData category = DIContainer.BalancingProvider.GetBalancingData<ShopCategoryBalancingData>("ConsumableMerchant");
+		int restocks = shop.GetNumberOfRestocks("ConsumableMerchant");
+		int diamonds = Amount(InventorySubType.Diamond);
+		shop.VendorCategoryTopBar.OnRestockButtonPressed();
+		Game.RunUntil(() => Amount(InventorySubType.Diamond) != diamonds, 300);
+		Assert.Equal(diamonds - (int)(category.RestockPrice.Value + restocks * category.RestockPriceIncrease.Value), Amount(InventorySubType.Diamond));
+		Assert.Equal(restocks + 1, shop.GetNumberOfRestocks("ConsumableMerchant"));
+	}
+
+	private static List<ShopOfferUIElement> OpenCategory(string category)
+	{
+		Game.ReachCamp();
+		ShopUIScene shop = Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>();
+		System.Func<List<ShopOfferUIElement>> offers = () => shop.GetComponentsInChildren<ShopOfferUIElement>()
+			.Where(o => o.ShopOfferBalancingData != null && o.ShopOfferBalancingData.CategoryId == category).ToList();
+		List<ShopOfferUIElement> previous = offers();
+		ControllerContainer.ShopData.GoToShopCategory(category, "Menu_Camp");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Shop" && !Game.UiRoot.IsInTransition()
+			&& offers().Count > 0 && !offers().Intersect(previous).Any(), 600);
+		Assert.Equal("Menu_Shop", Game.UiRoot.CurrentState);
+		return offers();
+	}
+
+	private static int Amount(InventorySubType currency)
+	{
+		return Root.Instance.Inventory.GetStackableInventoryValueBySubType(currency);
+	}
+}
