@@ -96,7 +96,7 @@ public static class Boot
 		SceneManager.RegisterScene("UIRoot", "UIRoot", SetLoadingInfos, typeof(UILoader), typeof(UIRoot));
 		SceneManager.RegisterScene("CharacterSelection", "CharacterSelection", typeof(CharacterSelectionScene));
 		SceneManager.RegisterScene("Camp", "Camp", typeof(Camp));
-		SceneManager.RegisterScene("Gacha", "Gacha", typeof(GachaScene));
+		SceneManager.RegisterScene("Gacha", "Gacha", GachaScenes.SetUpChests, typeof(GachaScene), typeof(GachaChestRotator));
 		SceneManager.RegisterScene("Battleground", "Battleground", Prefabs.SetUpBattleground, typeof(Battlefield), typeof(CoreGameplay), typeof(EnemyFactory));
 		foreach (KeyValuePair<string, string[]> state in s_uiStates)
 		{
@@ -117,6 +117,7 @@ public static class Boot
 			child.AddComponent(GameType(type));
 		}
 		Prefabs.SetUpRoot(component);
+		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
 		root.SetActive(true);
 		return component;
 	}
@@ -175,5 +176,11 @@ public static class Boot
 		CampScenes.SetUp(sceneRoot);
 		InventoryScenes.SetUp(sceneRoot);
 		MenuScenes.SetUp(sceneRoot);
+		RewardScenes.SetUp(sceneRoot);
+		GachaScenes.SetUp(sceneRoot);
+		SpecialOfferScenes.SetUp(sceneRoot);
+		TutorialScenes.SetUp(sceneRoot);
+		ArenaScenes.SetUp(sceneRoot);
+		UpgradeScenes.SetUp(sceneRoot);
 	}
 }

@@ -94,6 +94,7 @@ public static class Prefabs
 		{
 			return;
 		}
+		sceneRoot.GetComponent<Animator>().runtimeAnimatorController.AddTransition("Visibility", "Hidden", "Hidden", "Hide");
 		BattleUIScene battleUi = sceneRoot.GetComponent<BattleUIScene>();
 		IList skillSlotBlinds = (IList)GetField(battleUi, "m_skillSlotBlinds");
 		foreach (string slot in s_skillSlots)

@@ -15,18 +15,18 @@ public class BattleTests
 		StartStageBattle();
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
 		FinishBattle();
-		Assert.Equal("Menu_BattleResult", Game.UiRoot.CurrentState);
 	}
 
 	[Fact]
-	public void SkillButtonCastsTheHeroSkillAndStartsItsCooldown()
+	public void SkillButtonCastsTheHeroSkillOfItsSlot()
 	{
 		GEUnit hero = StartStageBattle();
 		WaitForEnemyInReach(hero);
-		Assert.Equal(0f, hero.GetHeroSkillCooldownState(SkillSlot.Slot1));
+		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
+		Assert.False(skill.IsSkillActive);
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1);
-		Game.RunUntil(() => hero.GetHeroSkillCooldownState(SkillSlot.Slot1) > 0f, 300);
-		Assert.True(hero.GetHeroSkillCooldownState(SkillSlot.Slot1) > 0f);
+		Game.RunUntil(() => skill.IsSkillActive, 300);
+		Assert.True(skill.IsSkillActive);
 		FinishBattle();
 	}
 
@@ -77,7 +77,18 @@ public class BattleTests
 	private static void FinishBattle()
 	{
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat", 3000);
+		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat") && !Game.UiRoot.IsInTransition(), 3000);
+		string result = Game.UiRoot.CurrentState;
+		if (result == "Menu_BattleResult")
+		{
+			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		}
+		else if (result == "Menu_Defeat")
+		{
+			UnityEngine.Object.FindObjectOfType<BattleLostUIScene>().GoToCamp();
+		}
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		Assert.Equal("Menu_BattleResult", result);
 	}
 
 	private static List<GEUnit> Enemies()

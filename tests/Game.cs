@@ -36,6 +36,8 @@ static class Game
 			RunUntil(() => !string.IsNullOrEmpty(ControllerContainer.Account.GetAccountId()), 1000);
 			RunUntil(() => !UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 1000);
 			selection.StartWithCurrentCharacter();
+			RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
+			RunUntil(() => false, 300);
 		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{

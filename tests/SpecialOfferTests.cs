@@ -20,6 +20,37 @@ public class SpecialOfferTests
 		AssertPerks(display, DIContainer.BalancingProvider.GetBalancingData<VIPBalancingData>((level + 1).ToString()));
 	}
 
+	[Fact]
+	public void TheValidStarterOfferIsListedOpensFromTheCampShortcutAndItsPurchaseStaysUnpaid()
+	{
+		Game.ReachCamp();
+		SpecialOfferBalancingData starter = DIContainer.BalancingProvider.GetBalancingData<SpecialOfferBalancingData>("SpecialOffer_Starter");
+		ControllerContainer.SpecialOfferController.UpdateSpecialOfferDataList();
+		Assert.Contains(ControllerContainer.SpecialOfferController.SpecialOfferBundleDataList, o => o.m_SpecialOfferBalancingData.NameId == starter.NameId);
+		SpecialOfferShortcuts shortcuts = Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().SpecialOfferShortcuts;
+		shortcuts.UpdateSpecialOfferShortcuts(ControllerContainer.SpecialOfferController.SpecialOfferBundleDataList);
+		SpecialOfferShortcut shortcut = shortcuts.GetComponentsInChildren<SpecialOfferShortcut>()[0];
+		shortcut.OnShortcutPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_SpecialOffer" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Popup_SpecialOffer", Game.UiRoot.CurrentState);
+		SpecialOfferPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<SpecialOfferPopupUIScene>();
+		Assert.Equal(DIContainer.LocaService.Tr(starter.LocaHeaderIdent), HeaderText(popup));
+		for (int slot = 1; slot <= 3; slot++)
+		{
+			Assert.Equal(starter.ContentSlots.ContainsKey(slot), popup.transform.Find("ItemSlot" + slot).gameObject.activeSelf);
+		}
+		int diamonds = Root.Instance.Inventory.GetStackableInventoryValueBySubType(SAC.Shared.Enums.InventorySubType.Diamond);
+		popup.OnPurchaseButtonPressed();
+		Game.RunUntil(() => false, 300);
+		Assert.Equal(diamonds, Root.Instance.Inventory.GetStackableInventoryValueBySubType(SAC.Shared.Enums.InventorySubType.Diamond));
+		Assert.NotEqual("Popup_Notification", Game.UiRoot.CurrentState);
+	}
+
+	private static string HeaderText(SpecialOfferPopupUIScene popup)
+	{
+		return ((TMPro.TextMeshProUGUI)typeof(SpecialOfferPopupUIScene).GetField("m_offerHeaderNameText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup)).text;
+	}
+
 	private static void AssertPerks(VipPerkDisplayElement display, VIPBalancingData data)
 	{
 		Transform stamina = display.transform.Find("StaminaRefill");

@@ -60,6 +60,18 @@ namespace GameServerStub
 			return id;
 		}
 
+		public string NameOf(int databaseId)
+		{
+			foreach (KeyValuePair<string, int> name in m_databaseIds)
+			{
+				if (name.Value == databaseId)
+				{
+					return name.Key;
+				}
+			}
+			throw new InvalidDataException("NamesBalancingData has no database id " + databaseId);
+		}
+
 		public bool IsName(int databaseId)
 		{
 			return m_databaseIds.ContainsValue(databaseId);
@@ -106,6 +118,8 @@ namespace GameServerStub
 				case InventorySubType.PassiveSpirit:
 					return InventoryType.Spirit;
 				case InventorySubType.Blueprint:
+				case InventorySubType.Material_Ingredient:
+				case InventorySubType.Resource_Blueprint:
 					return InventoryType.Resources;
 				case InventorySubType.StaminaGain:
 				case InventorySubType.SkillGain:

@@ -21,6 +21,7 @@ namespace GameServerStub
 	public class Endpoints
 	{
 		private readonly Dictionary<string, KeyValuePair<Type, Func<BaseRequestDTO, BaseResponseDTO>>> m_handlers = new Dictionary<string, KeyValuePair<Type, Func<BaseRequestDTO, BaseResponseDTO>>>();
+		private static readonly InventorySubType[] s_paidCurrencies = { InventorySubType.Diamond, InventorySubType.CURRENCY_DIAMOND, InventorySubType.PremiumCurrency };
 		private readonly AccountState m_state;
 		private readonly Random m_random = new Random();
 		private string m_battleStage;
@@ -71,6 +72,10 @@ namespace GameServerStub
 			On<AddInventoryRequestDTO>("inventory/add", r =>
 			{
 				CharacterData c = state.Character(r.CharacterId);
+				if (r.InventoryListToAdd != null && r.InventoryListToAdd.Exists(i => i.Value > 0 && s_paidCurrencies.Contains((InventorySubType)i.Subtype)))
+				{
+					throw AccountState.Wrong("paid currency is only had by a purchase");
+				}
 				state.Add(c, r.InventoryListToAdd);
 				return new AddInventoryResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
 			});
@@ -174,6 +179,8 @@ namespace GameServerStub
 			{
 				CharacterData c = state.Character(r.CharacterId);
 				InventoryData target = state.Item(c, r.ItemToEnhance);
+				EquipmentBalancingData equipment = Equipment(target);
+				float gained = 0;
 				foreach (string id in r.FusionItems ?? new List<string>())
 				{
 					InventoryData material = state.Item(c, id);
@@ -181,8 +188,17 @@ namespace GameServerStub
 					{
 						throw AccountState.Wrong("an item cannot enhance itself");
 					}
-					target.FusionXp += Math.Max(1, material.FusionXp);
-					state.Remove(c, id, material.Value);
+					float xp = material.Subtype == (int)InventorySubType.EnhancerOrb ? Global("EnhancerOrbFusionXp")
+						: Global("FusionXpPerMaterial") * (Equipment(material).Rarity + 1) * Math.Max(Equipment(material).Tier, 1) + material.FusionXp;
+					gained += xp * (material.Subtype == target.Subtype ? Global("EnhancementSameTypeBonusFactor") : 1f);
+					state.Remove(c, id, material.IsStackable() ? 1 : material.Value);
+				}
+				state.Spend(c, InventorySubType.Gemstone, (int)Math.Ceiling(gained * Global("EnhancementCostPerXp")));
+				target.FusionXp += (int)gained;
+				int maxLevel = Math.Min((int)Global("EnhancementLevelsPerRarity") * (equipment.Rarity + 1), (int)Global("EnhancementMaxLevel"));
+				while (target.Value < maxLevel && Global("FusionXpPerLevel") * Math.Max(equipment.Tier, 1) * (target.Value + 1) * (target.Value + 2) / 2 <= target.FusionXp)
+				{
+					target.Value++;
 				}
 				return new FusionEnhanceResponseDto { Character = c, InventoryBlob = state.Blob(c) };
 			});
@@ -195,6 +211,11 @@ namespace GameServerStub
 				{
 					throw AccountState.Wrong("item '" + item.Id + "' cannot evolve");
 				}
+				EquipmentBalancingData equipment = Equipment(item);
+				EvolutionBalancingData evolution = state.Balancing.Get<EvolutionBalancingData>("Tier" + equipment.Tier + "_" + ((ItemRarity)(equipment.Rarity + 1)).ToString().ToLower());
+				state.Spend(c, InventorySubType.Gold, evolution.GoldCost);
+				Take(c, Balancing.TypeOf((InventorySubType)item.Subtype) == InventoryType.Armor ? evolution.EvolveResourcesArmor
+					: Balancing.TypeOf((InventorySubType)item.Subtype) == InventoryType.Jewelry ? evolution.EvolveResourcesJewelry : evolution.EvolveResourcesWeapon, 1);
 				item.Name = next;
 				item.FusionXp = 0;
 				return new FusionEvolveResponseDto { Character = c, InventoryBlob = state.Blob(c) };
@@ -206,6 +227,7 @@ namespace GameServerStub
 				CatalogEntry recipe = AccountState.Entry(d.Forge, blueprint.Name, "blueprint");
 				int amount = Math.Max(1, r.Amount);
 				state.Spend(c, recipe.CostType, recipe.Cost * amount);
+				Take(c, state.Balancing.Get<BlueprintBalancingData>(state.Balancing.NameOf(blueprint.Name)).NeededResources, amount);
 				state.Remove(c, blueprint.Id, amount);
 				state.Add(c, recipe.Items, amount);
 				return new FusionForgeResponseDto { InventoryBlob = state.Blob(c) };
@@ -423,6 +445,26 @@ namespace GameServerStub
 			return new AccountResponseDto { Account = account, IsNewAccount = false };
 		}
 
+		private EquipmentBalancingData Equipment(InventoryData item)
+		{
+			return m_state.Balancing.Get<EquipmentBalancingData>(m_state.Balancing.NameOf(item.Name));
+		}
+
+		private float Global(string nameId)
+		{
+			return m_state.Balancing.Get<GlobalBalancingData>(nameId).NumberValue;
+		}
+
+		private void Take(CharacterData c, Dictionary<string, int> resources, int times)
+		{
+			foreach (KeyValuePair<string, int> resource in resources ?? new Dictionary<string, int>())
+			{
+				int name = m_state.Balancing.DatabaseId(resource.Key);
+				InventoryData stack = AccountState.Find(c.Inventory, i => i.Name == name && i.IsStackable(), resource.Key);
+				m_state.Remove(c, stack.Id, resource.Value * times);
+			}
+		}
+
 		private BaseResponseDTO Equip(EquipCharacterRequestDTO r)
 		{
 			CharacterData c = m_state.Character(r.CharacterId);
@@ -468,7 +510,20 @@ namespace GameServerStub
 			CharacterData c = m_state.Character(r.CharacterId);
 			CatalogEntry stage = AccountState.Entry(m_state.Data.Stages, r.Stage, "stage");
 			int runs = Math.Max(1, r.BlitzAmount);
+			if (!string.IsNullOrEmpty(r.DungeonNameId))
+			{
+				DungeonBalancingData dungeon = m_state.Balancing.All<DungeonBalancingData>().FirstOrDefault(d => d.NameId == r.DungeonNameId) ?? throw AccountState.Wrong("no dungeon '" + r.DungeonNameId + "'");
+				c.CharacterStatsData.DungeonChancesUsedToday.TryGetValue(dungeon.NameId, out int usedToday);
+				if (usedToday >= dungeon.Chances || dungeon.DifficultyStages.Values.All(stages => !stages.Contains(r.Stage)))
+				{
+					throw AccountState.Wrong("dungeon '" + dungeon.NameId + "' has no chance left today or no stage '" + r.Stage + "'");
+				}
+			}
 			m_state.Spend(c, stage.CostType, stage.Cost * runs);
+			if (!string.IsNullOrEmpty(r.DungeonNameId))
+			{
+				c.CharacterStatsData.DungeonChancesUsedToday[r.DungeonNameId] = c.CharacterStatsData.DungeonChancesUsedToday.TryGetValue(r.DungeonNameId, out int used) ? used + 1 : 1;
+			}
 			m_battleStage = r.Stage;
 			m_battleCharacter = c;
 			m_battleLoot = new List<InventoryData>();
@@ -517,9 +572,10 @@ namespace GameServerStub
 			{
 				throw AccountState.Wrong("gacha '" + r.GachaNameId + "' has no loot");
 			}
+			GachaBalancingData balancing = m_state.Balancing.Get<GachaBalancingData>(r.GachaNameId);
 			if (string.IsNullOrEmpty(r.AdId))
 			{
-				m_state.Spend(c, gacha.CostType, gacha.Cost * amount);
+				GachaCosts.Pay(m_state, c, balancing, amount);
 			}
 			List<InventoryData> won = new List<InventoryData>();
 			for (int i = 0; i < amount; i++)
@@ -528,6 +584,7 @@ namespace GameServerStub
 			}
 			int opened;
 			c.CharacterStatsData.OpenedGacha[r.GachaNameId] = (c.CharacterStatsData.OpenedGacha.TryGetValue(r.GachaNameId, out opened) ? opened : 0) + amount;
+			c.CharacterStatsData.OpenedGachaChestType[(int)balancing.ChestType] = (c.CharacterStatsData.OpenedGachaChestType.TryGetValue((int)balancing.ChestType, out opened) ? opened : 0) + amount;
 			return new GachaResponseDto { Character = c, InventoryBlob = m_state.Blob(c), GachaLootBlob = AccountState.Blob(won) };
 		}
 
@@ -542,11 +599,11 @@ namespace GameServerStub
 					mission = new MissionData();
 					c.ActiveMissions[finished.Key] = mission;
 				}
-				if (finished.Value == MissionResult.IncreaseCurrentAmount)
+				if (finished.Value == MissionResult.IncreaseCurrentAmount || finished.Value == MissionResult.MetaMissionClaimed)
 				{
 					mission.Amount++;
 				}
-				else if (finished.Value == MissionResult.Claimed || finished.Value == MissionResult.MetaMissionClaimed)
+				else if (finished.Value == MissionResult.Claimed)
 				{
 					if (mission.IsClaimed)
 					{

@@ -66,6 +66,8 @@ namespace GameServerStub
 
 		public AccountState State { get; private set; }
 
+		public int AssetDownloads { get; private set; }
+
 		public static GameServer Start(int port)
 		{
 			return Start(port, FindDataDir(), Path.Combine(AppContext.BaseDirectory, "seed.json"));
@@ -257,6 +259,7 @@ namespace GameServerStub
 				context.Response.StatusCode = 404;
 				return;
 			}
+			AssetDownloads++;
 			Write(context.Response, "application/octet-stream", data);
 		}
 

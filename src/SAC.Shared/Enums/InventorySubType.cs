@@ -33,13 +33,7 @@ namespace SAC.Shared.Enums
 		ChampionExperience,
 		InventorySlot,
 		HonorTokens,
-		bronzechest_tryonce_cost1,
-		silverchest_tryonce_cost1,
-		goldchest_tryonce_cost1,
-		bronzechest_freetry_ad_cost,
-		silverchest_freetry_ad_cost,
-		goldchest_freetry_ad_cost,
-		key_bronze,
+		key_bronze = 37,
 		key_silver,
 		key_gold,
 		key_border1,
@@ -200,6 +194,12 @@ namespace SAC.Shared.Enums
 		GOLD = Gold,
 		gold = Gold,
 		diamond = Diamond,
-		SKILLPOINT = SkillPoint
+		SKILLPOINT = SkillPoint,
+		bronzechest_tryonce_cost1 = GachaTryItem,
+		silverchest_tryonce_cost1 = GachaTryGem,
+		goldchest_tryonce_cost1 = GachaTryPromotion,
+		bronzechest_freetry_ad_cost = GachaTryAdItem,
+		silverchest_freetry_ad_cost = GachaTryAdGem,
+		goldchest_freetry_ad_cost = GachaTryAdPromotion
 	}
 }

@@ -20,7 +20,7 @@ namespace SAC.Shared.Enums
 		Relic = Jewelry,
 		ActiveSkill = Skill,
 		Equipment = 18,
-		Stackable,
+		Stackable = Currency,
 		Accessory = Jewelry,
 		Prisma = 21,
 		Material = Resources,
@@ -57,7 +57,7 @@ namespace SAC.Shared.Enums
 		Item = Currency,
 		Resource = Currency,
 		Timer = CustomTypes,
-		RUNE = Currency,
+		RUNE = Resources,
 		ITEM = Item
 	}
 }

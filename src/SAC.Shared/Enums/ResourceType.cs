@@ -2,6 +2,6 @@ namespace SAC.Shared.Enums
 {
 	public enum ResourceType
 	{
-		FuBead
+		FuBead = 72
 	}
 }

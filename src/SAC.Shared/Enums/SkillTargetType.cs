@@ -31,10 +31,10 @@ namespace SAC.Shared.Enums
 		Player_OneNearestEnemy,
 		InFrontOfUnitInSameLane,
 		AllMonsters,
-		FrontUnit,
 		EnemyUnitsInRange,
 		EnemyCloseNeutral,
 		VanguardEnemy,
-		AllEnemies = AllEnemy
+		AllEnemies = AllEnemy,
+		FrontUnit = AllEnemy
 	}
 }

@@ -17,11 +17,11 @@ namespace SAC.Shared.Enums
 		SkillPointRegeneration,
 		StaminaRefillTimestamp,
 		ShopLootPremiumProbTimer,
-		Activity_Chest_Bronze,
-		Activity_Chest_Bronze_Ad,
-		Activity_Chest_Silver,
-		Activity_Chest_Silver_Ad,
-		Activity_Chest_Gold,
-		Activity_Chest_Gold_Ad
+		Activity_Chest_Bronze = GachaTimerItem,
+		Activity_Chest_Bronze_Ad = AdGachaTimerItem,
+		Activity_Chest_Silver = GachaTimerGem,
+		Activity_Chest_Silver_Ad = AdGachaTimerGem,
+		Activity_Chest_Gold = GachaTimerPromotion,
+		Activity_Chest_Gold_Ad = AdGachaTimerPromotion
 	}
 }

@@ -2,10 +2,10 @@ namespace SAC.Shared.Models
 {
 	public enum InventoryItemType
 	{
-		Resource,
-		Armor,
-		Weapon,
-		Accessoire,
-		Fubead
+		Resource = 8,
+		Armor = 2,
+		Weapon = 1,
+		Accessoire = 3,
+		Fubead = 72
 	}
 }

@@ -79,16 +79,16 @@ public class MissionDataController
 
 	public int GetProgressAmount(MissionBundleData missionBundleData)
 	{
+		int pendingMetaClaims = 0;
 		if (IsMissionNameIdProgressMission(missionBundleData.m_MissionBalancingData.NameId))
 		{
-			List<MissionBundleData> missions = m_missionDataCache.MissionBundleDataList ?? new List<MissionBundleData>();
-			return missions.FindAll(mission => mission.m_MissionUiType == missionBundleData.m_MissionUiType && mission.IsClaimed && !IsMissionNameIdProgressMission(mission.m_MissionBalancingData.NameId)).Count;
+			pendingMetaClaims = m_missionDataCache.LocalMissionChanges.FindAll(change => change.Value == MissionResult.MetaMissionClaimed && change.Key != null && change.Key.NameId == missionBundleData.m_MissionBalancingData.NameId).Count;
 		}
 		if (missionBundleData.m_MissionUiType == MissionUiType.Daily)
 		{
-			return missionBundleData.m_DailyData != null ? missionBundleData.m_DailyData.FinishAmount : 0;
+			return pendingMetaClaims + (missionBundleData.m_DailyData != null ? missionBundleData.m_DailyData.FinishAmount : 0);
 		}
-		return missionBundleData.m_QuestData != null ? missionBundleData.m_QuestData.Amount : 0;
+		return pendingMetaClaims + (missionBundleData.m_QuestData != null ? missionBundleData.m_QuestData.Amount : 0);
 	}
 
 	public MissionBundleData GetProgressMission(MissionUiType missionUiType, List<MissionBundleData> missionBundleDataList)

@@ -235,7 +235,12 @@ public class AIBase : MonoBehaviour
 	{
 		while (m_unit.Stats.CurrentHealth > 0)
 		{
-			if (!m_root.Gamestate.IsWaitingForNextWave && !m_root.Gamestate.IsWaitingForNextSequenceStep && !IsBusy())
+			if (m_root.Gamestate.IsWaitingForNextWave || m_root.Gamestate.IsWaitingForNextSequenceStep)
+			{
+				yield return null;
+				continue;
+			}
+			if (!IsBusy())
 			{
 				DecideNextState();
 			}

@@ -44,7 +44,8 @@ public class EventHelper
 	public List<EventBalancingData> GetActiveEventBalancingDataForADay(CharacterData characterData, List<InventoryData> inventory, EventType eventType, int dayOffset)
 	{
 		long day = GetCurrentDay() + dayOffset;
-		return GetEventsOfType(eventType).FindAll(eventBalancingData => IsEventActiveOnDay(eventBalancingData, day));
+		List<EventBalancingData> events = eventType == EventType.UserDefined ? new List<EventBalancingData>(DIContainer.BalancingProvider.GetBalancingDataProvider<EventBalancingData>().GetBalancingDataList()) : GetEventsOfType(eventType);
+		return events.FindAll(eventBalancingData => IsEventActiveOnDay(eventBalancingData, day));
 	}
 
 	public List<EventBalancingData> GetAllActiveEventBalancingDataForTheNextDays(EventType eventType, int days, CharacterData characterData, List<InventoryData> inventory)

@@ -1,11 +1,11 @@
-// Stand-in for Unity's Caching (UnityEngine), written from what the game calls: an in-memory cache of the downloaded bundle versions.
+// Stand-in for Unity's Caching (UnityEngine), written from what the game calls: an in-memory cache of the downloaded bundle versions and their bytes.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public static class Caching
 	{
-		private static readonly Dictionary<string, long> s_cached = new Dictionary<string, long>();
+		private static readonly Dictionary<string, byte[]> s_cached = new Dictionary<string, byte[]>();
 
 		public static long maximumAvailableDiskSpace { get; set; } = 4L * 1024 * 1024 * 1024;
 
@@ -14,9 +14,9 @@ namespace UnityEngine
 			get
 			{
 				long total = 0;
-				foreach (long size in s_cached.Values)
+				foreach (byte[] data in s_cached.Values)
 				{
-					total += size;
+					total += data.Length;
 				}
 				return total;
 			}
@@ -26,18 +26,33 @@ namespace UnityEngine
 
 		public static bool IsVersionCached(string url, int version)
 		{
-			return s_cached.ContainsKey(url + "#" + version);
+			return Get(url, version) != null;
 		}
 
 		public static bool CleanCache()
 		{
-			s_cached.Clear();
+			lock (s_cached)
+			{
+				s_cached.Clear();
+			}
 			return true;
 		}
 
-		internal static void Add(string url, int version, long size)
+		internal static void Add(string url, int version, byte[] data)
 		{
-			s_cached[url + "#" + version] = size;
+			lock (s_cached)
+			{
+				s_cached[url + "#" + version] = data;
+			}
+		}
+
+		internal static byte[] Get(string url, int version)
+		{
+			lock (s_cached)
+			{
+				byte[] data;
+				return s_cached.TryGetValue(url + "#" + version, out data) ? data : null;
+			}
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW (UnityEngine), written from what the game calls: a real HTTP GET (or file read) that a coroutine can wait for.
+// Stand-in for Unity's WWW (UnityEngine), written from what the game calls: a real HTTP GET (or file read) that a coroutine can wait for; a bundle version already in Caching is read from there.
 using System;
 using System.IO;
 using System.Net;
@@ -18,6 +18,12 @@ namespace UnityEngine
 		{
 			this.url = url;
 			m_download = Download(url);
+		}
+
+		private WWW(string url, byte[] cached)
+		{
+			this.url = url;
+			m_download = Task.FromResult(cached);
 		}
 
 		public string url { get; private set; }
@@ -64,8 +70,13 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
 		{
+			byte[] cached = Caching.Get(url, version);
+			if (cached != null)
+			{
+				return new WWW(url, cached);
+			}
 			WWW www = new WWW(url);
-			www.m_download.ContinueWith(t => Caching.Add(url, version, t.Result.Length), TaskContinuationOptions.OnlyOnRanToCompletion);
+			www.m_download.ContinueWith(t => Caching.Add(url, version, t.Result), TaskContinuationOptions.OnlyOnRanToCompletion);
 			return www;
 		}
 

@@ -25,6 +25,11 @@ namespace UnityEngine
 			set { m_gameObject.tag = value; }
 		}
 
+		internal override Object NameHolder()
+		{
+			return m_gameObject != null ? m_gameObject : (Object)this;
+		}
+
 		internal void AttachTo(GameObject go)
 		{
 			m_gameObject = go;

@@ -12,7 +12,18 @@ namespace UnityEngine
 		private readonly int m_instanceId = s_nextId++;
 		internal bool m_destroyed;
 
-		public string name { get; set; }
+		private string m_name;
+
+		public string name
+		{
+			get { return NameHolder().m_name; }
+			set { NameHolder().m_name = value; }
+		}
+
+		internal virtual Object NameHolder()
+		{
+			return this;
+		}
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
@@ -252,8 +263,31 @@ namespace UnityEngine
 						}
 						field.SetValue(target, copy);
 					}
+					else if (IsSerializedObject(field, value))
+					{
+						object copy = Activator.CreateInstance(value.GetType());
+						for (Type t = value.GetType(); t != null; t = t.BaseType)
+						{
+							foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							{
+								if (!f.IsInitOnly && (f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField), true)))
+								{
+									f.SetValue(copy, f.GetValue(value));
+								}
+							}
+						}
+						RemapFields(copy, map);
+						field.SetValue(target, copy);
+					}
 				}
 			}
+		}
+
+		private static bool IsSerializedObject(FieldInfo field, object value)
+		{
+			Type type = value.GetType();
+			return (field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), true)) && type.IsClass && type.IsSerializable
+				&& !(value is Object) && !(value is Delegate) && !(value is IEnumerable) && type.GetConstructor(Type.EmptyTypes) != null;
 		}
 	}
 }

@@ -294,6 +294,7 @@ public class InventoryService
                 itemBalancing = DIContainer.BalancingProvider.GetBalancingData<EquipmentBalancingData>(nameId);
                 break;
             case InventoryType.Resource:
+            case InventoryType.Resources:
                 itemBalancing = DIContainer.BalancingProvider.GetBalancingData<ResourceBalancingData>(nameId);
                 break;
             default:

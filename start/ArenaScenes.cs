@@ -1,0 +1,208 @@
+// The start's PvP arena and dungeon scenes: the camp's buttons for them, the arena's categories, enemy displays and list elements, the dungeon and difficulty blinds.
+using System;
+using System.Collections;
+using System.Reflection;
+using SAC.Shared.Enums;
+using SacGame;
+using UnityEngine;
+
+public static class ArenaScenes
+{
+	private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	private static readonly FeatureType[] s_campFeatures = { FeatureType.Pvp, FeatureType.Dungeon };
+
+	private static readonly EnemyDifficulty[] s_enemySlots = { EnemyDifficulty.LowerEnemy, EnemyDifficulty.HigherEnemy, EnemyDifficulty.HighestEnemy };
+
+	private static readonly InventorySubType[] s_rankRewards = { InventorySubType.Gold, InventorySubType.Diamond, InventorySubType.HonorTokens };
+
+	private const int ListSize = 10;
+
+	private const int Dungeons = 2;
+
+	private const int Difficulties = 3;
+
+	private const int LootPreviews = 3;
+
+	public static void SetUp(GameObject sceneRoot)
+	{
+		switch (sceneRoot.name)
+		{
+			case "Menu_Camp":
+				foreach (FeatureType feature in s_campFeatures)
+				{
+					GameObject button = new GameObject("CampFeature_" + feature);
+					button.SetActive(false);
+					button.transform.SetParent(sceneRoot.transform, false);
+					button.AddComponent<AnimatedButton>();
+					SetField(button.AddComponent<CampFeature>(), "m_featureType", feature);
+					button.SetActive(true);
+				}
+				break;
+			case "Menu_PvP":
+				SetUpPvP(sceneRoot.GetComponent<PvPUIScene>());
+				break;
+			case "Popup_PvPRules":
+				AddParts<PvPRankRewardListElement>(sceneRoot, sceneRoot.GetComponent<PvPRulesPopupUIScene>(), "m_pvpRankRewardList", ListSize);
+				break;
+			case "Popup_BattleReport":
+				AddParts<PvPBattleReportListElement>(sceneRoot, sceneRoot.GetComponent<PvPBattleReportPopupUIScene>(), "m_battleReportListElements", ListSize);
+				break;
+			case "Popup_Blitz":
+				BlitzBattleRewardPopupUIScene blitz = sceneRoot.GetComponent<BlitzBattleRewardPopupUIScene>();
+				AddToPrefab<InventoryBlind>(GetField(blitz, "m_inventoryBlindPrefab"));
+				foreach (InventorySubType currency in new[] { InventorySubType.Gold, InventorySubType.Experience })
+				{
+					AddEntry(sceneRoot, blitz, "m_currencyRewardDisplay", currency + "Reward", "InventorySubType", currency);
+				}
+				break;
+			case "Menu_Dungeon":
+				IList blinds = AddParts<DungeonUiSceneDungeonBlind>(sceneRoot, sceneRoot.GetComponent<DungeonUiScene>(), "m_dungeonBlinds", Dungeons);
+				foreach (DungeonUiSceneDungeonBlind blind in blinds)
+				{
+					for (int i = 0; i < LootPreviews; i++)
+					{
+						blind.m_lootPreviewImages.Add(NewPart<UnityEngine.UI.Image>(blind.gameObject, "LootPreview" + i));
+					}
+				}
+				break;
+			case "Menu_DifficultySelection":
+				IList difficulties = AddParts<DungeonDifficultyUIDifficultyBlind>(sceneRoot, sceneRoot.GetComponent<DungeonDifficultyUiScene>(), "m_difficultyBinds", Difficulties);
+				foreach (DungeonDifficultyUIDifficultyBlind difficulty in difficulties)
+				{
+					for (int i = 0; i < LootPreviews; i++)
+					{
+						AddEntry(difficulty.gameObject, difficulty, "m_lootPreviewElements", "LootPreview" + i);
+					}
+				}
+				break;
+		}
+	}
+
+	public static void SetUpSlots(CharacterSlotHandler slotHandler)
+	{
+		for (int i = slotHandler.m_pvpArenaSlots.Count; i < 2; i++)
+		{
+			slotHandler.m_pvpArenaSlots.Add(new GameObject("PvPArenaSlot" + i).transform);
+			slotHandler.m_pvpArenaSlots[i].SetParent(slotHandler.m_pvpArenaSetup.transform, false);
+		}
+	}
+
+	private static void SetUpPvP(PvPUIScene scene)
+	{
+		PvPEnemySelection selection = (PvPEnemySelection)GetField(scene.m_categoryArena, "m_pvpEnemySelection");
+		for (int i = 0; i < s_enemySlots.Length; i++)
+		{
+			AddEntry(selection.gameObject, selection, "m_enemyDisplays", "Enemy" + i, "SlotId", i, "EnemyDifficulty", s_enemySlots[i]);
+		}
+		PvPArenaBottomBar bottomBar = (PvPArenaBottomBar)GetField(scene.m_categoryArena, "m_pvpArenaBottomBar");
+		foreach (InventorySubType reward in s_rankRewards)
+		{
+			AddEntry(bottomBar.gameObject, bottomBar, "m_dailyRankRewards", reward + "RankReward", "InventorySubType", reward);
+		}
+		AddToPrefab<PvPRewardUIElement>(GetField(scene.m_categoryRewards, "m_pvpRewardUiPrefab"));
+		GameObject rankPrefab = (GameObject)GetField(scene.m_categoryRankings, "m_pvpRankingUiElementPrefab");
+		AddToPrefab<AnimatedToggle>(rankPrefab);
+		AddToPrefab<PvPRankUIElement>(rankPrefab);
+		MonoBehaviour[] categories = { scene.m_categoryArena, scene.m_categoryRewards, scene.m_categoryRankings };
+		foreach (PvPUiState state in Enum.GetValues(typeof(PvPUiState)))
+		{
+			GameObject root = categories[(int)state].gameObject;
+			Animator animator = root.AddComponent<Animator>();
+			animator.runtimeAnimatorController = CategoryController(state == PvPUiState.Arena ? "Visible" : "Hidden");
+			AddEntry(scene.gameObject, scene, "m_pvpUiCategories", state + "Category", "PvPUiState", state, "CategoryRoot", root, "CategoryAnimator", animator);
+		}
+	}
+
+	private static RuntimeAnimatorController CategoryController(string defaultState)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Visibility", defaultState);
+		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		controller.AddTransition("Visibility", "Hidden", "Visible", "SetActive");
+		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		return controller;
+	}
+
+	private static IList AddParts<T>(GameObject sceneRoot, object target, string listField, int count) where T : Component
+	{
+		IList list = (IList)GetField(target, listField);
+		for (int i = 0; i < count; i++)
+		{
+			list.Add(NewPart<T>(sceneRoot, typeof(T).Name + i));
+		}
+		return list;
+	}
+
+	private static T NewPart<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject part = new GameObject(name);
+		part.SetActive(false);
+		T component = part.AddComponent<T>();
+		part.transform.SetParent(parent.transform, false);
+		part.SetActive(true);
+		return component;
+	}
+
+	private static void AddToPrefab<T>(object prefab) where T : Component
+	{
+		Transform transform = ((GameObject)prefab).transform;
+		Transform parent = transform.parent;
+		transform.SetParent(null, false);
+		transform.gameObject.AddComponent<T>();
+		transform.SetParent(parent, false);
+	}
+
+	private static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
+	{
+		IList list = (IList)GetField(target, listField);
+		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
+		for (int i = 0; i < fieldsAndValues.Length; i += 2)
+		{
+			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+		}
+		GameObject holder = new GameObject(name);
+		holder.transform.SetParent(parent.transform, false);
+		foreach (FieldInfo field in entry.GetType().GetFields(AnyInstance))
+		{
+			if (field.GetValue(entry) != null)
+			{
+				continue;
+			}
+			if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(entry, holder);
+			}
+			else if (typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				GameObject child = new GameObject(field.Name);
+				child.transform.SetParent(holder.transform, false);
+				field.SetValue(entry, child.AddComponent(field.FieldType));
+			}
+		}
+		list.Add(entry);
+	}
+
+	private static FieldInfo Field(object target, string name)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, AnyInstance | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				return field;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	private static object GetField(object target, string name)
+	{
+		return Field(target, name).GetValue(target);
+	}
+
+	private static void SetField(object target, string name, object value)
+	{
+		Field(target, name).SetValue(target, value);
+	}
+}

@@ -1,0 +1,123 @@
+// The start's upgrade scenes: the parts that their prefabs hold (the three categories with their tab, item selection and item lists; the item, material and stat prefabs).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using SAC.Shared.Enums;
+using TMPro;
+using UnityEngine;
+
+public static class UpgradeScenes
+{
+	public static void SetUp(GameObject sceneRoot)
+	{
+		if (sceneRoot.name == "Menu_Upgrade")
+		{
+			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			prefabs.SetActive(false);
+			List<UpgradeUIScene.CategorySetup> setups = new List<UpgradeUIScene.CategorySetup>
+			{
+				Category(sceneRoot, prefabs, UpgradeUIScene.Category.Enhance, FeatureType.Upgrade, typeof(UpgradeUIItemSelectionEnhance), typeof(UpgradeUICategoryEnhance)),
+				Category(sceneRoot, prefabs, UpgradeUIScene.Category.Evolve, FeatureType.Evolve, typeof(UpgradeUIItemSelectionEvolve), typeof(UpgradeUICategoryEvolve)),
+				Category(sceneRoot, prefabs, UpgradeUIScene.Category.Forge, FeatureType.Forge, typeof(UpgradeUIItemSelectionForge), typeof(UpgradeUICategoryForge))
+			};
+			Set(setups[0].m_CategoryScript, "m_selectedItemPrefab", MaterialPrefab(prefabs).gameObject);
+			Set(setups[1].m_CategoryScript, "m_statChangePrefab", Prefab<AttributeStatChangeBlind>(prefabs).gameObject);
+			Set(setups[1].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			Set(setups[2].m_CategoryScript, "m_itemsPrefab", MaterialPrefab(prefabs).gameObject);
+			Set(setups[2].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			Set(sceneRoot.GetComponent<UpgradeUIScene>(), "m_categorySetups", setups);
+		}
+		else if (sceneRoot.name == "Popup_Evolve")
+		{
+			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			prefabs.SetActive(false);
+			Set(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_inventoryPrefab", BlindPrefab(prefabs).gameObject);
+			Set(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_statPrefab", Prefab<AttributeStatChangeBlind>(prefabs).transform);
+		}
+		else if (sceneRoot.name == "Popup_Forge")
+		{
+			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			prefabs.SetActive(false);
+			Set(sceneRoot.GetComponent<UpgradeUIPopupForge>(), "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+		}
+	}
+
+	private static UpgradeUIScene.CategorySetup Category(GameObject sceneRoot, GameObject prefabs, UpgradeUIScene.Category category, FeatureType feature, Type selectionType, Type categoryType)
+	{
+		GameObject selection = Child(sceneRoot, category + "Selection");
+		GameObject content = Child(sceneRoot, category.ToString());
+		GameObject tab = Child(sceneRoot, category + "Tab");
+		UpgradeUIItemSelection selectionScript = (UpgradeUIItemSelection)selection.AddComponent(selectionType);
+		selectionScript.m_itemList = ItemList(selection, prefabs);
+		UpgradeUICategory categoryScript = (UpgradeUICategory)content.AddComponent(categoryType);
+		categoryScript.m_itemList = ItemList(content, prefabs);
+		categoryScript.m_itemListRoot = categoryScript.m_itemList.gameObject;
+		return new UpgradeUIScene.CategorySetup
+		{
+			m_Category = category,
+			m_ItemSelectionScript = selectionScript,
+			m_ItemSelectionAnimator = VisibilityAnimator(selection),
+			m_CategoryScript = categoryScript,
+			m_CategoryAnimator = VisibilityAnimator(content),
+			m_featureType = feature,
+			m_featureUnlockLevelText = Child(tab, "UnlockLevel").AddComponent<TextMeshProUGUI>(),
+			m_CategoryTabToggle = tab.AddComponent<AnimatedToggle>(),
+			m_CategoryTabNotification = Child(tab, "Notification"),
+			m_AvailableAmountInSelectionLocaIdent = "ui_menu_upgrade_txt_available_items",
+			m_AvailableAmountInCategoryLocaIdent = "ui_menu_upgrade_txt_available_items"
+		};
+	}
+
+	private static UpgradeUIItemList ItemList(GameObject parent, GameObject prefabs)
+	{
+		UpgradeUIItemList list = Child(parent, "ItemList").AddComponent<UpgradeUIItemList>();
+		Set(list, "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
+		return list;
+	}
+
+	private static Animator VisibilityAnimator(GameObject target)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Visibility", "Hidden");
+		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		Animator animator = target.AddComponent<Animator>();
+		animator.runtimeAnimatorController = controller;
+		return animator;
+	}
+
+	private static InventoryBlind BlindPrefab(GameObject prefabs)
+	{
+		InventoryBlind blind = Prefab<InventoryBlind>(prefabs);
+		Set(blind, "m_fusionLevelText", Child(Child(blind.gameObject, "FusionLevel"), "FusionLevelText").AddComponent<TextMeshProUGUI>());
+		Set(blind, "m_lvlRequirementLabel", Child(Child(blind.gameObject, "LvlRequirement"), "LvlRequirementLabel"));
+		return blind;
+	}
+
+	private static UpgradeUIEnhancementMaterial MaterialPrefab(GameObject prefabs)
+	{
+		UpgradeUIEnhancementMaterial material = Prefab<UpgradeUIEnhancementMaterial>(prefabs);
+		GameObject multiplier = Child(material.gameObject, "Multiplier");
+		Child(multiplier, "MultiplierText").AddComponent<TextMeshProUGUI>();
+		multiplier.SetActive(false);
+		Set(material, "m_multiplier", multiplier);
+		return material;
+	}
+
+	private static T Prefab<T>(GameObject prefabs) where T : Component
+	{
+		return Child(prefabs, typeof(T).Name).AddComponent<T>();
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}
