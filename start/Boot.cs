@@ -182,5 +182,6 @@ public static class Boot
 		TutorialScenes.SetUp(sceneRoot);
 		ArenaScenes.SetUp(sceneRoot);
 		UpgradeScenes.SetUp(sceneRoot);
+		SkillScenes.SetUp(sceneRoot);
 	}
 }

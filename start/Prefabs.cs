@@ -183,6 +183,7 @@ public static class Prefabs
 		controller.AddParameter(state, AnimatorControllerParameterType.Trigger);
 		controller.AddState(BaseLayer, state, length);
 		controller.AddTransition(BaseLayer, null, state, state);
+		controller.AddTransition(BaseLayer, state, state, state);
 		controller.AddTransition(BaseLayer, state, Movement, null);
 	}
 

@@ -34,10 +34,8 @@ namespace SAC.Shared.Models
 			switch ((InventoryType)Type)
 			{
 				case InventoryType.Skill:
-				case InventoryType.Skills:
 				case InventoryType.PLAYERSKILL:
 				case InventoryType.Spirit:
-				case InventoryType.Spirits:
 				case InventoryType.SpiritSkill:
 					return true;
 				default:

@@ -263,6 +263,10 @@ namespace UnityEngine
 						}
 						field.SetValue(target, copy);
 					}
+					else if (target is MonoBehaviour && value is IEnumerable && !(value is IList) && value.GetType().IsGenericType && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+					{
+						field.SetValue(target, Activator.CreateInstance(value.GetType()));
+					}
 					else if (IsSerializedObject(field, value))
 					{
 						object copy = Activator.CreateInstance(value.GetType());

@@ -1,0 +1,94 @@
+// The start's skills scene: the parts that its prefab holds (the three category toggles, the two mastery top bars, the skill and spirit slots with their details, the passive details).
+using System;
+using System.Collections;
+using System.Reflection;
+using SAC.Shared.Enums;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class SkillScenes
+{
+	private const int DetailsPerSlot = 3;
+	private const int PassiveDetails = 6;
+
+	public static void SetUp(GameObject sceneRoot)
+	{
+		if (sceneRoot.name != "Menu_Skills")
+		{
+			return;
+		}
+		SkillsUIScene scene = sceneRoot.GetComponent<SkillsUIScene>();
+		Type toggleType = typeof(SkillsUIScene).GetNestedType("SkillUiToggle", BindingFlags.NonPublic);
+		IList toggles = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(toggleType));
+		foreach (SkillUIState state in Enum.GetValues(typeof(SkillUIState)))
+		{
+			GameObject category = Child(sceneRoot, state.ToString());
+			object toggle = Activator.CreateInstance(toggleType);
+			toggleType.GetField("SkillUiState").SetValue(toggle, state);
+			toggleType.GetField("CategoryToggle").SetValue(toggle, Child(sceneRoot, state + "Toggle").AddComponent<Toggle>());
+			toggleType.GetField("CategoryAnimator").SetValue(toggle, VisibilityAnimator(category));
+			toggleType.GetField("AttentionMarker").SetValue(toggle, Child(sceneRoot, state + "Attention"));
+			toggles.Add(toggle);
+		}
+		Set(scene, "m_skillUiToggles", toggles);
+		Set(scene, "m_topBars", new[] { Child(sceneRoot, "SkillTopBar").AddComponent<SkillTopBarUI>(), Child(sceneRoot, "SpiritTopBar").AddComponent<SkillTopBarUI>() });
+		Set(scene, "m_activeSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Active.ToString()).gameObject, 4));
+		Set(scene, "m_spiritSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Spirits.ToString()).gameObject, 2));
+		SkillDetailUI[] passives = new SkillDetailUI[PassiveDetails];
+		for (int i = 0; i < passives.Length; i++)
+		{
+			passives[i] = Child(sceneRoot.transform.Find(SkillUIState.Passive.ToString()).gameObject, "PassiveDetail" + i).AddComponent<SkillDetailUI>();
+		}
+		Set(scene, "m_passiveSkillDetails", passives);
+	}
+
+	private static SkillSelectionUI[] Selections(GameObject parent, int count)
+	{
+		SkillSelectionUI[] selections = new SkillSelectionUI[count];
+		for (int i = 0; i < count; i++)
+		{
+			SkillSelectionUI selection = Child(parent, "Selection" + i).AddComponent<SkillSelectionUI>();
+			SkillDetailUI[] details = new SkillDetailUI[DetailsPerSlot];
+			for (int j = 0; j < details.Length; j++)
+			{
+				details[j] = Child(selection.gameObject, "Detail" + j).AddComponent<SkillDetailUI>();
+			}
+			Set(selection, "m_skillDetails", details);
+			Set(selection, "m_slotIndex", i);
+			AnimatedToggle toggle = Child(selection.gameObject, "DetailToggle").AddComponent<AnimatedToggle>();
+			toggle.onValueChanged.AddListener(on =>
+			{
+				if (on)
+				{
+					selection.LoadSkillDetails();
+				}
+			});
+			Set(selection, "m_detailToggle", toggle);
+			selections[i] = selection;
+		}
+		return selections;
+	}
+
+	private static Animator VisibilityAnimator(GameObject target)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Visibility", "Hidden");
+		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		Animator animator = target.AddComponent<Animator>();
+		animator.runtimeAnimatorController = controller;
+		return animator;
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}

@@ -1,0 +1,68 @@
+using System.Linq;
+using System.Reflection;
+using SAC.Shared.Enums;
+using SAC.Shared.Models;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class SkillsTests
+{
+	[Fact]
+	public void UpgradingTheEquippedSkillInMenuSkillsSpendsASkillPointAndRaisesItsRankOnClientAndServer()
+	{
+		PlayWarrior();
+		Object.FindObjectOfType<ShortcutsUIElement>().OpenSkills();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		Game.RunUntil(() => false, 10);
+		Assert.Equal("Menu_Skills", Game.UiRoot.CurrentState);
+		SkillsUIScene scene = Root.Instance.Registry.GetMonoBehaviour<SkillsUIScene>();
+		SkillSelectionUI slot = ((SkillSelectionUI[])Field(scene, "m_activeSkillSelections"))[(int)SkillSlot.Skill1];
+		int rankBefore = ServerItem("Warrior_7").Value;
+		int pointsBefore = ServerPoints();
+		Assert.Contains(" " + rankBefore + " - ", ((TextMeshProUGUI)Field(slot, "m_skillText")).text);
+		slot.ToggleUnfold();
+		SkillDetailUI detail = slot.GetComponentsInChildren<SkillDetailUI>().First(d => Field(d, "m_inventoryData") != null && ((InventoryData)Field(d, "m_inventoryData")).Id == "Warrior_7");
+		detail.UpgradeSkill();
+		Assert.Equal(rankBefore + 1, Root.Instance.Inventory.GetAllDataUnsorted().First(i => i.Id == "Warrior_7").Value);
+		ControllerContainer.UiStack.Back();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
+		Assert.Equal(rankBefore + 1, ServerItem("Warrior_7").Value);
+		Assert.Equal(pointsBefore - 1, ServerPoints());
+	}
+
+	private static void PlayWarrior()
+	{
+		Game.ReachCamp();
+		if (Root.Instance.Character.GetCharacterName() == "Warrior")
+		{
+			return;
+		}
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_CharacterSelection" && !Game.UiRoot.IsInTransition(), 3000);
+		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
+		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
+		Game.RunUntil(() => false, 60);
+		selection.StartWithCurrentCharacter();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
+		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+	}
+
+	private static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	private static InventoryData ServerItem(string id)
+	{
+		return TestServer.Server.State.Character("Warrior").Inventory.First(i => i.Id == id);
+	}
+
+	private static int ServerPoints()
+	{
+		return TestServer.Server.State.Character("Warrior").Inventory.First(i => i.Subtype == (int)InventorySubType.SkillPoint).Value;
+	}
+}
