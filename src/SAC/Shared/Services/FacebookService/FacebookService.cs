@@ -7,7 +7,10 @@ namespace SAC.Shared.Services.FacebookService
 {
 	public class FacebookService
 	{
-		private const string GraphUrl = "https://graph.facebook.com/";
+		private static string GraphUrl
+		{
+			get { return Environment.GetEnvironmentVariable("FACEBOOK_GRAPH_URL") ?? SACServerConfiguration.GameServerBaseUrl + "graph/"; }
+		}
 
 		public void Init(Action onInitialized)
 		{
