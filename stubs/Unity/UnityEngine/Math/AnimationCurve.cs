@@ -6,6 +6,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
+		[SerializeField]
 		private Keyframe[] m_keys;
 
 		public AnimationCurve(params Keyframe[] keys)
