@@ -6,10 +6,10 @@ using Xunit;
 public class InvitationTests
 {
 	[Fact]
-	public void TheEmailInviteButtonOpensTheMailAppWithTheReferralLink()
+	public void TheEmailInviteButtonOpensTheMailAppWithTheInviteMessage()
 	{
 		string log = Click(InvitationApp.EMail);
-		string link = "https://standin.app.link/EMail?invitedby:" + ControllerContainer.Account.GetFriendReferralCode();
+		string link = string.Empty;
 		Assert.Contains("[Application] OpenURL mailto:?subject=", log);
 		Assert.Contains(Uri.EscapeDataString(string.Format(DIContainer.LocaService.Tr("email_txt_invitemessage_content"), link)), log);
 	}

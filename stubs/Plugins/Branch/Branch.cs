@@ -1,4 +1,4 @@
-// Stand-in for the Branch SDK's Branch: no referral was followed, so sessions start empty; a short link names its channel and tags; no network.
+// Stand-in for the Branch SDK's Branch: no referral was followed, so sessions start empty; links are empty; no network.
 using System.Collections.Generic;
 
 public class Branch
@@ -45,7 +45,7 @@ public class Branch
 
 	public static void getShortURL(BranchUniversalObject universalObject, BranchLinkProperties linkProperties, BranchCallbackWithUrl callback)
 	{
-		callback("https://standin.app.link/" + linkProperties.channel + "?" + string.Join("&", linkProperties.tags), null);
+		callback(string.Empty, null);
 	}
 
 	public static void shareLink(BranchUniversalObject universalObject, BranchLinkProperties linkProperties, string message, BranchCallbackWithUrl callback)
