@@ -5,6 +5,7 @@ using System.Reflection;
 using SAC.Shared.Enums;
 using SacGame;
 using UnityEngine;
+using static SceneData;
 
 public static class ArenaScenes
 {
@@ -134,25 +135,6 @@ public static class ArenaScenes
 		return list;
 	}
 
-	private static T NewPart<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject part = new GameObject(name);
-		part.SetActive(false);
-		T component = part.AddComponent<T>();
-		part.transform.SetParent(parent.transform, false);
-		part.SetActive(true);
-		return component;
-	}
-
-	private static void AddToPrefab<T>(object prefab) where T : Component
-	{
-		Transform transform = ((GameObject)prefab).transform;
-		Transform parent = transform.parent;
-		transform.SetParent(null, false);
-		transform.gameObject.AddComponent<T>();
-		transform.SetParent(parent, false);
-	}
-
 	private static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
 	{
 		IList list = (IList)GetField(target, listField);
@@ -181,28 +163,5 @@ public static class ArenaScenes
 			}
 		}
 		list.Add(entry);
-	}
-
-	private static FieldInfo Field(object target, string name)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, AnyInstance | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return field;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	private static object GetField(object target, string name)
-	{
-		return Field(target, name).GetValue(target);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		Field(target, name).SetValue(target, value);
 	}
 }

@@ -5,6 +5,7 @@ using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneData;
 
 public static class CampScenes
 {
@@ -24,13 +25,13 @@ public static class CampScenes
 				button.SetActive(false);
 				button.transform.SetParent(sceneRoot.transform, false);
 				button.AddComponent<AnimatedButton>();
-				Field(typeof(CampFeature), "m_featureType").SetValue(button.AddComponent<CampFeature>(), feature);
+				SetField(button.AddComponent<CampFeature>(), "m_featureType", feature);
 				button.SetActive(true);
 			}
 		}
 		if (sceneRoot.name == "Menu_WorldMap")
 		{
-			DifficultyToggles toggles = (DifficultyToggles)Field(typeof(WorldMapUIScene), "m_difficultyToggles").GetValue(sceneRoot.GetComponent<WorldMapUIScene>());
+			DifficultyToggles toggles = (DifficultyToggles)GetField(sceneRoot.GetComponent<WorldMapUIScene>(), "m_difficultyToggles");
 			Toggle[] difficulties = new Toggle[s_difficulties];
 			TextMeshProUGUI[] lockedTexts = new TextMeshProUGUI[s_difficulties];
 			for (int i = 0; i < s_difficulties; i++)
@@ -40,8 +41,8 @@ public static class CampScenes
 				difficulties[i] = toggle.AddComponent<Toggle>();
 				lockedTexts[i] = toggle.AddComponent<TextMeshProUGUI>();
 			}
-			Field(typeof(DifficultyToggles), "m_difficultyToggles").SetValue(toggles, difficulties);
-			Field(typeof(DifficultyToggles), "m_lockedTexts").SetValue(toggles, lockedTexts);
+			SetField(toggles, "m_difficultyToggles", difficulties);
+			SetField(toggles, "m_lockedTexts", lockedTexts);
 		}
 		if (sceneRoot.name == "Element_Resources")
 		{
@@ -53,7 +54,7 @@ public static class CampScenes
 				displays[i] = display.AddComponent<Animator>();
 				displays[i].runtimeAnimatorController = VisibilityController();
 			}
-			Field(typeof(ResourcesUIElement), "m_resourceDisplayAnimator").SetValue(sceneRoot.GetComponent<ResourcesUIElement>(), displays);
+			SetField(sceneRoot.GetComponent<ResourcesUIElement>(), "m_resourceDisplayAnimator", displays);
 		}
 		if (Array.IndexOf(s_ownTexts, sceneRoot.name) >= 0)
 		{
@@ -78,11 +79,6 @@ public static class CampScenes
 				}
 			}
 		}
-	}
-
-	private static FieldInfo Field(Type type, string name)
-	{
-		return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 
 	private static RuntimeAnimatorController VisibilityController()

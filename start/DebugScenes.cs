@@ -1,8 +1,8 @@
 // The start's debug menu: what a development build's debug prefab holds (its root, content folder, label and the category, action button, pager, slider and number input prefabs).
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneData;
 
 public static class DebugScenes
 {
@@ -44,35 +44,5 @@ public static class DebugScenes
 		}
 		prefab.SetActive(true);
 		return prefab;
-	}
-
-	private static GameObject NewChild(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	private static object GetField(object target, string name)
-	{
-		return FindField(target.GetType(), name).GetValue(target);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		FindField(target.GetType(), name).SetValue(target, value);
-	}
-
-	private static FieldInfo FindField(Type targetType, string name)
-	{
-		for (Type type = targetType; type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return field;
-			}
-		}
-		throw new MissingFieldException(targetType.Name, name);
 	}
 }

@@ -1,8 +1,8 @@
 // The start's gacha scenes: the parts that their prefabs hold (the camp's gacha button, timer elements, front buttons, panel animators, item prefab and parents, the chests' animators).
 using System.Collections.Generic;
-using System.Reflection;
 using SAC.Shared.Enums;
 using UnityEngine;
+using static SceneData;
 
 public static class GachaScenes
 {
@@ -78,20 +78,5 @@ public static class GachaScenes
 		Animator animator = NewPart<Animator>(sceneRoot, name);
 		animator.runtimeAnimatorController = controller;
 		return animator;
-	}
-
-	private static T NewPart<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject part = new GameObject(name);
-		part.SetActive(false);
-		T component = part.GetComponent<T>() ?? part.AddComponent<T>();
-		part.transform.SetParent(parent.transform, false);
-		part.SetActive(true);
-		return component;
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using SAC.Shared.Enums;
 using UnityEngine;
+using static SceneData;
 
 public static class InventoryScenes
 {
@@ -18,8 +19,8 @@ public static class InventoryScenes
 			GameObject slot = new GameObject("InventorySlot");
 			slot.SetActive(false);
 			slot.AddComponent<InventoryBlind>();
-			Set(inventory, "m_inventorySlotPrefab", slot);
-			Set(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
+			SetField(inventory, "m_inventorySlotPrefab", slot);
+			SetField(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
 		}
 		else if (sceneRoot.name == "Popup_Inventory")
 		{
@@ -28,7 +29,7 @@ public static class InventoryScenes
 			{
 				AddAssignmentForAllSubtypes(popup);
 			}
-			Set(sceneRoot.GetComponent<InventoryPopupUIScene>(), "m_infoPopups", popups);
+			SetField(sceneRoot.GetComponent<InventoryPopupUIScene>(), "m_infoPopups", popups);
 		}
 	}
 
@@ -52,10 +53,5 @@ public static class InventoryScenes
 			children.Add(child.AddComponent<T>());
 		}
 		return children;
-	}
-
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

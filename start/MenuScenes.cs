@@ -9,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using static SceneData;
 
 public static class MenuScenes
 {
@@ -130,35 +131,5 @@ public static class MenuScenes
 		data.m_mixerGroup = group;
 		data.m_AudioAssets.Add(new AudioAssetChunk { m_clipName = name + "_01", m_weight = 1 });
 		return data;
-	}
-
-	private static GameObject NewChild(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	private static object GetField(object target, string name)
-	{
-		return FindField(target.GetType(), name).GetValue(target);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		FindField(target.GetType(), name).SetValue(target, value);
-	}
-
-	private static FieldInfo FindField(Type targetType, string name)
-	{
-		for (Type type = targetType; type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return field;
-			}
-		}
-		throw new MissingFieldException(targetType.Name, name);
 	}
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Chimera.AssetManagement;
 using UnityEngine;
+using static SceneData;
 
 public static class Prefabs
 {
@@ -197,15 +198,5 @@ public static class Prefabs
 			field.SetValue(value, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, (string)fieldValues[i + 1]) : fieldValues[i + 1]);
 		}
 		return value;
-	}
-
-	private static object GetField(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
+using static SceneData;
 
 public static class ShopScenes
 {
@@ -76,20 +77,5 @@ public static class ShopScenes
 		Animator animator = NewPart<Animator>(sceneRoot, name);
 		animator.runtimeAnimatorController = controller;
 		return animator;
-	}
-
-	private static T NewPart<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject part = new GameObject(name);
-		part.SetActive(false);
-		T component = part.AddComponent<T>();
-		part.transform.SetParent(parent.transform, false);
-		part.SetActive(true);
-		return component;
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using SAC.Shared.Enums;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneData;
 
 public static class SkillScenes
 {
@@ -22,24 +23,24 @@ public static class SkillScenes
 		IList toggles = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(toggleType));
 		foreach (SkillUIState state in Enum.GetValues(typeof(SkillUIState)))
 		{
-			GameObject category = Child(sceneRoot, state.ToString());
+			GameObject category = NewChild(sceneRoot, state.ToString());
 			object toggle = Activator.CreateInstance(toggleType);
 			toggleType.GetField("SkillUiState").SetValue(toggle, state);
-			toggleType.GetField("CategoryToggle").SetValue(toggle, Child(sceneRoot, state + "Toggle").AddComponent<Toggle>());
+			toggleType.GetField("CategoryToggle").SetValue(toggle, NewChild(sceneRoot, state + "Toggle").AddComponent<Toggle>());
 			toggleType.GetField("CategoryAnimator").SetValue(toggle, VisibilityAnimator(category));
-			toggleType.GetField("AttentionMarker").SetValue(toggle, Child(sceneRoot, state + "Attention"));
+			toggleType.GetField("AttentionMarker").SetValue(toggle, NewChild(sceneRoot, state + "Attention"));
 			toggles.Add(toggle);
 		}
-		Set(scene, "m_skillUiToggles", toggles);
-		Set(scene, "m_topBars", new[] { Child(sceneRoot, "SkillTopBar").AddComponent<SkillTopBarUI>(), Child(sceneRoot, "SpiritTopBar").AddComponent<SkillTopBarUI>() });
-		Set(scene, "m_activeSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Active.ToString()).gameObject, 4));
-		Set(scene, "m_spiritSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Spirits.ToString()).gameObject, 2));
+		SetField(scene, "m_skillUiToggles", toggles);
+		SetField(scene, "m_topBars", new[] { NewChild(sceneRoot, "SkillTopBar").AddComponent<SkillTopBarUI>(), NewChild(sceneRoot, "SpiritTopBar").AddComponent<SkillTopBarUI>() });
+		SetField(scene, "m_activeSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Active.ToString()).gameObject, 4));
+		SetField(scene, "m_spiritSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Spirits.ToString()).gameObject, 2));
 		SkillDetailUI[] passives = new SkillDetailUI[PassiveDetails];
 		for (int i = 0; i < passives.Length; i++)
 		{
-			passives[i] = Child(sceneRoot.transform.Find(SkillUIState.Passive.ToString()).gameObject, "PassiveDetail" + i).AddComponent<SkillDetailUI>();
+			passives[i] = NewChild(sceneRoot.transform.Find(SkillUIState.Passive.ToString()).gameObject, "PassiveDetail" + i).AddComponent<SkillDetailUI>();
 		}
-		Set(scene, "m_passiveSkillDetails", passives);
+		SetField(scene, "m_passiveSkillDetails", passives);
 	}
 
 	private static SkillSelectionUI[] Selections(GameObject parent, int count)
@@ -47,15 +48,15 @@ public static class SkillScenes
 		SkillSelectionUI[] selections = new SkillSelectionUI[count];
 		for (int i = 0; i < count; i++)
 		{
-			SkillSelectionUI selection = Child(parent, "Selection" + i).AddComponent<SkillSelectionUI>();
+			SkillSelectionUI selection = NewChild(parent, "Selection" + i).AddComponent<SkillSelectionUI>();
 			SkillDetailUI[] details = new SkillDetailUI[DetailsPerSlot];
 			for (int j = 0; j < details.Length; j++)
 			{
-				details[j] = Child(selection.gameObject, "Detail" + j).AddComponent<SkillDetailUI>();
+				details[j] = NewChild(selection.gameObject, "Detail" + j).AddComponent<SkillDetailUI>();
 			}
-			Set(selection, "m_skillDetails", details);
-			Set(selection, "m_slotIndex", i);
-			AnimatedToggle toggle = Child(selection.gameObject, "DetailToggle").AddComponent<AnimatedToggle>();
+			SetField(selection, "m_skillDetails", details);
+			SetField(selection, "m_slotIndex", i);
+			AnimatedToggle toggle = NewChild(selection.gameObject, "DetailToggle").AddComponent<AnimatedToggle>();
 			toggle.onValueChanged.AddListener(on =>
 			{
 				if (on)
@@ -63,7 +64,7 @@ public static class SkillScenes
 					selection.LoadSkillDetails();
 				}
 			});
-			Set(selection, "m_detailToggle", toggle);
+			SetField(selection, "m_detailToggle", toggle);
 			selections[i] = selection;
 		}
 		return selections;
@@ -78,17 +79,5 @@ public static class SkillScenes
 		Animator animator = target.AddComponent<Animator>();
 		animator.runtimeAnimatorController = controller;
 		return animator;
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

@@ -3,11 +3,10 @@ using System;
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
+using static SceneData;
 
 public static class SocialScenes
 {
-	private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	public static void SetUp(GameObject sceneRoot)
 	{
 		switch (sceneRoot.name)
@@ -82,65 +81,5 @@ public static class SocialScenes
 			AddEntry(scene, "m_leaderboardUiCategories", "LeaderboardUiState", state, "CategoryToggle", NewPart<AnimatedToggle>(sceneRoot, state + "Toggle"),
 				"CategoryRoot", rankings.gameObject, "CategoryAnimator", rankings.gameObject.AddComponent<Animator>());
 		}
-	}
-
-	private static T NewPart<T>(GameObject sceneRoot, string name) where T : Component
-	{
-		GameObject part = new GameObject(name);
-		part.SetActive(false);
-		T component = part.AddComponent<T>();
-		part.transform.SetParent(sceneRoot.transform, false);
-		part.SetActive(true);
-		return component;
-	}
-
-	private static GameObject NewChild(GameObject sceneRoot, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(sceneRoot.transform, false);
-		return child;
-	}
-
-	private static void AddToPrefab<T>(object prefab) where T : Component
-	{
-		Transform transform = ((GameObject)prefab).transform;
-		Transform parent = transform.parent;
-		transform.SetParent(null, false);
-		transform.gameObject.AddComponent<T>();
-		transform.SetParent(parent, false);
-	}
-
-	private static void AddEntry(object target, string listField, params object[] fieldsAndValues)
-	{
-		IList list = (IList)GetField(target, listField);
-		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
-		for (int i = 0; i < fieldsAndValues.Length; i += 2)
-		{
-			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
-		}
-		list.Add(entry);
-	}
-
-	private static FieldInfo Field(object target, string name)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, AnyInstance | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return field;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	private static object GetField(object target, string name)
-	{
-		return Field(target, name).GetValue(target);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		Field(target, name).SetValue(target, value);
 	}
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneData;
 
 public static class SpecialOfferScenes
 {
@@ -39,16 +40,6 @@ public static class SpecialOfferScenes
 				slots.Add(slot);
 			}
 		}
-	}
-
-	private static T NewPart<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject part = new GameObject(name);
-		part.SetActive(false);
-		T component = part.GetComponent<T>() ?? part.AddComponent<T>();
-		part.transform.SetParent(parent.transform, false);
-		part.SetActive(true);
-		return component;
 	}
 
 	private static FieldInfo Field(Type type, string name)

@@ -1,10 +1,10 @@
 // The start's upgrade scenes: the parts that their prefabs hold (the three categories with their tab, item selection and item lists; the item, material and stat prefabs).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
+using static SceneData;
 
 public static class UpgradeScenes
 {
@@ -12,7 +12,7 @@ public static class UpgradeScenes
 	{
 		if (sceneRoot.name == "Menu_Upgrade")
 		{
-			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
 			prefabs.SetActive(false);
 			List<UpgradeUIScene.CategorySetup> setups = new List<UpgradeUIScene.CategorySetup>
 			{
@@ -20,33 +20,33 @@ public static class UpgradeScenes
 				Category(sceneRoot, prefabs, UpgradeUIScene.Category.Evolve, FeatureType.Evolve, typeof(UpgradeUIItemSelectionEvolve), typeof(UpgradeUICategoryEvolve)),
 				Category(sceneRoot, prefabs, UpgradeUIScene.Category.Forge, FeatureType.Forge, typeof(UpgradeUIItemSelectionForge), typeof(UpgradeUICategoryForge))
 			};
-			Set(setups[0].m_CategoryScript, "m_selectedItemPrefab", MaterialPrefab(prefabs).gameObject);
-			Set(setups[1].m_CategoryScript, "m_statChangePrefab", Prefab<AttributeStatChangeBlind>(prefabs).gameObject);
-			Set(setups[1].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
-			Set(setups[2].m_CategoryScript, "m_itemsPrefab", MaterialPrefab(prefabs).gameObject);
-			Set(setups[2].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
-			Set(sceneRoot.GetComponent<UpgradeUIScene>(), "m_categorySetups", setups);
+			SetField(setups[0].m_CategoryScript, "m_selectedItemPrefab", MaterialPrefab(prefabs).gameObject);
+			SetField(setups[1].m_CategoryScript, "m_statChangePrefab", Prefab<AttributeStatChangeBlind>(prefabs).gameObject);
+			SetField(setups[1].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(setups[2].m_CategoryScript, "m_itemsPrefab", MaterialPrefab(prefabs).gameObject);
+			SetField(setups[2].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(sceneRoot.GetComponent<UpgradeUIScene>(), "m_categorySetups", setups);
 		}
 		else if (sceneRoot.name == "Popup_Evolve")
 		{
-			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
 			prefabs.SetActive(false);
-			Set(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_inventoryPrefab", BlindPrefab(prefabs).gameObject);
-			Set(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_statPrefab", Prefab<AttributeStatChangeBlind>(prefabs).transform);
+			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_inventoryPrefab", BlindPrefab(prefabs).gameObject);
+			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_statPrefab", Prefab<AttributeStatChangeBlind>(prefabs).transform);
 		}
 		else if (sceneRoot.name == "Popup_Forge")
 		{
-			GameObject prefabs = Child(sceneRoot, "Prefabs");
+			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
 			prefabs.SetActive(false);
-			Set(sceneRoot.GetComponent<UpgradeUIPopupForge>(), "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(sceneRoot.GetComponent<UpgradeUIPopupForge>(), "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
 		}
 	}
 
 	private static UpgradeUIScene.CategorySetup Category(GameObject sceneRoot, GameObject prefabs, UpgradeUIScene.Category category, FeatureType feature, Type selectionType, Type categoryType)
 	{
-		GameObject selection = Child(sceneRoot, category + "Selection");
-		GameObject content = Child(sceneRoot, category.ToString());
-		GameObject tab = Child(sceneRoot, category + "Tab");
+		GameObject selection = NewChild(sceneRoot, category + "Selection");
+		GameObject content = NewChild(sceneRoot, category.ToString());
+		GameObject tab = NewChild(sceneRoot, category + "Tab");
 		UpgradeUIItemSelection selectionScript = (UpgradeUIItemSelection)selection.AddComponent(selectionType);
 		selectionScript.m_itemList = ItemList(selection, prefabs);
 		UpgradeUICategory categoryScript = (UpgradeUICategory)content.AddComponent(categoryType);
@@ -60,9 +60,9 @@ public static class UpgradeScenes
 			m_CategoryScript = categoryScript,
 			m_CategoryAnimator = VisibilityAnimator(content),
 			m_featureType = feature,
-			m_featureUnlockLevelText = Child(tab, "UnlockLevel").AddComponent<TextMeshProUGUI>(),
+			m_featureUnlockLevelText = NewChild(tab, "UnlockLevel").AddComponent<TextMeshProUGUI>(),
 			m_CategoryTabToggle = tab.AddComponent<AnimatedToggle>(),
-			m_CategoryTabNotification = Child(tab, "Notification"),
+			m_CategoryTabNotification = NewChild(tab, "Notification"),
 			m_AvailableAmountInSelectionLocaIdent = "ui_menu_upgrade_txt_available_items",
 			m_AvailableAmountInCategoryLocaIdent = "ui_menu_upgrade_txt_available_items"
 		};
@@ -70,8 +70,8 @@ public static class UpgradeScenes
 
 	private static UpgradeUIItemList ItemList(GameObject parent, GameObject prefabs)
 	{
-		UpgradeUIItemList list = Child(parent, "ItemList").AddComponent<UpgradeUIItemList>();
-		Set(list, "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
+		UpgradeUIItemList list = NewChild(parent, "ItemList").AddComponent<UpgradeUIItemList>();
+		SetField(list, "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
 		return list;
 	}
 
@@ -89,35 +89,23 @@ public static class UpgradeScenes
 	private static InventoryBlind BlindPrefab(GameObject prefabs)
 	{
 		InventoryBlind blind = Prefab<InventoryBlind>(prefabs);
-		Set(blind, "m_fusionLevelText", Child(Child(blind.gameObject, "FusionLevel"), "FusionLevelText").AddComponent<TextMeshProUGUI>());
-		Set(blind, "m_lvlRequirementLabel", Child(Child(blind.gameObject, "LvlRequirement"), "LvlRequirementLabel"));
+		SetField(blind, "m_fusionLevelText", NewChild(NewChild(blind.gameObject, "FusionLevel"), "FusionLevelText").AddComponent<TextMeshProUGUI>());
+		SetField(blind, "m_lvlRequirementLabel", NewChild(NewChild(blind.gameObject, "LvlRequirement"), "LvlRequirementLabel"));
 		return blind;
 	}
 
 	private static UpgradeUIEnhancementMaterial MaterialPrefab(GameObject prefabs)
 	{
 		UpgradeUIEnhancementMaterial material = Prefab<UpgradeUIEnhancementMaterial>(prefabs);
-		GameObject multiplier = Child(material.gameObject, "Multiplier");
-		Child(multiplier, "MultiplierText").AddComponent<TextMeshProUGUI>();
+		GameObject multiplier = NewChild(material.gameObject, "Multiplier");
+		NewChild(multiplier, "MultiplierText").AddComponent<TextMeshProUGUI>();
 		multiplier.SetActive(false);
-		Set(material, "m_multiplier", multiplier);
+		SetField(material, "m_multiplier", multiplier);
 		return material;
 	}
 
 	private static T Prefab<T>(GameObject prefabs) where T : Component
 	{
-		return Child(prefabs, typeof(T).Name).AddComponent<T>();
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		return NewChild(prefabs, typeof(T).Name).AddComponent<T>();
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using TMPro;
@@ -64,14 +63,6 @@ public class CampTests
 
 	internal static string Text(object target, string field)
 	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null)
-			{
-				return ((TMP_Text)info.GetValue(target)).text;
-			}
-		}
-		throw new MissingFieldException(field);
+		return ((TMP_Text)SceneData.GetField(target, field)).text;
 	}
 }

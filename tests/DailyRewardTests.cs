@@ -81,6 +81,6 @@ public class DailyRewardTests
 
 	private static T Field<T>(object target, string name)
 	{
-		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		return (T)SceneData.GetField(target, name);
 	}
 }

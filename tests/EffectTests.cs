@@ -10,8 +10,8 @@ public class EffectTests
 		GameObject go = new GameObject("Spinner");
 		go.SetActive(false);
 		RotateLoadingSpinner spinner = go.AddComponent<RotateLoadingSpinner>();
-		Serialized.Set(spinner, "angle", -30f);
-		Serialized.Set(spinner, "timeStep", 0.09f);
+		SceneData.SetField(spinner, "angle", -30f);
+		SceneData.SetField(spinner, "timeStep", 0.09f);
 		go.SetActive(true);
 		EngineLoop.RunFrames(4);
 		Assert.Equal(330f, go.transform.localEulerAngles.z, 2);
@@ -28,9 +28,9 @@ public class EffectTests
 		GameObject go = new GameObject("Follower");
 		go.SetActive(false);
 		TransformFollower follower = go.AddComponent<TransformFollower>();
-		Serialized.Set(follower, "m_target", target.transform);
-		Serialized.Set(follower, "m_floorEffect", floor);
-		Serialized.Set(follower, "m_maxFloorDistance", 2f);
+		SceneData.SetField(follower, "m_target", target.transform);
+		SceneData.SetField(follower, "m_floorEffect", floor);
+		SceneData.SetField(follower, "m_maxFloorDistance", 2f);
 		go.SetActive(true);
 		target.transform.position = new Vector3(3f, 1f, 4f);
 		EngineLoop.RunFrames(1);

@@ -26,6 +26,6 @@ public class EventTests
 
 	private static T Field<T>(object target, string name)
 	{
-		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		return (T)SceneData.GetField(target, name);
 	}
 }

@@ -129,6 +129,6 @@ public class FriendTests
 
 	private static object Get(object target, string field)
 	{
-		return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		return SceneData.GetField(target, field);
 	}
 }

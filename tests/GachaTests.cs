@@ -102,7 +102,7 @@ public class GachaTests
 
 	private static object Field(object target, string name)
 	{
-		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		return SceneData.GetField(target, name);
 	}
 
 	private static int Amount(InventorySubType currency)

@@ -58,6 +58,6 @@ public class HarvestTests
 
 	private static T Field<T>(object target, string name)
 	{
-		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		return (T)SceneData.GetField(target, name);
 	}
 }

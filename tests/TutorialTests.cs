@@ -33,7 +33,7 @@ public class TutorialTests
 	private static void EnterCampWith(TutorialController.TutorialSequence sequence)
 	{
 		Game.ReachCamp();
-		Serialized.Set(Tutorials, "m_tutorialSequences", new List<TutorialController.TutorialSequence> { sequence });
+		SceneData.SetField(Tutorials, "m_tutorialSequences", new List<TutorialController.TutorialSequence> { sequence });
 		Game.UiRoot.SwitchUiState("Menu_Settings");
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Settings" && !Game.UiRoot.IsInTransition(), 1000);
 		Game.UiRoot.SwitchUiState("Menu_Camp");

@@ -1,0 +1,68 @@
+// The start's helpers for scene data: parts and children of a scene, and serialized fields set as a scene would set them.
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+public static class SceneData
+{
+	public static T NewPart<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject part = new GameObject(name);
+		part.SetActive(false);
+		T component = part.AddComponent<T>();
+		part.transform.SetParent(parent.transform, false);
+		part.SetActive(true);
+		return component;
+	}
+
+	public static GameObject NewChild(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	public static void AddToPrefab<T>(object prefab) where T : Component
+	{
+		Transform transform = ((GameObject)prefab).transform;
+		Transform parent = transform.parent;
+		transform.SetParent(null, false);
+		transform.gameObject.AddComponent<T>();
+		transform.SetParent(parent, false);
+	}
+
+	public static void AddEntry(object target, string listField, params object[] fieldsAndValues)
+	{
+		IList list = (IList)GetField(target, listField);
+		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
+		for (int i = 0; i < fieldsAndValues.Length; i += 2)
+		{
+			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+		}
+		list.Add(entry);
+	}
+
+	public static object GetField(object target, string name)
+	{
+		return Field(target, name).GetValue(target);
+	}
+
+	public static void SetField(object target, string name, object value)
+	{
+		Field(target, name).SetValue(target, value);
+	}
+
+	private static FieldInfo Field(object target, string name)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				return field;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
