@@ -1,6 +1,7 @@
 using System;
 using Chimera.UI;
 using UnityEngine;
+using Xunit;
 
 static class Game
 {
@@ -44,6 +45,25 @@ static class Game
 			UiRoot.SwitchUiState("Menu_Camp");
 		}
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
+	}
+
+	public static void PlayWarrior()
+	{
+		ReachCamp();
+		if (Root.Instance.Character.GetCharacterName() == "Warrior")
+		{
+			return;
+		}
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		RunUntil(() => UiRoot.CurrentState == "Menu_Account" && !UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
+		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition(), 3000);
+		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
+		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
+		RunUntil(() => false, 60);
+		selection.StartWithCurrentCharacter();
+		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
+		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

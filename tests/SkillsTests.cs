@@ -11,7 +11,7 @@ public class SkillsTests
 	[Fact]
 	public void UpgradingTheEquippedSkillInMenuSkillsSpendsASkillPointAndRaisesItsRankOnClientAndServer()
 	{
-		PlayWarrior();
+		Game.PlayWarrior();
 		Object.FindObjectOfType<ShortcutsUIElement>().OpenSkills();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
 		Game.RunUntil(() => false, 10);
@@ -30,25 +30,6 @@ public class SkillsTests
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 		Assert.Equal(rankBefore + 1, ServerItem("Warrior_7").Value);
 		Assert.Equal(pointsBefore - 1, ServerPoints());
-	}
-
-	private static void PlayWarrior()
-	{
-		Game.ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == "Warrior")
-		{
-			return;
-		}
-		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
-		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_CharacterSelection" && !Game.UiRoot.IsInTransition(), 3000);
-		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
-		Game.RunUntil(() => false, 60);
-		selection.StartWithCurrentCharacter();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
-		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
 	}
 
 	private static object Field(object target, string name)

@@ -27,7 +27,7 @@ public class UpgradeTests
 
 	private static InventoryData OpenUpgradeFromInventory(string itemId)
 	{
-		PlayWarrior();
+		Game.PlayWarrior();
 		Object.FindObjectOfType<ShortcutsUIElement>().OpenInventory();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 600);
 		Game.RunUntil(() => InventoryBlindOf(itemId) != null, 300);
@@ -45,25 +45,6 @@ public class UpgradeTests
 	private static InventoryBlind InventoryBlindOf(string itemId)
 	{
 		return Object.FindObjectsOfType<InventoryBlind>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentInParent<CharacterUIInventory>() != null && DataOf(b) != null && DataOf(b).Id == itemId);
-	}
-
-	private static void PlayWarrior()
-	{
-		Game.ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == "Warrior")
-		{
-			return;
-		}
-		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
-		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_CharacterSelection" && !Game.UiRoot.IsInTransition(), 3000);
-		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
-		Game.RunUntil(() => false, 60);
-		selection.StartWithCurrentCharacter();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
-		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
 	}
 
 	private static List<InventoryBlind> Blinds(UpgradeUICategory category)
