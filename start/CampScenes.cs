@@ -11,7 +11,7 @@ public static class CampScenes
 {
 	private static readonly string[] s_ownTexts = { "Element_Resources", "Menu_BattlePreparation" };
 
-	private static readonly FeatureType[] s_campFeatures = { FeatureType.Worldmap };
+	private static readonly FeatureType[] s_campFeatures = { FeatureType.Worldmap, FeatureType.Upgrade, FeatureType.Shop, FeatureType.Inventory, FeatureType.Friends, FeatureType.Messages, FeatureType.Leaderboard, FeatureType.Expedition };
 
 	private static readonly int s_difficulties = 3;
 
