@@ -47,7 +47,7 @@ public static class Boot
 		{ "Popup_DailyReward", new[] { "DailyLoginRewardPopupUIScene" } },
 		{ "Popup_Enhance", new[] { "UpgradeUIPopupEnhanced" } },
 		{ "Popup_Events", new[] { "EventPopupUIScene" } },
-		{ "Popup_Evolve", new[] { "UpgradeUIPopupEvolve" } },
+		{ "Popup_Evolve", new[] { "UpgradeUIPopupEvolve", "Chimera.UI.BaseUIDisabler" } },
 		{ "Popup_Forge", new[] { "UpgradeUIPopupForge" } },
 		{ "Popup_Friend", new[] { "FriendInfoPopupUIScene" } },
 		{ "Popup_GCIncentive", new[] { "IncentivePopupUIScene" } },
@@ -129,7 +129,7 @@ public static class Boot
 		{
 			UISceneType type = state.Key.StartsWith("Element_") || state.Key == "Toast" ? UISceneType.UIElement
 				: state.Key.StartsWith("Overlay_") ? UISceneType.Overlay : UISceneType.UIScene;
-			loader.m_sceneLoadingInfos.Add(new UILoadingInfo { m_StateName = state.Key, m_LevelName = state.Key, m_UiSceneType = type });
+			loader.m_sceneLoadingInfos.Add(new UILoadingInfo { m_StateName = state.Key, m_LevelName = state.Key, m_UiSceneType = type, m_LoadAsynch = true });
 		}
 	}
 

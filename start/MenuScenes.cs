@@ -15,7 +15,7 @@ public static class MenuScenes
 {
 	private static readonly string[] s_music = { "Mus_Menu", "Mus_Character", "Mus_Battle", "Mus_PvP", "Mus_Boss" };
 
-	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip" };
+	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip", "Sfx_UI_ToggleOn", "Sfx_UI_ToggleOff" };
 
 	private static readonly KeyValuePair<string, int>[] s_textStyleRegions =
 	{
@@ -88,6 +88,7 @@ public static class MenuScenes
 				object setup = Activator.CreateInstance(setupType);
 				AnimatedToggle toggle = NewChild(sceneRoot, "Toggle_" + language).AddComponent<AnimatedToggle>();
 				toggle.group = group;
+				SetSounds(toggle);
 				object[] languageId = { setups.Count };
 				toggle.OnActive.AddListener(() => switchLanguage.Invoke(scene, languageId));
 				setupType.GetField("m_Language").SetValue(setup, language);
@@ -101,6 +102,23 @@ public static class MenuScenes
 			TextMeshProUGUI levelText = (TextMeshProUGUI)GetField(sceneRoot.GetComponent<AccountUIScene>(), "m_levelText");
 			levelText.gameObject.AddComponent<TextStyleBinding>().m_SelectedIndex = 0;
 		}
+		else if (sceneRoot.name == "Menu_Settings")
+		{
+			SettingsUIScene settings = sceneRoot.GetComponent<SettingsUIScene>();
+			SetField(settings, "m_exampleSoundAssetName", "Sfx_UI_Notification");
+			((AnimatedToggle)GetField(settings, "m_musicToggle")).onValueChanged.AddListener(settings.ToggleMusic);
+			((AnimatedToggle)GetField(settings, "m_soundToggle")).onValueChanged.AddListener(settings.ToggleSound);
+			((Slider)GetField(settings, "m_musicSlider")).onValueChanged.AddListener(value => settings.OnMusicSliderChanged());
+			((Slider)GetField(settings, "m_soundSlider")).onValueChanged.AddListener(value => settings.OnSoundSliderChanged());
+			foreach (AnimatedToggle toggle in sceneRoot.GetComponentsInChildren<AnimatedToggle>(true))
+			{
+				SetSounds(toggle);
+			}
+		}
+		else if (sceneRoot.name == "Menu_CharacterSelection")
+		{
+			SetUpRotatingElements(sceneRoot.GetComponent<CharacterSelectionUIScene>());
+		}
 		else if (sceneRoot.name == "Toast")
 		{
 			GameObject toast = NewChild(sceneRoot, "GenericToast");
@@ -109,6 +127,37 @@ public static class MenuScenes
 			SetField(generic, "m_genericHeader", NewChild(toast, "Header").AddComponent<TextMeshProUGUI>());
 			SetField(generic, "m_genericText", NewChild(toast, "Text").AddComponent<TextMeshProUGUI>());
 		}
+	}
+
+	private static void SetUpRotatingElements(CharacterSelectionUIScene selection)
+	{
+		GameObject rotating = NewChild(selection.gameObject, "RotatingElements");
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Base Layer", "Idle");
+		controller.AddState("Base Layer", "SwitchChests", 1f);
+		controller.AddTransition("Base Layer", "Idle", "SwitchChests", "SwitchChests");
+		controller.AddTransition("Base Layer", "SwitchChests", "Idle", null);
+		rotating.AddComponent<Animator>().runtimeAnimatorController = controller;
+		SetField(selection, "m_rotatingElementsAnimator", rotating.GetComponent<Animator>());
+		SetField(selection, "m_rotatingElementsCanvasGroup", rotating.AddComponent<CanvasGroup>());
+		rotating.GetComponent<CanvasGroup>().alpha = 0f;
+		TextMeshProUGUI[] names = new TextMeshProUGUI[3];
+		TextMeshProUGUI[] levels = new TextMeshProUGUI[3];
+		for (int i = 0; i < names.Length; i++)
+		{
+			names[i] = NewChild(rotating, "CharacterName" + i).AddComponent<TextMeshProUGUI>();
+			levels[i] = NewChild(rotating, "CharacterLevel" + i).AddComponent<TextMeshProUGUI>();
+		}
+		SetField(selection, "m_rotatingCharacterNames", names);
+		SetField(selection, "m_rotatingCharacterLevels", levels);
+	}
+
+	private static void SetSounds(AnimatedToggle toggle)
+	{
+		toggle.m_OnSound = NewChild(toggle.gameObject, "Sfx_UI_ToggleOn");
+		toggle.m_OffSound = NewChild(toggle.gameObject, "Sfx_UI_ToggleOff");
+		toggle.m_OnSound.SetActive(false);
+		toggle.m_OffSound.SetActive(false);
 	}
 
 	private static GenericAssetProvider Provider(string name)

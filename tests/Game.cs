@@ -57,7 +57,8 @@ static class Game
 		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
 		RunUntil(() => UiRoot.CurrentState == "Menu_Account" && !UiRoot.IsInTransition(), 600);
 		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
-		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition(), 3000);
+		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition() && Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>() != null, 3000);
+		RunUntil(() => false, 200);
 		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
 		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
 		RunUntil(() => false, 60);

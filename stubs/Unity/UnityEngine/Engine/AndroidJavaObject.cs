@@ -1,4 +1,4 @@
-// Stand-in for Unity's AndroidJavaObject (UnityEngine): there is no Java VM here, so calls answer the type's default.
+// Stand-in for Unity's AndroidJavaObject (UnityEngine): there is no Java VM here, so calls answer the type's default, and a Java object where one is asked for.
 using System;
 
 namespace UnityEngine
@@ -11,16 +11,21 @@ namespace UnityEngine
 
 		public T Call<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return Answer<T>(methodName);
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
-			return default(T);
+			return Answer<T>(fieldName);
 		}
 
 		public void Dispose()
 		{
+		}
+
+		private static T Answer<T>(string name)
+		{
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T);
 		}
 	}
 }
