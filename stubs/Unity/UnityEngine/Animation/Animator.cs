@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (UnityEngine), written from what the game calls: keeps its parameters and follows the states of its controller; root motion moves the transform forward at the speed of the state's parameter, nothing else is animated.
+// Stand-in for Unity's Animator (UnityEngine), written from what the game calls: keeps its parameters and follows the states of its controller, one transition a layer each update, a trigger consumed when its transition fires; root motion moves the transform forward at the speed of the state's parameter, nothing else is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,7 +54,6 @@ namespace UnityEngine
 		public void SetTrigger(string name)
 		{
 			m_triggers.Add(name);
-			Advance();
 		}
 
 		public void ResetTrigger(string name)
@@ -65,7 +64,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value)
 		{
 			m_values[name] = value;
-			Advance();
 		}
 
 		public bool GetBool(string name)
@@ -77,7 +75,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value)
 		{
 			m_values[name] = value;
-			Advance();
 		}
 
 		public float GetFloat(string name)
@@ -89,7 +86,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value)
 		{
 			m_values[name] = value;
-			Advance();
 		}
 
 		public int GetInteger(string name)
@@ -110,7 +106,6 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			Advance();
 			if (layerIndex < 0 || layerIndex >= m_states.Length)
 			{
 				return default(AnimatorStateInfo);
@@ -226,13 +221,9 @@ namespace UnityEngine
 		{
 			for (int layer = 0; layer < m_states.Length; layer++)
 			{
-				for (int step = 0; step < 16; step++)
+				RuntimeAnimatorController.Transition transition = m_controller.m_layers[layer].Transitions.Find(t => CanTake(layer, t));
+				if (transition != null)
 				{
-					RuntimeAnimatorController.Transition transition = m_controller.m_layers[layer].Transitions.Find(t => CanTake(layer, t));
-					if (transition == null)
-					{
-						break;
-					}
 					if (transition.Condition != null)
 					{
 						m_triggers.Remove(transition.Condition);
