@@ -118,6 +118,7 @@ public static class Boot
 		}
 		Prefabs.SetUpRoot(component);
 		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
+		TutorialScenes.SetUpSequences(root.GetComponentInChildren<TutorialController>(true));
 		root.SetActive(true);
 		return component;
 	}

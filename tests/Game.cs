@@ -27,7 +27,7 @@ static class Game
 		RunUntil(() => UiRoot != null && UiRoot.CurrentState == "Menu_CharacterSelection", 3000);
 	}
 
-	public static void ReachCamp()
+	public static void ReachCamp(bool followTutorials = true)
 	{
 		if (Root.Instance == null)
 		{
@@ -39,6 +39,10 @@ static class Game
 			selection.StartWithCurrentCharacter();
 			RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
 			RunUntil(() => false, 300);
+			if (followTutorials)
+			{
+				FollowCampTutorials();
+			}
 		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{
@@ -65,6 +69,32 @@ static class Game
 		selection.StartWithCurrentCharacter();
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
 		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+		FollowCampTutorials();
+	}
+
+	public static void FollowCampTutorials()
+	{
+		TutorialController tutorials = Root.Instance.Registry.GetMonoBehaviour<TutorialController>();
+		while (tutorials.IsTutorialActive)
+		{
+			string featureState = tutorials.CurrentTutorialSequence.m_TutorialSteps[1].m_StateName;
+			PressPointedCampFeature(tutorials.CurrentTutorialSequence.m_TutorialSteps[0].m_ButtonIdent);
+			TutorialUiElement tutorialUi = Root.Instance.Registry.GetMonoBehaviour<TutorialUiElement>();
+			GameObject dialog = (GameObject)SceneData.GetField(tutorialUi, "m_dialogRoot");
+			RunUntil(() => UiRoot.CurrentState == featureState && dialog.activeSelf && !UiRoot.IsInTransition(), 2000);
+			tutorialUi.OnDialogContinuePressed();
+			RunUntil(() => false, 200);
+			ControllerContainer.UiStack.Back();
+			RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
+			RunUntil(() => false, 30);
+		}
+	}
+
+	public static void PressPointedCampFeature(string buttonName)
+	{
+		CampUIScene camp = Root.Instance.Registry.GetMonoBehaviour<CampUIScene>();
+		RunUntil(() => camp.TutorialRoot.Find(buttonName) != null, 600);
+		camp.TutorialRoot.Find(buttonName).GetComponent<AnimatedButton>().onClick.Invoke();
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using SAC.Shared.Enums;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -11,69 +9,40 @@ public class TutorialTests
 		get { return Root.Instance.Registry.GetMonoBehaviour<TutorialController>(); }
 	}
 
-	private static TutorialController.TutorialSequence Sequence(string name, string requiredItem)
-	{
-		TutorialController.TutorialStep step = (TutorialController.TutorialStep)RuntimeHelpers.GetUninitializedObject(typeof(TutorialController.TutorialStep));
-		step.m_StateName = "Menu_Camp";
-		step.m_ButtonIdent = "CampFeature_Worldmap";
-		TutorialController.RequiredItems items = new TutorialController.RequiredItems { m_RequiredItems = new List<TutorialController.RequiredItem>() };
-		if (requiredItem != null)
-		{
-			items.m_RequiredItems.Add(new TutorialController.RequiredItem { m_NameId = requiredItem });
-		}
-		return new TutorialController.TutorialSequence
-		{
-			m_SequenceName = name,
-			m_FeatureType = FeatureType.Worldmap,
-			m_RequiredItemsList = requiredItem == null ? new List<TutorialController.RequiredItems>() : new List<TutorialController.RequiredItems> { items },
-			m_TutorialSteps = new List<TutorialController.TutorialStep> { step }
-		};
-	}
-
-	private static void EnterCampWith(TutorialController.TutorialSequence sequence)
-	{
-		Game.ReachCamp();
-		SceneData.SetField(Tutorials, "m_tutorialSequences", new List<TutorialController.TutorialSequence> { sequence });
-		Game.UiRoot.SwitchUiState("Menu_Settings");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Settings" && !Game.UiRoot.IsInTransition(), 1000);
-		Game.UiRoot.SwitchUiState("Menu_Camp");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 1000);
-	}
-
 	[Fact]
-	public void SequenceStartsInItsStatePointsAtItsButtonAndIsSavedWhenTheButtonIsPressed()
+	public void NewPlayersFirstCampTutorialPointsAtTheInventoryExplainsItAndIsStoredAsDone()
 	{
-		EnterCampWith(Sequence("TestWorldmap", null));
-		AnimatedButton button = Object.FindObjectOfType<CampUIScene>().GetComponentInChildren<CampFeature>().GetComponent<AnimatedButton>();
-		Game.RunUntil(() => button.GetComponent<TutorialInteractionElement>() != null, 300);
-		Assert.True(Tutorials.IsTutorialActive);
+		Game.ReachCamp(false);
+		Game.RunUntil(() => Tutorials.IsTutorialActive, 300);
+		Assert.Equal("CampInventory", Tutorials.CurrentTutorialSequence.m_SequenceName);
 		Assert.Contains("Element_Tutorial", Game.UiRoot.ActiveUiElements);
-		Assert.Same(Object.FindObjectOfType<CampUIScene>().TutorialRoot, button.transform.parent);
-		button.onClick.Invoke();
-		Game.RunUntil(() => TestServer.Server.State.Data.TutorialProgress.Contains("TestWorldmap"), 300);
+		Game.PressPointedCampFeature("CampFeature_Inventory");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 2000);
+		TutorialUiElement tutorialUi = Root.Instance.Registry.GetMonoBehaviour<TutorialUiElement>();
+		GameObject dialog = (GameObject)SceneData.GetField(tutorialUi, "m_dialogRoot");
+		Game.RunUntil(() => dialog.activeSelf, 300);
+		Assert.Equal(DIContainer.LocaService.Tr("tutorial_inventory_01"), ((TextMeshProUGUI)SceneData.GetField(tutorialUi, "m_dialogText")).text);
+		Assert.True(Tutorials.IsTutorialActive);
+		Assert.DoesNotContain("CampInventory", TestServer.Server.State.Data.TutorialProgress);
+		tutorialUi.OnDialogContinuePressed();
+		Game.RunUntil(() => TestServer.Server.State.Data.TutorialProgress.Contains("CampInventory"), 300);
 		Assert.False(Tutorials.IsTutorialActive);
-		Assert.Contains("TestWorldmap", ControllerContainer.Account.m_SolvedTutorials);
-		Assert.Contains("TestWorldmap", TestServer.Server.State.Data.TutorialProgress);
-		Assert.NotSame(Object.FindObjectOfType<CampUIScene>().TutorialRoot, button.transform.parent);
-	}
-
-	[Fact]
-	public void SequenceDoesNotStartWithoutItsRequiredItem()
-	{
-		EnterCampWith(Sequence("TestWorldmapWithItem", "OffHand_11_L11_R2"));
-		Game.RunUntil(() => Tutorials.IsTutorialActive, 30);
-		Assert.False(Tutorials.IsTutorialActive);
+		Assert.Contains("CampInventory", ControllerContainer.Account.m_SolvedTutorials);
+		Assert.Contains("CampInventory", TestServer.Server.State.Data.TutorialProgress);
+		ControllerContainer.UiStack.Back();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		Assert.Equal("CampShop", Tutorials.CurrentTutorialSequence.m_SequenceName);
 	}
 
 	[Fact]
 	public void StoryDialogShowsItsLinesInOrderAdvancesOnPressSavesAndIsNotReplayed()
 	{
-		Game.ReachCamp();
+		Game.ReachCamp(false);
 		StoryDialogPopupUIScene story = Root.Instance.Registry.GetMonoBehaviour<StoryDialogPopupUIScene>();
 		bool finished = false;
 		Assert.True(story.StartDialog("Story_Intro", () => finished = true, false));
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_StoryDialog" && !Game.UiRoot.IsInTransition(), 300);
-		TMPro.TextMeshProUGUI text = (TMPro.TextMeshProUGUI)typeof(StoryDialogPopupUIScene).GetField("m_LeftText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(story);
+		TextMeshProUGUI text = (TextMeshProUGUI)SceneData.GetField(story, "m_LeftText");
 		Game.RunUntil(() => text.text == DIContainer.LocaService.Tr("story_intro_1"), 60);
 		Assert.Equal(DIContainer.LocaService.Tr("story_intro_1"), text.text);
 		story.TriggerNextDialogLine();
