@@ -1,5 +1,7 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SettingsTests
@@ -30,6 +32,33 @@ public class SettingsTests
 		}
 		Assert.StartsWith("Level ", level.text);
 		Assert.Equal(30f, level.fontSize);
+	}
+
+	[Fact]
+	public void MovingTheSoundSliderPlaysTheExampleSoundAndTheMusicTogglePlaysItsSounds()
+	{
+		Game.ReachCamp();
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSettingsButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Settings" && !Game.UiRoot.IsInTransition(), 600);
+		SettingsUIScene settings = Root.Instance.Registry.GetMonoBehaviour<SettingsUIScene>();
+		((Slider)SceneData.GetField(settings, "m_soundSlider")).value = 0.5f;
+		Assert.Contains("Sfx_UI_Notification_01", Playing());
+		AnimatedToggle music = (AnimatedToggle)SceneData.GetField(settings, "m_musicToggle");
+		music.isOn = false;
+		Assert.Contains("Sfx_UI_ToggleOff_01", Playing());
+		music.isOn = true;
+		Assert.Contains("Sfx_UI_ToggleOn_01", Playing());
+		ControllerContainer.UiStack.Back();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		ControllerContainer.UiStack.Back();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+	}
+
+	private static string[] Playing()
+	{
+		return Root.Instance.AudioManager.GetComponentsInChildren<AudioSource>().Where(source => source.isPlaying && source.clip != null).Select(source => source.clip.name).ToArray();
 	}
 
 	private static void ChooseLanguage(AccountUIScene account, string language)

@@ -29,8 +29,9 @@ public class TutorialTests
 		Assert.False(Tutorials.IsTutorialActive);
 		Assert.Contains("CampInventory", ControllerContainer.Account.m_SolvedTutorials);
 		Assert.Contains("CampInventory", TestServer.Server.State.Data.TutorialProgress);
+		Game.RunUntil(() => false, 200);
 		ControllerContainer.UiStack.Back();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && Tutorials.IsTutorialActive, 2000);
 		Assert.Equal("CampShop", Tutorials.CurrentTutorialSequence.m_SequenceName);
 	}
 
