@@ -44,6 +44,10 @@ static class Game
 				FollowCampTutorials();
 			}
 		}
+		else if (Root.Instance.Registry.GetMonoBehaviour<CampUIScene>() == null)
+		{
+			Root.Instance.SACUiLoader.LoadCamp();
+		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{
 			UiRoot.SwitchUiState("Menu_Camp");
