@@ -88,6 +88,7 @@ static class Game
 			RunUntil(() => UiRoot.CurrentState == featureState && dialog.activeSelf && !UiRoot.IsInTransition(), 2000);
 			tutorialUi.OnDialogContinuePressed();
 			RunUntil(() => false, 200);
+			RunUntil(() => !UiRoot.IsInTransition() && !UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 600);
 			ControllerContainer.UiStack.Back();
 			RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
 			RunUntil(() => false, 30);

@@ -30,6 +30,7 @@ public class TutorialTests
 		Assert.Contains("CampInventory", ControllerContainer.Account.m_SolvedTutorials);
 		Assert.Contains("CampInventory", TestServer.Server.State.Data.TutorialProgress);
 		Game.RunUntil(() => false, 200);
+		Game.RunUntil(() => !Game.UiRoot.IsInTransition() && !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 600);
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && Tutorials.IsTutorialActive, 2000);
 		Assert.Equal("CampShop", Tutorials.CurrentTutorialSequence.m_SequenceName);
