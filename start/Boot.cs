@@ -76,7 +76,7 @@ public static class Boot
 		{ "Element_Tutorial", new[] { "TutorialUiElement" } },
 		{ "Element_Victory", new[] { "BaseUIElement" } },
 		{ "Toast", new[] { "UIToastsElement" } },
-		{ "Overlay_Blur", new[] { "UIOverlayBlurred" } },
+		{ "Overlay_Blur", new[] { "UIOverlayBlurred", "ScreenBlur" } },
 		{ "Overlay_Transparent", new[] { "UIOverlayPreviousStateHookedTransparent" } }
 	};
 
@@ -86,7 +86,7 @@ public static class Boot
 		{ "Menu_EnemyIntro", new[] { "0.5", "TriggerEnemyIntroductionSkill", "2", "StartNextWave", "2", "SwitchUIToBattle" } }
 	};
 
-	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler" };
+	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler", "DeviceClass", "GlobalAmbient", "ReflectionManager", "VisualEffectPlayer" };
 
 	public static void RegisterScenes()
 	{
@@ -95,7 +95,7 @@ public static class Boot
 		SceneManager.RegisterScene("SplashScreen", "SplashScreen", AddSplashAnimation, typeof(SplashScreen));
 		SceneManager.RegisterScene("UIRoot", "UIRoot", SetLoadingInfos, typeof(UILoader), typeof(UIRoot));
 		SceneManager.RegisterScene("CharacterSelection", "CharacterSelection", typeof(CharacterSelectionScene));
-		SceneManager.RegisterScene("Camp", "Camp", typeof(Camp));
+		SceneManager.RegisterScene("Camp", "Camp", Prefabs.AddAmbientSound, typeof(Camp));
 		SceneManager.RegisterScene("Gacha", "Gacha", GachaScenes.SetUpChests, typeof(GachaScene), typeof(GachaChestRotator));
 		SceneManager.RegisterScene("Battleground", "Battleground", Prefabs.SetUpBattleground, typeof(Battlefield), typeof(CoreGameplay), typeof(EnemyFactory));
 		foreach (KeyValuePair<string, string[]> state in s_uiStates)
@@ -171,6 +171,7 @@ public static class Boot
 		Animator animator = sceneRoot.GetComponent<Animator>() ?? sceneRoot.AddComponent<Animator>();
 		animator.runtimeAnimatorController = controller;
 		Prefabs.SetUpUiState(sceneRoot);
+		Prefabs.SetUpEffectParts(sceneRoot);
 		ShopScenes.SetUp(sceneRoot);
 		SocialScenes.SetUp(sceneRoot);
 		CampScenes.SetUp(sceneRoot);

@@ -15,7 +15,7 @@ public static class MenuScenes
 {
 	private static readonly string[] s_music = { "Mus_Menu", "Mus_Character", "Mus_Battle", "Mus_PvP", "Mus_Boss" };
 
-	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip" };
+	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip", "Sfx_Battle_Attack" };
 
 	private static readonly KeyValuePair<string, int>[] s_textStyleRegions =
 	{

@@ -2,8 +2,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using Chimera.AssetManagement;
+using Newtonsoft.Json;
 using UnityEngine;
 using static SceneData;
 
@@ -12,13 +15,15 @@ public static class Prefabs
 	private const string BaseLayer = "Base Layer";
 	private const string Movement = "Movement";
 	private const float SkillStateLength = 1f;
+	private const string AttackSound = "AudioAssets/Sfx_Battle_Attack";
+	private const string AudioSource3D = "AudioSource_3D";
 
 	private static readonly Dictionary<string, string[]> s_unitMeshes = new Dictionary<string, string[]>
 	{
-		{ "Hero_Seraphim_Tutorial", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
-		{ "Hero_Seraphim_01", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
-		{ "Hero_Warrior_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Whirlwind:3" } },
-		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Volley:1" } },
+		{ "Hero_Seraphim_Tutorial", new[] { "MeleeAttack:1", "RangeAttack:0", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
+		{ "Hero_Seraphim_01", new[] { "MeleeAttack:1", "RangeAttack:0", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
+		{ "Hero_Warrior_01", new[] { "MeleeAttack:1", "RangeAttack:0", "Whirlwind:3" } },
+		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:0", "Volley:0" } },
 		{ "Gremlin", new[] { "MeleeAttack:1" } },
 		{ "Beastman", new[] { "MeleeAttack:1" } },
 		{ "Troll", new[] { "MeleeAttack:1" } }
@@ -32,8 +37,19 @@ public static class Prefabs
 
 	private static readonly string[] s_tutorialIntroSteps = { "Trigger:EnemiesOnScreen", "Trigger:AllEnemiesDead", "VictoryDisplay:Ignore" };
 
+	private static readonly string[] s_projectileStates = { "RangeAttack", "Volley", "HailOfArrows", "WingShards", "DeadlyThrow" };
+
+	private static readonly string[] s_codeEffects = { "FX_Generic_AttackMarker" };
+
+	private static readonly Dictionary<AssetProviderCategory, List<string>> s_effectAssets = new Dictionary<AssetProviderCategory, List<string>>
+	{
+		{ AssetProviderCategory.Effects, new List<string>(s_codeEffects) }, { AssetProviderCategory.Projectiles, new List<string>() },
+		{ AssetProviderCategory.Audio, new List<string> { AudioSource3D } }
+	};
+
 	public static void Register()
 	{
+		RegisterVisualEffects();
 		foreach (KeyValuePair<string, string[]> mesh in s_unitMeshes)
 		{
 			Resources.Register(mesh.Key, BuildUnitMesh(mesh.Key, mesh.Value));
@@ -48,7 +64,7 @@ public static class Prefabs
 		{
 			GameObject provider = NewPrefab("AssetProvider" + category);
 			GenericAssetProvider component = provider.AddComponent<GenericAssetProvider>();
-			foreach (string name in category == AssetProviderCategory.Characters ? characters : new List<string>())
+			foreach (string name in category == AssetProviderCategory.Characters ? characters : s_effectAssets.ContainsKey(category) ? s_effectAssets[category] : new List<string>())
 			{
 				component.m_AssetInfos.Add(new EditorAssetInfo { NameId = name, AssetLoadingType = LoadingType.FromBundle, Path = name });
 			}
@@ -65,6 +81,7 @@ public static class Prefabs
 				root.SkillDurationAssignment.RawData.Add(new DictValue(type.ToString(), null, SkillStateLength));
 			}
 		}
+		root.AudioManager.m_assetReference.GetDataList().Cast<AudioAssetData>().First(sound => sound.m_ObjectName == "Sfx_Battle_Attack").m_AudioSource.m_Name = AudioSource3D;
 	}
 
 	public static void SetUpBattleground(GameObject battleground)
@@ -80,6 +97,41 @@ public static class Prefabs
 		{
 			((Component)GetField(unit, "m_healthbarPrefab")).gameObject.AddComponent<RectTransform>();
 		}
+		SetUpBattleEffects(battleground);
+	}
+
+	public static void SetUpBattleEffects(GameObject battleground)
+	{
+		CoreGameplay coreGameplay = battleground.GetComponent<CoreGameplay>();
+		GameObject enemyPrefab = (GameObject)GetField(battleground.GetComponent<EnemyFactory>(), "m_EnemyPrefab");
+		foreach (GEUnit unit in new[] { coreGameplay.Hero, coreGameplay.FriendA, coreGameplay.FriendB, enemyPrefab.GetComponent<GEUnit>() })
+		{
+			((Component)GetField(unit, "m_healthbarPrefab")).gameObject.AddComponent<UIWorldToScreenPoint>();
+		}
+		CameraController cameraController = (CameraController)GetField(battleground.GetComponent<Battlefield>(), "m_cameraController");
+		cameraController.BattlefieldCamera.gameObject.tag = "MainCamera";
+	}
+
+	public static void SetUpEffectParts(GameObject sceneRoot)
+	{
+		if (sceneRoot.name == "Overlay_Blur")
+		{
+			((GameObject)GetField(sceneRoot.GetComponent<ScreenBlur>(), "m_prefabBlurCamera")).AddComponent<Camera>();
+		}
+		else if (sceneRoot.name == "Menu_Pause")
+		{
+			sceneRoot.GetComponent<Chimera.UI.UIChild>().m_overlayType = "Overlay_Blur";
+		}
+	}
+
+	public static void AddAmbientSound(GameObject scene)
+	{
+		GameObject ambient = NewChild(scene, "AmbientSound");
+		AudioSource source = ambient.AddComponent<AudioSource>();
+		source.clip = AudioClip.Create("Amb_Camp_01", 60 * 44100, 2, 44100, false);
+		source.loop = true;
+		source.Play();
+		ambient.AddComponent(typeof(Root).Assembly.GetType("AmbientSoundHelper"));
 	}
 
 	public static void SetUpUiState(GameObject sceneRoot)
@@ -145,6 +197,7 @@ public static class Prefabs
 		SetField(materialChanger, "m_disolveCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
 		mesh.AddComponent<GEUnitModelLinker>();
 		mesh.AddComponent<AnimationEventHandler>();
+		AddEffectControls(mesh, UnitName(name));
 		SkillAnimCurves curves = mesh.AddComponent<SkillAnimCurves>();
 		curves.m_ChargeAnimCurve = AnimationCurve.EaseInOut(0f, 0f, 0.5f, 1f);
 		curves.m_BackStepAnimCurve = AnimationCurve.EaseInOut(0f, 0f, 0.5f, 1f);
@@ -162,8 +215,9 @@ public static class Prefabs
 			AddTriggeredState(controller, parts[0], SkillStateLength);
 			for (int i = 0; i < logicSteps; i++)
 			{
-				controller.AddEvent(BaseLayer, parts[0], 0.4f + 0.2f * i, "Logic");
+				controller.AddEvent(BaseLayer, parts[0], 0.4f + 0.2f * i, "Logic", i);
 			}
+			AddEffectEvents(controller, UnitName(name), parts[0], logicSteps);
 		}
 		foreach (string trigger in s_unitTriggers)
 		{
@@ -177,6 +231,101 @@ public static class Prefabs
 		controller.AddTransition(BaseLayer, "Revive", Movement, null);
 		mesh.AddComponent<Animator>().runtimeAnimatorController = controller;
 		return mesh;
+	}
+
+	private static void RegisterVisualEffects()
+	{
+		string file = Path.Combine(GameServerStub.GameServer.FindDataDir(), "VisualEffects", "VisualEffectReferences.json");
+		List<VisualEffectReferenceData> settings = new List<VisualEffectReferenceData>();
+		foreach (KeyValuePair<string, List<VisualEffectDataSpawn>> setting in JsonConvert.DeserializeObject<Dictionary<string, List<VisualEffectDataSpawn>>>(File.ReadAllText(file)))
+		{
+			VisualEffectReferenceData data = new VisualEffectReferenceData(settings.Count, setting.Key, string.Empty);
+			data.UpdateList(setting.Value.ConvertAll(spawn => (VisualEffectDataBase)spawn));
+			settings.Add(data);
+			Resources.Register("VisualEffects/" + setting.Key, NewPrefab(setting.Key));
+			foreach (VisualEffectDataSpawn spawn in setting.Value)
+			{
+				List<string> assets = s_effectAssets[spawn.m_VfxTrigger == VFXTrigger.Projectile ? AssetProviderCategory.Projectiles : AssetProviderCategory.Effects];
+				if (!assets.Contains(spawn.m_EffectAsset.m_Name))
+				{
+					assets.Add(spawn.m_EffectAsset.m_Name);
+				}
+			}
+		}
+		VisualEffectReferences references = ScriptableObject.CreateInstance<VisualEffectReferences>();
+		references.UpdateList(settings);
+		Resources.Register(VisualEffectSettingAccessor.m_ReferenceListPath, references);
+		Resources.Register(AttackSound, NewPrefab("Sfx_Battle_Attack"));
+		GameObject audioSource = NewPrefab(AudioSource3D);
+		audioSource.AddComponent<AudioSource>().spatialBlend = 1f;
+		Resources.Register(AudioSource3D, audioSource);
+		foreach (string effect in s_effectAssets[AssetProviderCategory.Effects])
+		{
+			GameObject prefab = NewPrefab(effect);
+			prefab.AddComponent<EffectBase>().m_Lifetime = 1f;
+			Resources.Register(effect, prefab);
+		}
+		foreach (string projectile in s_effectAssets[AssetProviderCategory.Projectiles])
+		{
+			GameObject prefab = NewPrefab(projectile);
+			SetField(prefab.AddComponent<Projectile>(), "m_speed", 20f);
+			prefab.AddComponent<EffectBase>().m_Lifetime = 0.5f;
+			Resources.Register(projectile, prefab);
+		}
+	}
+
+	private static string UnitName(string meshName)
+	{
+		return meshName.StartsWith("Hero_") ? meshName.Split('_')[1] : meshName;
+	}
+
+	private static void AddEffectControls(GameObject mesh, string unit)
+	{
+		mesh.AddComponent<ShadowMapCollector>();
+		GameObject glow = NewChild(mesh, "Glow");
+		glow.SetActive(false);
+		mesh.AddComponent<AnimationEventControlGameObjects>().m_GameObjects.Add(glow);
+		mesh.AddComponent<AnimationEventControlParticleSystems>().m_ParticleSystems.Add(NewChild(mesh, "Pfx_Hit").AddComponent<ParticleSystem>());
+		mesh.AddComponent<AnimationEventControlTrails>().m_Trails.Add(NewChild(mesh, "Trail_Weapon").AddComponent<PigeonCoopToolkit.Effects.Trails.TrailRenderer_Base>());
+		mesh.AddComponent<AnimationEventControlSounds>().m_AudioAssets.Add(Resources.Load<GameObject>(AttackSound));
+		if (unit == "Archer")
+		{
+			RuntimeAnimatorController controller = new RuntimeAnimatorController();
+			controller.AddLayer(BaseLayer, Movement);
+			AddTriggeredState(controller, "RangeAttack", SkillStateLength);
+			controller.AddTransition(BaseLayer, "RangeAttack", Movement, "Release");
+			controller.AddParameter("Release", AnimatorControllerParameterType.Trigger);
+			Animator bow = NewChild(mesh, "Bow").AddComponent<Animator>();
+			bow.runtimeAnimatorController = controller;
+			mesh.AddComponent<WeaponAnimator>().m_WeaponAnimator = bow;
+			mesh.AddComponent<AnimationEventControlAnimators>().m_Animators.Add(bow);
+		}
+	}
+
+	private static void AddEffectEvents(RuntimeAnimatorController controller, string unit, string state, int logicSteps)
+	{
+		VisualEffectReferenceData setting;
+		if (VisualEffectSettingAccessor.TryGetData("Vfx_" + unit + "_" + state, out setting))
+		{
+			controller.AddEvent(BaseLayer, state, 0.05f, "PlayVfx", Resources.Load<GameObject>("VisualEffects/" + setting.m_ObjectName));
+			controller.AddEvent(BaseLayer, state, 0.1f, "Movement", 0);
+		}
+		controller.AddEvent(BaseLayer, state, 0.1f, "Activate", "0");
+		controller.AddEvent(BaseLayer, state, 0.1f, "StartTrail", "0");
+		for (int i = 0; i < logicSteps; i++)
+		{
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * i, "Impact", i);
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * i, "PlayPfx", "0");
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * i, "PlayMappedSfx", "0");
+		}
+		if (Array.IndexOf(s_projectileStates, state) >= 0)
+		{
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * logicSteps, "Projectile", 0);
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * logicSteps, "PlayMappedSfx", "0");
+			controller.AddEvent(BaseLayer, state, 0.4f + 0.2f * logicSteps, "SetTrigger", "0.Release");
+		}
+		controller.AddEvent(BaseLayer, state, 0.9f, "StopTrail", "0");
+		controller.AddEvent(BaseLayer, state, 0.9f, "Deactivate", "0");
 	}
 
 	private static void AddTriggeredState(RuntimeAnimatorController controller, string state, float length)

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Chimera.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -5,43 +9,87 @@ using Xunit;
 public class EffectTests
 {
 	[Fact]
-	public void LoadingSpinnerTurnsByItsAngleOncePerTimeStep()
+	public void StageBattleFromTheCampPlaysHitAndSkillEffectsUnitEventsAndTheBlurredPause()
 	{
-		GameObject go = new GameObject("Spinner");
-		go.SetActive(false);
-		RotateLoadingSpinner spinner = go.AddComponent<RotateLoadingSpinner>();
-		SceneData.SetField(spinner, "angle", -30f);
-		SceneData.SetField(spinner, "timeStep", 0.09f);
-		go.SetActive(true);
-		EngineLoop.RunFrames(4);
-		Assert.Equal(330f, go.transform.localEulerAngles.z, 2);
-		EngineLoop.RunFrames(4);
-		Assert.Equal(300f, go.transform.localEulerAngles.z, 2);
-		Object.DestroyImmediate(go);
+		Game.PlayWarrior();
+		GEUnit hero = StartStageBattle();
+		HashSet<string> spawned = new HashSet<string>();
+		Game.RunUntil(() => Spawned(spawned).Contains("FX_Warrior_Hit(Clone)"), 900);
+		Assert.Contains("FX_Warrior_Hit(Clone)", spawned);
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SAC.Shared.Enums.SkillSlot.Slot1);
+		Game.RunUntil(() => Spawned(spawned).Contains("FX_Warrior_Whirlwind(Clone)"), 300);
+		Assert.Contains("FX_Warrior_Whirlwind(Clone)", spawned);
+		GameObject mesh = hero.GetComponentInChildren<AnimationEventHandler>().gameObject;
+		Assert.True(mesh.GetComponent<AnimationEventControlParticleSystems>().m_ParticleSystems[0].isPlaying);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "Sfx_Battle_Attack_01" && s.spatialBlend == 1f);
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().PauseButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);
+		ScreenBlur blur = UnityEngine.Object.FindObjectOfType<ScreenBlur>();
+		Assert.True(blur.gameObject.activeInHierarchy);
+		Assert.NotNull(((RawImage)SceneData.GetField(blur, "m_screenCaptured")).texture);
+		UnityEngine.Object.FindObjectOfType<PauseUIScene>().ResumePause();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 600);
+		FinishBattle(true);
 	}
 
 	[Fact]
-	public void FollowerKeepsTheFloorEffectUnderItsTargetAndHidesItWhenTheTargetRisesTooHigh()
+	public void ArcherShootsArrowsThatDamageAnEnemyAndWinsTheStage()
 	{
-		GameObject target = new GameObject("Hero");
-		GameObject floor = new GameObject("FloorEffect");
-		GameObject go = new GameObject("Follower");
-		go.SetActive(false);
-		TransformFollower follower = go.AddComponent<TransformFollower>();
-		SceneData.SetField(follower, "m_target", target.transform);
-		SceneData.SetField(follower, "m_floorEffect", floor);
-		SceneData.SetField(follower, "m_maxFloorDistance", 2f);
-		go.SetActive(true);
-		target.transform.position = new Vector3(3f, 1f, 4f);
-		EngineLoop.RunFrames(1);
-		Assert.Equal(new Vector3(3f, 0.02f, 4f), floor.transform.position);
-		Assert.True(floor.activeSelf);
-		target.transform.position = new Vector3(5f, 3f, 4f);
-		EngineLoop.RunFrames(1);
-		Assert.False(floor.activeSelf);
-		Assert.Equal(new Vector3(5f, 0.02f, 4f), floor.transform.position);
-		Object.DestroyImmediate(go);
-		Object.DestroyImmediate(floor);
-		Object.DestroyImmediate(target);
+		Game.PlayHero(ClassSelection.Archer);
+		StartStageBattle();
+		HashSet<string> spawned = new HashSet<string>();
+		List<GEUnit> enemies = new List<GEUnit>();
+		Game.RunUntil(() => Spawned(spawned).Contains("FX_Archer_Arrow_Impact(Clone)") && (enemies = Enemies()).Any(e => e.Stats.CurrentHealth < e.Stats.MaxHealth), 900);
+		Assert.Contains("PJ_Archer_Arrow(Clone)", spawned);
+		Assert.Contains(enemies, e => e.Stats.CurrentHealth < e.Stats.MaxHealth);
+		FinishBattle(false);
+	}
+
+	private static HashSet<string> Spawned(HashSet<string> spawned)
+	{
+		spawned.UnionWith(UnityEngine.Object.FindObjectsOfType<EffectBase>().Select(e => e.name));
+		return spawned;
+	}
+
+	private static List<GEUnit> Enemies()
+	{
+		return UnityEngine.Object.FindObjectsOfType<GEUnit>().Where(u => u.Stats != null && u.Stats.IsPlayersEnemy).ToList();
+	}
+
+	private static GEUnit StartStageBattle()
+	{
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
+		preparation.SetStageId("Stage_c1_1_m_normal");
+		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
+		preparation.StartBattle();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
+	}
+
+	private static void FinishBattle(bool autoBattle)
+	{
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(autoBattle);
+		WaitForUserInput waves = Root.Instance.Registry.GetMonoBehaviour<WaitForUserInput>();
+		Button next = (Button)SceneData.GetField(waves, "m_continue");
+		for (int wave = 0; wave < 10 && Game.UiRoot.CurrentState == "Menu_Combat"; wave++)
+		{
+			Game.RunUntil(() => Game.UiRoot.CurrentState != "Menu_Combat" || next.gameObject.activeInHierarchy, 3000);
+			waves.Continue();
+		}
+		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat") && !Game.UiRoot.IsInTransition(), 1000);
+		string result = Game.UiRoot.CurrentState;
+		if (result == "Menu_BattleResult")
+		{
+			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		}
+		else if (result == "Menu_Defeat")
+		{
+			UnityEngine.Object.FindObjectOfType<BattleLostUIScene>().GoToCamp();
+		}
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		Assert.Equal("Menu_BattleResult", result);
 	}
 }

@@ -49,8 +49,13 @@ static class Game
 
 	public static void PlayWarrior()
 	{
+		PlayHero(ClassSelection.Warrior);
+	}
+
+	public static void PlayHero(ClassSelection hero)
+	{
 		ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == "Warrior")
+		if (Root.Instance.Character.GetCharacterName() == hero.ToString())
 		{
 			return;
 		}
@@ -59,11 +64,11 @@ static class Game
 		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
 		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition(), 3000);
 		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
+		selection.ChangeSelectionTo((int)hero);
 		RunUntil(() => false, 60);
 		selection.StartWithCurrentCharacter();
-		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
-		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == hero.ToString(), 3000);
+		Assert.Equal(hero.ToString(), Root.Instance.Character.GetCharacterName());
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

@@ -210,7 +210,7 @@ namespace UnityEngine
 				{
 					foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
 					{
-						EngineLoop.SendMessage(behaviour, entry.Function);
+						EngineLoop.SendMessage(behaviour, entry.Function, entry.Parameter);
 					}
 				}
 			}

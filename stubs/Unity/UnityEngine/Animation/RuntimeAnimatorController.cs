@@ -1,4 +1,4 @@
-// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions, animation events and root motion speeds that the start sets up in place of an asset.
+// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): the layers, states, parameters and transitions, animation events with their parameters and root motion speeds that the start sets up in place of an asset.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,9 +35,9 @@ namespace UnityEngine
 			layer.Transitions.Add(new Transition { From = fromState, To = toState, Condition = condition });
 		}
 
-		public void AddEvent(string layerName, string stateName, float time, string functionName)
+		public void AddEvent(string layerName, string stateName, float time, string functionName, object parameter = null)
 		{
-			FindLayer(layerName).Events.Add(new EventEntry { State = stateName, Time = time, Function = functionName });
+			FindLayer(layerName).Events.Add(new EventEntry { State = stateName, Time = time, Function = functionName, Parameter = parameter });
 		}
 
 		public void AddRootMotion(string layerName, string stateName, string speedParameter)
@@ -65,6 +65,7 @@ namespace UnityEngine
 			public string State;
 			public float Time;
 			public string Function;
+			public object Parameter;
 		}
 
 		internal class Transition
