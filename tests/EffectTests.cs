@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Chimera.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -32,31 +31,13 @@ public class EffectTests
 		FinishBattle(true);
 	}
 
-	[Fact]
-	public void ArcherShootsArrowsThatDamageAnEnemyAndWinsTheStage()
-	{
-		Game.PlayHero(ClassSelection.Archer);
-		StartStageBattle();
-		HashSet<string> spawned = new HashSet<string>();
-		List<GEUnit> enemies = new List<GEUnit>();
-		Game.RunUntil(() => Spawned(spawned).Contains("FX_Archer_Arrow_Impact(Clone)") && (enemies = Enemies()).Any(e => e.Stats.CurrentHealth < e.Stats.MaxHealth), 900);
-		Assert.Contains("PJ_Archer_Arrow(Clone)", spawned);
-		Assert.Contains(enemies, e => e.Stats.CurrentHealth < e.Stats.MaxHealth);
-		FinishBattle(false);
-	}
-
-	private static HashSet<string> Spawned(HashSet<string> spawned)
+	internal static HashSet<string> Spawned(HashSet<string> spawned)
 	{
 		spawned.UnionWith(UnityEngine.Object.FindObjectsOfType<EffectBase>().Select(e => e.name));
 		return spawned;
 	}
 
-	private static List<GEUnit> Enemies()
-	{
-		return UnityEngine.Object.FindObjectsOfType<GEUnit>().Where(u => u.Stats != null && u.Stats.IsPlayersEnemy).ToList();
-	}
-
-	private static GEUnit StartStageBattle()
+	internal static GEUnit StartStageBattle()
 	{
 		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
@@ -69,7 +50,7 @@ public class EffectTests
 		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
 	}
 
-	private static void FinishBattle(bool autoBattle)
+	internal static void FinishBattle(bool autoBattle)
 	{
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(autoBattle);
 		WaitForUserInput waves = Root.Instance.Registry.GetMonoBehaviour<WaitForUserInput>();
