@@ -86,7 +86,7 @@ public static class Boot
 		{ "Menu_EnemyIntro", new[] { "0.5", "TriggerEnemyIntroductionSkill", "2", "StartNextWave", "2", "SwitchUIToBattle" } }
 	};
 
-	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler", "DeviceClass", "GlobalAmbient", "ReflectionManager", "VisualEffectPlayer" };
+	private static readonly string[] s_bootObjects = { "SACAssetProvider", "TutorialController", "CharacterSlotHandler", "DeviceClass", "GlobalAmbient", "ReflectionManager" };
 
 	public static void RegisterScenes()
 	{

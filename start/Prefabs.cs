@@ -74,6 +74,7 @@ public static class Prefabs
 
 	public static void SetUpRoot(Root root)
 	{
+		root.Registry.gameObject.AddComponent<VisualEffectPlayer>();
 		foreach (Type type in typeof(BaseSkill).Assembly.GetTypes())
 		{
 			if (type.IsSubclassOf(typeof(BaseSkill)) && !type.IsAbstract)

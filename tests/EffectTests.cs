@@ -33,7 +33,7 @@ public class EffectTests
 
 	internal static HashSet<string> Spawned(HashSet<string> spawned)
 	{
-		spawned.UnionWith(UnityEngine.Object.FindObjectsOfType<EffectBase>().Select(e => e.name));
+		spawned.UnionWith(UnityEngine.Object.FindObjectsOfType<EffectBase>().Where(e => e.transform.parent != null).Select(e => e.name));
 		return spawned;
 	}
 
