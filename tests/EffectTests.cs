@@ -29,6 +29,7 @@ public class EffectTests
 		UnityEngine.Object.FindObjectOfType<PauseUIScene>().ResumePause();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 600);
 		FinishBattle(true);
+		Assert.Equal(Root.Instance.AudioManager.AmbientSounds, GameObject.Find("AmbientSound").GetComponent<AudioSource>().outputAudioMixerGroup);
 	}
 
 	internal static HashSet<string> Spawned(HashSet<string> spawned)
