@@ -263,7 +263,7 @@ public static class Prefabs
 		foreach (string effect in s_effectAssets[AssetProviderCategory.Effects])
 		{
 			GameObject prefab = NewPrefab(effect);
-			prefab.AddComponent<EffectBase>().m_Lifetime = 1f;
+			prefab.AddComponent<EffectBase>().m_Lifetime = effect.StartsWith("FX_Debuff_") ? 0f : 1f;
 			Resources.Register(effect, prefab);
 		}
 		foreach (string projectile in s_effectAssets[AssetProviderCategory.Projectiles])
