@@ -119,6 +119,7 @@ public static class Boot
 		Prefabs.SetUpRoot(component);
 		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
 		root.SetActive(true);
+		DebugScenes.NewDebugMenu();
 		return component;
 	}
 

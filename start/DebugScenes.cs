@@ -1,4 +1,4 @@
-// The start's debug menu: what a development build's debug prefab holds (its root, content folder, label and the category, action button, pager, slider and number input prefabs).
+// The start's debug menu: what a development build's boot scene holds in its debug prefab (its root, content folder, open/close button and label, the category, action button, pager, slider and number input prefabs, the FPS display, damage console and on-screen log).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +13,9 @@ public static class DebugScenes
 		DebugUIManager manager = menu.AddComponent<DebugUIManager>();
 		SetField(manager, "m_debugUIRoot", NewChild(menu, "DebugUIRoot"));
 		SetField(manager, "m_contentFolder", NewChild((GameObject)GetField(manager, "m_debugUIRoot"), "Content").transform);
-		SetField(manager, "m_openCloseLabel", NewChild(menu, "OpenCloseLabel").AddComponent<Text>());
+		Button openClose = NewChild(menu, "OpenCloseButton").AddComponent<Button>();
+		openClose.onClick.AddListener(manager.OpenCloseDebugUI);
+		SetField(manager, "m_openCloseLabel", NewChild(openClose.gameObject, "Label").AddComponent<Text>());
 		GameObject category = Prefab("Category", typeof(DebugUICategoryButton));
 		category.GetComponent<DebugUICategoryButton>().m_SubPanelTransform = NewChild(category, "SubPanel").transform;
 		SetField(manager, "m_categoryPrefab", category);
@@ -21,6 +23,11 @@ public static class DebugScenes
 		SetField(manager, "m_actionPagerPrefab", Prefab("ActionPager", typeof(DebugUIActionPager)));
 		SetField(manager, "m_actionSlider", Prefab("ActionSlider", typeof(Slider), typeof(DebugUIActionSlider)));
 		SetField(manager, "m_actionNumberInputPrefab", Prefab("ActionNumberInput", typeof(DebugUINumberInput)));
+		DebugUIFPS fps = NewChild(menu, "FPS").AddComponent<DebugUIFPS>();
+		SetField(fps, "m_averageText", NewChild((GameObject)GetField(fps, "m_fpsDisplay"), "Average").AddComponent<Text>());
+		SetField(fps, "m_currentText", NewChild((GameObject)GetField(fps, "m_fpsDisplay"), "Current").AddComponent<Text>());
+		NewChild(menu, "DamageConsole").AddComponent<DebugDamageConsole>();
+		NewChild(menu, "OnScreenDebugLog").AddComponent<OnScreenDebugLog>();
 		menu.SetActive(true);
 		return manager;
 	}

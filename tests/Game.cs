@@ -21,6 +21,7 @@ static class Game
 		s_booted = true;
 		GameServerStub.GameServer server = TestServer.Server;
 		PlayerPrefs.filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid() + ".json");
+		Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid());
 		PlayerPrefs.SetInt("TutorialIntroSequenceCompleted", 1);
 		Boot.RegisterScenes();
 		Boot.BuildBootScene();

@@ -577,6 +577,10 @@ namespace GameServerStub
 			{
 				GachaCosts.Pay(m_state, c, balancing, amount);
 			}
+			else
+			{
+				GachaCosts.PayWithAd(m_state, c, balancing);
+			}
 			List<InventoryData> won = new List<InventoryData>();
 			for (int i = 0; i < amount; i++)
 			{

@@ -1,4 +1,4 @@
-// Game server stand-in: what opening a gacha costs: a ready free try (its timer restarts), else the first currency of its cost that the character can pay.
+// Game server stand-in: what opening a gacha costs: a ready free try (its timer restarts), else the first currency of its cost that the character can pay; a watched ad pays with the chest's ready ad try.
 using System.Collections.Generic;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
@@ -12,8 +12,21 @@ namespace GameServerStub
 		{
 			{ InventorySubType.GachaTryItem, new KeyValuePair<TimerType, string>(TimerType.GachaTimerItem, "GachaTryItemRefillTime") },
 			{ InventorySubType.GachaTryGem, new KeyValuePair<TimerType, string>(TimerType.GachaTimerGem, "GachaTryGemRefillTime") },
-			{ InventorySubType.GachaTryPromotion, new KeyValuePair<TimerType, string>(TimerType.GachaTimerPromotion, "GachaTryPromotionRefillTime") }
+			{ InventorySubType.GachaTryPromotion, new KeyValuePair<TimerType, string>(TimerType.GachaTimerPromotion, "GachaTryPromotionRefillTime") },
+			{ InventorySubType.GachaTryAdItem, new KeyValuePair<TimerType, string>(TimerType.AdGachaTimerItem, "GachaTryAdItemRefillTime") },
+			{ InventorySubType.GachaTryAdGem, new KeyValuePair<TimerType, string>(TimerType.AdGachaTimerGem, "GachaTryAdGemRefillTime") },
+			{ InventorySubType.GachaTryAdPromotion, new KeyValuePair<TimerType, string>(TimerType.AdGachaTimerPromotion, "GachaTryAdPromotionRefillTime") }
 		};
+
+		public static void PayWithAd(AccountState state, CharacterData character, GachaBalancingData gacha)
+		{
+			KeyValuePair<TimerType, string> adTry;
+			if (!s_freeTries.TryGetValue(gacha.ValidAdSubType, out adTry) || AccountState.Now - character.Timers[adTry.Key] < (long)state.Balancing.Get<GlobalBalancingData>(adTry.Value).NumberValue * 60)
+			{
+				throw AccountState.Wrong("gacha '" + gacha.NameId + "' has no ad try ready");
+			}
+			character.Timers[adTry.Key] = AccountState.Now;
+		}
 
 		public static void Pay(AccountState state, CharacterData character, GachaBalancingData gacha, int amount)
 		{

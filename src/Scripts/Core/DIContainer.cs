@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using Assets.Scripts.Infrastructure;
@@ -9,6 +10,7 @@ using Chimera.Library.Components.Models;
 using Chimera.Library.Components.Services;
 using Chimera.Library.Components.Unity3D;
 using Chimera.Library.Components.Unity3D.Services;
+using Newtonsoft.Json;
 using SAC.Shared.Services;
 using ILogger = Chimera.Library.Components.Interfaces.ILogger;
 
@@ -249,7 +251,12 @@ public static class DIContainer
 
 	public static ClientConfig GetClientConfig()
 	{
-		return s_clientConfig ?? (s_clientConfig = new ClientConfig());
+		if (s_clientConfig == null)
+		{
+			string json = new StreamReader(typeof(DIContainer).Assembly.GetManifestResourceStream("ClientConfig.json")).ReadToEnd();
+			s_clientConfig = JsonConvert.DeserializeObject<ClientConfig>(json.Replace("{GameServerBaseUrl}", SACServerConfiguration.GameServerBaseUrl));
+		}
+		return s_clientConfig;
 	}
 
 	public static IAnalyticsSystem GetAnalyticsSystem()
@@ -284,7 +291,7 @@ public static class DIContainer
 			ClientConfig config = GetClientConfig();
 			s_remotePushNotificationService = string.IsNullOrEmpty(config.AwsIdentityPoolId)
 				? (IPushNotificationService)new PushNotificationServiceNullImpl()
-				: new PushNotificationServiceAwsSnsImpl(new CronJobInvoker(), config.AwsIdentityPoolId, config.AwsTopicSubscriptionArn);
+				: new PushNotificationServiceAwsSnsImpl(new CronJobInvoker(), config.AwsIdentityPoolId, config.AwsTopicSubscriptionArn).InitAndroid(config.GoogleConsoleProjectId, config.AwsAndroidPlatformApplicationArn);
 		}
 		return s_remotePushNotificationService;
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the AWS Unity examples' GCM (AWSSDK.Examples): no Google Cloud Messaging here; answers the registration id named by the setting gcmRegistrationId, else none.
+// Stand-in for the AWS Unity examples' GCM (AWSSDK.Examples): no Google Cloud Messaging here; answers the registration id named by the setting gcmRegistrationId, else a fixed stand-in id.
 using System;
 using UnityEngine;
 
@@ -8,7 +8,7 @@ namespace AWSSDK.Examples
 	{
 		public static void Register(Action<string> onRegisterCallback, params string[] senderIds)
 		{
-			onRegisterCallback(StandInSettings.Get("gcmRegistrationId", null));
+			onRegisterCallback(StandInSettings.Get("gcmRegistrationId", "standin-registration-id"));
 		}
 	}
 }

@@ -1,58 +1,56 @@
-// Stand-in for Unity's Caching (UnityEngine), written from what the game calls: an in-memory cache of the downloaded bundle versions and their bytes.
-using System.Collections.Generic;
+// Stand-in for Unity's Caching (UnityEngine), written from what the game calls: the downloaded bundle versions kept as files under persistentDataPath, named by the bundle's file name and version as Unity's cache is.
+using System;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
 	public static class Caching
 	{
-		private static readonly Dictionary<string, byte[]> s_cached = new Dictionary<string, byte[]>();
-
 		public static long maximumAvailableDiskSpace { get; set; } = 4L * 1024 * 1024 * 1024;
+
+		private static string folder
+		{
+			get { return Path.Combine(Application.persistentDataPath, "UnityCache"); }
+		}
 
 		public static long spaceOccupied
 		{
-			get
-			{
-				long total = 0;
-				foreach (byte[] data in s_cached.Values)
-				{
-					total += data.Length;
-				}
-				return total;
-			}
+			get { return Directory.Exists(folder) ? Directory.GetFiles(folder).Sum(f => new FileInfo(f).Length) : 0; }
 		}
 
 		public static long spaceFree { get { return maximumAvailableDiskSpace - spaceOccupied; } }
 
 		public static bool IsVersionCached(string url, int version)
 		{
-			return Get(url, version) != null;
+			return File.Exists(FileOf(url, version));
 		}
 
 		public static bool CleanCache()
 		{
-			lock (s_cached)
+			if (Directory.Exists(folder))
 			{
-				s_cached.Clear();
+				Directory.Delete(folder, true);
 			}
 			return true;
 		}
 
 		internal static void Add(string url, int version, byte[] data)
 		{
-			lock (s_cached)
-			{
-				s_cached[url + "#" + version] = data;
-			}
+			Directory.CreateDirectory(folder);
+			string temporary = FileOf(url, version) + "." + Guid.NewGuid().ToString("N");
+			File.WriteAllBytes(temporary, data);
+			File.Move(temporary, FileOf(url, version), true);
 		}
 
 		internal static byte[] Get(string url, int version)
 		{
-			lock (s_cached)
-			{
-				byte[] data;
-				return s_cached.TryGetValue(url + "#" + version, out data) ? data : null;
-			}
+			return IsVersionCached(url, version) ? File.ReadAllBytes(FileOf(url, version)) : null;
+		}
+
+		private static string FileOf(string url, int version)
+		{
+			return Path.Combine(folder, Path.GetFileName(url.Split('?')[0]) + "@" + version);
 		}
 	}
 }

@@ -15,5 +15,7 @@ namespace Chimera.Library.Components.Models
 		public string LorveVexSignUpURL { get; set; }
 		public string AwsIdentityPoolId { get; set; }
 		public string AwsTopicSubscriptionArn { get; set; }
+		public string GoogleConsoleProjectId { get; set; }
+		public string AwsAndroidPlatformApplicationArn { get; set; }
 	}
 }

@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Chimera.Library.Components.DotNet.Interfaces;
 using Newtonsoft.Json;
+using SAC.Shared.DTO;
 using UnityEngine;
 using ILogger = Chimera.Library.Components.Interfaces.ILogger;
 
@@ -116,6 +117,13 @@ namespace Chimera.Library.Components.DotNet.Services
 			if (m_preSendHook != null)
 			{
 				m_preSendHook(next);
+			}
+			if (Root.Instance.m_TestServerError)
+			{
+				BaseResponseDTO testError = (BaseResponseDTO)Activator.CreateInstance(next.ResponseType);
+				testError.Result = Root.Instance.m_ErrorToTest;
+				m_finished.Enqueue(() => Finish(next, testError, false, 200, null));
+				return;
 			}
 			Task.Run(() => Send(next));
 		}
