@@ -19,6 +19,7 @@ public static class Program
 		}
 		Chimera.UI.UIRoot uiRoot = Root.Instance.Registry.GetMonoBehaviour<Chimera.UI.UIRoot>();
 		Console.WriteLine("UI state: " + (uiRoot != null ? uiRoot.CurrentState : "none"));
+		Console.WriteLine("Asset downloads: " + server.AssetDownloads);
 		server.Stop();
 		return 0;
 	}

@@ -1,4 +1,9 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using Chimera.AssetManagement;
 using UnityEngine;
 using Xunit;
@@ -11,20 +16,31 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void AssetListIsLoadedAndABundleDownloadedOnceIsThenReadFromTheCache()
+	public void ASecondBootOnTheSameDeviceLoadsItsBundlesFromTheCacheWithoutDownloadingThem()
 	{
-		Game.ReachCamp();
-		SACAssetLoader loader = DIContainer.AssetLoader;
-		string bundle = SACServerConfiguration.AssetBundleMetaDataList.First(b => b.AssetProviderCategory == AssetProviderCategory.Characters).DefaultFilename;
-		Assert.True(loader.VersionizedAssetsMap.ContainsKey(bundle));
-		Assert.EndsWith("/" + loader.VersionizedAssetsMap[bundle].VersionizedFileName, loader.GetVersionizedAssetUrl(bundle));
-		Assert.True(Caching.IsVersionCached(loader.GetVersionizedAssetUrl(bundle), loader.GetAssetVersion(bundle)));
-		int downloads = TestServer.Server.AssetDownloads;
-		AssetBundle loaded = null;
-		loader.PrepareAndStartAssetBundleDownload(Provider, bundle, b => loaded = b, null);
-		Game.RunUntil(() => loaded != null, 300);
-		Assert.NotNull(loaded);
-		Assert.Equal(downloads, TestServer.Server.AssetDownloads);
+		string device = Path.Combine(Path.GetTempPath(), "sac-tests-device-" + System.Guid.NewGuid());
+		Directory.CreateDirectory(device);
+		File.WriteAllText(Path.Combine(device, "settings"), "persistentDataPath=" + device);
+		int first = BootDownloads(Path.Combine(device, "settings"));
+		int second = BootDownloads(Path.Combine(device, "settings"));
+		Assert.Equal(SACServerConfiguration.AssetBundleMetaDataList.Count, first - second);
+	}
+
+	private static int BootDownloads(string settings, [CallerFilePath] string testsFile = "")
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(Path.GetDirectoryName(typeof(Boot).Assembly.Location), "Start.dll") + " 1500") { RedirectStandardOutput = true };
+		start.Environment["UNITY_STANDIN_SETTINGS"] = settings;
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		start.Environment["SAC_SERVER_PORT"] = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
+		probe.Stop();
+		start.Environment["SAC_DATA_DIR"] = Path.Combine(Path.GetDirectoryName(testsFile), "..", "src", "Data");
+		using (Process boot = Process.Start(start))
+		{
+			string log = boot.StandardOutput.ReadToEnd();
+			boot.WaitForExit();
+			return int.Parse(log.Split("Asset downloads: ")[1].Trim());
+		}
 	}
 
 	[Fact]

@@ -1,64 +1,127 @@
 using System.Linq;
-using SAC.Shared.Models;
+using SAC.Shared.Enums;
+using SacGame;
 using UnityEngine;
 using Xunit;
 
 public class DebugTests
 {
-	private static DebugUIManager s_menu;
-
-	private static Transform Content
+	private static DebugUIManager Menu
 	{
-		get { return (Transform)typeof(DebugUIManager).GetField("m_contentFolder", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(s_menu); }
+		get { return Object.FindObjectOfType<DebugUIManager>(); }
 	}
 
-	private static void ReachCampWithMenu()
+	internal static void OpenMenuInTheCamp()
 	{
 		Game.ReachCamp();
-		if (s_menu == null)
+		if (!((GameObject)SceneData.GetField(Menu, "m_debugUIRoot")).activeSelf)
 		{
-			s_menu = DebugScenes.NewDebugMenu();
-			EngineLoop.RunFrames(2);
+			Menu.OpenCloseDebugUI();
 		}
+		Assert.True(((GameObject)SceneData.GetField(Menu, "m_debugUIRoot")).activeSelf);
 	}
 
-	private static void Press(string category, string action)
+	internal static void Press(string category, string action)
 	{
-		Transform categoryObject = Content.Cast<Transform>().First(c => c.name.EndsWith("_Category_" + category));
-		DebugUIActionButtonSimple button = categoryObject.GetComponent<DebugUICategoryButton>().m_SubPanelTransform.Cast<Transform>()
-			.Select(b => b.GetComponent<DebugUIActionButtonSimple>()).First(b => b != null && b.name.EndsWith("_" + action));
+		DebugUICategoryButton categoryButton = ((Transform)SceneData.GetField(Menu, "m_contentFolder")).Cast<Transform>()
+			.First(c => c.name.EndsWith("_Category_" + category)).GetComponent<DebugUICategoryButton>();
+		Assert.True(categoryButton.gameObject.activeInHierarchy);
+		if (categoryButton.m_IsOpen)
+		{
+			categoryButton.OpenClose();
+		}
+		categoryButton.OpenClose();
+		DebugUIActionButtonSimple button = categoryButton.m_SubPanelTransform.GetComponentsInChildren<DebugUIActionButtonSimple>(true).First(b => b.name.EndsWith("_" + action));
+		for (int page = 0; page < 20 && !button.gameObject.activeSelf; page++)
+		{
+			categoryButton.m_SubPanelTransform.GetComponentInChildren<DebugUIActionPager>().ChangePage(1);
+		}
+		Assert.True(button.gameObject.activeInHierarchy);
 		button.CallAction();
 	}
 
-	private static int Owned(int databaseId)
+	internal static int Owned(string nameId)
 	{
+		int databaseId = DIContainer.BalancingProvider.NameIdToDatabaseId(nameId);
 		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).Inventory.Where(i => i.Name == databaseId).Sum(i => i.Value);
 	}
 
 	[Fact]
-	public void MenuBuildsItsCategoriesPagesTheirButtonsAndAnActionAddsCurrency()
+	public void MenuOpensInTheCampAndAddConsumablesGrantsPotionsOnTheServer()
 	{
-		ReachCampWithMenu();
-		Assert.Equal(new[] { "General", "Battle", "Character", "TestCharacter", "IAPs", "Cameras FX", "ServerTest", "Plugins", "Global Servers" },
-			Content.Cast<Transform>().Select(c => c.name.Substring(c.name.IndexOf("_Category_") + 10)).ToArray());
-		DebugUICategoryButton character = Content.Cast<Transform>().First(c => c.name.EndsWith("_Category_Character")).GetComponent<DebugUICategoryButton>();
-		character.OpenClose();
-		Assert.Equal(3, character.m_SubPanelTransform.Cast<Transform>().Count(b => b.gameObject.activeSelf && b.GetComponent<DebugUIActionButtonSimple>() != null));
-		Assert.Equal(1, character.ChangePage(1));
-		int before = Owned(DIContainer.BalancingProvider.NameIdToDatabaseId("BlitzTicket"));
-		Press("Character", "Add 100 BlitzTickets");
-		Game.RunUntil(() => Owned(DIContainer.BalancingProvider.NameIdToDatabaseId("BlitzTicket")) != before, 300);
-		Assert.Equal(before + 100, Owned(DIContainer.BalancingProvider.NameIdToDatabaseId("BlitzTicket")));
+		OpenMenuInTheCamp();
+		int before = Owned("Equipment_Potion_Health");
+		Press("Character", "Add Consumables");
+		Game.RunUntil(() => Owned("Equipment_Potion_Health") != before, 300);
+		Assert.Equal(before + 5, Owned("Equipment_Potion_Health"));
 	}
 
 	[Fact]
 	public void AddDiamondsActionDoesNotGrantPaidCurrency()
 	{
-		ReachCampWithMenu();
-		int diamond = DIContainer.BalancingProvider.NameIdToDatabaseId("Diamond");
-		int before = Owned(diamond);
+		OpenMenuInTheCamp();
+		int before = Owned("Diamond");
 		Press("Character", "Add 1000 Diamonds");
-		Game.RunUntil(() => false, 60);
-		Assert.Equal(before, Owned(diamond));
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Notification", 300);
+		Assert.Equal(before, Owned("Diamond"));
+		Root.Instance.Registry.GetMonoBehaviour<NotificationPopupUIScene>().OnCloseButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+	}
+
+	[Fact]
+	public void ToggleFpsShowsTheMeasuredFrameRateAndHidesItAgain()
+	{
+		OpenMenuInTheCamp();
+		DebugUIFPS fps = Menu.GetComponentInChildren<DebugUIFPS>();
+		GameObject display = (GameObject)SceneData.GetField(fps, "m_fpsDisplay");
+		Press("General", "Toggle FPS");
+		Game.RunUntil(() => ((UnityEngine.UI.Text)SceneData.GetField(fps, "m_averageText")).text.StartsWith("avg: "), 300);
+		Assert.True(display.activeSelf);
+		Assert.StartsWith("avg: ", ((UnityEngine.UI.Text)SceneData.GetField(fps, "m_averageText")).text);
+		Press("General", "Toggle FPS");
+		Assert.False(display.activeSelf);
+	}
+}
+
+public class DebugServerTestTests
+{
+	[Fact]
+	public void WithServerTestOnARequestGetsTheChosenErrorAndServerErrorHandlerHandlesIt()
+	{
+		DebugTests.OpenMenuInTheCamp();
+		int potions = DebugTests.Owned("Equipment_Potion_Health");
+		int downloads = TestServer.Server.AssetDownloads;
+		DebugTests.Press("ServerTest", "Set Result: BalancingVersionExpired");
+		DebugTests.Press("ServerTest", "Toggle Server Test");
+		DebugTests.Press("Character", "Add Consumables");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Notification", 1500);
+		Assert.Equal("Popup_Notification", Game.UiRoot.CurrentState);
+		Assert.Equal(potions, DebugTests.Owned("Equipment_Potion_Health"));
+		Assert.True(TestServer.Server.AssetDownloads > downloads);
+	}
+}
+
+public class DebugBattleTests
+{
+	[Fact]
+	public void ToggleDmgConsoleInABattleShowsTheDamageCalculations()
+	{
+		Game.PlayWarrior();
+		DebugTests.OpenMenuInTheCamp();
+		System.Array.Find(Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Dungeon" && !Game.UiRoot.IsInTransition(), 1500);
+		((DungeonUiSceneDungeonBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds"))[0]).OnExploreButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_DifficultySelection" && !Game.UiRoot.IsInTransition(), 1500);
+		((DungeonDifficultyUIDifficultyBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1500);
+		Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>().StartBattle();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		DebugDamageConsole console = Root.Instance.Registry.GetMonoBehaviour<DebugDamageConsole>();
+		Assert.False(console.m_content.activeSelf);
+		DebugTests.Press("Battle", "Toggle DmgConsole");
+		Assert.True(console.m_content.activeSelf);
+		TMPro.TextMeshProUGUI log = (TMPro.TextMeshProUGUI)SceneData.GetField(console, "m_txtDamageLog");
+		Game.RunUntil(() => log.text.Contains("1. damage calculation"), 900);
+		Assert.Contains("1. damage calculation", log.text);
 	}
 }
