@@ -21,6 +21,7 @@ public class AssetTests
 		string device = Path.Combine(Path.GetTempPath(), "sac-tests-device-" + System.Guid.NewGuid());
 		Directory.CreateDirectory(device);
 		File.WriteAllText(Path.Combine(device, "settings"), "persistentDataPath=" + device);
+		File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"TutorialIntroSequenceCompleted\":\"i1\"}");
 		int first = BootDownloads(Path.Combine(device, "settings"));
 		int second = BootDownloads(Path.Combine(device, "settings"));
 		Assert.Equal(SACServerConfiguration.AssetBundleMetaDataList.Count, first - second);

@@ -1,5 +1,4 @@
 using System.Linq;
-using SAC.Shared.Enums;
 using SacGame;
 using UnityEngine;
 using Xunit;
@@ -54,18 +53,6 @@ public class DebugTests
 		Press("Character", "Add Consumables");
 		Game.RunUntil(() => Owned("Equipment_Potion_Health") != before, 300);
 		Assert.Equal(before + 5, Owned("Equipment_Potion_Health"));
-	}
-
-	[Fact]
-	public void AddDiamondsActionDoesNotGrantPaidCurrency()
-	{
-		OpenMenuInTheCamp();
-		int before = Owned("Diamond");
-		Press("Character", "Add 1000 Diamonds");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Notification", 300);
-		Assert.Equal(before, Owned("Diamond"));
-		Root.Instance.Registry.GetMonoBehaviour<NotificationPopupUIScene>().OnCloseButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Amazon;
 using SAC.Shared.Enums;
 using UnityEngine;
