@@ -32,7 +32,7 @@ public class NotificationTests
 	}
 
 	[Fact]
-	public void TheGameCreatesThePushServiceOfItsConfigAndTheServiceRefusesAWrongRegionAndRegisteringBeforeItsPlatformIsSet()
+	public void TheGameCreatesTheAwsPushServiceOfItsConfigWhichRefusesAWrongRegionAndRegisteringBeforeItsPlatformIsSet()
 	{
 		Game.ReachCamp();
 		Assert.IsType<PushNotificationServiceAwsSnsImpl>(DIContainer.GetRemotePushNotificationService());
