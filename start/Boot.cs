@@ -118,6 +118,7 @@ public static class Boot
 		}
 		Prefabs.SetUpRoot(component);
 		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
+		WorldMapScenes.SetUpPreparationSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
 		root.SetActive(true);
 		return component;
 	}
@@ -174,6 +175,7 @@ public static class Boot
 		ShopScenes.SetUp(sceneRoot);
 		SocialScenes.SetUp(sceneRoot);
 		CampScenes.SetUp(sceneRoot);
+		WorldMapScenes.SetUp(sceneRoot);
 		InventoryScenes.SetUp(sceneRoot);
 		MenuScenes.SetUp(sceneRoot);
 		RewardScenes.SetUp(sceneRoot);

@@ -13,8 +13,6 @@ public static class CampScenes
 
 	private static readonly FeatureType[] s_campFeatures = { FeatureType.Worldmap, FeatureType.Upgrade, FeatureType.Shop, FeatureType.Inventory, FeatureType.Friends, FeatureType.Messages, FeatureType.Leaderboard, FeatureType.Expedition };
 
-	private static readonly int s_difficulties = 3;
-
 	public static void SetUp(GameObject sceneRoot)
 	{
 		if (sceneRoot.name == "Menu_Camp")
@@ -28,21 +26,6 @@ public static class CampScenes
 				SetField(button.AddComponent<CampFeature>(), "m_featureType", feature);
 				button.SetActive(true);
 			}
-		}
-		if (sceneRoot.name == "Menu_WorldMap")
-		{
-			DifficultyToggles toggles = (DifficultyToggles)GetField(sceneRoot.GetComponent<WorldMapUIScene>(), "m_difficultyToggles");
-			Toggle[] difficulties = new Toggle[s_difficulties];
-			TextMeshProUGUI[] lockedTexts = new TextMeshProUGUI[s_difficulties];
-			for (int i = 0; i < s_difficulties; i++)
-			{
-				GameObject toggle = new GameObject("Difficulty" + i);
-				toggle.transform.SetParent(toggles.transform, false);
-				difficulties[i] = toggle.AddComponent<Toggle>();
-				lockedTexts[i] = toggle.AddComponent<TextMeshProUGUI>();
-			}
-			SetField(toggles, "m_difficultyToggles", difficulties);
-			SetField(toggles, "m_lockedTexts", lockedTexts);
 		}
 		if (sceneRoot.name == "Element_Resources")
 		{

@@ -54,6 +54,7 @@ public static class Prefabs
 			}
 			Resources.Register("AssetProviders/" + provider.name, provider);
 		}
+		WorldMapScenes.RegisterMapTiles(((GameObject)Resources.Load("AssetProviders/AssetProviderWorldMap")).GetComponent<GenericAssetProvider>());
 	}
 
 	public static void SetUpRoot(Root root)

@@ -13,7 +13,7 @@ public class Gamestate
 
 	public int m_CurrentWave;
 	public bool m_DisplayedDailyRewardPopupThisSession;
-	public bool m_WorldChapterMapIsVisible;
+	public bool m_WorldChapterMapIsVisible = true;
 
 	public BattleType CurrentBattleType { get; set; }
 	public ChapterDifficulty CurrentDifficulty { get; set; }

@@ -327,7 +327,7 @@ public class WorldMapUIScene : BaseUIScene
 
     public void LoadBattlePreparationUi(string stageId)
     {
-        m_battlePreparationUiScene.SetStageId(ControllerContainer.StageData.GetFullStageId(stageId, ChapterDifficulty.Boss), true);
+        m_battlePreparationUiScene.SetStageId(ControllerContainer.StageData.GetFullStageId(stageId), true);
         var stageData = DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(m_root.Gamestate.CurrentStageId);
 
         if (stageData != null)
@@ -760,7 +760,7 @@ public class WorldMapUIScene : BaseUIScene
                 continue;
             }
 
-            if (m_root.Character.GetStageScore(ControllerContainer.StageData.GetFullStageId(stage.StageID, ChapterDifficulty.Boss),
+            if (m_root.Character.GetStageScore(ControllerContainer.StageData.GetFullStageId(stage.StageID),
                 m_root.Gamestate.CurrentDifficulty) == 0)
             {
                 return false;
