@@ -26,7 +26,7 @@ public static class WorldMapScenes
 				SetUpBattlePreparation(sceneRoot.GetComponent<BattlePreparationUIScene>());
 				break;
 			case "Popup_AllySelection":
-				SetField(sceneRoot.GetComponent<AllySelectionUIScene>(), "m_allyBlindPrefab", NewPrefab<FriendlistBlind>("AllyBlind").transform);
+				SetField(sceneRoot.GetComponent<AllySelectionUIScene>(), "m_allyBlindPrefab", NewPrefab<FriendlistBlind>(sceneRoot.transform, "AllyBlind").transform);
 				break;
 		}
 	}
@@ -153,16 +153,20 @@ public static class WorldMapScenes
 		SetField(selection, "m_addAllyArrow", arrows);
 		SetField(selection, "m_allyCircle", circles);
 		AddToPrefab<InventoryBlind>(GetField(preparation, "m_lootIconPrefab"));
-		((List<GameObject>)GetField(preparation, "m_lootIconPrefabs")).Add(NewPrefab<RectTransform>("EmptyLootSlot").gameObject);
+		((List<GameObject>)GetField(preparation, "m_lootIconPrefabs")).Add(NewPrefab<RectTransform>(preparation, "EmptyLootSlot").gameObject);
 		List<GameObject> enemyIcons = (List<GameObject>)GetField(preparation, "m_enemyIconPrefabs");
-		enemyIcons.Add(NewPrefab<RectTransform>("EmptyEnemySlot").gameObject);
-		enemyIcons.Add(NewPrefab<EnemyBlind>("EnemyBlind").gameObject);
+		enemyIcons.Add(NewPrefab<RectTransform>(preparation, "EmptyEnemySlot").gameObject);
+		enemyIcons.Add(NewPrefab<EnemyBlind>(preparation, "EnemyBlind").gameObject);
 	}
 
-	private static T NewPrefab<T>(string name) where T : Component
+	private static T NewPrefab<T>(Component scene, string name) where T : Component
 	{
-		GameObject prefab = new GameObject(name);
-		prefab.SetActive(false);
-		return prefab.AddComponent<T>();
+		Transform prefabs = scene.transform.Find("Prefabs");
+		if (prefabs == null)
+		{
+			prefabs = NewChild(scene.gameObject, "Prefabs").transform;
+			prefabs.gameObject.SetActive(false);
+		}
+		return NewPart<T>(prefabs.gameObject, name);
 	}
 }

@@ -1,39 +1,58 @@
+using System;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
+using UnityEngine.UI;
 using Xunit;
 
 public class BattlePreparationTests
 {
-	private const string StageId = "Stage_c1_1_m_normal";
-
 	[Fact]
-	public void ChosenStageShowsItsStaminaCost()
+	public void ChosenAllyShowsInThePreparationAndFightsBesideTheHero()
 	{
-		BattlePreparationUIScene preparation = OpenPreparation();
-		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
-		Assert.Equal("-" + DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(StageId).StaminaCost, CampTests.Text(preparation, "m_costText"));
-		Assert.Equal(StageId, Root.Instance.Gamestate.CurrentStageId);
+		BattlePreparationUIScene preparation = OpenPreparation(ChapterDifficulty.Normal);
+		Assert.Equal("-" + DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>("Stage_c1_1_m_normal").StaminaCost, CampTests.Text(preparation, "m_costText"));
+		preparation.CharacterSelection.ShowAllySelection();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_AllySelection" && !Game.UiRoot.IsInTransition(), 600);
+		AllySelectionUIScene allySelection = Root.Instance.Registry.GetMonoBehaviour<AllySelectionUIScene>();
+		Game.RunUntil(() => allySelection.GetComponentsInChildren<FriendlistBlind>().Length > 1, 300);
+		FriendlistBlind brann = Array.Find(allySelection.GetComponentsInChildren<FriendlistBlind>(), b => ((Text)SceneData.GetField(b, "m_txtPlayerName")).text == "Brann");
+		brann.OnSelectButtonPressed();
+		allySelection.OnConfirmPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Brann", ((Text[])SceneData.GetField(preparation.CharacterSelection, "m_allyNameText"))[0].text);
+		preparation.StartBattle();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		GEUnit ally = Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().FriendA;
+		Assert.True(ally.IsInitialized);
+		Assert.Equal("Warrior", ally.Stats.UnitType);
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattleResult" && !Game.UiRoot.IsInTransition(), 3000);
+		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
 	}
 
 	[Fact]
-	public void StartingWithTooLittleStaminaOpensTheRefreshPopupAndSendsNothing()
+	public void TooLittleStaminaOpensTheRefreshPopupWhoseBundleRefillsOnTheServer()
 	{
-		BattlePreparationUIScene preparation = OpenPreparation();
-		CurrencyTimer stamina = Root.Instance.Stamina;
-		int current = stamina.GetCurrentCurrencyValue();
-		int server = ServerStamina();
-		stamina.ChangeTempCurrenyValue(preparation.StaminaCost - 1 - current);
-		try
-		{
-			preparation.StartBattle();
-			Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Refresh" && !Game.UiRoot.IsInTransition(), 600);
-			Assert.Equal("Popup_Refresh", Game.UiRoot.CurrentState);
-			Assert.Equal(server, ServerStamina());
-		}
-		finally
-		{
-			stamina.FetchUpdateFromCharacter();
-		}
+		Game.PlayWarrior();
+		BattlePreparationUIScene preparation = OpenPreparation(ChapterDifficulty.Elite);
+		int stamina = ServerStamina();
+		Assert.Equal("Stage_c1_1_m_elite", Root.Instance.Gamestate.CurrentStageId);
+		Assert.True(preparation.StaminaCost > stamina);
+		preparation.StartBattle();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Refresh" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal(stamina, ServerStamina());
+		Root.Instance.Registry.GetMonoBehaviour<RefreshPopupUIScene>().PurchaseRefreshOffer(false);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition() && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(stamina + DIContainer.BalancingProvider.GetBalancingData<LootBalancingData>("Loot_Stamina_Refill").Value, ServerStamina());
+		Assert.Equal(ServerStamina(), Root.Instance.Stamina.GetCurrentCurrencyValue());
+		preparation.OnBackButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+		Game.RunUntil(() => false, 60);
+		WorldMapTests.PressStageMarker(Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().GetComponentInChildren<ChapterMapStagesGenerator>());
+		Game.RunUntil(() => false, 60);
+		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
+		WorldMapTests.BackToCamp(preparation);
 	}
 
 	private static int ServerStamina()
@@ -41,15 +60,9 @@ public class BattlePreparationTests
 		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).Inventory.Find(i => i.Subtype == (int)InventorySubType.Stamina).Value;
 	}
 
-	private static BattlePreparationUIScene OpenPreparation()
+	private static BattlePreparationUIScene OpenPreparation(ChapterDifficulty difficulty)
 	{
-		Game.ReachCamp();
-		System.Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
-		preparation.SetStageId(StageId);
-		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
-		return preparation;
+		WorldMapUIScene map = WorldMapTests.OpenWorldMap(difficulty);
+		return WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(map, 1));
 	}
 }

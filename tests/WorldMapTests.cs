@@ -12,22 +12,11 @@ public class WorldMapTests
 	{
 		WorldMapUIScene map = OpenWorldMap();
 		ChapterMapStagesGenerator generator = PressChapter(map, 1);
+		Assert.False(map.transform.Find("Chapter2").gameObject.activeSelf);
 		Assert.Equal("Stage: Stage_c1_1_m_normal", generator.StageMarkers.Single().name);
 		BattlePreparationUIScene preparation = PressStageMarker(generator);
 		Assert.Equal("Stage_c1_1_m_normal", Root.Instance.Gamestate.CurrentStageId);
-		preparation.OnBackButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		Game.RunUntil(() => false, 100);
- 		foreach (Chimera.UI.BaseUIScene sc in UnityEngine.Object.FindObjectsOfType<Chimera.UI.BaseUIScene>()) { Animator an = sc.GetComponent<Animator>(); Console.WriteLine("DBG scene " + sc.name + " " + sc.GetType().Name + " " + an.GetCurrentAnimatorStateInfo(0).IsName("Visible") + " hidden=" + an.GetCurrentAnimatorStateInfo(0).IsName("Hidden")); }
- 		Console.WriteLine("DBG root next=" + SceneData.GetField(Game.UiRoot, "m_nextState") + " prev=" + SceneData.GetField(Game.UiRoot, "m_previousState") + " queue=" + Game.UiRoot.m_TransitionQueue.Count + " switch=" + Game.UiRoot.SwitchRunning);
-		Console.WriteLine("DBG after prep back: " + Game.UiRoot.CurrentState + " stack=" + ((System.Collections.Stack)typeof(UiStackController).GetField("m_uiStack", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ControllerContainer.UiStack)).Count + " blocked=" + ControllerContainer.UiStack.BlockBackBehaviour);
-		map.OnBackButtonPressed();
-		Game.RunUntil(() => false, 200);
-		Console.WriteLine("DBG after map back 1: " + Game.UiRoot.CurrentState + " visible=" + Root.Instance.Gamestate.m_WorldChapterMapIsVisible);
-		map.OnBackButtonPressed();
-		Game.RunUntil(() => false, 200);
-		Console.WriteLine("DBG after map back 2: " + Game.UiRoot.CurrentState);
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 1500);
+		BackToCamp(preparation);
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
@@ -62,5 +51,17 @@ public class WorldMapTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1500);
 		Game.RunUntil(() => false, 30);
 		return Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
+	}
+
+	internal static void BackToCamp(BattlePreparationUIScene preparation)
+	{
+		preparation.OnBackButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+		Game.RunUntil(() => false, 60);
+		WorldMapUIScene map = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>();
+		map.OnBackButtonPressed();
+		Game.RunUntil(() => false, 200);
+		map.OnBackButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 1500);
 	}
 }

@@ -491,6 +491,21 @@ namespace GameServerStub
 			}
 			m_state.Spend(c, offer.CostType, offer.Cost);
 			m_state.Add(c, offer.Items);
+			Func<int, int> refill = used => r.ShopOfferNameId.StartsWith("Reduce") ? Math.Max(0, used - 1) : 0;
+			string[] ids;
+			StageStatsData tries;
+			if (r.ShopOfferNameId.Contains("LimitedPvPTries"))
+			{
+				c.CharacterStatsData.NumberOfPvpTriesToday = refill(c.CharacterStatsData.NumberOfPvpTriesToday);
+			}
+			else if (r.TriggerParameters != null && r.TriggerParameters.TryGetValue(FunctionTriggerType.EnterPVP, out ids) && c.CharacterStatsData.DungeonChancesUsedToday.ContainsKey(ids[0]))
+			{
+				c.CharacterStatsData.DungeonChancesUsedToday[ids[0]] = refill(c.CharacterStatsData.DungeonChancesUsedToday[ids[0]]);
+			}
+			else if (r.TriggerParameters != null && r.TriggerParameters.TryGetValue(FunctionTriggerType.EnterWorldMapStage, out ids) && c.CharacterStatsData.MapProgress.TryGetValue(ids[0], out tries))
+			{
+				tries.NumberOfTriesToday = refill(tries.NumberOfTriesToday);
+			}
 			KeyValuePair<int, long> bought;
 			Dictionary<string, KeyValuePair<int, long>> history = c.CharacterStatsData.BoughtShopOffer;
 			history[r.ShopOfferNameId] = new KeyValuePair<int, long>((history.TryGetValue(r.ShopOfferNameId, out bought) ? bought.Key : 0) + 1, AccountState.Now);

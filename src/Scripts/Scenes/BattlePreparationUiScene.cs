@@ -297,8 +297,8 @@ public class BattlePreparationUIScene : BaseUIScene {
 	private void InitilizeBattleSetupData() {
 		m_characterSetup = new List<CharacterSetupElement>();
 		//Ally 1
-		var selectedCharacterAlly1 = m_characterSelection.GetCurrentlySelectedAlly(1);
-		var selectedCharacterAlly2 = m_characterSelection.GetCurrentlySelectedAlly(0);
+		var selectedCharacterAlly1 = m_characterSelection.GetCurrentlySelectedAlly(0);
+		var selectedCharacterAlly2 = m_characterSelection.GetCurrentlySelectedAlly(1);
 
 		m_characterSetup.Add(selectedCharacterAlly1);
 

@@ -41,7 +41,7 @@ public class RefreshOfferBlind : MonoBehaviour
     {
         m_refreshOfferData = refreshOfferData;
 
-        if(refreshPopupType == RefreshPopupUIScene.RefreshPopupType.SkillPoints || refreshPopupType == RefreshPopupUIScene.RefreshPopupType.Gold)
+        if(refreshPopupType == RefreshPopupUIScene.RefreshPopupType.Stamina || refreshPopupType == RefreshPopupUIScene.RefreshPopupType.SkillPoints || refreshPopupType == RefreshPopupUIScene.RefreshPopupType.Gold)
         {
             m_lootBalancingData = DIContainer.BalancingProvider.GetBalancingData<LootBalancingData>(refreshOfferData.ShopOfferBalancingData.CurrencyOfferContent);
             if(m_lootBalancingData == null)
