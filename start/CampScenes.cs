@@ -1,4 +1,4 @@
-// The start's camp, world map and battle preparation scenes: the parts that their prefabs hold (the camp's feature buttons, a text object of its own for each text field).
+// The start's camp and battle preparation scenes: the parts that their prefabs hold (the camp's feature buttons, a text object of its own for each text field).
 using System;
 using System.Reflection;
 using SAC.Shared.Enums;

@@ -16,6 +16,7 @@ public class WorldMapTests
 		Assert.Equal("Stage: Stage_c1_1_m_normal", generator.StageMarkers.Single().name);
 		BattlePreparationUIScene preparation = PressStageMarker(generator);
 		Assert.Equal("Stage_c1_1_m_normal", Root.Instance.Gamestate.CurrentStageId);
+		Assert.Equal(preparation.GetPreviewEnemyList("Stage_c1_1_m_normal").Count, preparation.GetComponentsInChildren<EnemyBlind>().Length);
 		BackToCamp(preparation);
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
