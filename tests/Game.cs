@@ -21,6 +21,7 @@ static class Game
 		s_booted = true;
 		GameServerStub.GameServer server = TestServer.Server;
 		PlayerPrefs.filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid() + ".json");
+		Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid());
 		PlayerPrefs.SetInt("TutorialIntroSequenceCompleted", 1);
 		Boot.RegisterScenes();
 		Boot.BuildBootScene();
@@ -57,8 +58,13 @@ static class Game
 
 	public static void PlayWarrior()
 	{
+		PlayHero(ClassSelection.Warrior);
+	}
+
+	public static void PlayHero(ClassSelection hero)
+	{
 		ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == "Warrior")
+		if (Root.Instance.Character.GetCharacterName() == hero.ToString())
 		{
 			return;
 		}
@@ -68,11 +74,11 @@ static class Game
 		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition() && Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>() != null, 3000);
 		RunUntil(() => false, 200);
 		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
+		selection.ChangeSelectionTo((int)hero);
 		RunUntil(() => false, 60);
 		selection.StartWithCurrentCharacter();
-		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
-		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == hero.ToString(), 3000);
+		Assert.Equal(hero.ToString(), Root.Instance.Character.GetCharacterName());
 		FollowCampTutorials();
 	}
 
