@@ -8,6 +8,7 @@ public static class TutorialScenes
 {
 	private static readonly KeyValuePair<FeatureType, string>[] s_campFeatureStates =
 	{
+		new KeyValuePair<FeatureType, string>(FeatureType.Worldmap, "Menu_WorldMap"),
 		new KeyValuePair<FeatureType, string>(FeatureType.Inventory, "Menu_Inventory"),
 		new KeyValuePair<FeatureType, string>(FeatureType.Shop, "Menu_Shop"),
 		new KeyValuePair<FeatureType, string>(FeatureType.Upgrade, "Menu_Upgrade"),
