@@ -15,13 +15,13 @@ public static class Prefabs
 
 	private static readonly Dictionary<string, string[]> s_unitMeshes = new Dictionary<string, string[]>
 	{
-		{ "Hero_Seraphim_Tutorial", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
-		{ "Hero_Seraphim_01", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1" } },
-		{ "Hero_Warrior_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Whirlwind:3" } },
-		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Volley:1" } },
-		{ "Gremlin", new[] { "MeleeAttack:1" } },
-		{ "Beastman", new[] { "MeleeAttack:1" } },
-		{ "Troll", new[] { "MeleeAttack:1" } }
+		{ "Hero_Seraphim_Tutorial", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1", "Judgement:1", "Punishment:2", "NovaStrike:1", "GloryLeap:2", "WrathLeap:2", "IntoTheFray:1", "WingShards:0", "ShadowStep:2" } },
+		{ "Hero_Seraphim_01", new[] { "MeleeAttack:1", "RangeAttack:1", "HolySmite:2", "RighteousLeap:2", "RayOfLight:3", "Consecrate:1", "DivineBlow:1", "Judgement:1", "Punishment:2", "NovaStrike:1", "GloryLeap:2", "WrathLeap:2", "IntoTheFray:1", "WingShards:0", "ShadowStep:2" } },
+		{ "Hero_Warrior_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Whirlwind:3", "Smash:1", "DeadlyStrike:1", "CripplingStrike:1", "SilencingStrike:1", "BullCharge:3", "FuryCharge:3", "GuardianCharge:3", "Thunderclap:1", "MockingShout:1", "DeadlyThrow:0", "Shockwave:3", "ShadowStep:2" } },
+		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Volley:0", "BlackArrow:0", "Execute:0", "ShadowStepPoison:2", "ShadowStepFlashbang:2", "ShadowImage:2", "CobraStrike:1", "RaptorStrike:1", "ViperArrow:0", "TracerShot:0", "SlowArrow:0", "HailOfArrows:0", "ShadowStep:2" } },
+		{ "Gremlin", new[] { "MeleeAttack:1", "Skill:1" } },
+		{ "Beastman", new[] { "MeleeAttack:2", "RangeAttack:1", "Slam:1", "DarkHeal:1" } },
+		{ "Troll", new[] { "MeleeAttack:1", "RangeAttack:1", "Skill:1" } }
 	};
 
 	private static readonly string[] s_weapons = { "Weapon_MainHand_Seraphim_182" };
@@ -38,6 +38,7 @@ public static class Prefabs
 		{
 			Resources.Register(mesh.Key, BuildUnitMesh(mesh.Key, mesh.Value));
 		}
+		AddUnitChildren();
 		foreach (string weapon in s_weapons)
 		{
 			Resources.Register(weapon, NewPrefab(weapon));
@@ -119,6 +120,17 @@ public static class Prefabs
 			string[] parts = step.Split(':');
 			steps.Add(NewNested(tutorialIntro, "TutorialIntroStep", "TutorialIntroStepType", parts[0], "StepTrigger", parts[1]));
 		}
+	}
+
+	private static void AddUnitChildren()
+	{
+		Transform beastman = Resources.Load<GameObject>("Beastman").transform;
+		GameObject line = new GameObject("DarkHealLine");
+		line.transform.SetParent(beastman, false);
+		line.AddComponent<LineRenderer>();
+		GameObject helper = new GameObject("DarkHealTargetHelper");
+		helper.transform.SetParent(beastman, false);
+		helper.AddComponent<DarkHealTargetHelper>().m_target = line.AddComponent<LineConnector>();
 	}
 
 	private static GEUnit NewPlayerUnit(GameObject battleground, string name)

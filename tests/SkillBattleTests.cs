@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using SAC.Shared.Enums;
+using Xunit;
+
+public class SkillBattleTests
+{
+	private static readonly SkillSlot[] s_slots = { SkillSlot.Skill1, SkillSlot.Skill2, SkillSlot.Skill3, SkillSlot.Ultimate };
+
+	[Theory]
+	[InlineData(ClassSelection.Seraphim)]
+	[InlineData(ClassSelection.Warrior)]
+	[InlineData(ClassSelection.Archer)]
+	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
+	{
+		PlayClass(heroClass);
+		GEUnit hero = StartStageBattle();
+		BattleUIScene battleUi = Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>();
+		List<string> failed = new List<string>();
+		foreach (SkillSlot slot in s_slots)
+		{
+			BaseSkill skill = Skills(hero)[slot];
+			Game.RunUntil(() => skill.GetEnemyTargets(false).Count > 0 && skill.GetSkillCooldownState() <= 0f, 900);
+			List<GEUnit> enemies = Enemies();
+			float before = enemies.Sum(e => e.Stats.CurrentHealth);
+			if (slot == SkillSlot.Ultimate)
+			{
+				battleUi.ExecuteHeroUltimatSkill();
+			}
+			else
+			{
+				battleUi.ExecuteSkill((int)slot);
+			}
+			Game.RunUntil(() => skill.IsSkillActive, 300);
+			bool cast = skill.IsSkillActive;
+			Game.RunUntil(() => !skill.IsSkillActive, 600);
+			if (!cast || enemies.Sum(e => e.Stats.CurrentHealth) >= before)
+			{
+				failed.Add(skill.GetType().Name + (cast ? " did no damage" : " was not cast"));
+			}
+		}
+		LeaveBattle();
+		Assert.Empty(failed);
+	}
+
+	[Fact]
+	public void AMonsterSkillHitsTheHero()
+	{
+		PlayClass(ClassSelection.Seraphim);
+		GEUnit hero = StartStageBattle();
+		BaseSkill hit = null;
+		float health = hero.Stats.CurrentHealth;
+		Game.RunUntil(() =>
+		{
+			GEUnit attacker = Enemies().FirstOrDefault(e => e.GetComponent<AIBase>().m_LastSkill is BaseMobSkill && e.GetComponent<AIBase>().m_LastSkill.IsSkillActive);
+			if (attacker != null && hero.Stats.CurrentHealth < health)
+			{
+				hit = attacker.GetComponent<AIBase>().m_LastSkill;
+			}
+			health = hero.Stats.CurrentHealth;
+			return hit != null;
+		}, 3000);
+		LeaveBattle();
+		Assert.NotNull(hit);
+	}
+
+	private static void PlayClass(ClassSelection heroClass)
+	{
+		Game.ReachCamp();
+		if (Root.Instance.Character.GetCharacterName() == heroClass.ToString())
+		{
+			return;
+		}
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_CharacterSelection" && !Game.UiRoot.IsInTransition(), 3000);
+		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
+		selection.ChangeSelectionTo((int)heroClass);
+		Game.RunUntil(() => false, 60);
+		selection.StartWithCurrentCharacter();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == heroClass.ToString(), 3000);
+		Assert.Equal(heroClass.ToString(), Root.Instance.Character.GetCharacterName());
+	}
+
+	private static GEUnit StartStageBattle()
+	{
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
+		preparation.SetStageId("Stage_c1_1_m_normal");
+		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
+		preparation.StartBattle();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
+	}
+
+	private static void LeaveBattle()
+	{
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().PauseButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);
+		UnityEngine.Object.FindObjectOfType<PauseUIScene>().GoToCamp();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+	}
+
+	private static List<GEUnit> Enemies()
+	{
+		return UnityEngine.Object.FindObjectsOfType<GEUnit>().Where(u => u.Stats != null && u.Stats.IsPlayersEnemy && u.Stats.CurrentHealth > 0).ToList();
+	}
+
+	private static Dictionary<SkillSlot, BaseSkill> Skills(GEUnit hero)
+	{
+		return (Dictionary<SkillSlot, BaseSkill>)typeof(AIBase).GetField("m_skills", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hero.GetComponent<AIBase>());
+	}
+}
