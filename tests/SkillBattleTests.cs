@@ -15,6 +15,7 @@ public class SkillBattleTests
 	[InlineData(ClassSelection.Archer)]
 	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
 	{
+		Console.SetOut(new System.IO.StreamWriter("/tmp/h12a/log-" + heroClass + ".txt") { AutoFlush = true });
 		PlayClass(heroClass);
 		GEUnit hero = StartStageBattle();
 		BattleUIScene battleUi = Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>();

@@ -51,6 +51,9 @@ public class TargetingService
                     break;
                 }
 
+            case SkillTargetType.EnemyCloseNeutral:
+            case SkillTargetType.EnemyUnitsInRange:
+            case SkillTargetType.InFrontOfUnitInSameLane:
             case SkillTargetType.NearestEnemyMelee:
                 {
                     result.AddRange(CalculateTargets(new TargetSetting()
@@ -63,6 +66,7 @@ public class TargetingService
                     }));
                     break;
                 }    
+            case SkillTargetType.AoeEnemy:
             case SkillTargetType.NearestEnemyRanged:
                 {
                     result.AddRange(CalculateTargets(new TargetSetting()
@@ -104,6 +108,9 @@ public class TargetingService
                 }
 
             // does currently not use the casting range or melee/ranged setting
+            case SkillTargetType.Player_OneNearestEnemy:
+            case SkillTargetType.Random_OneNearestEnemy:
+            case SkillTargetType.VanguardEnemy:
             case SkillTargetType.AllEnemy:
                 {
                     result.AddRange(CalculateTargets(new TargetSetting()
@@ -151,6 +158,7 @@ public class TargetingService
                     }));
                     break;
                 }
+            case SkillTargetType.ClosestRow:
             case SkillTargetType.AllEnemyExceptBackmarkers:
                 {
                     result.AddRange(CalculateTargets(new TargetSetting()
