@@ -21,7 +21,17 @@ public static class Prefabs
 		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:1", "Volley:0", "BlackArrow:0", "Execute:0", "ShadowStepPoison:2", "ShadowStepFlashbang:2", "ShadowImage:2", "CobraStrike:1", "RaptorStrike:1", "ViperArrow:0", "TracerShot:0", "SlowArrow:0", "HailOfArrows:0", "ShadowStep:2" } },
 		{ "Gremlin", new[] { "MeleeAttack:1", "Skill:1" } },
 		{ "Beastman", new[] { "MeleeAttack:2", "RangeAttack:1", "Slam:1", "DarkHeal:1" } },
-		{ "Troll", new[] { "MeleeAttack:1", "RangeAttack:1", "Skill:1" } }
+		{ "Troll", new[] { "MeleeAttack:1", "RangeAttack:1", "Skill:1" } },
+		{ "Spider", new[] { "MeleeAttack:1", "Skill:1" } },
+		{ "Grimmoc", new[] { "MeleeAttack:1", "Skill:1" } },
+		{ "GrimmocSoldier", new[] { "RangeAttack:1", "Skill:0" } },
+		{ "Mercenary", new[] { "MeleeAttack:1", "Skill:2" } },
+		{ "MercenaryArcher", new[] { "RangeAttack:1", "Skill:0" } },
+		{ "Elemental", new[] { "MeleeAttack:1", "RangeAttack:1", "Skill:1" } },
+		{ "ShatterJack", new[] { "MeleeAttack:1", "RangeAttack:1", "FlameArc:1", "FlameNova:1" } },
+		{ "Talicus", new[] { "MeleeAttack:1", "Charge:2", "Jump:1" } },
+		{ "Ashen", new[] { "MeleeAttack:1", "Skill:1" } },
+		{ "Beholder", new[] { "RangeAttack:1", "Skill:1" } }
 	};
 
 	private static readonly string[] s_weapons = { "Weapon_MainHand_Seraphim_182" };
@@ -131,6 +141,17 @@ public static class Prefabs
 		GameObject helper = new GameObject("DarkHealTargetHelper");
 		helper.transform.SetParent(beastman, false);
 		helper.AddComponent<DarkHealTargetHelper>().m_target = line.AddComponent<LineConnector>();
+		Transform talicus = Resources.Load<GameObject>("Talicus").transform;
+		SkillHeroWarriorChargeSkillAnimCurves curves = talicus.gameObject.AddComponent<SkillHeroWarriorChargeSkillAnimCurves>();
+		curves.m_ChargeCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+		curves.m_EaseOutCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+		foreach (string ray in new[] { "BeholderRayLeft", "BeholderRayRight" })
+		{
+			GameObject beam = new GameObject(ray);
+			beam.transform.SetParent(Resources.Load<GameObject>("Beholder").transform, false);
+			beam.AddComponent<LineRenderer>();
+			beam.AddComponent<LineConnector>();
+		}
 	}
 
 	private static GEUnit NewPlayerUnit(GameObject battleground, string name)

@@ -88,6 +88,7 @@ public class SkillBattleTests
 
 	private static GEUnit StartStageBattle()
 	{
+		Game.ReachCamp();
 		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
 		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
@@ -104,7 +105,7 @@ public class SkillBattleTests
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().PauseButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);
 		UnityEngine.Object.FindObjectOfType<PauseUIScene>().GoToCamp();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 2000);
 	}
 
 	private static List<GEUnit> Enemies()
