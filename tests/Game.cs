@@ -21,6 +21,7 @@ static class Game
 		s_booted = true;
 		GameServerStub.GameServer server = TestServer.Server;
 		PlayerPrefs.filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid() + ".json");
+		Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sac-tests-" + Guid.NewGuid());
 		PlayerPrefs.SetInt("TutorialIntroSequenceCompleted", 1);
 		Boot.RegisterScenes();
 		Boot.BuildBootScene();
@@ -49,8 +50,13 @@ static class Game
 
 	public static void PlayWarrior()
 	{
+		PlayHero(ClassSelection.Warrior);
+	}
+
+	public static void PlayHero(ClassSelection hero)
+	{
 		ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == "Warrior")
+		if (Root.Instance.Character.GetCharacterName() == hero.ToString())
 		{
 			return;
 		}
@@ -59,11 +65,11 @@ static class Game
 		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
 		RunUntil(() => UiRoot.CurrentState == "Menu_CharacterSelection" && !UiRoot.IsInTransition(), 3000);
 		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)ClassSelection.Warrior);
+		selection.ChangeSelectionTo((int)hero);
 		RunUntil(() => false, 60);
 		selection.StartWithCurrentCharacter();
-		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
-		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == hero.ToString(), 3000);
+		Assert.Equal(hero.ToString(), Root.Instance.Character.GetCharacterName());
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

@@ -12,7 +12,7 @@ public class SkillBattleTests
 	[Theory]
 	[InlineData(ClassSelection.Seraphim)]
 	[InlineData(ClassSelection.Warrior, Skip = "Shockwave slows the animator mid-state: the Animator stand-in applies a new speed to the time already spent in the state, so its last Logic events never fire")]
-	[InlineData(ClassSelection.Archer, Skip = "Volley and Hail of Arrows hit through the Projectile animation event (issue 12, item 1)")]
+	[InlineData(ClassSelection.Archer)]
 	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
 	{
 		PlayClass(heroClass);
