@@ -25,8 +25,8 @@ public static class Prefabs
 		{ "Hero_Warrior_01", new[] { "MeleeAttack:1", "RangeAttack:0", "Whirlwind:3", "Smash:1", "DeadlyStrike:1", "CripplingStrike:1", "SilencingStrike:1", "BullCharge:3", "FuryCharge:3", "GuardianCharge:3", "Thunderclap:1", "MockingShout:1", "DeadlyThrow:0", "Shockwave:3", "ShadowStep:2" } },
 		{ "Hero_Archer_01", new[] { "MeleeAttack:1", "RangeAttack:0", "Volley:0", "BlackArrow:0", "Execute:0", "ShadowStepPoison:2", "ShadowStepFlashbang:2", "ShadowImage:2", "CobraStrike:1", "RaptorStrike:1", "ViperArrow:0", "TracerShot:0", "SlowArrow:0", "HailOfArrows:0", "ShadowStep:2" } },
 		{ "Gremlin", new[] { "MeleeAttack:1", "Skill:1" } },
-		{ "Beastman", new[] { "MeleeAttack:2", "RangeAttack:0", "Slam:1", "DarkHeal:1" } },
-		{ "Troll", new[] { "MeleeAttack:1", "RangeAttack:0", "Skill:1" } },
+		{ "Beastman", new[] { "MeleeAttack:2", "RangeAttack:1", "Slam:1", "DarkHeal:1" } },
+		{ "Troll", new[] { "MeleeAttack:1", "RangeAttack:1", "Skill:1" } },
 		{ "Spider", new[] { "MeleeAttack:1", "Skill:1" } },
 		{ "Grimmoc", new[] { "MeleeAttack:1", "Skill:1" } },
 		{ "GrimmocSoldier", new[] { "RangeAttack:0", "Skill:0" } },
@@ -36,7 +36,7 @@ public static class Prefabs
 		{ "ShatterJack", new[] { "MeleeAttack:1", "RangeAttack:0", "FlameArc:1", "FlameNova:1" } },
 		{ "Talicus", new[] { "MeleeAttack:1", "Charge:2", "Jump:1" } },
 		{ "Ashen", new[] { "MeleeAttack:1", "Skill:1" } },
-		{ "Beholder", new[] { "RangeAttack:0", "Skill:1" } }
+		{ "Beholder", new[] { "RangeAttack:1", "Skill:1" } }
 	};
 
 	private static readonly string[] s_weapons = { "Weapon_MainHand_Seraphim_182" };
@@ -204,6 +204,10 @@ public static class Prefabs
 			beam.transform.SetParent(Resources.Load<GameObject>("Beholder").transform, false);
 			beam.AddComponent<LineRenderer>();
 			beam.AddComponent<LineConnector>();
+		}
+		foreach (string archer in new[] { "GrimmocSoldier", "MercenaryArcher" })
+		{
+			Resources.Load<GameObject>(archer).GetComponent<Animator>().runtimeAnimatorController.AddEvent(BaseLayer, "Skill", 0.4f, "Projectile", 0);
 		}
 	}
 
