@@ -11,7 +11,7 @@ public class SkillBattleTests
 
 	[Theory]
 	[InlineData(ClassSelection.Seraphim)]
-	[InlineData(ClassSelection.Warrior, Skip = "Shockwave slows the animator mid-state: the Animator stand-in applies a new speed to the time already spent in the state, so its last Logic events never fire")]
+	[InlineData(ClassSelection.Warrior)]
 	[InlineData(ClassSelection.Archer)]
 	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
 	{

@@ -11,6 +11,8 @@ namespace UnityEngine
 		private string[] m_states = new string[0];
 		private float[] m_enteredAt = new float[0];
 		private float[] m_firedUpTo = new float[0];
+		private float[] m_frozenElapsed = new float[0];
+		private float m_speed = 1f;
 		private float m_extraTime;
 
 		public RuntimeAnimatorController runtimeAnimatorController
@@ -23,6 +25,7 @@ namespace UnityEngine
 				m_states = new string[count];
 				m_enteredAt = new float[count];
 				m_firedUpTo = new float[count];
+				m_frozenElapsed = new float[count];
 				EngineLoop.AddAnimator(this);
 				for (int i = 0; i < count; i++)
 				{
@@ -31,7 +34,23 @@ namespace UnityEngine
 			}
 		}
 
-		public float speed { get; set; } = 1f;
+		public float speed
+		{
+			get { return m_speed; }
+			set
+			{
+				float[] elapsed = new float[m_states.Length];
+				for (int i = 0; i < elapsed.Length; i++)
+				{
+					elapsed[i] = Elapsed(i);
+				}
+				m_speed = value;
+				for (int i = 0; i < elapsed.Length; i++)
+				{
+					SetElapsed(i, elapsed[i]);
+				}
+			}
+		}
 
 		public bool applyRootMotion { get; set; }
 
@@ -112,7 +131,7 @@ namespace UnityEngine
 			}
 			string state = m_states[layerIndex];
 			float length = Length(layerIndex, state);
-			float elapsed = (Now - m_enteredAt[layerIndex]) * speed;
+			float elapsed = Elapsed(layerIndex);
 			return new AnimatorStateInfo(state, m_controller.m_layers[layerIndex].Name + "." + state, length, length > 0f ? elapsed / length : 1f);
 		}
 
@@ -154,7 +173,18 @@ namespace UnityEngine
 		{
 			m_states[layer] = state;
 			m_firedUpTo[layer] = -1f;
-			m_enteredAt[layer] = Now - (speed != 0f ? normalizedTime * Length(layer, state) / speed : 0f);
+			SetElapsed(layer, normalizedTime * Length(layer, state));
+		}
+
+		private float Elapsed(int layer)
+		{
+			return m_speed != 0f ? (Now - m_enteredAt[layer]) * m_speed : m_frozenElapsed[layer];
+		}
+
+		private void SetElapsed(int layer, float elapsed)
+		{
+			m_frozenElapsed[layer] = elapsed;
+			m_enteredAt[layer] = Now - (m_speed != 0f ? elapsed / m_speed : 0f);
 		}
 
 		internal void CopyFrom(Animator source)
@@ -192,7 +222,7 @@ namespace UnityEngine
 		{
 			string state = m_states[layer];
 			float length = Length(layer, state);
-			float elapsed = (Now - m_enteredAt[layer]) * speed;
+			float elapsed = Elapsed(layer);
 			if (length > 0f && elapsed > length)
 			{
 				elapsed = length;
@@ -243,7 +273,7 @@ namespace UnityEngine
 			string condition = transition.Condition;
 			if (condition == null)
 			{
-				return (Now - m_enteredAt[layer]) * speed >= Length(layer, state);
+				return Elapsed(layer) >= Length(layer, state);
 			}
 			if (condition.StartsWith("!"))
 			{
