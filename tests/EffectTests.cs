@@ -40,12 +40,7 @@ public class EffectTests
 
 	internal static GEUnit StartStageBattle()
 	{
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
-		preparation.SetStageId("Stage_c1_1_m_normal");
-		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
+		BattlePreparationUIScene preparation = WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(WorldMapTests.OpenWorldMap(), 1));
 		preparation.StartBattle();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
 		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;

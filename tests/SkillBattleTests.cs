@@ -16,7 +16,7 @@ public class SkillBattleTests
 	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
 	{
 		PlayClass(heroClass);
-		GEUnit hero = StartStageBattle();
+		GEUnit hero = EffectTests.StartStageBattle();
 		BattleUIScene battleUi = Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>();
 		List<string> failed = new List<string>();
 		foreach (SkillSlot slot in s_slots)
@@ -49,7 +49,7 @@ public class SkillBattleTests
 	public void AMonsterSkillHitsTheHero()
 	{
 		PlayClass(ClassSelection.Seraphim);
-		GEUnit hero = StartStageBattle();
+		GEUnit hero = EffectTests.StartStageBattle();
 		BaseSkill hit = null;
 		float health = hero.Stats.CurrentHealth;
 		Game.RunUntil(() =>
@@ -83,20 +83,6 @@ public class SkillBattleTests
 		selection.StartWithCurrentCharacter();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == heroClass.ToString(), 3000);
 		Assert.Equal(heroClass.ToString(), Root.Instance.Character.GetCharacterName());
-	}
-
-	private static GEUnit StartStageBattle()
-	{
-		Game.ReachCamp();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
-		preparation.SetStageId("Stage_c1_1_m_normal");
-		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
-		preparation.StartBattle();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
-		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
 	}
 
 	private static void LeaveBattle()
