@@ -16,7 +16,9 @@ public static class GachaScenes
 			button.SetActive(false);
 			button.transform.SetParent(sceneRoot.transform, false);
 			button.AddComponent<AnimatedButton>();
-			SetField(button.AddComponent<CampFeature>(), "m_featureType", FeatureType.Gacha);
+			CampFeature campFeature = button.AddComponent<CampFeature>();
+			SetField(campFeature, "m_featureType", FeatureType.Gacha);
+			SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + FeatureType.Gacha.ToString().ToLowerInvariant());
 			button.SetActive(true);
 		}
 		else if (sceneRoot.name == "Menu_Gacha")
