@@ -65,6 +65,17 @@ public static class Prefabs
 				root.SkillDurationAssignment.RawData.Add(new DictValue(type.ToString(), null, SkillStateLength));
 			}
 		}
+		CharacterSlotHandler slotHandler = root.GetComponentInChildren<CharacterSlotHandler>(true);
+		AddSlots(slotHandler.m_battlePreparationSlots, (GameObject)GetField(slotHandler, "m_BattlePreparationSetup"));
+		AddSlots(slotHandler.m_battleResultSlots, (GameObject)GetField(slotHandler, "m_BattleResultSetup"));
+	}
+
+	private static void AddSlots(List<Transform> slots, GameObject setup)
+	{
+		for (int i = slots.Count; i < 3; i++)
+		{
+			slots.Add(NewChild(setup, setup.name + "Slot" + i).transform);
+		}
 	}
 
 	public static void SetUpBattleground(GameObject battleground)

@@ -10,11 +10,11 @@ public class LoadingPipeline : MonoBehaviour
 	{
 		if (loadAsync)
 		{
-			SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive).completed += operation => OnSceneLoaded(sceneName, onSceneLoaded);
+			SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Single).completed += operation => OnSceneLoaded(sceneName, onSceneLoaded);
 			return;
 		}
 
-		SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+		SceneManager.LoadScene(sceneName, LoadSceneMode.Single);
 		OnSceneLoaded(sceneName, onSceneLoaded);
 	}
 
