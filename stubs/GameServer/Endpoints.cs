@@ -27,6 +27,7 @@ namespace GameServerStub
 		private string m_battleStage;
 		private CharacterData m_battleCharacter;
 		private List<InventoryData> m_battleLoot;
+		private int m_battleExperience;
 		private CharacterBundleData m_pvpEnemy;
 
 		public Endpoints(AccountState state, Func<AssetInfoResponseDTO> listAssets)
@@ -527,6 +528,7 @@ namespace GameServerStub
 			m_battleStage = r.Stage;
 			m_battleCharacter = c;
 			m_battleLoot = new List<InventoryData>();
+			m_battleExperience = stage.Cost * runs;
 			for (int i = 0; i < runs; i++)
 			{
 				m_battleLoot.AddRange(stage.Items);
@@ -550,6 +552,7 @@ namespace GameServerStub
 			if (r.Reason == BattleEndReason.Won)
 			{
 				m_state.Add(c, m_battleLoot);
+				m_state.Add(c, new[] { Catalog.Currency(m_state.Data, m_state.Balancing, InventorySubType.Experience, m_battleExperience) }.Where(i => i != null));
 				StageStatsData stats;
 				if (!c.CharacterStatsData.MapProgress.TryGetValue(r.Stage, out stats))
 				{
@@ -557,7 +560,8 @@ namespace GameServerStub
 					c.CharacterStatsData.MapProgress[r.Stage] = stats;
 				}
 				int stars;
-				stats.StarsByChapterDifficulty[ChapterDifficulty.Normal] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(ChapterDifficulty.Normal, out stars) ? stars : 0);
+				ChapterDifficulty difficulty = m_state.Balancing.Get<StageBalancingData>(r.Stage).Difficulty;
+				stats.StarsByChapterDifficulty[difficulty] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(difficulty, out stars) ? stars : 0);
 				stats.NumberOfTriesToday++;
 			}
 			return new BattleEndResponseDTO { Character = c, InventoryBlob = m_state.Blob(c) };
