@@ -20,7 +20,7 @@ public static class Boot
 		{ "Menu_Defeat", new[] { "BattleLostUIScene" } },
 		{ "Menu_DifficultySelection", new[] { "SacGame.DungeonDifficultyUiScene" } },
 		{ "Menu_Dungeon", new[] { "SacGame.DungeonUiScene" } },
-		{ "Menu_EnemyIntro", new[] { "EnemyIntroductionUIScene" } },
+		{ "Menu_EnemyIntro", new[] { "EnemyIntroductionUIScene", "Chimera.UI.BaseUIDisabler" } },
 		{ "Menu_Expedition", new[] { "HarvestUIScene" } },
 		{ "Menu_Friends", new[] { "FriendlistUIScene" } },
 		{ "Menu_Gacha", new[] { "GachaUIScene" } },

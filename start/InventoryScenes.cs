@@ -18,8 +18,8 @@ public static class InventoryScenes
 			CharacterUIInventory inventory = sceneRoot.GetComponentInChildren<CharacterUIInventory>(true);
 			GameObject slot = new GameObject("InventorySlot");
 			slot.SetActive(false);
-			slot.transform.SetParent(sceneRoot.transform, false);
 			slot.AddComponent<InventoryBlind>();
+			slot.transform.SetParent(sceneRoot.transform, false);
 			SetField(inventory, "m_inventorySlotPrefab", slot);
 			SetField(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
 		}
