@@ -4,14 +4,14 @@ using UnityEngine;
 public class ConsumableBase
 {
 	private readonly float m_cooldown;
+	private readonly ConsumablesBalancingData m_consumablesBalancingData;
 	private float m_cooldownEndTime;
 
 	public ConsumableBase(int consumableDatabaseId)
 	{
-		ConsumablesBalancingData consumablesBalancingData;
-		if (DIContainer.BalancingProvider.TryGetBalancingData(DIContainer.BalancingProvider.DatabaseIdToNameId(consumableDatabaseId), out consumablesBalancingData))
+		if (DIContainer.BalancingProvider.TryGetBalancingData(DIContainer.BalancingProvider.DatabaseIdToNameId(consumableDatabaseId), out m_consumablesBalancingData))
 		{
-			m_cooldown = consumablesBalancingData.Cooldown;
+			m_cooldown = m_consumablesBalancingData.Cooldown;
 		}
 	}
 
@@ -30,6 +30,11 @@ public class ConsumableBase
 		if (IsOnCooldown())
 		{
 			return false;
+		}
+		MonoBehaviourRegistry registry = Root.Instance.Registry;
+		foreach (string impact in m_consumablesBalancingData.Impacts)
+		{
+			registry.GetMonoBehaviour<MenuConsumable>().TryActivateSkillImpact(new SkillLogicImpact(impact, registry.GetMonoBehaviour<CoreGameplay>().Hero, registry.GetMonoBehaviour<Battlefield>(), 1), m_consumablesBalancingData);
 		}
 		m_cooldownEndTime = Time.time + m_cooldown;
 		return true;
