@@ -102,6 +102,10 @@ public static class Prefabs
 			Resources.Register("Prefabs/InventorySlotBlind", slotBlind);
 			SetField(sceneRoot.GetComponent<BattleResultUIScene>(), "m_inventorySlotBlind", slotBlind);
 		}
+		if (sceneRoot.name == "Popup_Revive")
+		{
+			SetField(sceneRoot.GetComponent<RevivePopupUIScene>(), "m_countdownAnimator", NewChild(sceneRoot, "Countdown").AddComponent<Animator>());
+		}
 		if (sceneRoot.name != "Menu_Combat")
 		{
 			return;
