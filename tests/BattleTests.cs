@@ -1,8 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
+using SAC.Shared.Models;
+using SacGame;
+using UnityEngine;
 using Xunit;
 
 public class BattleTests
@@ -10,11 +15,46 @@ public class BattleTests
 	private const string StageId = "Stage_c1_1_m_normal";
 
 	[Fact]
-	public void StageBattleStartedFromBattlePreparationRunsToTheResultScreen()
+	public void AWonStageRaisesTheHerosExperienceOnTheServerAndLeavesNoBattleBehind()
 	{
 		StartStageBattle();
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
+		int experience = ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value;
 		FinishBattle();
+		Assert.Equal(experience + DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(StageId).StaminaCost, ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value);
+		Assert.True(ServerCharacter().CharacterStatsData.MapProgress[StageId].StarsByChapterDifficulty[ChapterDifficulty.Normal] > 0);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Battlefield>());
+	}
+
+	[Fact]
+	public void ThePotionButtonHealsTheHeroAndTheResultScreenShowsTheDungeonsMaterial()
+	{
+		Game.PlayWarrior();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
+		RunUntilShown("Menu_Dungeon");
+		IList dungeons = (IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
+		dungeons.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)SceneData.GetField(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron").OnExploreButtonPressed();
+		RunUntilShown("Menu_DifficultySelection");
+		((DungeonDifficultyUIDifficultyBlind)((IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
+		RunUntilShown("Menu_BattlePreparation");
+		Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>().StartBattle();
+		RunUntilShown("Menu_Combat");
+		GEUnit hero = Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
+		InventoryData potion = ServerItem(i => i.Subtype == (int)InventorySubType.Potion);
+		int potions = potion.Value;
+		Game.RunUntil(() => hero.Stats.CurrentHealth < hero.Stats.MaxHealth && !Root.Instance.Gamestate.IsWaitingForNextWave, 900);
+		float health = hero.Stats.CurrentHealth;
+		UnityEngine.Object.FindObjectsOfType<ConsumableButtonBlind>().First(b => b.ConsumableDatabaseId == potion.Id).OnButtonPressed();
+		Assert.True(hero.Stats.CurrentHealth > health);
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
+		RunUntilShown("Menu_BattleResult");
+		Transform loot = ((GameObject)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>(), "m_rewardLootGroup")).transform;
+		Game.RunUntil(() => loot.GetComponentsInChildren<InventoryBlind>().Any(IsMaterial), 600);
+		Assert.Contains(loot.GetComponentsInChildren<InventoryBlind>(), IsMaterial);
+		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		RunUntilShown("Menu_Camp");
+		Assert.Equal(potions - 1, ServerItem(i => i.Id == potion.Id).Value);
+		Assert.True(ServerCharacter().CharacterStatsData.MapProgress["Stage_Dungeon_Iron_1"].StarsByChapterDifficulty[ChapterDifficulty.None] > 0);
 	}
 
 	[Fact]
@@ -77,18 +117,31 @@ public class BattleTests
 	private static void FinishBattle()
 	{
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
-		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat") && !Game.UiRoot.IsInTransition(), 3000);
-		string result = Game.UiRoot.CurrentState;
-		if (result == "Menu_BattleResult")
-		{
-			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
-		}
-		else if (result == "Menu_Defeat")
-		{
-			UnityEngine.Object.FindObjectOfType<BattleLostUIScene>().GoToCamp();
-		}
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
-		Assert.Equal("Menu_BattleResult", result);
+		RunUntilShown("Menu_BattleResult");
+		Assert.Equal("Menu_BattleResult", Game.UiRoot.CurrentState);
+		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		RunUntilShown("Menu_Camp");
+	}
+
+	private static void RunUntilShown(string state)
+	{
+		Game.RunUntil(() => Game.UiRoot.CurrentState == state && !Game.UiRoot.IsInTransition(), 3000);
+	}
+
+	private static bool IsMaterial(InventoryBlind blind)
+	{
+		InventoryDataPackage package = (InventoryDataPackage)SceneData.GetField(blind, "m_inventoryDataPackage");
+		return package != null && package.m_InventoryData.Subtype == (int)InventorySubType.Material_Ingredient;
+	}
+
+	private static CharacterData ServerCharacter()
+	{
+		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName());
+	}
+
+	private static InventoryData ServerItem(Func<InventoryData, bool> match)
+	{
+		return ServerCharacter().Inventory.First(match);
 	}
 
 	private static List<GEUnit> Enemies()

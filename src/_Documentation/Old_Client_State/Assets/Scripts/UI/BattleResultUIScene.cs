@@ -307,9 +307,9 @@ public class BattleResultUIScene : BaseUIScene
             {
                 InventoryType.EQUIPMENT,
                 InventoryType.ITEM,
-                InventoryType.SALARY,
+                InventoryType.Consumable,
                 InventoryType.CURRENCY,
-                InventoryType.SONGBOOK,
+                InventoryType.Resources,
                 InventoryType.UNLOCKS,
                 InventoryType.OTHER_ITEM
             });
