@@ -12,17 +12,16 @@ using Xunit;
 
 public class BattleTests
 {
-	private const string StageId = "Stage_c1_1_m_normal";
-
 	[Fact]
 	public void AWonStageRaisesTheHerosExperienceOnTheServerAndLeavesNoBattleBehind()
 	{
 		StartStageBattle();
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
+		StageBalancingData stage = DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(Root.Instance.Gamestate.CurrentStageId);
 		int experience = ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value;
 		FinishBattle();
-		Assert.Equal(experience + DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(StageId).StaminaCost, ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value);
-		Assert.True(ServerCharacter().CharacterStatsData.MapProgress[StageId].StarsByChapterDifficulty[ChapterDifficulty.Normal] > 0);
+		Assert.Equal(experience + stage.StaminaCost, ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value);
+		Assert.True(ServerCharacter().CharacterStatsData.MapProgress[stage.NameId].StarsByChapterDifficulty[stage.Difficulty] > 0);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Battlefield>());
 	}
 
@@ -97,15 +96,8 @@ public class BattleTests
 
 	private static GEUnit StartStageBattle()
 	{
-		Game.ReachCamp();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
-		preparation.SetStageId(StageId);
-		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
-		preparation.StartBattle();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(WorldMapTests.OpenWorldMap(), 1)).StartBattle();
+		RunUntilShown("Menu_Combat");
 		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
 	}
 

@@ -43,7 +43,7 @@ static class Game
 		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{
-			UiRoot.SwitchUiState("Menu_Camp");
+			Root.Instance.SACUiLoader.LoadCamp();
 		}
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
 	}
