@@ -19,6 +19,7 @@ public static class InventoryScenes
 			GameObject slot = new GameObject("InventorySlot");
 			slot.SetActive(false);
 			slot.AddComponent<InventoryBlind>();
+			slot.transform.SetParent(sceneRoot.transform, false);
 			SetField(inventory, "m_inventorySlotPrefab", slot);
 			SetField(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
 		}

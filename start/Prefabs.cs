@@ -95,6 +95,17 @@ public static class Prefabs
 			}
 		}
 		root.AudioManager.m_assetReference.GetDataList().Cast<AudioAssetData>().First(sound => sound.m_ObjectName == "Sfx_Battle_Attack").m_AudioSource.m_Name = AudioSource3D;
+		CharacterSlotHandler slotHandler = root.GetComponentInChildren<CharacterSlotHandler>(true);
+		AddSlots(slotHandler.m_battlePreparationSlots, (GameObject)GetField(slotHandler, "m_BattlePreparationSetup"));
+		AddSlots(slotHandler.m_battleResultSlots, (GameObject)GetField(slotHandler, "m_BattleResultSetup"));
+	}
+
+	private static void AddSlots(List<Transform> slots, GameObject setup)
+	{
+		for (int i = slots.Count; i < 3; i++)
+		{
+			slots.Add(NewChild(setup, setup.name + "Slot" + i).transform);
+		}
 	}
 
 	public static void SetUpBattleground(GameObject battleground)
@@ -155,6 +166,10 @@ public static class Prefabs
 			slotBlind.AddComponent<InventoryBlind>();
 			Resources.Register("Prefabs/InventorySlotBlind", slotBlind);
 			SetField(sceneRoot.GetComponent<BattleResultUIScene>(), "m_inventorySlotBlind", slotBlind);
+		}
+		if (sceneRoot.name == "Popup_Revive")
+		{
+			SetField(sceneRoot.GetComponent<RevivePopupUIScene>(), "m_countdownAnimator", NewChild(sceneRoot, "Countdown").AddComponent<Animator>());
 		}
 		if (sceneRoot.name != "Menu_Combat")
 		{

@@ -1,20 +1,59 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
+using SAC.Shared.Models;
+using SacGame;
+using UnityEngine;
 using Xunit;
 
 public class BattleTests
 {
-	private const string StageId = "Stage_c1_1_m_normal";
-
 	[Fact]
-	public void StageBattleStartedFromBattlePreparationRunsToTheResultScreen()
+	public void AWonStageRaisesTheHerosExperienceOnTheServerAndLeavesNoBattleBehind()
 	{
 		StartStageBattle();
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
+		StageBalancingData stage = DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(Root.Instance.Gamestate.CurrentStageId);
+		int experience = ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value;
 		FinishBattle();
+		Assert.Equal(experience + stage.StaminaCost, ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value);
+		Assert.True(ServerCharacter().CharacterStatsData.MapProgress[stage.NameId].StarsByChapterDifficulty[stage.Difficulty] > 0);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Battlefield>());
+	}
+
+	[Fact]
+	public void ThePotionButtonHealsTheHeroAndTheResultScreenShowsTheDungeonsMaterial()
+	{
+		Game.PlayWarrior();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
+		RunUntilShown("Menu_Dungeon");
+		IList dungeons = (IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
+		dungeons.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)SceneData.GetField(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron").OnExploreButtonPressed();
+		RunUntilShown("Menu_DifficultySelection");
+		((DungeonDifficultyUIDifficultyBlind)((IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
+		RunUntilShown("Menu_BattlePreparation");
+		Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>().StartBattle();
+		RunUntilShown("Menu_Combat");
+		GEUnit hero = Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
+		InventoryData potion = ServerItem(i => i.Subtype == (int)InventorySubType.Potion);
+		int potions = potion.Value;
+		Game.RunUntil(() => hero.Stats.CurrentHealth < hero.Stats.MaxHealth && !Root.Instance.Gamestate.IsWaitingForNextWave, 900);
+		float health = hero.Stats.CurrentHealth;
+		UnityEngine.Object.FindObjectsOfType<ConsumableButtonBlind>().First(b => b.ConsumableDatabaseId == potion.Id).OnButtonPressed();
+		Assert.True(hero.Stats.CurrentHealth > health);
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
+		RunUntilShown("Menu_BattleResult");
+		Transform loot = ((GameObject)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>(), "m_rewardLootGroup")).transform;
+		Game.RunUntil(() => loot.GetComponentsInChildren<InventoryBlind>().Any(IsMaterial), 600);
+		Assert.Contains(loot.GetComponentsInChildren<InventoryBlind>(), IsMaterial);
+		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		RunUntilShown("Menu_Camp");
+		Assert.Equal(potions - 1, ServerItem(i => i.Id == potion.Id).Value);
+		Assert.True(ServerCharacter().CharacterStatsData.MapProgress["Stage_Dungeon_Iron_1"].StarsByChapterDifficulty[ChapterDifficulty.None] > 0);
 	}
 
 	[Fact]
@@ -57,15 +96,8 @@ public class BattleTests
 
 	private static GEUnit StartStageBattle()
 	{
-		Game.ReachCamp();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
-		preparation.SetStageId(StageId);
-		Game.UiRoot.SwitchUiState("Menu_BattlePreparation");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1000);
-		preparation.StartBattle();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 2000);
+		WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(WorldMapTests.OpenWorldMap(), 1)).StartBattle();
+		RunUntilShown("Menu_Combat");
 		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
 	}
 
@@ -77,18 +109,31 @@ public class BattleTests
 	private static void FinishBattle()
 	{
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
-		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat") && !Game.UiRoot.IsInTransition(), 3000);
-		string result = Game.UiRoot.CurrentState;
-		if (result == "Menu_BattleResult")
-		{
-			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
-		}
-		else if (result == "Menu_Defeat")
-		{
-			UnityEngine.Object.FindObjectOfType<BattleLostUIScene>().GoToCamp();
-		}
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
-		Assert.Equal("Menu_BattleResult", result);
+		RunUntilShown("Menu_BattleResult");
+		Assert.Equal("Menu_BattleResult", Game.UiRoot.CurrentState);
+		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+		RunUntilShown("Menu_Camp");
+	}
+
+	private static void RunUntilShown(string state)
+	{
+		Game.RunUntil(() => Game.UiRoot.CurrentState == state && !Game.UiRoot.IsInTransition(), 3000);
+	}
+
+	private static bool IsMaterial(InventoryBlind blind)
+	{
+		InventoryDataPackage package = (InventoryDataPackage)SceneData.GetField(blind, "m_inventoryDataPackage");
+		return package != null && package.m_InventoryData.Subtype == (int)InventorySubType.Material_Ingredient;
+	}
+
+	private static CharacterData ServerCharacter()
+	{
+		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName());
+	}
+
+	private static InventoryData ServerItem(Func<InventoryData, bool> match)
+	{
+		return ServerCharacter().Inventory.First(match);
 	}
 
 	private static List<GEUnit> Enemies()
