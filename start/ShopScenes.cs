@@ -7,7 +7,7 @@ using static SceneData;
 
 public static class ShopScenes
 {
-	private const int ShopCategorySlots = 5;
+	private const int ShopCategorySlots = 6;
 
 	public static void SetUp(GameObject sceneRoot)
 	{
@@ -35,6 +35,13 @@ public static class ShopScenes
 		GameObject currencyOffer = NewPart<ShopOfferUIElement>(prefabs, "CurrencyOffer").gameObject;
 		ShopOfferUIElement vendorOffer = NewPart<ShopOfferUIElement>(prefabs, "VendorOffer");
 		SetField(vendorOffer, "m_inventoryBlindPrefab", NewPart<InventoryBlind>(prefabs, "InventoryBlind").gameObject);
+		foreach (ShopOfferUIElement offer in new[] { currencyOffer.GetComponent<ShopOfferUIElement>(), vendorOffer })
+		{
+			foreach (string text in new[] { "m_headerText", "m_nameVipText", "m_twoLinesSaleText" })
+			{
+				SetField(offer, text, NewChild(NewChild(offer.gameObject, text.Substring(2) + "Box"), text.Substring(2)).AddComponent<TMPro.TextMeshProUGUI>());
+			}
+		}
 		FieldInfo setupsField = typeof(ShopUIScene).GetField("m_shopCategoryElementSetups", BindingFlags.Instance | BindingFlags.NonPublic);
 		IList setups = (IList)setupsField.GetValue(shop);
 		for (int slot = 1; slot <= ShopCategorySlots; slot++)

@@ -34,6 +34,12 @@ public static class UpgradeScenes
 			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_inventoryPrefab", BlindPrefab(prefabs).gameObject);
 			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_statPrefab", Prefab<AttributeStatChangeBlind>(prefabs).transform);
 		}
+		else if (sceneRoot.name == "Popup_Enhance")
+		{
+			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
+			prefabs.SetActive(false);
+			SetField(GetField(sceneRoot.GetComponent<UpgradeUIPopupEnhanced>(), "m_infoBox"), "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
+		}
 		else if (sceneRoot.name == "Popup_Forge")
 		{
 			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
@@ -106,6 +112,6 @@ public static class UpgradeScenes
 
 	private static T Prefab<T>(GameObject prefabs) where T : Component
 	{
-		return NewChild(prefabs, typeof(T).Name).AddComponent<T>();
+		return NewPart<T>(prefabs, typeof(T).Name);
 	}
 }

@@ -1,39 +1,35 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Prime31;
-using SAC.Shared.DTO;
 using SAC.Shared.Enums;
 using Xunit;
 
 public class PurchaseTests
 {
-	private const string ProductId = "test_gems_small";
-
 	[Fact]
-	public void CanceledStorePurchaseGrantsNothingAndShowsTheTryAgainPopup()
+	public void TheDiamondOfferReachesTheStoreAtItsDataPriceAndTheCanceledPurchaseGrantsNothing()
 	{
-		Game.ReachCamp();
-		bool granted = false;
-		ControllerContainer.InAppPurchaseController.HandleInAppPurchase(LoadUnit(), data => granted = true);
+		ShopOfferUIElement offer = OpenDiamondOffer();
+		Assert.Equal("0.99", ControllerContainer.InAppPurchaseController.GetPurchasableUnit("diamonds_small").Price);
+		int diamonds = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Diamond);
+		offer.OnBuyButtonPressed();
 		AssertPopupAfterSpinner();
-		Assert.False(granted);
+		Assert.Equal(diamonds, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Diamond));
 	}
 
 	[Fact]
 	public void PaidStoreReceiptIsRefusedByTheServerAsUnpaid()
 	{
-		Game.ReachCamp();
-		Game.RunUntil(() => false, 300);
+		ShopOfferUIElement offer = OpenDiamondOffer();
 		int diamonds = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Diamond);
-		IAP.SetTestPurchase(new GooglePurchase { productId = ProductId, orderId = "GPA.1", originalJson = "{}", signature = "sig", purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
-		bool granted = false;
+		IAP.SetTestPurchase(new GooglePurchase { productId = "diamonds_small", orderId = "GPA.1", originalJson = "{}", signature = "sig", purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
 		StringWriter serverLog = new StringWriter();
 		TextWriter console = Console.Error;
 		Console.SetError(serverLog);
 		try
 		{
-			ControllerContainer.InAppPurchaseController.HandleInAppPurchase(LoadUnit(), data => granted = true);
+			offer.OnBuyButtonPressed();
 			AssertPopupAfterSpinner();
 		}
 		finally
@@ -41,17 +37,17 @@ public class PurchaseTests
 			Console.SetError(console);
 		}
 		Assert.Contains("shop/iap: GeneralServerError", serverLog.ToString());
-		Assert.False(granted);
 		Assert.Equal(diamonds, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Diamond));
 	}
 
-	private static PurchasableUnit LoadUnit()
+	private static ShopOfferUIElement OpenDiamondOffer()
 	{
-		IAP.SetTestProducts(new IAPProduct { productId = ProductId, price = "0.99", currencyCode = "EUR", title = "Gems" });
-		ControllerContainer.InAppPurchaseController.LoadProductInfo(new List<string> { ProductId });
-		PurchasableUnit unit = ControllerContainer.InAppPurchaseController.GetPurchasableUnit(ProductId);
-		Assert.Equal("0.99", unit.Price);
-		return unit;
+		Game.ReachCamp();
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToDiamondShop();
+		Func<ShopOfferUIElement> offer = () => Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>()?.GetComponentsInChildren<ShopOfferUIElement>()
+			.FirstOrDefault(o => o.ShopOfferBalancingData != null && o.ShopOfferBalancingData.NameId == "Offer_Diamonds_Small");
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Shop" && !Game.UiRoot.IsInTransition() && offer() != null, 900);
+		return offer();
 	}
 
 	private static void AssertPopupAfterSpinner()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using SAC.Shared.BalancingData;
@@ -6,6 +7,19 @@ using Xunit;
 
 public class ShopTests
 {
+	[Fact]
+	public void TheResourceBarsGoldAndDiamondButtonsOpenTheirShopsAndTheGoldOfferTradesDiamondsForGold()
+	{
+		Assert.Contains(Open(bar => bar.GoToDiamondShop(), "DiamondCategory"), o => o.gameObject.activeInHierarchy && o.ShopOfferBalancingData.NameId == "Offer_Diamonds_Small");
+		List<ShopOfferUIElement> offers = Open(bar => bar.GoToGoldShop(), "GoldCategory");
+		int gold = Amount(InventorySubType.Gold);
+		int diamonds = Amount(InventorySubType.Diamond);
+		offers.Single(o => o.gameObject.activeInHierarchy).OnBuyButtonPressed();
+		Game.RunUntil(() => Amount(InventorySubType.Gold) != gold, 300);
+		Assert.Equal(diamonds - 10, Amount(InventorySubType.Diamond));
+		Assert.True(Amount(InventorySubType.Gold) > gold);
+	}
+
 	[Fact]
 	public void BuyingAVendorOfferForGoldListsTheCategoryOffersThenSpendsTheGoldAndAddsTheItem()
 	{
@@ -51,14 +65,25 @@ public class ShopTests
 
 	private static List<ShopOfferUIElement> OpenCategory(string category)
 	{
+		return Open(bar => Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Shop").OnFeatureButtonPressed(), null, category);
+	}
+
+	private static List<ShopOfferUIElement> Open(Action<ResourcesUIElement> press, string category, string categoryToPick = null)
+	{
 		Game.ReachCamp();
 		ShopUIScene shop = Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>();
-		System.Func<List<ShopOfferUIElement>> offers = () => shop.GetComponentsInChildren<ShopOfferUIElement>()
-			.Where(o => o.ShopOfferBalancingData != null && o.ShopOfferBalancingData.CategoryId == category).ToList();
+		Func<List<ShopOfferUIElement>> offers = () => shop == null ? new List<ShopOfferUIElement>() : shop.GetComponentsInChildren<ShopOfferUIElement>(true)
+			.Where(o => o.ShopOfferBalancingData != null && o.ShopOfferBalancingData.CategoryId == (category ?? categoryToPick)).ToList();
 		List<ShopOfferUIElement> previous = offers();
-		ControllerContainer.ShopData.GoToShopCategory(category, "Menu_Camp");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Shop" && !Game.UiRoot.IsInTransition()
-			&& offers().Count > 0 && !offers().Intersect(previous).Any(), 600);
+		press(Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>());
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Shop" && !Game.UiRoot.IsInTransition(), 900);
+		shop = Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>();
+		if (categoryToPick != null)
+		{
+			Game.RunUntil(() => false, 30);
+			shop.ShowShopCategoryContent(DIContainer.BalancingProvider.GetBalancingData<ShopCategoryBalancingData>(categoryToPick).DisplaySlot);
+		}
+		Game.RunUntil(() => offers().Count > 0 && !offers().Intersect(previous).Any(), 600);
 		Assert.Equal("Menu_Shop", Game.UiRoot.CurrentState);
 		return offers();
 	}

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
@@ -53,8 +54,14 @@ namespace GameServerStub
 				foreach (KeyValuePair<string, int> upgrade in r.SkillsToUpgrade ?? new Dictionary<string, int>())
 				{
 					InventoryData skill = state.Item(c, upgrade.Key);
-					state.Spend(c, InventorySubType.SkillPoint, upgrade.Value);
-					skill.Value += upgrade.Value;
+					for (int i = 0; i < upgrade.Value; i++, skill.Value++)
+					{
+						PropertyInfo column = typeof(UpgradeCostBalancingData).GetProperty(skill.Subtype == (int)InventorySubType.PassiveSpirit ? state.Balancing.NameOf(skill.Name) : "ActiveSkills");
+						foreach (KeyValuePair<InventorySubType, int> cost in (Dictionary<InventorySubType, int>)column.GetValue(state.Balancing.Get<UpgradeCostBalancingData>((skill.Value + 1).ToString())))
+						{
+							state.Spend(c, cost.Key, cost.Value);
+						}
+					}
 				}
 				return new SkillUpgradeResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
 			});
@@ -195,7 +202,7 @@ namespace GameServerStub
 				}
 				state.Spend(c, InventorySubType.Gemstone, (int)Math.Ceiling(gained * Global("EnhancementCostPerXp")));
 				target.FusionXp += (int)gained;
-				int maxLevel = Math.Min((int)Global("EnhancementLevelsPerRarity") * (equipment.Rarity + 1), (int)Global("EnhancementMaxLevel"));
+				int maxLevel = Math.Min((int)Global("EnhancementLevelsPerRarity") * Math.Max(equipment.Rarity - 1, 0), (int)Global("EnhancementMaxLevel"));
 				while (target.Value < maxLevel && Global("FusionXpPerLevel") * Math.Max(equipment.Tier, 1) * (target.Value + 1) * (target.Value + 2) / 2 <= target.FusionXp)
 				{
 					target.Value++;

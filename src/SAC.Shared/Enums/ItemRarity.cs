@@ -2,7 +2,7 @@ namespace SAC.Shared.Enums
 {
 	public enum ItemRarity
 	{
-		Common = 0,
+		Common = 1,
 		Uncommon,
 		Rare,
 		Epic,

@@ -8,5 +8,7 @@ public enum AttentionDataType
 	EquipmentMerchant,
 	ArenaShop,
 	AdventureShop,
-	Currency
+	Currency,
+	GoldCategory,
+	DiamondCategory
 }

@@ -1,6 +1,9 @@
-// Stand-in for Prime31's IAP (Prime31): the store answers unpaid (purchases cancel, nothing owned) unless a test's own call sets a purchase; no network.
+// Stand-in for Prime31's IAP (Prime31): the store lists the products the game asks for at the prices of the game's data and answers unpaid (purchases cancel, nothing owned) unless a test's own call sets a purchase; no network.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
 
 namespace Prime31
 {
@@ -8,15 +11,8 @@ namespace Prime31
 	{
 		private const string CanceledError = "User canceled. (response: 1:User Canceled)";
 
-		private static readonly List<IAPProduct> s_testProducts = new List<IAPProduct>();
 		private static readonly List<string> s_ownedProducts = new List<string>();
 		private static GooglePurchase s_testPurchase;
-
-		public static void SetTestProducts(params IAPProduct[] products)
-		{
-			s_testProducts.Clear();
-			s_testProducts.AddRange(products);
-		}
 
 		public static void SetTestPurchase(GooglePurchase purchase)
 		{
@@ -29,7 +25,37 @@ namespace Prime31
 
 		public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
 		{
-			completionHandler(s_testProducts.FindAll(product => Array.IndexOf(androidSkus, product.productId) >= 0));
+			List<IAPProduct> products = new List<IAPProduct>();
+			foreach (JsonElement unit in Data("PurchasableUnitBalancingData"))
+			{
+				foreach (JsonElement offer in Data("ShopOfferBalancingData"))
+				{
+					if (offer.GetProperty("NameId").GetString() == unit.GetProperty("NameId").GetString())
+					{
+						AddProduct(products, androidSkus, unit.GetProperty("PlayStoreProductId").GetString(), offer.GetProperty("Price"));
+						AddProduct(products, androidSkus, unit.GetProperty("PlayStoreDiscountProductId").GetString(), offer.GetProperty("DiscountPrice"));
+					}
+				}
+			}
+			completionHandler(products);
+		}
+
+		private static void AddProduct(List<IAPProduct> products, string[] skus, string sku, JsonElement price)
+		{
+			if (Array.IndexOf(skus, sku) >= 0)
+			{
+				products.Add(new IAPProduct { productId = sku, title = sku, price = price.GetProperty("Value").GetDouble().ToString(CultureInfo.InvariantCulture), currencyCode = "USD" });
+			}
+		}
+
+		private static IEnumerable<JsonElement> Data(string name)
+		{
+			string dir = Environment.GetEnvironmentVariable("SAC_DATA_DIR");
+			for (DirectoryInfo up = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(dir) && up != null; up = up.Parent)
+			{
+				dir = Directory.Exists(Path.Combine(up.FullName, "src", "Data")) ? Path.Combine(up.FullName, "src", "Data") : null;
+			}
+			return JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "Balancing", name + ".json"))).RootElement.EnumerateArray();
 		}
 
 		public static void purchaseConsumableProduct(string productId, Action<bool, string> completionHandler)

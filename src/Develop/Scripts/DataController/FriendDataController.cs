@@ -122,10 +122,7 @@ public class FriendDataController
 
     public void DisplayIncentivePopup(Action finishCallback)
     {
-        if(Application.platform == RuntimePlatform.Android)
-            return;
-
-        if (m_incentivePopupData.m_shouldDisplay)
+        if (m_incentivePopupData.m_shouldDisplay && Application.platform != RuntimePlatform.Android)
         {
             DIContainer.PopupService.DisplayIncentivePopup(m_incentivePopupData.m_IsFriend, m_incentivePopupData.m_hasInvited, finishCallback, false);
         }

@@ -122,7 +122,7 @@ public class InventoryHelper
 	{
 		int levelsPerRarity = (int)GetGlobalNumber("EnhancementLevelsPerRarity", DefaultLevelsPerRarity);
 		int maxLevel = (int)GetGlobalNumber("EnhancementMaxLevel", DefaultMaxEnhancementLevel);
-		return Math.Min(levelsPerRarity * (Math.Max(rarity, 0) + 1), maxLevel);
+		return Math.Min(levelsPerRarity * Math.Max(rarity - 1, 0), maxLevel);
 	}
 
 	public bool IsItemEnhancable(int inventoryType, int rarity, int level)

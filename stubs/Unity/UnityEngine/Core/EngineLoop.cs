@@ -610,7 +610,7 @@ namespace UnityEngine
 			{
 				if (!typeof(Transform).IsAssignableFrom(type))
 				{
-					Component found = FindInTree(go, type) ?? FindInTree(go.transform.root.gameObject, type);
+					Component found = FindInTree(go, type) ?? FindInTree(PrefabOrSceneRoot(go), type);
 					if (found != null || type.IsAbstract || type.IsInterface)
 					{
 						return found;
@@ -632,6 +632,16 @@ namespace UnityEngine
 				return asset;
 			}
 			return null;
+		}
+
+		private static GameObject PrefabOrSceneRoot(GameObject go)
+		{
+			Transform t = go.transform;
+			while (t.parent != null && !t.gameObject.m_isAsset)
+			{
+				t = t.parent;
+			}
+			return t.gameObject;
 		}
 
 		private static Component FindInTree(GameObject go, Type type)
