@@ -39,6 +39,9 @@ public static class UpgradeScenes
 			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
 			prefabs.SetActive(false);
 			SetField(GetField(sceneRoot.GetComponent<UpgradeUIPopupEnhanced>(), "m_infoBox"), "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
+			Component progress = (Component)GetField(sceneRoot.GetComponent<UpgradeUIPopupEnhanced>(), "m_lvlProgress");
+			SetField(progress, "m_txtPrevLevel", NewChild(progress.gameObject, "PrevLevel").AddComponent<TextMeshProUGUI>());
+			SetField(progress, "m_txtNextLevel", NewChild(progress.gameObject, "NextLevel").AddComponent<TextMeshProUGUI>());
 		}
 		else if (sceneRoot.name == "Popup_Forge")
 		{

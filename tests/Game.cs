@@ -38,7 +38,7 @@ static class Game
 			RunUntil(() => !UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 1000);
 			selection.StartWithCurrentCharacter();
 			RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
-			RunUntil(() => false, 300);
+			CloseEntryPopups();
 		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{
@@ -63,7 +63,33 @@ static class Game
 		RunUntil(() => false, 60);
 		selection.StartWithCurrentCharacter();
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == "Warrior", 3000);
+		CloseEntryPopups();
 		Assert.Equal("Warrior", Root.Instance.Character.GetCharacterName());
+	}
+
+	public static void CloseEntryPopups()
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			RunUntil(() => UiRoot.CurrentState.StartsWith("Popup_") && !UiRoot.IsInTransition() && UiRoot.GetUIElementForState("Element_LoadingSpinner")?.isActiveAndEnabled != true, 300);
+			if (!UiRoot.CurrentState.StartsWith("Popup_"))
+			{
+				return;
+			}
+			BaseUIScene popup = Array.Find(UnityEngine.Object.FindObjectsOfType<BaseUIScene>(), scene => scene.gameObject.name == UiRoot.CurrentState);
+			if (popup is SpecialOfferPopupUIScene offer)
+			{
+				offer.OnCloseButtonPressed();
+			}
+			else if (popup is RatingPopupUIScene rating)
+			{
+				rating.OnSkipButtonPressed();
+			}
+			else
+			{
+				popup.CloseUi();
+			}
+		}
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

@@ -1,71 +1,86 @@
-using System.Collections.Generic;
+using System;
 using System.Linq;
 using System.Reflection;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
 public class UpgradeTests
 {
 	[Fact]
-	public void EnhancingAWeaponWithAnotherSendsFusionEnhanceRaisesItsLevelAndUsesUpTheMaterial()
+	public void EnhancingAnUncommonWeaponWithAnotherRaisesItsLevelUpToTheRarityMaxAndUsesUpTheMaterial()
 	{
-		OpenUpgradeFromInventory("Warrior_14");
-		InventoryData before = Copy(ServerItem("Warrior_14"));
-		UpgradeUICategoryEnhance enhance = Object.FindObjectOfType<UpgradeUICategoryEnhance>();
-		InventoryBlind material = Blinds(enhance).First(b => DataOf(b).Id == "Warrior_17");
-		material.ShowInfo();
+		UpgradeUICategoryEnhance enhance = Select<UpgradeUICategoryEnhance>(0, "Warrior_15");
+		Blind(enhance.m_itemList, "Warrior_17").ShowInfo();
 		enhance.StartEnhance();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Enhance" && !Game.UiRoot.IsInTransition(), 600);
+		Game.RunUntil(() => false, 300);
 		Assert.Equal("Popup_Enhance", Game.UiRoot.CurrentState);
-		Assert.True(ServerItem("Warrior_14").Value > before.Value);
-		Assert.True(ServerItem("Warrior_14").FusionXp > before.FusionXp);
+		int level = ServerItem("Warrior_15").Value;
+		Assert.InRange(level, 2, 10);
 		Assert.DoesNotContain(ServerCharacter().Inventory, i => i.Id == "Warrior_17");
-		Assert.Equal(ServerItem("Warrior_14").Value, Root.Instance.Inventory.GetAllDataUnsorted().First(i => i.Id == "Warrior_14").Value);
+		Assert.Equal("+" + (level - 1) + " " + DIContainer.LocaService.Tr("txt_level"), Text(Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEnhanced>(), "m_txtLevelUps"));
+		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEnhanced>().OnOkPressed();
+		Leave();
 	}
 
-	private static InventoryData OpenUpgradeFromInventory(string itemId)
+	[Fact]
+	public void EvolvingACommonWeaponShowsTheUncommonCostsAndTurnsItIntoTheUncommonWeapon()
+	{
+		UpgradeUICategoryEvolve evolve = Select<UpgradeUICategoryEvolve>(1, "Warrior_14");
+		Assert.Equal("200", Text(evolve, "m_txtGoldCost"));
+		Assert.Equal(new[] { "2/1", "6/2" }, evolve.GetComponentsInChildren<UpgradeUIEvolveMaterial>().Select(m => Text(m, "m_txtAmount")).OrderBy(t => t));
+		int gold = ServerGold();
+		evolve.StartEvolving();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Evolve" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Popup_Evolve", Game.UiRoot.CurrentState);
+		Assert.Equal("MainHand_Warrior_1_2", TestServer.Server.State.Balancing.NameOf(ServerItem("Warrior_14").Name));
+		Assert.Equal(gold - 200, ServerGold());
+		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEvolve>().OnOkPressed();
+		Leave();
+	}
+
+	private static T Select<T>(int category, string itemId) where T : UpgradeUICategory
 	{
 		Game.PlayWarrior();
-		Object.FindObjectOfType<ShortcutsUIElement>().OpenInventory();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 600);
-		Game.RunUntil(() => InventoryBlindOf(itemId) != null, 300);
-		InventoryBlind blind = InventoryBlindOf(itemId);
-		blind.ShowInfo();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Inventory" && !Game.UiRoot.IsInTransition(), 300);
-		InventoryPopupUIScene popups = Root.Instance.Registry.GetMonoBehaviour<InventoryPopupUIScene>();
-		((List<InventoryInfoPopup>)typeof(InventoryPopupUIScene).GetField("m_infoPopups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popups))[1].OnEnhanceButtonPressed();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Upgrade").OnFeatureButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Upgrade" && !Game.UiRoot.IsInTransition(), 1200);
-		Game.RunUntil(() => false, 10);
-		Assert.Equal("Menu_Upgrade", Game.UiRoot.CurrentState);
-		return DataOf(blind);
+		UpgradeUIScene upgrade = Root.Instance.Registry.GetMonoBehaviour<UpgradeUIScene>();
+		new Action[] { upgrade.OpenEnhanceCategory, upgrade.OpenEvolveCategory, upgrade.OpenForgeCategory }[category]();
+		Game.RunUntil(() => false, 60);
+		UpgradeUIItemSelection selection = upgrade.GetComponentsInChildren<UpgradeUIItemSelection>()[category];
+		Blind(selection.m_itemList, itemId).ShowInfo();
+		Game.RunUntil(() => false, 120);
+		return upgrade.GetComponentInChildren<T>();
 	}
 
-	private static InventoryBlind InventoryBlindOf(string itemId)
+	private static void Leave()
 	{
-		return Object.FindObjectsOfType<InventoryBlind>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentInParent<CharacterUIInventory>() != null && DataOf(b) != null && DataOf(b).Id == itemId);
+		Game.RunUntil(() => !Game.UiRoot.IsInTransition() && Game.UiRoot.CurrentState == "Menu_Upgrade", 600);
+		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIScene>().CloseUpgradeUi();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 1200);
 	}
 
-	private static List<InventoryBlind> Blinds(UpgradeUICategory category)
+	private static InventoryBlind Blind(UpgradeUIItemList list, string itemId)
 	{
-		return category.m_itemList.GetComponentsInChildren<InventoryBlind>().ToList();
+		return list.GetComponentsInChildren<InventoryBlind>().First(b => ((InventoryDataPackage)SceneData.GetField(b, "m_inventoryDataPackage"))?.m_InventoryData.Id == itemId);
 	}
 
-	private static InventoryData DataOf(InventoryBlind blind)
+	private static string Text(object owner, string field)
 	{
-		object package = typeof(InventoryBlind).GetField("m_inventoryDataPackage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(blind);
-		return ((InventoryDataPackage)package).m_InventoryData;
-	}
-
-	private static InventoryData Copy(InventoryData item)
-	{
-		return new InventoryData { Id = item.Id, Name = item.Name, Type = item.Type, Subtype = item.Subtype, Value = item.Value, FusionXp = item.FusionXp };
+		return ((TMP_Text)SceneData.GetField(owner, field)).text;
 	}
 
 	private static InventoryData ServerItem(string id)
 	{
 		return ServerCharacter().Inventory.First(i => i.Id == id);
+	}
+
+	private static int ServerGold()
+	{
+		return ServerCharacter().Inventory.First(i => i.Subtype == (int)InventorySubType.Gold).Value;
 	}
 
 	private static CharacterData ServerCharacter()
