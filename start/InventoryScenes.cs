@@ -4,12 +4,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using SAC.Shared.Enums;
+using TMPro;
 using UnityEngine;
 using static SceneData;
 
 public static class InventoryScenes
 {
 	private const int EquipmentSlots = 8;
+	private const int StatRows = 4;
 
 	public static void SetUp(GameObject sceneRoot)
 	{
@@ -28,8 +30,13 @@ public static class InventoryScenes
 			foreach (InventoryInfoPopup popup in popups)
 			{
 				AddAssignmentForAllSubtypes(popup);
+				AddStatRows(popup);
 			}
 			SetField(sceneRoot.GetComponent<InventoryPopupUIScene>(), "m_infoPopups", popups);
+		}
+		else if (sceneRoot.name == "Element_ItemPreview")
+		{
+			AddStatRows(sceneRoot.GetComponentInChildren<InventoryInfoPopup>(true));
 		}
 	}
 
@@ -43,14 +50,22 @@ public static class InventoryScenes
 		assignments.Add(assignment);
 	}
 
+	private static void AddStatRows(InventoryInfoPopup popup)
+	{
+		for (int i = 0; i < StatRows; i++)
+		{
+			GameObject row = NewChild(popup.gameObject, "StatRow" + i);
+			((List<TextMeshProUGUI>)GetField(popup, "m_txtStatNames")).Add(NewChild(row, "Name").AddComponent<TextMeshProUGUI>());
+			((List<TextMeshProUGUI>)GetField(popup, "m_txtStatValues")).Add(NewChild(row, "Value").AddComponent<TextMeshProUGUI>());
+		}
+	}
+
 	private static List<T> Children<T>(GameObject parent, string name, int count) where T : Component
 	{
 		List<T> children = new List<T>();
 		for (int i = 0; i < count; i++)
 		{
-			GameObject child = new GameObject(name + i);
-			child.transform.SetParent(parent.transform, false);
-			children.Add(child.AddComponent<T>());
+			children.Add(NewPart<T>(parent, name + i));
 		}
 		return children;
 	}

@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using UnityEngine;
@@ -9,27 +9,24 @@ using Xunit;
 public class InventoryTests
 {
 	[Fact]
-	public void OpeningTheInventoryListsTheItemsAndEquippingAWeaponIsSavedOnClose()
+	public void TheCampsInventoryListsTheItemsShowsTheMaxLevelOfTheRarityAndSavesTheEquippedWeaponOnClose()
 	{
 		OpenInventory();
 		List<InventoryBlind> blinds = ShownBlinds();
-		Assert.Equal(Root.Instance.Inventory.GetDisplayedInventoryCount(), blinds.Count);
 		Assert.Equal(Root.Instance.Inventory.GetDisplayedInventoryCount(), blinds.Select(b => DataOf(b).Id).Distinct().Count());
-		InventoryData equipped = Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand);
-		InventoryBlind other = blinds.First(b => DataOf(b).Subtype == (int)InventorySubType.MainHand && DataOf(b).Id != equipped.Id);
-		InventoryInfoPopup popup = Select(other);
+		InventoryInfoPopup popup = Select(blinds.First(b => DataOf(b).Id == "Warrior_15"));
+		Assert.Equal(DIContainer.LocaService.Tr("txt_fusion_level") + " 1/10", ((TMPro.TMP_Text)SceneData.GetField(SceneData.GetField(popup, "m_itemInfoBox"), "m_txtFusionLevel")).text);
 		popup.OnEquipButtonPressed();
-		Assert.Equal(DataOf(other).Id, Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand).Id);
+		Assert.Equal("Warrior_15", Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand).Id);
 		CloseInventory();
-		Assert.Equal(DataOf(other).Id, ServerCharacter().EquippedItems[InventorySubType.MainHand]);
+		Assert.Equal("Warrior_15", ServerCharacter().EquippedItems[InventorySubType.MainHand]);
 	}
 
 	[Fact]
 	public void SellingAnUnequippedWeaponPaysItsSellValueAndTheServerRemovesItOnClose()
 	{
 		OpenInventory();
-		InventoryData equipped = Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand);
-		InventoryBlind spare = ShownBlinds().First(b => DataOf(b).Subtype == (int)InventorySubType.MainHand && DataOf(b).Id != equipped.Id);
+		InventoryBlind spare = ShownBlinds().First(b => DataOf(b).Id == "Warrior_17");
 		string soldId = DataOf(spare).Id;
 		int gold = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold);
 		int serverGold = ServerCharacter().Inventory.First(i => i.Subtype == (int)InventorySubType.Gold).Value;
@@ -40,11 +37,26 @@ public class InventoryTests
 		Assert.DoesNotContain(ServerCharacter().Inventory, i => i.Id == soldId);
 	}
 
+	[Fact]
+	public void TheEnhanceButtonOfAnItemLeavesTheInventoryForTheUpgradeScreenWithThatItem()
+	{
+		OpenInventory();
+		Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_14")).OnEnhanceButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Upgrade" && !Game.UiRoot.IsInTransition(), 1200);
+		Assert.Equal("Menu_Upgrade", Game.UiRoot.CurrentState);
+		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIScene>().CloseUpgradeUi();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 1200);
+		Assert.Equal("Menu_Inventory", Game.UiRoot.CurrentState);
+		Game.RunUntil(() => false, 60);
+		CloseInventory();
+	}
+
 	private static void OpenInventory()
 	{
-		Game.ReachCamp();
-		Object.FindObjectOfType<ShortcutsUIElement>().OpenInventory();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition() && ShownBlinds().Count == Root.Instance.Inventory.GetDisplayedInventoryCount(), 600);
+		Game.PlayWarrior();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Inventory").OnFeatureButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition() && ShownBlinds().Count == Root.Instance.Inventory.GetDisplayedInventoryCount(), 1200);
+		Game.RunUntil(() => false, 60);
 	}
 
 	private static InventoryInfoPopup Select(InventoryBlind blind)
@@ -52,29 +64,28 @@ public class InventoryTests
 		blind.ShowInfo();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Inventory" && !Game.UiRoot.IsInTransition(), 300);
 		Assert.Equal("Popup_Inventory", Game.UiRoot.CurrentState);
-		InventoryPopupUIScene popups = Root.Instance.Registry.GetMonoBehaviour<InventoryPopupUIScene>();
-		return ((List<InventoryInfoPopup>)typeof(InventoryPopupUIScene).GetField("m_infoPopups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popups))[1];
+		return ((List<InventoryInfoPopup>)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<InventoryPopupUIScene>(), "m_infoPopups"))[1];
 	}
 
 	private static void CloseInventory()
 	{
 		Root.Instance.Registry.GetMonoBehaviour<CharacterUIScene>().CloseInventory();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+		Game.RunUntil(() => false, 60);
 	}
 
 	private static List<InventoryBlind> ShownBlinds()
 	{
-		return Object.FindObjectsOfType<InventoryBlind>().Where(b => b.gameObject.activeInHierarchy && b.GetComponentInParent<CharacterUIInventory>() != null).ToList();
+		return UnityEngine.Object.FindObjectsOfType<InventoryBlind>().Where(b => b.gameObject.activeInHierarchy && b.GetComponentInParent<CharacterUIInventory>() != null).ToList();
 	}
 
 	private static InventoryData DataOf(InventoryBlind blind)
 	{
-		object package = typeof(InventoryBlind).GetField("m_inventoryDataPackage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(blind);
-		return ((InventoryDataPackage)package).m_InventoryData;
+		return ((InventoryDataPackage)SceneData.GetField(blind, "m_inventoryDataPackage")).m_InventoryData;
 	}
 
 	private static CharacterData ServerCharacter()
 	{
-		return TestServer.Server.State.Data.Characters.First(c => c.CharacterId == Root.Instance.Character.GetCharacterName());
+		return TestServer.Server.State.Character("Warrior");
 	}
 }
