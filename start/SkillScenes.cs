@@ -38,7 +38,7 @@ public static class SkillScenes
 		SkillDetailUI[] passives = new SkillDetailUI[PassiveDetails];
 		for (int i = 0; i < passives.Length; i++)
 		{
-			passives[i] = NewChild(sceneRoot.transform.Find(SkillUIState.Passive.ToString()).gameObject, "PassiveDetail" + i).AddComponent<SkillDetailUI>();
+			passives[i] = NewPart<SkillDetailUI>(sceneRoot.transform.Find(SkillUIState.Passive.ToString()).gameObject, "PassiveDetail" + i);
 		}
 		SetField(scene, "m_passiveSkillDetails", passives);
 	}
@@ -48,11 +48,11 @@ public static class SkillScenes
 		SkillSelectionUI[] selections = new SkillSelectionUI[count];
 		for (int i = 0; i < count; i++)
 		{
-			SkillSelectionUI selection = NewChild(parent, "Selection" + i).AddComponent<SkillSelectionUI>();
+			SkillSelectionUI selection = NewPart<SkillSelectionUI>(parent, "Selection" + i);
 			SkillDetailUI[] details = new SkillDetailUI[DetailsPerSlot];
 			for (int j = 0; j < details.Length; j++)
 			{
-				details[j] = NewChild(selection.gameObject, "Detail" + j).AddComponent<SkillDetailUI>();
+				details[j] = NewPart<SkillDetailUI>(selection.gameObject, "Detail" + j);
 			}
 			SetField(selection, "m_skillDetails", details);
 			SetField(selection, "m_slotIndex", i);

@@ -17,6 +17,8 @@ public class SkillsTests
 		Game.RunUntil(() => false, 10);
 		Assert.Equal("Menu_Skills", Game.UiRoot.CurrentState);
 		SkillsUIScene scene = Root.Instance.Registry.GetMonoBehaviour<SkillsUIScene>();
+		scene.OnSkillsTogglePressed((int)SkillUIState.Active);
+		Game.RunUntil(() => false, 30);
 		SkillSelectionUI slot = ((SkillSelectionUI[])Field(scene, "m_activeSkillSelections"))[(int)SkillSlot.Skill1];
 		int rankBefore = ServerItem("Warrior_7").Value;
 		int pointsBefore = ServerPoints();
@@ -30,6 +32,35 @@ public class SkillsTests
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 		Assert.Equal(rankBefore + 1, ServerItem("Warrior_7").Value);
 		Assert.Equal(pointsBefore - 1, ServerPoints());
+	}
+
+	[Fact]
+	public void UpgradingTheEquippedSpiritShowsItsDustCostSpendsTheDustAndShowsTheNewSpiritPopup()
+	{
+		Game.PlayWarrior();
+		Object.FindObjectOfType<ShortcutsUIElement>().OpenSkills();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		SkillsUIScene scene = Root.Instance.Registry.GetMonoBehaviour<SkillsUIScene>();
+		scene.OnSkillsTogglePressed((int)SkillUIState.Spirits);
+		Game.RunUntil(() => false, 30);
+		scene.ToggleSpiritSelection(0);
+		Game.RunUntil(() => false, 30);
+		SkillDetailUI detail = scene.GetComponentsInChildren<SkillDetailUI>().First(d => Field(d, "m_inventoryData") != null && ((InventoryData)Field(d, "m_inventoryData")).Id == "Warrior_9");
+		int dust = ServerItem("Warrior_18").Value;
+		detail.DisplaySpiritPopup();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Spirit" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Popup_Spirit", Game.UiRoot.CurrentState);
+		Root.Instance.Registry.GetMonoBehaviour<SpiritInfoPopupUIScene>().OnCloseButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		detail.UpgradeSkill();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_NewSpirit" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Popup_NewSpirit", Game.UiRoot.CurrentState);
+		Root.Instance.Registry.GetMonoBehaviour<NewSpiritPopupUIScene>().OnOkButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		ControllerContainer.UiStack.Back();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal(2, ServerItem("Warrior_9").Value);
+		Assert.Equal(dust - 20, ServerItem("Warrior_18").Value);
 	}
 
 	private static object Field(object target, string name)

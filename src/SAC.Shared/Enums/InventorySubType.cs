@@ -184,6 +184,7 @@ namespace SAC.Shared.Enums
 		TUTORIALKEY,
 		FRIENDREPUTATION,
 		REPLAYTICKET,
+		SpiritSoulArmorRating,
 		Weapon = MainHand,
 		BodyArmor = Chest,
 		Armor = Chest,
