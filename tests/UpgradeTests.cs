@@ -42,6 +42,23 @@ public class UpgradeTests
 		Leave();
 	}
 
+	[Fact]
+	public void ForgingTheBlueprintShowsItsGoldAndIronCostsAndAddsARune()
+	{
+		UpgradeUICategoryForge forge = Select<UpgradeUICategoryForge>(2, "Warrior_12");
+		int iron = ServerItem("Warrior_10").Value;
+		int runes = ServerItem("Warrior_11").Value;
+		int gold = ServerGold();
+		Assert.Equal("100", Text(forge, "m_txtGoldCost"));
+		Assert.Equal(iron + "/2", Text(forge.GetComponentInChildren<UpgradeUIEvolveMaterial>(), "m_txtAmount"));
+		forge.StartForging();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Forge" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Popup_Forge", Game.UiRoot.CurrentState);
+		Assert.Equal(new[] { iron - 2, runes + 1, gold - 100 }, new[] { ServerItem("Warrior_10").Value, ServerItem("Warrior_11").Value, ServerGold() });
+		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupForge>().OnOkPressed();
+		Leave();
+	}
+
 	private static T Select<T>(int category, string itemId) where T : UpgradeUICategory
 	{
 		Game.PlayWarrior();
