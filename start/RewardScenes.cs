@@ -48,6 +48,7 @@ public static class RewardScenes
 		{
 			DailyRewardListElement element = NewPart<DailyRewardListElement>(sceneRoot, "Day" + day);
 			((GameObject)GetField(element, "m_vipMarker")).SetActive(false);
+			((GameObject)GetField(element, "m_highLight")).SetActive(false);
 			days.Add(element);
 		}
 	}

@@ -634,6 +634,7 @@ namespace GameServerStub
 			{
 				c.CharacterStatsData.TotalPvpWins++;
 				c.CharacterStatsData.PvpRewardPoints += m_state.Data.PvpWinPoints;
+				m_state.Earn(c, InventorySubType.HonorTokens, m_state.Data.PvpWinHonor);
 				if (enemy.Character.PvpRank < c.PvpRank)
 				{
 					rankChange = c.PvpRank - enemy.Character.PvpRank;

@@ -29,6 +29,7 @@ namespace GameServerStub
 		public Dictionary<InventorySubType, string> Currencies { get; set; }
 		public Dictionary<string, List<string>> Pools { get; set; }
 		public int PvpWinPoints { get; set; }
+		public int PvpWinHonor { get; set; }
 		[JsonIgnore]
 		public Dictionary<string, CatalogEntry> ShopOffers { get; set; }
 		[JsonIgnore]

@@ -183,7 +183,7 @@ namespace SAC.Shared.Enums
 		MatchIntro,
 		TUTORIALKEY,
 		FRIENDREPUTATION,
-		REPLAYTICKET,
+		REPLAYTICKET = BlitzbattleTicket,
 		Weapon = MainHand,
 		BodyArmor = Chest,
 		Armor = Chest,

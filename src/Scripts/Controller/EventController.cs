@@ -82,6 +82,7 @@ public class EventController
     private void DisplayEventPopup(List<KeyValuePair<EventData, EventStatusType>> eventsToDisplay)
     {
         m_root.SACUiLoader.AddUiScene<EventPopupUIScene>(new EventPopupUIScene.EventUiSceneParameters { NextUiScene = "Popup_Events", Events = eventsToDisplay}, false);
+        ControllerContainer.UiStack.AddUiStateToStack("Popup_Event", () => m_root.Registry.GetMonoBehaviour<EventPopupUIScene>().CloseUi());
     }
 
     public void ScheduleSpecialEventNotifications()

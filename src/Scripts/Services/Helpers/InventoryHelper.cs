@@ -87,7 +87,6 @@ public class InventoryHelper
 			case InventorySubType.CharacterReputation:
 			case InventorySubType.FRIENDREPUTATION:
 			case InventorySubType.BlitzbattleTicket:
-			case InventorySubType.REPLAYTICKET:
 			case InventorySubType.AdventureTokens:
 				return InventoryType.Currency;
 		}

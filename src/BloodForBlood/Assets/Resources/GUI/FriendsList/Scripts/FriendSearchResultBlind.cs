@@ -167,7 +167,7 @@ public class FriendSearchResultBlind : MonoBehaviour
 				m_inviteFriendButtonState = InviteFriendButtonState.AlreadyInFriendList;
 				InitializeInviteButtonState(m_inviteFriendButtonState);
 
-				m_currentFriendBundleData.FriendStatus = FriendStatus.MutualFriendship;
+				m_currentFriendBundleData.FriendStatus = FriendStatus.IncomingRequest;
 				ControllerContainer.FriendData.AcceptFriendRequest(m_currentFriendBundleData);
 
 				m_root.HideLoadingSpinner();
