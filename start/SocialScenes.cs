@@ -16,6 +16,10 @@ public static class SocialScenes
 				break;
 			case "Popup_SearchFriend":
 				SetField(sceneRoot.GetComponent<SearchFriendPopupUIScene>(), "m_friendSearchResultBlind", NewPart<FriendSearchResultBlind>(sceneRoot, "SearchResult"));
+				GiveTextsOwnObjects(sceneRoot);
+				break;
+			case "Popup_Friend":
+				GiveTextsOwnObjects(sceneRoot);
 				break;
 			case "Menu_Messages":
 				SetUpMessages(sceneRoot);
@@ -53,6 +57,24 @@ public static class SocialScenes
 		foreach (CategorizedBaseUISceneTab tab in new CategorizedBaseUISceneTab[] { allies, requests, invite })
 		{
 			AddEntry(scene, "m_categories", "m_CategoryName", tab.name, "m_CategoryTab", tab, "m_NotificationMarker", NewChild(sceneRoot, tab.name + "Notification"));
+		}
+		GiveTextsOwnObjects(sceneRoot);
+	}
+
+	private static void GiveTextsOwnObjects(GameObject root)
+	{
+		foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			for (Type type = behaviour.GetType(); type.Assembly == typeof(Root).Assembly; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((typeof(TMPro.TMP_Text).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(UnityEngine.UI.Text)) && field.IsDefined(typeof(SerializeField), false))
+					{
+						field.SetValue(behaviour, NewChild(behaviour.gameObject, field.Name.Substring(2)).AddComponent(field.FieldType));
+					}
+				}
+			}
 		}
 	}
 

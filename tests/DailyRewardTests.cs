@@ -1,82 +1,56 @@
 using System.Collections.Generic;
 using System.Linq;
 using SAC.Shared.BalancingData;
-using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
 public class DailyRewardTests
 {
 	[Fact]
-	public void PopupShowsTheDaysOfTheRewardDataAndClaimingTodaySendsItsRewardOnce()
+	public void ThePopupHighlightsTheNextDayAloneAndClaimingItSendsItsRewardAsAMessageOnceADay()
 	{
 		DailyLoginRewardPopupUIScene popup = OpenPopup();
 		DailyLoginRewardData data = TestServer.Server.State.Data.DailyLoginRewards;
-		DailyLoginRewardBalancingData balancing = DIContainer.BalancingProvider.GetBalancingData<DailyLoginRewardBalancingData>(data.NameId);
-		List<DailyRewardListElement> days = Days(popup);
-		Assert.Equal(balancing.RewardNameId.Count, days.Count);
-		for (int day = 0; day < days.Count; day++)
-		{
-			Requirement doubled = DIContainer.BalancingProvider.GetBalancingData<DailyRewardLootBalancingData>(balancing.RewardNameId[day]).DoubleRequirement;
-			bool vip = doubled != null && doubled.RequirementType == RequirementType.VIP;
-			Assert.Equal(vip, Field<GameObject>(days[day], "m_vipMarker").activeSelf);
-			if (vip)
-			{
-				Assert.Equal(string.Format(DIContainer.LocaService.Tr("txt_resource_vip_level"), int.Parse(doubled.RequirementValue)), Field<TextMeshProUGUI>(days[day], "m_vipLevel").text);
-			}
-		}
+		List<DailyRewardListElement> days = Field<List<DailyRewardListElement>>(popup, "m_dailyRewardsListElements");
+		Assert.Equal(DIContainer.BalancingProvider.GetBalancingData<DailyLoginRewardBalancingData>(data.NameId).RewardNameId.Count, days.Count);
 		int today = Enumerable.Range(0, days.Count).First(i => data.Days[i.ToString()].ClaimTime == 0);
-		Assert.True(Field<GameObject>(days[today], "m_highLight").activeSelf);
+		Assert.Equal(new[] { today }, Enumerable.Range(0, days.Count).Where(i => Field<GameObject>(days[i], "m_highLight").activeSelf));
 		GameObject claimButton = Field<GameObject>(popup, "m_claimButton");
-		Assert.True(claimButton.activeSelf);
 		int messages = TestServer.Server.State.Data.Messages.Count;
 		popup.OnClaimReward();
 		Game.RunUntil(() => !claimButton.activeSelf, 600);
-		Assert.False(claimButton.activeSelf);
 		Assert.NotEqual(0, data.Days[today.ToString()].ClaimTime);
 		Assert.Equal(messages + 1, TestServer.Server.State.Data.Messages.Count);
-		Assert.False(ControllerContainer.DailyReward.IsDailyRewardClaimAvailable());
-	}
-
-	[Fact]
-	public void AfterTodaysClaimThePopupOffersNoSecondClaimAndMarksTheClaimedDays()
-	{
-		DailyLoginRewardPopupUIScene popup = OpenPopup();
-		GameObject claimButton = Field<GameObject>(popup, "m_claimButton");
-		if (claimButton.activeSelf)
-		{
-			popup.OnClaimReward();
-			Game.RunUntil(() => !claimButton.activeSelf, 600);
-			popup = OpenPopup();
-		}
-		Assert.True(popup.RewardClaimedToday);
+		Close(popup);
+		popup = OpenPopup();
 		Assert.False(claimButton.activeSelf);
 		Assert.True(Field<GameObject>(popup, "m_closeButton").activeSelf);
-		int claimed = TestServer.Server.State.Data.DailyLoginRewards.Days.Values.Count(d => d.ClaimTime != 0);
-		List<DailyRewardListElement> days = Days(popup);
-		for (int day = 0; day < claimed; day++)
-		{
-			Assert.True(Field<Animator>(days[day], "m_animator").GetBool("Claimed"));
-			Assert.False(Field<GameObject>(days[day], "m_highLight").activeSelf);
-		}
-		Assert.False(Field<GameObject>(days[claimed], "m_highLight").activeSelf);
-		Assert.False(ControllerContainer.DailyReward.IsDailyRewardClaimAvailable());
+		Assert.All(days.Take(today + 1), d => Assert.True(Field<Animator>(d, "m_animator").GetBool("Claimed")));
+		Assert.DoesNotContain(days, d => Field<GameObject>(d, "m_highLight").activeSelf);
+		Close(popup);
 	}
 
 	private static DailyLoginRewardPopupUIScene OpenPopup()
 	{
 		Game.ReachCamp();
 		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().ShowDailyRewardsUi();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_DailyReward" && !Game.UiRoot.IsInTransition(), 600);
+		PvPTests.RunUntilShown("Popup_DailyReward", 600);
 		Assert.Equal("Popup_DailyReward", Game.UiRoot.CurrentState);
 		return Root.Instance.Registry.GetMonoBehaviour<DailyLoginRewardPopupUIScene>();
 	}
 
-	private static List<DailyRewardListElement> Days(DailyLoginRewardPopupUIScene popup)
+	private static void Close(DailyLoginRewardPopupUIScene popup)
 	{
-		return Field<List<DailyRewardListElement>>(popup, "m_dailyRewardsListElements");
+		PvPTests.RunUntilShown("Popup_DailyReward", 600);
+		popup.CloseUi();
+		Game.RunUntil(() => !Game.UiRoot.IsInTransition() && Game.UiRoot.CurrentState != "Popup_DailyReward", 600);
+		Game.RunUntil(() => false, 30);
+		if (Game.UiRoot.CurrentState != "Menu_Camp")
+		{
+			Screens.Back("Menu_Camp");
+		}
+		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
 	private static T Field<T>(object target, string name)

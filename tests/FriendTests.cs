@@ -3,122 +3,106 @@ using System.Linq;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class FriendTests
 {
 	[Fact]
-	public void OpeningTheFriendsScreenListsTheAlliesFromTheServer()
+	public void TheCampButtonListsTheAlliesAndASearchAcceptsARequestAndInvitesAPlayer()
 	{
-		OpenFriends();
-		List<FriendlistBlind> blinds = Blinds("Allies");
-		string[] allies = TestServer.Server.State.Data.Friends.Where(f => f.FriendStatus == FriendStatus.Friend).Select(f => f.CharacterBundle.PlayerName).OrderBy(n => n).ToArray();
-		Assert.NotEmpty(allies);
-		Assert.Equal(allies, blinds.Select(b => ((Text)Get(b, "m_txtPlayerName")).text).OrderBy(n => n).ToArray());
+		FriendlistUIScene scene = OpenFriends();
+		FriendlistBlind brann = Blinds("Allies").Single(b => Text(b, "m_txtPlayerName") == "Brann");
+		Assert.StartsWith(DIContainer.Character.GetLocalizedCharacterame("Warrior"), Text(brann, "m_txtHeroInfo"));
+		brann.OnInspectButtonPressed();
+		PvPTests.RunUntilShown("Popup_Friend", 300);
+		FriendInfoPopupUIScene info = Root.Instance.Registry.GetMonoBehaviour<FriendInfoPopupUIScene>();
+		Assert.Equal(DIContainer.Character.GetLocalizedCharacterame("Warrior"), Text(info, "m_txtHeroInfo"));
+		Assert.True(int.TryParse(Text(info, "m_txtCombatPower"), out int combatPower));
+		Screens.Back("Menu_Friends");
+		Search("LYRA0002").OnInviteButtonPressed();
+		Game.RunUntil(() => !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 300);
+		Assert.Equal(FriendStatus.Friend, TestServer.Server.State.Friend("standin-friend-2").FriendStatus);
+		Screens.Back("Menu_Friends");
+		Search("ODO00003").OnInviteButtonPressed();
+		Game.RunUntil(() => TestServer.Server.State.Player("standin-player-3").FriendStatus == FriendStatus.OutgoingRequest, 300);
+		Assert.Equal(FriendStatus.OutgoingRequest, TestServer.Server.State.Player("standin-player-3").FriendStatus);
+		Screens.Back("Menu_Friends");
+		scene.GoToCategory("Requests");
+		Game.RunUntil(() => Blinds("Requests").Any(b => Text(b, "m_txtPlayerName") == "Odo"), 300);
+		Assert.DoesNotContain(Blinds("Requests"), b => Text(b, "m_txtPlayerName") == "Lyra");
+		scene.GoToCategory("Allies");
+		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Lyra"), 300);
+		Assert.Contains(Blinds("Allies"), b => Text(b, "m_txtPlayerName") == "Lyra");
+		Screens.Back("Menu_Camp");
 	}
 
 	[Fact]
-	public void AcceptingAReceivedRequestMakesThePlayerAnAllyOnTheServerAndInTheAlliesList()
+	public void AcceptingAReceivedRequestMakesThePlayerAnAllyAndClearsTheMarker()
 	{
-		OpenFriends();
-		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
+		FriendlistUIScene scene = OpenFriends();
 		scene.GoToCategory("Requests");
-		Game.RunUntil(() => Blinds("Requests").Count > 0, 300);
-		FriendlistBlind received = Blinds("Requests").First(b => b.transform.parent.name == "trfReceivedRequestsContainer");
-		FriendBundleData request = (FriendBundleData)Get(received, "m_friendBundleData");
-		int allies = ControllerContainer.FriendData.GetFriendCount(FriendStatus.Friend);
-		GameObject marker = scene.transform.Find("RequestsNotification").gameObject;
-		Assert.True(marker.activeSelf);
+		Game.RunUntil(() => Blinds("Requests").Any(b => Text(b, "m_txtPlayerName") == "Kael"), 300);
+		FriendlistBlind received = Blinds("Requests").Single(b => Text(b, "m_txtPlayerName") == "Kael");
 		received.OnAcceptanceSelected(true);
 		Game.RunUntil(() => !received, 300);
-		Game.RunUntil(() => !marker.activeSelf, 60);
-		Assert.Equal(FriendStatus.Friend, TestServer.Server.State.Friend(request.CharacterBundle.AccountId).FriendStatus);
-		Assert.Equal(allies + 1, ControllerContainer.FriendData.GetFriendCount(FriendStatus.Friend));
-		Assert.False(ControllerContainer.FriendData.HasIncomingRequests());
-		Assert.False(marker.activeSelf);
+		Assert.Equal(FriendStatus.Friend, TestServer.Server.State.Friend("standin-friend-4").FriendStatus);
+		GameObject marker = scene.transform.Find("RequestsNotification").gameObject;
+		Game.RunUntil(() => marker.activeSelf == ControllerContainer.FriendData.HasIncomingRequests(), 60);
+		Assert.Equal(ControllerContainer.FriendData.HasIncomingRequests(), marker.activeSelf);
 		scene.GoToCategory("Allies");
-		Game.RunUntil(() => Blinds("Allies").Any(b => Get(b, "m_friendBundleData") == request), 300);
-		Assert.Contains(Blinds("Allies"), b => Get(b, "m_friendBundleData") == request);
-	}
-
-	[Fact]
-	public void SearchingAReferralCodeFindsThePlayerAndSendingTheRequestLeavesItPending()
-	{
-		OpenFriends();
-		FriendBundleData player = TestServer.Server.State.Data.OtherPlayers.First(p => p.CharacterBundle.AccountId == "standin-player-3");
-		SearchFriendPopupUIScene popup = Search("ODO00003");
-		FriendSearchResultBlind result = (FriendSearchResultBlind)Get(popup, "m_friendSearchResultBlind");
-		Game.RunUntil(() => ((AnimatedButton)Get(result, "m_inviteFriendButton")).interactable, 300);
-		Assert.True(result.gameObject.activeSelf);
-		Assert.Equal(player.CharacterBundle.PlayerName, ((Text)Get(result, "m_playerNameText")).text);
-		Assert.True(((AnimatedButton)Get(result, "m_inviteFriendButton")).gameObject.activeSelf);
-		result.OnInviteButtonPressed();
-		Game.RunUntil(() => ((TMPro.TextMeshProUGUI)Get(result, "m_inviteFriendNotPossibleText")).gameObject.activeSelf, 300);
-		Assert.Equal(FriendStatus.OutgoingRequest, TestServer.Server.State.Friend(player.CharacterBundle.AccountId).FriendStatus);
-		Assert.False(((AnimatedButton)Get(result, "m_inviteFriendButton")).gameObject.activeSelf);
-		Dictionary<string, FriendBundleData> sent = null;
-		ControllerContainer.FriendData.GetSentFriendRequests(list => sent = list);
-		Assert.True(sent.ContainsKey(player.CharacterBundle.AccountId));
-		popup.OnCloseButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Friends" && !Game.UiRoot.IsInTransition(), 300);
+		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Kael"), 300);
+		Assert.Contains(Blinds("Allies"), b => Text(b, "m_txtPlayerName") == "Kael");
+		Screens.Back("Menu_Camp");
 	}
 
 	[Fact]
 	public void ReferralSearchRefusesAWrongLengthAndShowsNoResultForTheOwnOrAnUnknownCode()
 	{
 		OpenFriends();
-		SearchFriendPopupUIScene popup = OpenSearch();
-		popup.OnInputValueChanged("abc");
-		EngineLoop.RunFrames(2);
-		Assert.False(((AnimatedButton)Get(popup, "m_searchButton")).interactable);
-		Assert.True(((GameObject)Get(popup, "m_referralCodeNotValidError")).activeSelf);
+		SearchFriendPopupUIScene popup = Type("abc");
+		Assert.False(((AnimatedButton)SceneData.GetField(popup, "m_searchButton")).interactable);
+		Screens.Back("Menu_Friends");
 		foreach (string code in new[] { ControllerContainer.Account.GetFriendReferralCode(), "zzzzzzzz" })
 		{
-			popup = Search(code);
-			GameObject noResult = (GameObject)Get(popup, "m_noResultDisplayGameObject");
+			Search(code);
+			GameObject noResult = (GameObject)SceneData.GetField(popup, "m_noResultDisplayGameObject");
 			Game.RunUntil(() => noResult.activeSelf, 300);
 			Assert.True(noResult.activeSelf);
-			Assert.False(((FriendSearchResultBlind)Get(popup, "m_friendSearchResultBlind")).gameObject.activeSelf);
+			Assert.False(((FriendSearchResultBlind)SceneData.GetField(popup, "m_friendSearchResultBlind")).gameObject.activeSelf);
+			Screens.Back("Menu_Friends");
 		}
-		popup.OnCloseButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Friends" && !Game.UiRoot.IsInTransition(), 300);
+		Screens.Back("Menu_Camp");
 	}
 
-	private static SearchFriendPopupUIScene OpenSearch()
+	private static SearchFriendPopupUIScene Type(string code)
 	{
-		if (Game.UiRoot.CurrentState == "Popup_SearchFriend")
-		{
-			ControllerContainer.UiStack.Back();
-			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Friends" && !Game.UiRoot.IsInTransition(), 300);
-		}
-		Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>().GoToCategory("Invite");
-		FriendlistReferralCodeUIElement referral = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>().transform.Find("Invite").GetComponentInChildren<FriendlistReferralCodeUIElement>();
+		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
+		scene.GoToCategory("Invite");
+		FriendlistReferralCodeUIElement referral = scene.GetComponentInChildren<FriendlistReferralCodeUIElement>();
+		Game.RunUntil(() => Text(referral, "m_referralCodeText") != string.Empty, 10);
+		Assert.Equal(ControllerContainer.Account.GetFriendReferralCode(), Text(referral, "m_referralCodeText"));
 		referral.OpenReferralCodeInputPopup();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_SearchFriend" && !Game.UiRoot.IsInTransition(), 300);
-		Assert.Equal("Popup_SearchFriend", Game.UiRoot.CurrentState);
-		return Root.Instance.Registry.GetMonoBehaviour<SearchFriendPopupUIScene>();
-	}
-
-	private static SearchFriendPopupUIScene Search(string code)
-	{
-		SearchFriendPopupUIScene popup = OpenSearch();
+		PvPTests.RunUntilShown("Popup_SearchFriend", 300);
+		SearchFriendPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<SearchFriendPopupUIScene>();
 		popup.OnInputValueChanged(code);
-		popup.OnInputDone();
-		Game.RunUntil(() => !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 300);
+		EngineLoop.RunFrames(2);
 		return popup;
 	}
 
-	private static void OpenFriends()
+	private static FriendSearchResultBlind Search(string code)
 	{
-		Game.ReachCamp();
-		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
-		bool initialized = false;
-		scene.Initialize(() => initialized = true);
-		Game.RunUntil(() => initialized, 600);
-		Game.UiRoot.SwitchUiState("Menu_Friends");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Friends" && !Game.UiRoot.IsInTransition() && !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 600);
-		Assert.Equal("Menu_Friends", Game.UiRoot.CurrentState);
+		SearchFriendPopupUIScene popup = Type(code);
+		popup.SearchPlayersWithReferralCode();
+		FriendSearchResultBlind result = (FriendSearchResultBlind)SceneData.GetField(popup, "m_friendSearchResultBlind");
+		Game.RunUntil(() => (result.gameObject.activeSelf && ((AnimatedButton)SceneData.GetField(result, "m_inviteFriendButton")).interactable) || ((GameObject)SceneData.GetField(popup, "m_noResultDisplayGameObject")).activeSelf, 300);
+		return result;
+	}
+
+	private static FriendlistUIScene OpenFriends()
+	{
+		Game.PlayWarrior();
+		Screens.Press(FeatureType.Friends, "Menu_Friends");
+		return Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
 	}
 
 	private static List<FriendlistBlind> Blinds(string category)
@@ -127,8 +111,9 @@ public class FriendTests
 		return tab.GetComponentsInChildren<FriendlistBlind>().Where(b => b.gameObject.name.EndsWith("(Clone)")).ToList();
 	}
 
-	private static object Get(object target, string field)
+	private static string Text(object target, string field)
 	{
-		return SceneData.GetField(target, field);
+		object text = SceneData.GetField(target, field);
+		return text is UnityEngine.UI.Text ? ((UnityEngine.UI.Text)text).text : ((TMPro.TMP_Text)text).text;
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using SAC.Shared.Enums;
 using UnityEngine;
 using Xunit;
 
@@ -8,23 +9,11 @@ public class InvitationTests
 	[Fact]
 	public void TheEmailInviteButtonOpensTheMailAppWithTheInviteMessage()
 	{
-		string log = Click(InvitationApp.EMail);
-		string link = string.Empty;
-		Assert.Contains("[Application] OpenURL mailto:?subject=", log);
-		Assert.Contains(Uri.EscapeDataString(string.Format(DIContainer.LocaService.Tr("email_txt_invitemessage_content"), link)), log);
-	}
-
-	private static string Click(InvitationApp app)
-	{
-		Game.ReachCamp();
+		Game.PlayWarrior();
+		Screens.Press(FeatureType.Friends, "Menu_Friends");
 		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
-		bool initialized = false;
-		scene.Initialize(() => initialized = true);
-		Game.RunUntil(() => initialized, 600);
-		Game.UiRoot.SwitchUiState("Menu_Friends");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Friends" && !Game.UiRoot.IsInTransition(), 600);
 		scene.GoToCategory("Invite");
-		InviteButtonController button = scene.transform.Find("Invite/" + app + "Invite").GetComponent<InviteButtonController>();
+		InviteButtonController button = scene.transform.Find("Invite/EMailInvite").GetComponent<InviteButtonController>();
 		StringWriter log = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(log);
@@ -37,6 +26,8 @@ public class InvitationTests
 		{
 			Console.SetOut(console);
 		}
-		return log.ToString();
+		Assert.Contains("[Application] OpenURL mailto:?subject=", log.ToString());
+		Assert.Contains(Uri.EscapeDataString(string.Format(DIContainer.LocaService.Tr("email_txt_invitemessage_content"), string.Empty)), log.ToString());
+		Screens.Back("Menu_Camp");
 	}
 }

@@ -1,30 +1,37 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using UnityEngine;
 using Xunit;
 
 public class LeaderboardTests
 {
 	[Fact]
-	public void TheLeaderboardShowsTheTopRanksOfThePowerBoardFromTheServer()
+	public void TheCampButtonOpensTheBoardsAndEachListsItsRanksFromTheServer()
 	{
-		Game.ReachCamp();
+		Game.PlayWarrior();
+		Screens.Press(FeatureType.Leaderboard, "Menu_Leaderboards");
 		LeaderboardUIScene scene = Root.Instance.Registry.GetMonoBehaviour<LeaderboardUIScene>();
-		bool initialized = false;
-		scene.Initialize(LeaderboardUiState.Power, () => initialized = true, "Menu_Camp");
-		Game.RunUntil(() => initialized, 600);
-		Game.UiRoot.SwitchUiState("Menu_Leaderboards");
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Leaderboards" && !Game.UiRoot.IsInTransition(), 600);
-		Assert.True(initialized);
-		string[] expected = TestServer.Server.State.OtherBundles().Where(b => b.Character.CharacterId == Root.Instance.Character.GetCharacterName()).GroupBy(b => b.AccountId).Select(g => g.First().PlayerName)
-			.Concat(new[] { ControllerContainer.Account.PlayerName }).ToArray();
-		List<LeaderboardRankData> shown = scene.m_powerRankings.GetComponentsInChildren<PvPRankUIElement>().Where(e => e.gameObject.name.EndsWith("(Clone)"))
-			.Select(e => (LeaderboardRankData)typeof(PvPRankUIElement).GetField("m_pvpRankData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(e)).ToList();
-		Assert.Equal(expected.OrderBy(n => n), shown.Select(r => r.Playername).OrderBy(n => n));
-		Assert.Equal(Enumerable.Range(1, shown.Count), shown.Select(r => r.Rank));
-		Assert.True(shown.Zip(shown.Skip(1), (a, b) => a.Combatpower >= b.Combatpower).All(x => x));
-		scene.CloseLeaderboardUI();
+		Game.RunUntil(() => (bool)SceneData.GetField(scene, "m_togglesActivated"), 100);
+		string[] expected = TestServer.Server.State.OtherBundles().Where(b => b.Character.CharacterId == "Warrior").GroupBy(b => b.AccountId).Select(g => g.First().PlayerName)
+			.Concat(new[] { ControllerContainer.Account.PlayerName }).OrderBy(n => n).ToArray();
+		List<LeaderboardRankData> power = Ranks(scene.m_powerRankings);
+		Assert.Equal(expected, power.Select(r => r.Playername).OrderBy(n => n));
+		Assert.Equal(Enumerable.Range(1, power.Count), power.Select(r => r.Rank));
+		Assert.True(power.Zip(power.Skip(1), (a, b) => a.Combatpower >= b.Combatpower).All(x => x));
+		foreach (LeaderboardUiState state in new[] { LeaderboardUiState.PvP, LeaderboardUiState.Master })
+		{
+			scene.GoToLeaderboardCategory((int)state);
+			PvPCategoryRankings rankings = (PvPCategoryRankings)SceneData.GetField(scene, "m_" + state.ToString().ToLowerInvariant() + "Rankings");
+			Game.RunUntil(() => Ranks(rankings).Count > 0, 600);
+			Assert.Contains(ControllerContainer.Account.PlayerName, Ranks(rankings).Select(r => r.Playername));
+		}
+		Screens.Back("Menu_Camp");
+	}
+
+	private static List<LeaderboardRankData> Ranks(PvPCategoryRankings rankings)
+	{
+		return rankings.GetComponentsInChildren<PvPRankUIElement>().Where(e => e.gameObject.name.EndsWith("(Clone)")).Select(e => (LeaderboardRankData)SceneData.GetField(e, "m_pvpRankData")).Where(r => r != null).ToList();
 	}
 }
