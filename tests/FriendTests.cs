@@ -32,7 +32,7 @@ public class FriendTests
 		Assert.DoesNotContain(Blinds("Requests"), b => Text(b, "m_txtPlayerName") == "Lyra");
 		scene.GoToCategory("Allies");
 		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Lyra"), 300);
-		Assert.Contains(Blinds("Allies"), b => Text(b, "m_txtPlayerName") == "Lyra");
+		Assert.Contains("Lyra", Blinds("Allies").Select(b => Text(b, "m_txtPlayerName")));
 		Screens.Back("Menu_Camp");
 	}
 
@@ -49,9 +49,10 @@ public class FriendTests
 		GameObject marker = scene.transform.Find("RequestsNotification").gameObject;
 		Game.RunUntil(() => marker.activeSelf == ControllerContainer.FriendData.HasIncomingRequests(), 60);
 		Assert.Equal(ControllerContainer.FriendData.HasIncomingRequests(), marker.activeSelf);
+		PvPTests.RunUntilShown("Menu_Friends", 300);
 		scene.GoToCategory("Allies");
 		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Kael"), 300);
-		Assert.Contains(Blinds("Allies"), b => Text(b, "m_txtPlayerName") == "Kael");
+		Assert.Contains("Kael", Blinds("Allies").Select(b => Text(b, "m_txtPlayerName")));
 		Screens.Back("Menu_Camp");
 	}
 
