@@ -1,4 +1,4 @@
-// The start's PvP arena and dungeon scenes: the camp's buttons for them, the arena's categories, enemy displays and list elements, the dungeon and difficulty blinds.
+// The start's PvP arena, blitz and dungeon scenes: the camp's buttons for them, the preparation's blitz buttons, the arena's categories, enemy displays and list elements, the dungeon and difficulty blinds.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -39,6 +39,11 @@ public static class ArenaScenes
 					SetField(button.AddComponent<CampFeature>(), "m_featureType", feature);
 					button.SetActive(true);
 				}
+				break;
+			case "Menu_BattlePreparation":
+				BlitzBattleButtonUiElement[] blitzButtons = { NewPart<BlitzBattleButtonUiElement>(sceneRoot, "BlitzOnce"), NewPart<BlitzBattleButtonUiElement>(sceneRoot, "BlitzMulti") };
+				SetField(blitzButtons[1], "m_isMultiBlitz", true);
+				SetField(sceneRoot.GetComponent<BattlePreparationUIScene>(), "m_blitzBattleButtonUiElements", blitzButtons);
 				break;
 			case "Menu_PvP":
 				SetUpPvP(sceneRoot.GetComponent<PvPUIScene>());

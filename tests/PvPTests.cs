@@ -90,6 +90,32 @@ public class PvPTests
 		Screens.Back("Menu_Camp");
 	}
 
+	[Fact]
+	public void ABlitzBattleOnAThreeStarStageSpendsATicketAndPaysItsLoot()
+	{
+		Game.PlayWarrior();
+		Screens.Press(FeatureType.Worldmap, "Menu_WorldMap");
+		Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().LoadBattlePreparationUi("c1_1_m");
+		RunUntilShown("Menu_BattlePreparation", 1500);
+		Game.RunUntil(() => false, 30);
+		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
+		BlitzBattleButtonUiElement blitz = ((BlitzBattleButtonUiElement[])Get(preparation, "m_blitzBattleButtonUiElements"))[0];
+		Assert.True(blitz.gameObject.activeSelf);
+		Assert.True(((AnimatedButton)Get(blitz, "m_blitzButton")).interactable);
+		int tickets = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.BlitzbattleTicket);
+		int gold = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold);
+		blitz.StartBlitzBattle();
+		RunUntilShown("Popup_Blitz", 600);
+		Assert.Equal("Popup_Blitz", Game.UiRoot.CurrentState);
+		Assert.Equal(tickets - 1, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.BlitzbattleTicket));
+		Assert.True(Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold) > gold);
+		Root.Instance.Registry.GetMonoBehaviour<BlitzBattleRewardPopupUIScene>().OnClaimButtonPressed();
+		RunUntilShown("Menu_BattlePreparation", 600);
+		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
+		Screens.Back("Menu_WorldMap");
+		Screens.Back("Menu_Camp");
+	}
+
 	private static PvPUIScene OpenArena()
 	{
 		Game.PlayWarrior();
