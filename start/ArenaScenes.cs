@@ -57,6 +57,15 @@ public static class ArenaScenes
 			case "Popup_Blitz":
 				BlitzBattleRewardPopupUIScene blitz = sceneRoot.GetComponent<BlitzBattleRewardPopupUIScene>();
 				AddToPrefab<InventoryBlind>(GetField(blitz, "m_inventoryBlindPrefab"));
+				Animator claim = sceneRoot.GetComponent<Animator>();
+				RuntimeAnimatorController controller = claim.runtimeAnimatorController;
+				controller.AddLayer("Claim", "Idle");
+				controller.AddState("Claim", "Claimed", 1f);
+				controller.AddTransition("Claim", "Idle", "Claimed", "Claim");
+				controller.AddTransition("Claim", "Claimed", "Idle", null);
+				controller.AddEvent("Claim", "Claimed", 0.5f, "ClosePopup");
+				claim.runtimeAnimatorController = controller;
+				SetField(blitz, "m_claimAnimator", claim);
 				foreach (InventorySubType currency in new[] { InventorySubType.Gold, InventorySubType.Experience })
 				{
 					AddEntry(sceneRoot, blitz, "m_currencyRewardDisplay", currency + "Reward", "InventorySubType", currency);

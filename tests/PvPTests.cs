@@ -95,7 +95,11 @@ public class PvPTests
 	{
 		Game.PlayWarrior();
 		Screens.Press(FeatureType.Worldmap, "Menu_WorldMap");
-		Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().LoadBattlePreparationUi("c1_1_m");
+		Transform chapter = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().transform.Find("Chapter1");
+		Game.RunUntil(() => chapter.gameObject.activeInHierarchy, 300);
+		chapter.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+		Game.RunUntil(() => false, 200);
+		Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().GetComponentInChildren<ChapterMapStagesGenerator>().StageMarkers.First(m => m.name == "Stage: Stage_c1_1_m_normal").GetComponent<ForceTouchButton>().OnPointerClick(null);
 		RunUntilShown("Menu_BattlePreparation", 1500);
 		Game.RunUntil(() => false, 30);
 		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
@@ -112,6 +116,7 @@ public class PvPTests
 		Root.Instance.Registry.GetMonoBehaviour<BlitzBattleRewardPopupUIScene>().OnClaimButtonPressed();
 		RunUntilShown("Menu_BattlePreparation", 600);
 		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
+		Screens.Back("Menu_WorldMap");
 		Screens.Back("Menu_WorldMap");
 		Screens.Back("Menu_Camp");
 	}
