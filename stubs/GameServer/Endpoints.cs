@@ -650,6 +650,7 @@ namespace GameServerStub
 		private CharacterData UpdateExpedition(string characterId)
 		{
 			CharacterData c = m_state.Character(characterId);
+			c.Timers[TimerType.ExpeditionUpdateTimestamp] = AccountState.Now;
 			ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
 			if (expedition != null && expedition.Status == ExpeditionStatus.Started
 				&& AccountState.Now >= expedition.StartTime + AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition").Duration)
