@@ -137,7 +137,7 @@ public class PvPTests
 
 	internal static void RunUntilShown(string state, int maxFrames)
 	{
-		Game.RunUntil(() => Game.UiRoot.CurrentState == state && !Game.UiRoot.IsInTransition() && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, maxFrames);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == state && !Game.UiRoot.IsInTransition() && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled && !Game.UiRoot.GetUIElementForState("Element_Loading").IsElementVisibleByAnimation(), maxFrames);
 	}
 
 	internal static object Get(object target, string field)
