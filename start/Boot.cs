@@ -118,7 +118,9 @@ public static class Boot
 		}
 		Prefabs.SetUpRoot(component);
 		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
+		WorldMapScenes.SetUpPreparationSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
 		root.SetActive(true);
+		DebugScenes.NewDebugMenu();
 		return component;
 	}
 
@@ -175,6 +177,7 @@ public static class Boot
 		ShopScenes.SetUp(sceneRoot);
 		SocialScenes.SetUp(sceneRoot);
 		CampScenes.SetUp(sceneRoot);
+		WorldMapScenes.SetUp(sceneRoot);
 		InventoryScenes.SetUp(sceneRoot);
 		MenuScenes.SetUp(sceneRoot);
 		RewardScenes.SetUp(sceneRoot);

@@ -35,7 +35,7 @@ public static class Prefabs
 
 	private static readonly string[] s_skillSlots = { "Slot1", "Slot2", "Slot3", "WeaponSkill" };
 
-	private static readonly string[] s_tutorialIntroSteps = { "Trigger:EnemiesOnScreen", "Trigger:AllEnemiesDead", "VictoryDisplay:Ignore" };
+	private static readonly string[] s_tutorialIntroSteps = { "Trigger:AllEnemiesDead", "VictoryDisplay:Ignore" };
 
 	private static readonly string[] s_projectileStates = { "RangeAttack", "Volley", "HailOfArrows", "WingShards", "DeadlyThrow" };
 
@@ -70,6 +70,7 @@ public static class Prefabs
 			}
 			Resources.Register("AssetProviders/" + provider.name, provider);
 		}
+		WorldMapScenes.RegisterMapTiles(((GameObject)Resources.Load("AssetProviders/AssetProviderWorldMap")).GetComponent<GenericAssetProvider>());
 	}
 
 	public static void SetUpRoot(Root root)
