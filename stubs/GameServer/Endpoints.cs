@@ -664,6 +664,7 @@ namespace GameServerStub
 			{
 				c.CharacterStatsData.TotalPvpWins++;
 				c.CharacterStatsData.PvpRewardPoints += m_state.Data.PvpWinPoints;
+				m_state.Earn(c, InventorySubType.HonorTokens, m_state.Data.PvpWinHonor);
 				if (enemy.Character.PvpRank < c.PvpRank)
 				{
 					rankChange = c.PvpRank - enemy.Character.PvpRank;
@@ -679,6 +680,7 @@ namespace GameServerStub
 		private CharacterData UpdateExpedition(string characterId)
 		{
 			CharacterData c = m_state.Character(characterId);
+			c.Timers[TimerType.ExpeditionUpdateTimestamp] = AccountState.Now;
 			ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
 			if (expedition != null && expedition.Status == ExpeditionStatus.Started
 				&& AccountState.Now >= expedition.StartTime + AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition").Duration)
