@@ -1,4 +1,4 @@
-// The start's PvP arena and dungeon scenes: the camp's buttons for them, the arena's categories, enemy displays and list elements, the dungeon and difficulty blinds.
+// The start's PvP arena, blitz and dungeon scenes: the camp's buttons for them, the preparation's blitz buttons, the arena's categories, enemy displays and list elements, the dungeon and difficulty blinds.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -40,6 +40,11 @@ public static class ArenaScenes
 					button.SetActive(true);
 				}
 				break;
+			case "Menu_BattlePreparation":
+				BlitzBattleButtonUiElement[] blitzButtons = { NewPart<BlitzBattleButtonUiElement>(sceneRoot, "BlitzOnce"), NewPart<BlitzBattleButtonUiElement>(sceneRoot, "BlitzMulti") };
+				SetField(blitzButtons[1], "m_isMultiBlitz", true);
+				SetField(sceneRoot.GetComponent<BattlePreparationUIScene>(), "m_blitzBattleButtonUiElements", blitzButtons);
+				break;
 			case "Menu_PvP":
 				SetUpPvP(sceneRoot.GetComponent<PvPUIScene>());
 				break;
@@ -52,6 +57,15 @@ public static class ArenaScenes
 			case "Popup_Blitz":
 				BlitzBattleRewardPopupUIScene blitz = sceneRoot.GetComponent<BlitzBattleRewardPopupUIScene>();
 				AddToPrefab<InventoryBlind>(GetField(blitz, "m_inventoryBlindPrefab"));
+				Animator claim = sceneRoot.GetComponent<Animator>();
+				RuntimeAnimatorController controller = claim.runtimeAnimatorController;
+				controller.AddLayer("Claim", "Idle");
+				controller.AddState("Claim", "Claimed", 1f);
+				controller.AddTransition("Claim", "Idle", "Claimed", "Claim");
+				controller.AddTransition("Claim", "Claimed", "Idle", null);
+				controller.AddEvent("Claim", "Claimed", 0.5f, "ClosePopup");
+				claim.runtimeAnimatorController = controller;
+				SetField(blitz, "m_claimAnimator", claim);
 				foreach (InventorySubType currency in new[] { InventorySubType.Gold, InventorySubType.Experience })
 				{
 					AddEntry(sceneRoot, blitz, "m_currencyRewardDisplay", currency + "Reward", "InventorySubType", currency);

@@ -34,6 +34,15 @@ public static class UpgradeScenes
 			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_inventoryPrefab", BlindPrefab(prefabs).gameObject);
 			SetField(sceneRoot.GetComponent<UpgradeUIPopupEvolve>(), "m_statPrefab", Prefab<AttributeStatChangeBlind>(prefabs).transform);
 		}
+		else if (sceneRoot.name == "Popup_Enhance")
+		{
+			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
+			prefabs.SetActive(false);
+			SetField(GetField(sceneRoot.GetComponent<UpgradeUIPopupEnhanced>(), "m_infoBox"), "m_inventoryBlindPrefab", BlindPrefab(prefabs).gameObject);
+			Component progress = (Component)GetField(sceneRoot.GetComponent<UpgradeUIPopupEnhanced>(), "m_lvlProgress");
+			SetField(progress, "m_txtPrevLevel", NewChild(progress.gameObject, "PrevLevel").AddComponent<TextMeshProUGUI>());
+			SetField(progress, "m_txtNextLevel", NewChild(progress.gameObject, "NextLevel").AddComponent<TextMeshProUGUI>());
+		}
 		else if (sceneRoot.name == "Popup_Forge")
 		{
 			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
@@ -106,6 +115,6 @@ public static class UpgradeScenes
 
 	private static T Prefab<T>(GameObject prefabs) where T : Component
 	{
-		return NewChild(prefabs, typeof(T).Name).AddComponent<T>();
+		return NewPart<T>(prefabs, typeof(T).Name);
 	}
 }

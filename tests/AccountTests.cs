@@ -49,6 +49,7 @@ public class AccountTests
 		selection.StartWithCurrentCharacter();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == shown.ToString(), 3000);
 		Game.FollowCampTutorials();
+		Game.CloseEntryPopups();
 		ResourcesUIElement resources = Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>();
 		SAC.Shared.Models.CharacterData hero = TestServer.Server.State.Character(shown.ToString());
 		Assert.Equal(hero.Level.ToString(), ((TextMeshProUGUI)SceneData.GetField(resources, "m_playerLevelText")).text);

@@ -44,14 +44,11 @@ static class Game
 			{
 				FollowCampTutorials();
 			}
-		}
-		else if (Root.Instance.Registry.GetMonoBehaviour<CampUIScene>() == null)
-		{
-			Root.Instance.SACUiLoader.LoadCamp();
+			CloseEntryPopups();
 		}
 		else if (UiRoot.CurrentState != "Menu_Camp")
 		{
-			UiRoot.SwitchUiState("Menu_Camp");
+			Root.Instance.SACUiLoader.LoadCamp();
 		}
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition(), 2000);
 	}
@@ -80,6 +77,7 @@ static class Game
 		RunUntil(() => UiRoot.CurrentState == "Menu_Camp" && !UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == hero.ToString(), 3000);
 		Assert.Equal(hero.ToString(), Root.Instance.Character.GetCharacterName());
 		FollowCampTutorials();
+		CloseEntryPopups();
 	}
 
 	public static void FollowCampTutorials()
@@ -106,6 +104,31 @@ static class Game
 		CampUIScene camp = Root.Instance.Registry.GetMonoBehaviour<CampUIScene>();
 		RunUntil(() => camp.TutorialRoot.Find(buttonName) != null, 600);
 		camp.TutorialRoot.Find(buttonName).GetComponent<AnimatedButton>().onClick.Invoke();
+	}
+
+	public static void CloseEntryPopups()
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			RunUntil(() => UiRoot.CurrentState.StartsWith("Popup_") && !UiRoot.IsInTransition() && UiRoot.GetUIElementForState("Element_LoadingSpinner")?.isActiveAndEnabled != true, 300);
+			if (!UiRoot.CurrentState.StartsWith("Popup_"))
+			{
+				return;
+			}
+			BaseUIScene popup = Array.Find(UnityEngine.Object.FindObjectsOfType<BaseUIScene>(), scene => scene.gameObject.name == UiRoot.CurrentState);
+			if (popup is SpecialOfferPopupUIScene offer)
+			{
+				offer.OnCloseButtonPressed();
+			}
+			else if (popup is RatingPopupUIScene rating)
+			{
+				rating.OnSkipButtonPressed();
+			}
+			else
+			{
+				popup.CloseUi();
+			}
+		}
 	}
 
 	public static void RunUntil(Func<bool> condition, int maxFrames)

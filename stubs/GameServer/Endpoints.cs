@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using SAC.Shared.BalancingData;
 using SAC.Shared.DTO;
@@ -27,6 +28,7 @@ namespace GameServerStub
 		private string m_battleStage;
 		private CharacterData m_battleCharacter;
 		private List<InventoryData> m_battleLoot;
+		private int m_battleExperience;
 		private CharacterBundleData m_pvpEnemy;
 
 		public Endpoints(AccountState state, Func<AssetInfoResponseDTO> listAssets)
@@ -53,8 +55,14 @@ namespace GameServerStub
 				foreach (KeyValuePair<string, int> upgrade in r.SkillsToUpgrade ?? new Dictionary<string, int>())
 				{
 					InventoryData skill = state.Item(c, upgrade.Key);
-					state.Spend(c, InventorySubType.SkillPoint, upgrade.Value);
-					skill.Value += upgrade.Value;
+					for (int i = 0; i < upgrade.Value; i++, skill.Value++)
+					{
+						PropertyInfo column = typeof(UpgradeCostBalancingData).GetProperty(skill.Subtype == (int)InventorySubType.PassiveSpirit ? state.Balancing.NameOf(skill.Name) : "ActiveSkills");
+						foreach (KeyValuePair<InventorySubType, int> cost in (Dictionary<InventorySubType, int>)column.GetValue(state.Balancing.Get<UpgradeCostBalancingData>((skill.Value + 1).ToString())))
+						{
+							state.Spend(c, cost.Key, cost.Value);
+						}
+					}
 				}
 				return new SkillUpgradeResponseDTO { Character = c, InventoryBlob = state.Blob(c) };
 			});
@@ -195,7 +203,7 @@ namespace GameServerStub
 				}
 				state.Spend(c, InventorySubType.Gemstone, (int)Math.Ceiling(gained * Global("EnhancementCostPerXp")));
 				target.FusionXp += (int)gained;
-				int maxLevel = Math.Min((int)Global("EnhancementLevelsPerRarity") * (equipment.Rarity + 1), (int)Global("EnhancementMaxLevel"));
+				int maxLevel = Math.Min((int)Global("EnhancementLevelsPerRarity") * Math.Max(equipment.Rarity - 1, 0), (int)Global("EnhancementMaxLevel"));
 				while (target.Value < maxLevel && Global("FusionXpPerLevel") * Math.Max(equipment.Tier, 1) * (target.Value + 1) * (target.Value + 2) / 2 <= target.FusionXp)
 				{
 					target.Value++;
@@ -542,6 +550,7 @@ namespace GameServerStub
 			m_battleStage = r.Stage;
 			m_battleCharacter = c;
 			m_battleLoot = new List<InventoryData>();
+			m_battleExperience = stage.Cost * runs;
 			for (int i = 0; i < runs; i++)
 			{
 				m_battleLoot.AddRange(stage.Items);
@@ -565,6 +574,7 @@ namespace GameServerStub
 			if (r.Reason == BattleEndReason.Won)
 			{
 				m_state.Add(c, m_battleLoot);
+				m_state.Add(c, new[] { Catalog.Currency(m_state.Data, m_state.Balancing, InventorySubType.Experience, m_battleExperience) }.Where(i => i != null));
 				StageStatsData stats;
 				if (!c.CharacterStatsData.MapProgress.TryGetValue(r.Stage, out stats))
 				{
@@ -572,7 +582,8 @@ namespace GameServerStub
 					c.CharacterStatsData.MapProgress[r.Stage] = stats;
 				}
 				int stars;
-				stats.StarsByChapterDifficulty[ChapterDifficulty.Normal] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(ChapterDifficulty.Normal, out stars) ? stars : 0);
+				ChapterDifficulty difficulty = m_state.Balancing.Get<StageBalancingData>(r.Stage).Difficulty;
+				stats.StarsByChapterDifficulty[difficulty] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(difficulty, out stars) ? stars : 0);
 				stats.NumberOfTriesToday++;
 			}
 			return new BattleEndResponseDTO { Character = c, InventoryBlob = m_state.Blob(c) };
@@ -653,6 +664,7 @@ namespace GameServerStub
 			{
 				c.CharacterStatsData.TotalPvpWins++;
 				c.CharacterStatsData.PvpRewardPoints += m_state.Data.PvpWinPoints;
+				m_state.Earn(c, InventorySubType.HonorTokens, m_state.Data.PvpWinHonor);
 				if (enemy.Character.PvpRank < c.PvpRank)
 				{
 					rankChange = c.PvpRank - enemy.Character.PvpRank;
@@ -668,6 +680,7 @@ namespace GameServerStub
 		private CharacterData UpdateExpedition(string characterId)
 		{
 			CharacterData c = m_state.Character(characterId);
+			c.Timers[TimerType.ExpeditionUpdateTimestamp] = AccountState.Now;
 			ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
 			if (expedition != null && expedition.Status == ExpeditionStatus.Started
 				&& AccountState.Now >= expedition.StartTime + AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition").Duration)
