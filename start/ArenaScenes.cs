@@ -36,7 +36,9 @@ public static class ArenaScenes
 					button.SetActive(false);
 					button.transform.SetParent(sceneRoot.transform, false);
 					button.AddComponent<AnimatedButton>();
-					SetField(button.AddComponent<CampFeature>(), "m_featureType", feature);
+					CampFeature campFeature = button.AddComponent<CampFeature>();
+					SetField(campFeature, "m_featureType", feature);
+					SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + feature.ToString().ToLowerInvariant());
 					button.SetActive(true);
 				}
 				break;
