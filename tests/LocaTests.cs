@@ -1,0 +1,31 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using SAC.Shared.Enums;
+using Xunit;
+
+public class LocaTests
+{
+	private static readonly Regex s_rawKey = new Regex(@"\b[A-Za-z][A-Za-z0-9]*_[A-Za-z0-9_]+\b");
+
+	[Theory]
+	[InlineData(FeatureType.Inventory, "Menu_Inventory")]
+	[InlineData(FeatureType.Shop, "Menu_Shop")]
+	[InlineData(FeatureType.Friends, "Menu_Friends")]
+	[InlineData(FeatureType.Messages, "Menu_Messages")]
+	[InlineData(FeatureType.Expedition, "Menu_Expedition")]
+	public void TheCampAndItsScreensShowNoRawLocaKey(FeatureType feature, string state)
+	{
+		Game.PlayWarrior();
+		Assert.Empty(RawKeys());
+		Screens.Press(feature, state);
+		Assert.Empty(RawKeys());
+		Screens.Back("Menu_Camp");
+	}
+
+	private static string[] RawKeys()
+	{
+		return UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => t.isActiveAndEnabled).Select(t => t.text)
+			.Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.isActiveAndEnabled).Select(t => t.text))
+			.Where(text => text != null && s_rawKey.IsMatch(text)).Distinct().ToArray();
+	}
+}
