@@ -15,15 +15,15 @@ public class DungeonTests
 		IList blinds = OpenDungeons();
 		List<DungeonBalancingData> dungeons = TestServer.Server.State.Balancing.All<DungeonBalancingData>();
 		Assert.Equal(dungeons.Select(d => d.NameId), blinds.Cast<object>().Take(dungeons.Count).Select(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId));
-		((DungeonUiSceneDungeonBlind)blinds[0]).OnExploreButtonPressed();
+		((DungeonUiSceneDungeonBlind)blinds[1]).OnExploreButtonPressed();
 		PvPTests.RunUntilShown("Menu_DifficultySelection", 1500);
 		DungeonDifficultyUiScene difficulties = Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>();
 		IList difficultyBlinds = (IList)PvPTests.Get(difficulties, "m_difficultyBinds");
-		Assert.Equal(dungeons[0].DifficultyStages.Count, difficultyBlinds.Cast<DungeonDifficultyUIDifficultyBlind>().Count(b => b.gameObject.activeSelf));
+		Assert.Equal(dungeons[1].DifficultyStages.Count, difficultyBlinds.Cast<DungeonDifficultyUIDifficultyBlind>().Count(b => b.gameObject.activeSelf));
 		((DungeonDifficultyUIDifficultyBlind)difficultyBlinds[0]).OnSelectButtonPressed();
 		PvPTests.RunUntilShown("Menu_BattlePreparation", 1500);
 		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
-		Assert.Contains(Root.Instance.Gamestate.CurrentStageId, dungeons[0].DifficultyStages[1]);
+		Assert.Contains(Root.Instance.Gamestate.CurrentStageId, dungeons[1].DifficultyStages[1]);
 		Close(Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>(), "Menu_DifficultySelection");
 		Close(difficulties, "Menu_Dungeon");
 		Close(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "Menu_Camp");
@@ -33,9 +33,9 @@ public class DungeonTests
 	public void ADungeonWithNoChancesLeftOffersARefreshInsteadOfItsDifficulties()
 	{
 		IList blinds = OpenDungeons();
-		DungeonUiSceneDungeonBlind iron = blinds.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron");
-		Assert.Equal("0/2", ((TMP_Text)PvPTests.Get(iron, "m_txtChances")).text);
-		iron.OnExploreButtonPressed();
+		DungeonUiSceneDungeonBlind gold = blinds.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId == "Dungeon_Gold");
+		Assert.Equal("0/3", ((TMP_Text)PvPTests.Get(gold, "m_txtChances")).text);
+		gold.OnExploreButtonPressed();
 		PvPTests.RunUntilShown("Popup_Refresh", 600);
 		Assert.Equal("Popup_Refresh", Game.UiRoot.CurrentState);
 		Screens.Back("Menu_Dungeon");

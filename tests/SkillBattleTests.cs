@@ -15,7 +15,7 @@ public class SkillBattleTests
 	[InlineData(ClassSelection.Archer)]
 	public void EverySkillButtonOfTheHeroCastsItsSkillOnEnemies(ClassSelection heroClass)
 	{
-		PlayClass(heroClass);
+		Game.PlayHero(heroClass);
 		GEUnit hero = EffectTests.StartStageBattle();
 		BattleUIScene battleUi = Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>();
 		List<string> failed = new List<string>();
@@ -48,7 +48,7 @@ public class SkillBattleTests
 	[Fact]
 	public void AMonsterSkillHitsTheHero()
 	{
-		PlayClass(ClassSelection.Seraphim);
+		Game.PlayHero(ClassSelection.Seraphim);
 		GEUnit hero = EffectTests.StartStageBattle();
 		BaseSkill hit = null;
 		float health = hero.Stats.CurrentHealth;
@@ -64,25 +64,6 @@ public class SkillBattleTests
 		}, 3000);
 		LeaveBattle();
 		Assert.NotNull(hit);
-	}
-
-	private static void PlayClass(ClassSelection heroClass)
-	{
-		Game.ReachCamp();
-		if (Root.Instance.Character.GetCharacterName() == heroClass.ToString())
-		{
-			return;
-		}
-		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
-		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSwitchHeroButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_CharacterSelection" && !Game.UiRoot.IsInTransition(), 3000);
-		CharacterSelectionUIScene selection = Root.Instance.Registry.GetMonoBehaviour<CharacterSelectionUIScene>();
-		selection.ChangeSelectionTo((int)heroClass);
-		Game.RunUntil(() => false, 60);
-		selection.StartWithCurrentCharacter();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition() && Root.Instance.Character.GetCharacterName() == heroClass.ToString(), 3000);
-		Assert.Equal(heroClass.ToString(), Root.Instance.Character.GetCharacterName());
 	}
 
 	private static void LeaveBattle()

@@ -48,7 +48,7 @@ public class WorldMapTests
 
 	internal static BattlePreparationUIScene PressStageMarker(ChapterMapStagesGenerator generator)
 	{
-		generator.StageMarkers.Last().GetComponent<ForceTouchButton>().OnPointerClick(null);
+		generator.StageMarkers.First().GetComponent<ForceTouchButton>().OnPointerClick(null);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1500);
 		Game.RunUntil(() => false, 30);
 		return Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
