@@ -45,7 +45,7 @@ public static class Prefabs
 
 	private static readonly string[] s_skillSlots = { "Slot1", "Slot2", "Slot3", "WeaponSkill" };
 
-	private static readonly string[] s_tutorialIntroSteps = { "Trigger:AllEnemiesDead", "VictoryDisplay:Ignore" };
+	private static readonly string[] s_tutorialIntroSteps = { "Trigger:EnemiesOnScreen", "Trigger:AllEnemiesDead", "VictoryDisplay:Ignore" };
 
 	private static readonly string[] s_projectileStates = { "RangeAttack", "Volley", "HailOfArrows", "WingShards", "DeadlyThrow", "BlackArrow", "Execute", "ViperArrow", "TracerShot", "SlowArrow" };
 
