@@ -97,7 +97,7 @@ public class DebugBattleTests
 		DebugTests.OpenMenuInTheCamp();
 		System.Array.Find(Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Dungeon" && !Game.UiRoot.IsInTransition(), 1500);
-		((DungeonUiSceneDungeonBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds"))[0]).OnExploreButtonPressed();
+		((DungeonUiSceneDungeonBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds"))[1]).OnExploreButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_DifficultySelection" && !Game.UiRoot.IsInTransition(), 1500);
 		((DungeonDifficultyUIDifficultyBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1500);
