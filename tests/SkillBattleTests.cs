@@ -73,11 +73,7 @@ public class SkillBattleTests
 		UnityEngine.Object.FindObjectOfType<PauseUIScene>().GoToCamp();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 2000);
 		Game.RunUntil(() => false, 100);
-		WorldMapUIScene map = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>();
-		map.OnBackButtonPressed();
-		Game.RunUntil(() => false, 200);
-		map.OnBackButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 1500);
+		WorldMapTests.MapBackToCamp();
 	}
 
 	private static List<GEUnit> Enemies()

@@ -59,6 +59,11 @@ public class WorldMapTests
 		preparation.OnBackButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
 		Game.RunUntil(() => false, 60);
+		MapBackToCamp();
+	}
+
+	internal static void MapBackToCamp()
+	{
 		WorldMapUIScene map = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>();
 		map.OnBackButtonPressed();
 		Game.RunUntil(() => false, 200);
