@@ -46,13 +46,17 @@ public class DebugTests
 	}
 
 	[Fact]
-	public void MenuOpensInTheCampAndAddConsumablesGrantsPotionsOnTheServer()
+	public void MenuOpensInTheCampAndAddConsumablesAndSpiritsoulsGrantsThemOnTheServer()
 	{
 		OpenMenuInTheCamp();
 		int before = Owned("Equipment_Potion_Health");
 		Press("Character", "Add Consumables");
 		Game.RunUntil(() => Owned("Equipment_Potion_Health") != before, 300);
 		Assert.Equal(before + 5, Owned("Equipment_Potion_Health"));
+		int thorns = Owned("SpiritSoulThorns");
+		Press("Character", "Add 10 Spiritsouls");
+		Game.RunUntil(() => Owned("SpiritSoulThorns") != thorns, 300);
+		Assert.Equal(thorns + 10, Owned("SpiritSoulThorns"));
 	}
 
 	[Fact]

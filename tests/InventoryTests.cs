@@ -9,13 +9,15 @@ using Xunit;
 public class InventoryTests
 {
 	[Fact]
-	public void TheCampsInventoryListsTheItemsShowsTheMaxLevelOfTheRarityAndSavesTheEquippedWeaponOnClose()
+	public void TheCampsInventoryListsTheItemsShowsMaxLevelStatAndSkillAndSavesTheEquippedWeaponOnClose()
 	{
 		OpenInventory();
 		List<InventoryBlind> blinds = ShownBlinds();
 		Assert.Equal(Root.Instance.Inventory.GetDisplayedInventoryCount(), blinds.Select(b => DataOf(b).Id).Distinct().Count());
 		InventoryInfoPopup popup = Select(blinds.First(b => DataOf(b).Id == "Warrior_15"));
 		Assert.Equal(DIContainer.LocaService.Tr("txt_fusion_level") + " 1/10", ((TMPro.TMP_Text)SceneData.GetField(SceneData.GetField(popup, "m_itemInfoBox"), "m_txtFusionLevel")).text);
+		Assert.Equal(DIContainer.LocaService.Tr("attribute_attackpowerflat"), ((TMPro.TMP_Text)SceneData.GetField(SceneData.GetField(popup, "m_itemInfoBox"), "m_txtPrimaryStatType")).text);
+		Assert.Equal(DIContainer.LocaService.Tr("SkillHeroWarriorDeadlyStrike_name"), ((TMPro.TMP_Text)SceneData.GetField(popup, "m_txtSkillName")).text);
 		popup.OnEquipButtonPressed();
 		Assert.Equal("Warrior_15", Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand).Id);
 		CloseInventory();

@@ -74,6 +74,10 @@ namespace GameServerStub
 			{
 				InventoryData copy = JsonConvert.DeserializeObject<InventoryData>(JsonConvert.SerializeObject(item));
 				copy.Value *= times;
+				if (copy.Subtype == (int)InventorySubType.MainHand && copy.WeaponSkill == 0)
+				{
+					copy.WeaponSkill = Balancing.WeaponSkill(copy.Name);
+				}
 				InventoryData stack = copy.IsStackable() ? character.Inventory.Find(i => i.Name == copy.Name && i.Type == copy.Type && i.Subtype == copy.Subtype) : null;
 				if (stack != null)
 				{

@@ -82,6 +82,15 @@ namespace GameServerStub
 			return new InventoryData { Name = DatabaseId(nameId), Type = (int)TypeOf(subtype), Subtype = (int)subtype, Value = value };
 		}
 
+		public int WeaponSkill(int weaponName)
+		{
+			// a new weapon carries its class's weapon skill: the SkillHero<Class> skill of MainHand_<Class>_… whose impact is a weapon skill
+			string heroClass = NameOf(weaponName).Split('_')[1];
+			HashSet<string> impacts = new HashSet<string>(All<SkillImpactBalancingData>().Where(i => i.SkillType == SkillType.WeaponSkill).Select(i => i.NameId));
+			SkillBalancingData skill = All<SkillBalancingData>().FirstOrDefault(s => s.NameId.StartsWith("SkillHero" + heroClass) && s.EnemyImpact.Any(impacts.Contains) && m_databaseIds.ContainsKey(s.NameId));
+			return skill != null ? m_databaseIds[skill.NameId] : 0;
+		}
+
 		public InventoryData Loot(string lootNameId)
 		{
 			LootBalancingData loot = Get<LootBalancingData>(lootNameId);

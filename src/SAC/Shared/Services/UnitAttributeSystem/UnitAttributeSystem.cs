@@ -13,6 +13,7 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 		private const float RatingCap = 0.8f;
 		private const string AdditionalSuffix = "Additional";
 		private const string FactorSuffix = "Factor";
+		private const string FlatSuffix = "Flat";
 
 		private readonly CharacterSetupElement m_characterSetup;
 		private readonly SacBalancingDataService m_balancing;
@@ -82,6 +83,10 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 					attributeName = attributeName.Substring(0, attributeName.Length - FactorSuffix.Length);
 					modifierType = AttributeModifierType.PercentileIncreaseAdditive;
 				}
+				else if (attributeName.EndsWith(FlatSuffix))
+				{
+					attributeName = attributeName.Substring(0, attributeName.Length - FlatSuffix.Length);
+				}
 
 				UnitStatsAttribute attribute = GetAttribute(attributeName);
 				if (attribute == null)
@@ -109,7 +114,7 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 			foreach (PropertyInfo property in GetAttributeProperties())
 			{
 				CombatPowerBalancingData combatPowerBalancingData;
-				if (m_balancing.TryGetBalancingData(property.Name, out combatPowerBalancingData))
+				if (m_balancing.TryGetBalancingData(property.Name + FlatSuffix, out combatPowerBalancingData))
 				{
 					UnitStatsAttribute attribute = (UnitStatsAttribute)property.GetValue(this);
 					combatPower += combatPowerBalancingData.PointValue * attribute.GetAttributeValueWithoutCap();
