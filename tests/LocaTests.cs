@@ -13,6 +13,10 @@ public class LocaTests
 	[InlineData(FeatureType.Friends, "Menu_Friends")]
 	[InlineData(FeatureType.Messages, "Menu_Messages")]
 	[InlineData(FeatureType.Expedition, "Menu_Expedition")]
+	[InlineData(FeatureType.Worldmap, "Menu_WorldMap")]
+	[InlineData(FeatureType.Upgrade, "Menu_Upgrade")]
+	[InlineData(FeatureType.Pvp, "Menu_PvP")]
+	[InlineData(FeatureType.Leaderboard, "Menu_Leaderboards")]
 	public void TheCampAndItsScreensShowNoRawLocaKey(FeatureType feature, string state)
 	{
 		Game.PlayWarrior();
