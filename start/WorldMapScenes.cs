@@ -121,6 +121,9 @@ public static class WorldMapScenes
 		AddToPrefab<ForceTouchButton>(prefab);
 		AddToPrefab<StageDifficultyIcon>(prefab);
 		StageDifficultyIcon icon = prefab.GetComponent<StageDifficultyIcon>();
+		SetField(icon, "m_iconAnimator", NewPart<Animator>(prefab, "Icon"));
+		SetField(icon, "m_markerRoot", NewChild(prefab, "MarkerRoot"));
+		SetField(icon, "m_markerPoint", NewChild(prefab, "MarkerPoint"));
 		AddToPrefab<InventoryBlind>(GetField(icon, "m_lootIconPrefab"));
 		foreach (string side in new[] { "Left", "Right" })
 		{

@@ -111,6 +111,7 @@ public class TargetingService
             case SkillTargetType.Player_OneNearestEnemy:
             case SkillTargetType.Random_OneNearestEnemy:
             case SkillTargetType.VanguardEnemy:
+            case SkillTargetType.AllMovingEnemiesFront:
             case SkillTargetType.AllEnemy:
                 {
                     result.AddRange(CalculateTargets(new TargetSetting()
