@@ -9,7 +9,7 @@ using static SceneData;
 
 public static class SkillScenes
 {
-	private const int DetailsPerSlot = 3;
+	private const int DetailsPerSlot = 5;
 	private const int PassiveDetails = 6;
 
 	public static void SetUp(GameObject sceneRoot)
@@ -34,7 +34,7 @@ public static class SkillScenes
 		SetField(scene, "m_skillUiToggles", toggles);
 		SetField(scene, "m_topBars", new[] { NewChild(sceneRoot, "SkillTopBar").AddComponent<SkillTopBarUI>(), NewChild(sceneRoot, "SpiritTopBar").AddComponent<SkillTopBarUI>() });
 		SetField(scene, "m_activeSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Active.ToString()).gameObject, 4));
-		SetField(scene, "m_spiritSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Spirits.ToString()).gameObject, 2));
+		SetField(scene, "m_spiritSkillSelections", Selections(sceneRoot.transform.Find(SkillUIState.Spirits.ToString()).gameObject, (int)SpiritSlot.Count));
 		SkillDetailUI[] passives = new SkillDetailUI[PassiveDetails];
 		for (int i = 0; i < passives.Length; i++)
 		{

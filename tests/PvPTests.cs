@@ -37,6 +37,20 @@ public class PvPTests
 	}
 
 	[Fact]
+	public void RerollingTheOpponentsPaysTheRerollOfferOnTheServerAndShowsTheOpponentsAgain()
+	{
+		PvPUIScene scene = OpenArena();
+		Func<int> gold = () => TestServer.Server.State.Character("Warrior").Inventory.First(i => i.Subtype == (int)InventorySubType.Gold).Value;
+		int before = gold();
+		scene.m_categoryArena.RerollEnemies();
+		Game.RunUntil(() => gold() != before, 600);
+		RunUntilShown("Menu_PvP", 600);
+		Assert.Equal(before - (int)DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("RerollPvPEnemies").Price.Value, gold());
+		Assert.Equal(3, ((IList)Get(scene.m_categoryArena.GetComponentInChildren<PvPEnemySelection>(), "m_enemyDisplays")).Cast<object>().Count(d => Get(d, "CharacterBundleData") != null));
+		Screens.Back("Menu_Camp");
+	}
+
+	[Fact]
 	public void AReachedRewardIsClaimedOnTheServerWhenLeavingTheRewardsAndOneNotReachedStaysLocked()
 	{
 		PvPUIScene scene = OpenArena();

@@ -34,7 +34,7 @@ namespace SAC.Shared.Enums
 		TALISMAN,
 		VIP = Currency,
 		PLAYERSKILL = 35,
-		BLUEPRINT,
+		BLUEPRINT = Resources,
 		ClaimableResource = 37,
 		ResourceFragment,
 		OffHand,
