@@ -32,14 +32,7 @@ public static class ArenaScenes
 			case "Menu_Camp":
 				foreach (FeatureType feature in s_campFeatures)
 				{
-					GameObject button = new GameObject("CampFeature_" + feature);
-					button.SetActive(false);
-					button.transform.SetParent(sceneRoot.transform, false);
-					button.AddComponent<AnimatedButton>();
-					CampFeature campFeature = button.AddComponent<CampFeature>();
-					SetField(campFeature, "m_featureType", feature);
-					SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + feature.ToString().ToLowerInvariant());
-					button.SetActive(true);
+					CampScenes.AddFeatureButton(sceneRoot, feature);
 				}
 				break;
 			case "Menu_BattlePreparation":
@@ -98,11 +91,7 @@ public static class ArenaScenes
 
 	public static void SetUpSlots(CharacterSlotHandler slotHandler)
 	{
-		for (int i = slotHandler.m_pvpArenaSlots.Count; i < 2; i++)
-		{
-			slotHandler.m_pvpArenaSlots.Add(new GameObject("PvPArenaSlot" + i).transform);
-			slotHandler.m_pvpArenaSlots[i].SetParent(slotHandler.m_pvpArenaSetup.transform, false);
-		}
+		Prefabs.AddSlots(slotHandler.m_pvpArenaSlots, slotHandler.m_pvpArenaSetup, 2);
 	}
 
 	private static void SetUpPvP(PvPUIScene scene)

@@ -118,7 +118,6 @@ public static class Boot
 		}
 		Prefabs.SetUpRoot(component);
 		ArenaScenes.SetUpSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
-		WorldMapScenes.SetUpPreparationSlots(root.GetComponentInChildren<CharacterSlotHandler>(true));
 		TutorialScenes.SetUpSequences(root.GetComponentInChildren<TutorialController>(true));
 		root.SetActive(true);
 		DebugScenes.NewDebugMenu();

@@ -13,20 +13,25 @@ public static class CampScenes
 
 	private static readonly FeatureType[] s_campFeatures = { FeatureType.Worldmap, FeatureType.Upgrade, FeatureType.Shop, FeatureType.Inventory, FeatureType.Friends, FeatureType.Messages, FeatureType.Leaderboard, FeatureType.Expedition };
 
+	public static void AddFeatureButton(GameObject sceneRoot, FeatureType feature)
+	{
+		GameObject button = new GameObject("CampFeature_" + feature);
+		button.SetActive(false);
+		button.transform.SetParent(sceneRoot.transform, false);
+		button.AddComponent<AnimatedButton>();
+		CampFeature campFeature = button.AddComponent<CampFeature>();
+		SetField(campFeature, "m_featureType", feature);
+		SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + feature.ToString().ToLowerInvariant());
+		button.SetActive(true);
+	}
+
 	public static void SetUp(GameObject sceneRoot)
 	{
 		if (sceneRoot.name == "Menu_Camp")
 		{
 			foreach (FeatureType feature in s_campFeatures)
 			{
-				GameObject button = new GameObject("CampFeature_" + feature);
-				button.SetActive(false);
-				button.transform.SetParent(sceneRoot.transform, false);
-				button.AddComponent<AnimatedButton>();
-				CampFeature campFeature = button.AddComponent<CampFeature>();
-				SetField(campFeature, "m_featureType", feature);
-				SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + feature.ToString().ToLowerInvariant());
-				button.SetActive(true);
+				AddFeatureButton(sceneRoot, feature);
 			}
 		}
 		if (sceneRoot.name == "Element_Resources")
@@ -43,26 +48,7 @@ public static class CampScenes
 		}
 		if (Array.IndexOf(s_ownTexts, sceneRoot.name) >= 0)
 		{
-			GiveTextsOwnObjects(sceneRoot);
-		}
-	}
-
-	private static void GiveTextsOwnObjects(GameObject sceneRoot)
-	{
-		foreach (MonoBehaviour behaviour in sceneRoot.GetComponents<MonoBehaviour>())
-		{
-			for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (typeof(TMPro.TMP_Text).IsAssignableFrom(field.FieldType) && field.IsDefined(typeof(SerializeField), false))
-					{
-						GameObject text = new GameObject(field.Name.Substring(2));
-						text.transform.SetParent(sceneRoot.transform, false);
-						field.SetValue(behaviour, text.AddComponent(field.FieldType));
-					}
-				}
-			}
+			GiveTextsOwnObjects(sceneRoot, false);
 		}
 	}
 

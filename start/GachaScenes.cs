@@ -12,14 +12,7 @@ public static class GachaScenes
 	{
 		if (sceneRoot.name == "Menu_Camp")
 		{
-			GameObject button = new GameObject("CampFeature_" + FeatureType.Gacha);
-			button.SetActive(false);
-			button.transform.SetParent(sceneRoot.transform, false);
-			button.AddComponent<AnimatedButton>();
-			CampFeature campFeature = button.AddComponent<CampFeature>();
-			SetField(campFeature, "m_featureType", FeatureType.Gacha);
-			SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + FeatureType.Gacha.ToString().ToLowerInvariant());
-			button.SetActive(true);
+			CampScenes.AddFeatureButton(sceneRoot, FeatureType.Gacha);
 		}
 		else if (sceneRoot.name == "Menu_Gacha")
 		{

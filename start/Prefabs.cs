@@ -96,13 +96,13 @@ public static class Prefabs
 		}
 		root.AudioManager.m_assetReference.GetDataList().Cast<AudioAssetData>().First(sound => sound.m_ObjectName == "Sfx_Battle_Attack").m_AudioSource.m_Name = AudioSource3D;
 		CharacterSlotHandler slotHandler = root.GetComponentInChildren<CharacterSlotHandler>(true);
-		AddSlots(slotHandler.m_battlePreparationSlots, (GameObject)GetField(slotHandler, "m_BattlePreparationSetup"));
-		AddSlots(slotHandler.m_battleResultSlots, (GameObject)GetField(slotHandler, "m_BattleResultSetup"));
+		AddSlots(slotHandler.m_battlePreparationSlots, (GameObject)GetField(slotHandler, "m_BattlePreparationSetup"), 3);
+		AddSlots(slotHandler.m_battleResultSlots, (GameObject)GetField(slotHandler, "m_BattleResultSetup"), 3);
 	}
 
-	private static void AddSlots(List<Transform> slots, GameObject setup)
+	public static void AddSlots(List<Transform> slots, GameObject setup, int count)
 	{
-		for (int i = slots.Count; i < 3; i++)
+		for (int i = slots.Count; i < count; i++)
 		{
 			slots.Add(NewChild(setup, setup.name + "Slot" + i).transform);
 		}

@@ -10,6 +10,7 @@ public static class Program
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 3000;
 		GameServer server = GameServer.Start(GameServer.PortFromSetting());
 		Environment.SetEnvironmentVariable("SAC_SERVER_URL", server.BaseUrl);
+		Environment.SetEnvironmentVariable("SAC_DATA_DIR", GameServer.FindDataDir());
 		Boot.RegisterScenes();
 		Boot.BuildBootScene();
 		for (int i = 0; i < frames; i++)

@@ -1,4 +1,4 @@
-// The start's helpers for scene data: parts and children of a scene, and serialized fields set as a scene would set them.
+// The start's helpers for scene data: parts and children of a scene, a text object of its own for each text field, and serialized fields set as a scene would set them.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -41,6 +41,23 @@ public static class SceneData
 			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
 		}
 		list.Add(entry);
+	}
+
+	public static void GiveTextsOwnObjects(GameObject root, bool withChildren)
+	{
+		foreach (MonoBehaviour behaviour in withChildren ? root.GetComponentsInChildren<MonoBehaviour>(true) : root.GetComponents<MonoBehaviour>())
+		{
+			for (Type type = behaviour.GetType(); type.Assembly == typeof(Root).Assembly; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((typeof(TMPro.TMP_Text).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(UnityEngine.UI.Text)) && field.IsDefined(typeof(SerializeField), false))
+					{
+						field.SetValue(behaviour, NewChild(behaviour.gameObject, field.Name.Substring(2)).AddComponent(field.FieldType));
+					}
+				}
+			}
+		}
 	}
 
 	public static object GetField(object target, string name)

@@ -16,10 +16,10 @@ public static class SocialScenes
 				break;
 			case "Popup_SearchFriend":
 				SetField(sceneRoot.GetComponent<SearchFriendPopupUIScene>(), "m_friendSearchResultBlind", NewPart<FriendSearchResultBlind>(sceneRoot, "SearchResult"));
-				GiveTextsOwnObjects(sceneRoot);
+				GiveTextsOwnObjects(sceneRoot, true);
 				break;
 			case "Popup_Friend":
-				GiveTextsOwnObjects(sceneRoot);
+				GiveTextsOwnObjects(sceneRoot, true);
 				break;
 			case "Menu_Messages":
 				SetUpMessages(sceneRoot);
@@ -58,24 +58,7 @@ public static class SocialScenes
 		{
 			AddEntry(scene, "m_categories", "m_CategoryName", tab.name, "m_CategoryTab", tab, "m_NotificationMarker", NewChild(sceneRoot, tab.name + "Notification"));
 		}
-		GiveTextsOwnObjects(sceneRoot);
-	}
-
-	private static void GiveTextsOwnObjects(GameObject root)
-	{
-		foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-		{
-			for (Type type = behaviour.GetType(); type.Assembly == typeof(Root).Assembly; type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if ((typeof(TMPro.TMP_Text).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(UnityEngine.UI.Text)) && field.IsDefined(typeof(SerializeField), false))
-					{
-						field.SetValue(behaviour, NewChild(behaviour.gameObject, field.Name.Substring(2)).AddComponent(field.FieldType));
-					}
-				}
-			}
-		}
+		GiveTextsOwnObjects(sceneRoot, true);
 	}
 
 	private static void SetUpMessages(GameObject sceneRoot)

@@ -41,14 +41,6 @@ public static class WorldMapScenes
 		}
 	}
 
-	public static void SetUpPreparationSlots(CharacterSlotHandler slotHandler)
-	{
-		for (int i = slotHandler.m_battlePreparationSlots.Count; i <= (int)CharacterType.FriendB; i++)
-		{
-			slotHandler.m_battlePreparationSlots.Add(NewChild((GameObject)GetField(slotHandler, "m_BattlePreparationSetup"), (CharacterType)i + "Slot").transform);
-		}
-	}
-
 	private static void SetUpWorldMap(WorldMapUIScene map)
 	{
 		ChapterMapStagesGenerator generator = (ChapterMapStagesGenerator)GetField(map, "m_stagesGenerator");

@@ -55,9 +55,9 @@ namespace GameServerStub
 				foreach (KeyValuePair<string, int> upgrade in r.SkillsToUpgrade ?? new Dictionary<string, int>())
 				{
 					InventoryData skill = state.Item(c, upgrade.Key);
+					PropertyInfo column = typeof(UpgradeCostBalancingData).GetProperty(skill.Subtype == (int)InventorySubType.PassiveSpirit ? state.Balancing.NameOf(skill.Name) : "ActiveSkills");
 					for (int i = 0; i < upgrade.Value; i++, skill.Value++)
 					{
-						PropertyInfo column = typeof(UpgradeCostBalancingData).GetProperty(skill.Subtype == (int)InventorySubType.PassiveSpirit ? state.Balancing.NameOf(skill.Name) : "ActiveSkills");
 						foreach (KeyValuePair<InventorySubType, int> cost in (Dictionary<InventorySubType, int>)column.GetValue(state.Balancing.Get<UpgradeCostBalancingData>((skill.Value + 1).ToString())))
 						{
 							state.Spend(c, cost.Key, cost.Value);

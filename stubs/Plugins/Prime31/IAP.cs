@@ -1,8 +1,9 @@
-// Stand-in for Prime31's IAP (Prime31): the store lists the products the game asks for at the prices of the game's data and answers unpaid (purchases cancel, nothing owned) unless a test's own call sets a purchase; no network.
+// Stand-in for Prime31's IAP (Prime31): the store lists the products the game asks for at the prices of the game's data (SAC_DATA_DIR, set by the start and the tests) and answers unpaid (purchases cancel, nothing owned) unless a test's own call sets a purchase; no network.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace Prime31
@@ -26,9 +27,10 @@ namespace Prime31
 		public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
 		{
 			List<IAPProduct> products = new List<IAPProduct>();
+			List<JsonElement> offers = Data("ShopOfferBalancingData").ToList();
 			foreach (JsonElement unit in Data("PurchasableUnitBalancingData"))
 			{
-				foreach (JsonElement offer in Data("ShopOfferBalancingData"))
+				foreach (JsonElement offer in offers)
 				{
 					if (offer.GetProperty("NameId").GetString() == unit.GetProperty("NameId").GetString())
 					{
@@ -50,12 +52,7 @@ namespace Prime31
 
 		private static IEnumerable<JsonElement> Data(string name)
 		{
-			string dir = Environment.GetEnvironmentVariable("SAC_DATA_DIR");
-			for (DirectoryInfo up = new DirectoryInfo(AppContext.BaseDirectory); string.IsNullOrEmpty(dir) && up != null; up = up.Parent)
-			{
-				dir = Directory.Exists(Path.Combine(up.FullName, "src", "Data")) ? Path.Combine(up.FullName, "src", "Data") : null;
-			}
-			return JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "Balancing", name + ".json"))).RootElement.EnumerateArray();
+			return JsonDocument.Parse(File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("SAC_DATA_DIR"), "Balancing", name + ".json"))).RootElement.EnumerateArray();
 		}
 
 		public static void purchaseConsumableProduct(string productId, Action<bool, string> completionHandler)
