@@ -15,7 +15,7 @@ public class BattleTests
 	[Fact]
 	public void AWonStageRaisesTheHerosExperienceOnTheServerAndLeavesNoBattleBehind()
 	{
-		StartStageBattle();
+		EffectTests.StartStageBattle();
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
 		StageBalancingData stage = DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>(Root.Instance.Gamestate.CurrentStageId);
 		int experience = ServerItem(i => i.Subtype == (int)InventorySubType.Experience).Value;
@@ -59,7 +59,7 @@ public class BattleTests
 	[Fact]
 	public void SkillButtonCastsTheHeroSkillOfItsSlot()
 	{
-		GEUnit hero = StartStageBattle();
+		GEUnit hero = EffectTests.StartStageBattle();
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		Assert.False(skill.IsSkillActive);
@@ -72,7 +72,7 @@ public class BattleTests
 	[Fact]
 	public void HeroSkillDamagesAnEnemy()
 	{
-		GEUnit hero = StartStageBattle();
+		GEUnit hero = EffectTests.StartStageBattle();
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		List<GEUnit> enemies = Enemies();
@@ -87,18 +87,11 @@ public class BattleTests
 	[Fact]
 	public void MonsterBasicAttackDamagesTheHero()
 	{
-		GEUnit hero = StartStageBattle();
+		GEUnit hero = EffectTests.StartStageBattle();
 		float before = hero.Stats.CurrentHealth;
 		Game.RunUntil(() => hero.Stats.CurrentHealth < before, 900);
 		Assert.True(hero.Stats.CurrentHealth < before);
 		FinishBattle();
-	}
-
-	private static GEUnit StartStageBattle()
-	{
-		WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(WorldMapTests.OpenWorldMap(), 1)).StartBattle();
-		RunUntilShown("Menu_Combat");
-		return Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
 	}
 
 	private static void WaitForEnemyInReach(GEUnit hero)

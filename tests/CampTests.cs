@@ -63,6 +63,7 @@ public class CampTests
 
 	internal static string Text(object target, string field)
 	{
-		return ((TMP_Text)SceneData.GetField(target, field)).text;
+		object text = SceneData.GetField(target, field);
+		return text is UnityEngine.UI.Text ? ((UnityEngine.UI.Text)text).text : ((TMP_Text)text).text;
 	}
 }

@@ -11,13 +11,13 @@ public class FriendTests
 	public void TheCampButtonListsTheAlliesAndASearchAcceptsARequestAndInvitesAPlayer()
 	{
 		FriendlistUIScene scene = OpenFriends();
-		FriendlistBlind brann = Blinds("Allies").Single(b => Text(b, "m_txtPlayerName") == "Brann");
-		Assert.StartsWith(DIContainer.Character.GetLocalizedCharacterame("Warrior"), Text(brann, "m_txtHeroInfo"));
+		FriendlistBlind brann = Blinds("Allies").Single(b => CampTests.Text(b, "m_txtPlayerName") == "Brann");
+		Assert.StartsWith(DIContainer.Character.GetLocalizedCharacterame("Warrior"), CampTests.Text(brann, "m_txtHeroInfo"));
 		brann.OnInspectButtonPressed();
 		PvPTests.RunUntilShown("Popup_Friend", 300);
 		FriendInfoPopupUIScene info = Root.Instance.Registry.GetMonoBehaviour<FriendInfoPopupUIScene>();
-		Assert.Equal(DIContainer.Character.GetLocalizedCharacterame("Warrior"), Text(info, "m_txtHeroInfo"));
-		Assert.True(int.TryParse(Text(info, "m_txtCombatPower"), out int combatPower));
+		Assert.Equal(DIContainer.Character.GetLocalizedCharacterame("Warrior"), CampTests.Text(info, "m_txtHeroInfo"));
+		Assert.True(int.TryParse(CampTests.Text(info, "m_txtCombatPower"), out int combatPower));
 		Screens.Back("Menu_Friends");
 		Search("LYRA0002").OnInviteButtonPressed();
 		Game.RunUntil(() => !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 300);
@@ -28,11 +28,11 @@ public class FriendTests
 		Assert.Equal(FriendStatus.OutgoingRequest, TestServer.Server.State.Player("standin-player-3").FriendStatus);
 		Screens.Back("Menu_Friends");
 		scene.GoToCategory("Requests");
-		Game.RunUntil(() => Blinds("Requests").Any(b => Text(b, "m_txtPlayerName") == "Odo"), 300);
-		Assert.DoesNotContain(Blinds("Requests"), b => Text(b, "m_txtPlayerName") == "Lyra");
+		Game.RunUntil(() => Blinds("Requests").Any(b => CampTests.Text(b, "m_txtPlayerName") == "Odo"), 300);
+		Assert.DoesNotContain(Blinds("Requests"), b => CampTests.Text(b, "m_txtPlayerName") == "Lyra");
 		scene.GoToCategory("Allies");
-		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Lyra"), 300);
-		Assert.Contains("Lyra", Blinds("Allies").Select(b => Text(b, "m_txtPlayerName")));
+		Game.RunUntil(() => Blinds("Allies").Any(b => CampTests.Text(b, "m_txtPlayerName") == "Lyra"), 300);
+		Assert.Contains("Lyra", Blinds("Allies").Select(b => CampTests.Text(b, "m_txtPlayerName")));
 		Screens.Back("Menu_Camp");
 	}
 
@@ -41,8 +41,8 @@ public class FriendTests
 	{
 		FriendlistUIScene scene = OpenFriends();
 		scene.GoToCategory("Requests");
-		Game.RunUntil(() => Blinds("Requests").Any(b => Text(b, "m_txtPlayerName") == "Kael"), 300);
-		FriendlistBlind received = Blinds("Requests").Single(b => Text(b, "m_txtPlayerName") == "Kael");
+		Game.RunUntil(() => Blinds("Requests").Any(b => CampTests.Text(b, "m_txtPlayerName") == "Kael"), 300);
+		FriendlistBlind received = Blinds("Requests").Single(b => CampTests.Text(b, "m_txtPlayerName") == "Kael");
 		received.OnAcceptanceSelected(true);
 		Game.RunUntil(() => !received, 300);
 		Assert.Equal(FriendStatus.Friend, TestServer.Server.State.Friend("standin-friend-4").FriendStatus);
@@ -51,8 +51,8 @@ public class FriendTests
 		Assert.Equal(ControllerContainer.FriendData.HasIncomingRequests(), marker.activeSelf);
 		PvPTests.RunUntilShown("Menu_Friends", 300);
 		scene.GoToCategory("Allies");
-		Game.RunUntil(() => Blinds("Allies").Any(b => Text(b, "m_txtPlayerName") == "Kael"), 300);
-		Assert.Contains("Kael", Blinds("Allies").Select(b => Text(b, "m_txtPlayerName")));
+		Game.RunUntil(() => Blinds("Allies").Any(b => CampTests.Text(b, "m_txtPlayerName") == "Kael"), 300);
+		Assert.Contains("Kael", Blinds("Allies").Select(b => CampTests.Text(b, "m_txtPlayerName")));
 		Screens.Back("Menu_Camp");
 	}
 
@@ -80,8 +80,8 @@ public class FriendTests
 		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
 		scene.GoToCategory("Invite");
 		FriendlistReferralCodeUIElement referral = scene.GetComponentInChildren<FriendlistReferralCodeUIElement>();
-		Game.RunUntil(() => Text(referral, "m_referralCodeText") != string.Empty, 10);
-		Assert.Equal(ControllerContainer.Account.GetFriendReferralCode(), Text(referral, "m_referralCodeText"));
+		Game.RunUntil(() => CampTests.Text(referral, "m_referralCodeText") != string.Empty, 10);
+		Assert.Equal(ControllerContainer.Account.GetFriendReferralCode(), CampTests.Text(referral, "m_referralCodeText"));
 		referral.OpenReferralCodeInputPopup();
 		PvPTests.RunUntilShown("Popup_SearchFriend", 300);
 		SearchFriendPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<SearchFriendPopupUIScene>();
@@ -110,11 +110,5 @@ public class FriendTests
 	{
 		GameObject tab = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>().transform.Find(category).gameObject;
 		return tab.GetComponentsInChildren<FriendlistBlind>().Where(b => b.gameObject.name.EndsWith("(Clone)")).ToList();
-	}
-
-	private static string Text(object target, string field)
-	{
-		object text = SceneData.GetField(target, field);
-		return text is UnityEngine.UI.Text ? ((UnityEngine.UI.Text)text).text : ((TMPro.TMP_Text)text).text;
 	}
 }
