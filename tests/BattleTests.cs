@@ -63,8 +63,7 @@ public class BattleTests
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		Assert.False(skill.IsSkillActive);
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1);
-		Game.RunUntil(() => skill.IsSkillActive, 300);
+		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1), () => skill.IsSkillActive, 300);
 		Assert.True(skill.IsSkillActive);
 		FinishBattle();
 	}
@@ -76,8 +75,7 @@ public class BattleTests
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		List<GEUnit> enemies = Enemies();
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1);
-		Game.RunUntil(() => skill.IsSkillActive, 300);
+		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1), () => skill.IsSkillActive, 300);
 		float before = enemies.Sum(e => e.Stats.CurrentHealth);
 		Game.RunUntil(() => !skill.IsSkillActive, 300);
 		Assert.True(enemies.Sum(e => e.Stats.CurrentHealth) < before);

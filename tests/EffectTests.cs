@@ -15,8 +15,7 @@ public class EffectTests
 		HashSet<string> spawned = new HashSet<string>();
 		Game.RunUntil(() => Spawned(spawned).Contains("FX_Warrior_Hit(Clone)"), 900);
 		Assert.Contains("FX_Warrior_Hit(Clone)", spawned);
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SAC.Shared.Enums.SkillSlot.Slot1);
-		Game.RunUntil(() => Spawned(spawned).Contains("FX_Warrior_Whirlwind(Clone)"), 300);
+		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SAC.Shared.Enums.SkillSlot.Slot1), () => Spawned(spawned).Contains("FX_Warrior_Whirlwind(Clone)"), 300);
 		Assert.Contains("FX_Warrior_Whirlwind(Clone)", spawned);
 		GameObject mesh = hero.GetComponentInChildren<AnimationEventHandler>().gameObject;
 		Assert.True(mesh.GetComponent<AnimationEventControlParticleSystems>().m_ParticleSystems[0].isPlaying);

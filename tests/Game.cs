@@ -131,6 +131,19 @@ static class Game
 		}
 	}
 
+	// A skill button can be refused while the hero's queue holds another skill (its weapon skill): the player taps again.
+	public static void PressUntil(Action press, Func<bool> done, int maxFrames)
+	{
+		RunUntil(() =>
+		{
+			if (!done())
+			{
+				press();
+			}
+			return done();
+		}, maxFrames);
+	}
+
 	public static void RunUntil(Func<bool> condition, int maxFrames)
 	{
 		for (int i = 0; i < maxFrames && !condition(); i++)

@@ -25,15 +25,7 @@ public class SkillBattleTests
 			Game.RunUntil(() => skill.GetEnemyTargets(false).Count > 0 && skill.GetSkillCooldownState() <= 0f, 900);
 			List<GEUnit> enemies = Enemies();
 			float before = enemies.Sum(e => e.Stats.CurrentHealth);
-			if (slot == SkillSlot.Ultimate)
-			{
-				battleUi.ExecuteHeroUltimatSkill();
-			}
-			else
-			{
-				battleUi.ExecuteSkill((int)slot);
-			}
-			Game.RunUntil(() => skill.IsSkillActive, 300);
+			Game.PressUntil(slot == SkillSlot.Ultimate ? (Action)battleUi.ExecuteHeroUltimatSkill : () => battleUi.ExecuteSkill((int)slot), () => skill.IsSkillActive, 300);
 			bool cast = skill.IsSkillActive;
 			Game.RunUntil(() => !skill.IsSkillActive, 600);
 			if (!cast || enemies.Sum(e => e.Stats.CurrentHealth) >= before)
