@@ -28,6 +28,13 @@ public static class WorldMapScenes
 			case "Popup_AllySelection":
 				SetField(sceneRoot.GetComponent<AllySelectionUIScene>(), "m_allyBlindPrefab", NewPrefab<FriendlistBlind>(sceneRoot.transform, "AllyBlind").transform);
 				break;
+			case "Popup_StoryDialog":
+				StoryDialogPopupUIScene story = sceneRoot.GetComponent<StoryDialogPopupUIScene>();
+				foreach (string side in new[] { "m_LeftBtn", "m_RightBtn" })
+				{
+					((GameObject)GetField(story, side)).AddComponent<Button>().onClick.AddListener(story.TriggerNextDialogLine);
+				}
+				break;
 		}
 	}
 
@@ -96,10 +103,12 @@ public static class WorldMapScenes
 		DifficultyToggles toggles = (DifficultyToggles)GetField(map, "m_difficultyToggles");
 		Toggle[] difficulties = new Toggle[Difficulties];
 		TextMeshProUGUI[] lockedTexts = new TextMeshProUGUI[Difficulties];
+		ToggleGroup group = toggles.gameObject.AddComponent<ToggleGroup>();
 		for (int i = 0; i < Difficulties; i++)
 		{
 			int difficulty = i;
 			difficulties[i] = NewPart<Toggle>(toggles.gameObject, "Difficulty" + i);
+			difficulties[i].group = group;
 			difficulties[i].onValueChanged.AddListener(on => { if (on) map.UpdateDifficultyUi(difficulty); });
 			lockedTexts[i] = difficulties[i].gameObject.AddComponent<TextMeshProUGUI>();
 		}

@@ -35,29 +35,4 @@ public class TutorialTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && Tutorials.IsTutorialActive, 2000);
 		Assert.Equal("CampInventory", Tutorials.CurrentTutorialSequence.m_SequenceName);
 	}
-
-	[Fact]
-	public void StoryDialogShowsItsLinesInOrderAdvancesOnPressSavesAndIsNotReplayed()
-	{
-		Game.ReachCamp(false);
-		StoryDialogPopupUIScene story = Root.Instance.Registry.GetMonoBehaviour<StoryDialogPopupUIScene>();
-		bool finished = false;
-		Assert.True(story.StartDialog("Story_Intro", () => finished = true, false));
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_StoryDialog" && !Game.UiRoot.IsInTransition(), 300);
-		TextMeshProUGUI text = (TextMeshProUGUI)SceneData.GetField(story, "m_LeftText");
-		Game.RunUntil(() => text.text == DIContainer.LocaService.Tr("story_intro_1"), 60);
-		Assert.Equal(DIContainer.LocaService.Tr("story_intro_1"), text.text);
-		story.TriggerNextDialogLine();
-		Game.RunUntil(() => text.text == DIContainer.LocaService.Tr("story_intro_2"), 60);
-		Assert.Equal(DIContainer.LocaService.Tr("story_intro_2"), text.text);
-		Assert.False(finished);
-		story.TriggerNextDialogLine();
-		Game.RunUntil(() => finished, 300);
-		Assert.True(finished);
-		Assert.Equal("Story_Intro", TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).CharacterStatsData.LastStoryStepFinished);
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 300);
-		bool skipped = false;
-		Assert.False(story.StartDialog("Story_Intro", () => skipped = true, false));
-		Assert.True(skipped);
-	}
 }

@@ -11,6 +11,10 @@ public class WorldMapTests
 	public void StageMarkerOfTheChapterOpensItsBattlePreparationAndBackLeadsToTheCamp()
 	{
 		WorldMapUIScene map = OpenWorldMap();
+		Toggle normal = map.DifficultyToggles.GetComponentsInChildren<Toggle>()[(int)ChapterDifficulty.Normal];
+		normal.OnPointerClick(null);
+		Assert.True(normal.isOn);
+		Assert.Equal(ChapterDifficulty.Normal, Root.Instance.Gamestate.CurrentDifficulty);
 		ChapterMapStagesGenerator generator = PressChapter(map, 1);
 		Assert.False(map.transform.Find("Chapter2").gameObject.activeSelf);
 		Assert.Equal("Stage: Stage_c1_1_m_normal", generator.StageMarkers.Single().name);
@@ -49,6 +53,8 @@ public class WorldMapTests
 	internal static BattlePreparationUIScene PressStageMarker(ChapterMapStagesGenerator generator)
 	{
 		generator.StageMarkers.First().GetComponent<ForceTouchButton>().OnPointerClick(null);
+		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattlePreparation" || Game.UiRoot.CurrentState == "Popup_StoryDialog") && !Game.UiRoot.IsInTransition(), 1500);
+		StoryDialogTests.ContinueStoryDialog();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 1500);
 		Game.RunUntil(() => false, 30);
 		return Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
