@@ -109,14 +109,8 @@ public class PvPTests
 	{
 		Game.PlayWarrior();
 		Screens.Press(FeatureType.Worldmap, "Menu_WorldMap");
-		Transform chapter = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().transform.Find("Chapter1");
-		Game.RunUntil(() => chapter.gameObject.activeInHierarchy, 300);
-		chapter.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
-		Game.RunUntil(() => false, 200);
-		Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>().GetComponentInChildren<ChapterMapStagesGenerator>().StageMarkers.First(m => m.name == "Stage: Stage_c1_1_m_normal").GetComponent<ForceTouchButton>().OnPointerClick(null);
-		RunUntilShown("Menu_BattlePreparation", 1500);
-		Game.RunUntil(() => false, 30);
-		BattlePreparationUIScene preparation = Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>();
+		BattlePreparationUIScene preparation = WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>(), 1));
+		Assert.Equal("Stage_c1_1_m_normal", Root.Instance.Gamestate.CurrentStageId);
 		BlitzBattleButtonUiElement blitz = ((BlitzBattleButtonUiElement[])Get(preparation, "m_blitzBattleButtonUiElements"))[0];
 		Assert.True(blitz.gameObject.activeSelf);
 		Assert.True(((AnimatedButton)Get(blitz, "m_blitzButton")).interactable);
