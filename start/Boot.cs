@@ -183,8 +183,8 @@ public static class Boot
 		RewardScenes.SetUp(sceneRoot);
 		GachaScenes.SetUp(sceneRoot);
 		SpecialOfferScenes.SetUp(sceneRoot);
-		TutorialScenes.SetUp(sceneRoot);
 		ArenaScenes.SetUp(sceneRoot);
+		TutorialScenes.SetUp(sceneRoot);
 		UpgradeScenes.SetUp(sceneRoot);
 		SkillScenes.SetUp(sceneRoot);
 	}

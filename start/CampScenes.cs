@@ -17,9 +17,9 @@ public static class CampScenes
 	{
 		GameObject button = new GameObject("CampFeature_" + feature);
 		button.SetActive(false);
-		button.transform.SetParent(sceneRoot.transform, false);
 		button.AddComponent<AnimatedButton>();
 		CampFeature campFeature = button.AddComponent<CampFeature>();
+		button.transform.SetParent(sceneRoot.transform, false);
 		SetField(campFeature, "m_featureType", feature);
 		SetField(campFeature, "m_featureNameLocaIdent", "ui_menu_camp_feature_" + feature.ToString().ToLowerInvariant());
 		button.SetActive(true);

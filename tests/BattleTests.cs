@@ -29,7 +29,7 @@ public class BattleTests
 	public void ThePotionButtonHealsTheHeroAndTheResultScreenShowsTheDungeonsMaterial()
 	{
 		Game.PlayWarrior();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Dungeon);
 		RunUntilShown("Menu_Dungeon");
 		IList dungeons = (IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
 		dungeons.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)SceneData.GetField(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron").OnExploreButtonPressed();

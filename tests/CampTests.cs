@@ -1,4 +1,3 @@
-using System;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using TMPro;
@@ -55,10 +54,38 @@ public class CampTests
 	public void WorldmapFeatureOpensTheWorldMap()
 	{
 		Game.ReachCamp();
-		CampFeature worldmap = Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap");
-		worldmap.OnFeatureButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+		Game.PressCampFeature(FeatureType.Worldmap);
+		PvPTests.RunUntilShown("Menu_WorldMap", 1500);
 		Assert.Equal("Menu_WorldMap", Game.UiRoot.CurrentState);
+	}
+
+	[Fact]
+	public void EachCampButtonShowsItsOwnNameAndUnlockLevel()
+	{
+		Game.ReachCamp();
+		CampFeature[] features = Root.Instance.Registry.GetMonoBehaviour<CampUIScene>().transform.Find("Features").GetComponentsInChildren<CampFeature>();
+		Assert.Equal(11, features.Length);
+		foreach (CampFeature feature in features)
+		{
+			FeatureType type = (FeatureType)SceneData.GetField(feature, "m_featureType");
+			Assert.Equal(DIContainer.LocaService.Tr("ui_menu_camp_feature_" + type.ToString().ToLowerInvariant()), Text(feature, "m_featureLabelText"));
+			Assert.Equal(string.Format(DIContainer.LocaService.Tr("generic_txt_levelnumber"), Root.Instance.Unlocks.GetFeatureUnlockLevel(type)), Text(feature, "m_featureLockedText"));
+		}
+	}
+
+	[Fact]
+	public void ALockedCampButtonTellsAtWhichLevelItsFeatureUnlocks()
+	{
+		Game.ReachCamp();
+		Assert.False(Root.Instance.Unlocks.IsFeatureUnlocked(FeatureType.Dungeon));
+		Game.PressCampFeature(FeatureType.Dungeon);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Notification" && !Game.UiRoot.IsInTransition(), 600);
+		NotificationPopupUIScene popup = UnityEngine.Object.FindObjectOfType<NotificationPopupUIScene>();
+		string text = Text(popup, "m_notificationText");
+		popup.OnAcceptButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Dungeons unlocks at level 8.", text);
+		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
 	internal static string Text(object target, string field)

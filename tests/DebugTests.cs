@@ -99,7 +99,7 @@ public class DebugBattleTests
 	{
 		Game.PlayWarrior();
 		DebugTests.OpenMenuInTheCamp();
-		System.Array.Find(Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
+		Game.PressCampFeature(SAC.Shared.Enums.FeatureType.Dungeon);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Dungeon" && !Game.UiRoot.IsInTransition(), 1500);
 		((DungeonUiSceneDungeonBlind)((System.Collections.IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds"))[1]).OnExploreButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_DifficultySelection" && !Game.UiRoot.IsInTransition(), 1500);

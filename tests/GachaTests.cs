@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
@@ -75,8 +74,7 @@ public class GachaTests
 		{
 			Root.Instance.Character.GetUnlockedFeatures().Add(FeatureType.Gacha);
 		}
-		CampFeature feature = Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Gacha");
-		feature.OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Gacha);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Gacha" && !Game.UiRoot.IsInTransition(), 1500);
 		Assert.Equal("Menu_Gacha", Game.UiRoot.CurrentState);
 		return Root.Instance.Registry.GetMonoBehaviour<GachaUIScene>();

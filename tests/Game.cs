@@ -1,5 +1,6 @@
 using System;
 using Chimera.UI;
+using SAC.Shared.Enums;
 using UnityEngine;
 using Xunit;
 
@@ -104,6 +105,11 @@ static class Game
 		CampUIScene camp = Root.Instance.Registry.GetMonoBehaviour<CampUIScene>();
 		RunUntil(() => camp.TutorialRoot.Find(buttonName) != null, 600);
 		camp.TutorialRoot.Find(buttonName).GetComponent<AnimatedButton>().onClick.Invoke();
+	}
+
+	public static void PressCampFeature(FeatureType feature)
+	{
+		Root.Instance.Registry.GetMonoBehaviour<CampUIScene>().transform.Find("Features/CampFeature_" + feature).GetComponent<AnimatedButton>().onClick.Invoke();
 	}
 
 	public static void CloseEntryPopups()

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using SAC.Shared.Enums;
@@ -56,7 +55,7 @@ public class InventoryTests
 	private static void OpenInventory()
 	{
 		Game.PlayWarrior();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Inventory").OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Inventory);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition() && ShownBlinds().Count == Root.Instance.Inventory.GetDisplayedInventoryCount(), 1200);
 		Game.RunUntil(() => false, 60);
 	}

@@ -10,7 +10,7 @@ public class NotificationTests
 	public void TheSilverChestsAdTryWatchedFromTheGachaScreenGrantsADrawOnTheServer()
 	{
 		Game.PlayWarrior();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Gacha").OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Gacha);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Gacha" && !Game.UiRoot.IsInTransition(), 1500);
 		GachaUIScene gacha = Root.Instance.Registry.GetMonoBehaviour<GachaUIScene>();
 		GameObject adTryButton = (GameObject)SceneData.GetField(gacha, "m_adTryButtonGameObject");

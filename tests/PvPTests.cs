@@ -173,7 +173,7 @@ static class Screens
 	public static void Press(FeatureType feature, string state)
 	{
 		Game.ReachCamp();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_" + feature).OnFeatureButtonPressed();
+		Game.PressCampFeature(feature);
 		PvPTests.RunUntilShown(state, 1500);
 		Assert.Equal(state, Game.UiRoot.CurrentState);
 	}

@@ -65,7 +65,7 @@ public class ShopTests
 
 	private static List<ShopOfferUIElement> OpenCategory(string category)
 	{
-		return Open(bar => Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Shop").OnFeatureButtonPressed(), null, category);
+		return Open(bar => Game.PressCampFeature(FeatureType.Shop), null, category);
 	}
 
 	private static List<ShopOfferUIElement> Open(Action<ResourcesUIElement> press, string category, string categoryToPick = null)

@@ -62,7 +62,7 @@ public class UpgradeTests
 	private static T Select<T>(int category, string itemId) where T : UpgradeUICategory
 	{
 		Game.PlayWarrior();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Upgrade").OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Upgrade);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Upgrade" && !Game.UiRoot.IsInTransition(), 1200);
 		UpgradeUIScene upgrade = Root.Instance.Registry.GetMonoBehaviour<UpgradeUIScene>();
 		new Action[] { upgrade.OpenEnhanceCategory, upgrade.OpenEvolveCategory, upgrade.OpenForgeCategory }[category]();

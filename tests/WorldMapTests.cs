@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using SAC.Shared.Enums;
 using UnityEngine;
@@ -24,7 +23,7 @@ public class WorldMapTests
 	internal static WorldMapUIScene OpenWorldMap(ChapterDifficulty difficulty = ChapterDifficulty.Normal)
 	{
 		Game.ReachCamp();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").OnFeatureButtonPressed();
+		Game.PressCampFeature(FeatureType.Worldmap);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
 		Game.RunUntil(() => false, 100);
 		WorldMapUIScene map = Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>();
