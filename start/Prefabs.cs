@@ -177,11 +177,22 @@ public static class Prefabs
 		}
 		sceneRoot.GetComponent<Animator>().runtimeAnimatorController.AddTransition("Visibility", "Hidden", "Hidden", "Hide");
 		BattleUIScene battleUi = sceneRoot.GetComponent<BattleUIScene>();
+		AnimatedButton pauseButton = NewChild(sceneRoot, "PauseButton").AddComponent<AnimatedButton>();
+		pauseButton.onClick.AddListener(battleUi.PauseButtonPressed);
+		SetField(battleUi, "m_pauseButton", pauseButton);
+		WaitForUserInput waves = sceneRoot.GetComponent<WaitForUserInput>();
+		UnityEngine.UI.Button continueButton = NewChild(sceneRoot, "ContinueButton").AddComponent<UnityEngine.UI.Button>();
+		continueButton.gameObject.SetActive(false);
+		continueButton.onClick.AddListener(waves.Continue);
+		SetField(waves, "m_continue", continueButton);
+		((AnimatedButton)GetField(GetField(battleUi, "m_ultimateSkillButtonBlind"), "m_UltiSkillButton")).onClick.AddListener(battleUi.ExecuteHeroUltimatSkill);
 		IList skillSlotBlinds = (IList)GetField(battleUi, "m_skillSlotBlinds");
 		foreach (string slot in s_skillSlots)
 		{
 			GameObject button = new GameObject("SkillButton_" + slot);
 			button.transform.SetParent(sceneRoot.transform, false);
+			int slotIndex = (int)Enum.Parse(typeof(SAC.Shared.Enums.SkillSlot), slot);
+			button.AddComponent<AnimatedButton>().onClick.AddListener(() => battleUi.ExecuteSkill(slotIndex));
 			skillSlotBlinds.Add(NewNested(battleUi, "SkillSlotBlind", "m_SkillSlot", slot, "m_SkillButtonBlind", button.AddComponent<SkillButtonBlind>()));
 		}
 		MenuConsumable menuConsumable = (MenuConsumable)GetField(battleUi, "m_menuConsumable");
@@ -189,9 +200,10 @@ public static class Prefabs
 		foreach (string field in new[] { "m_scrollButton", "m_potionButton" })
 		{
 			ConsumableButtonBlind button = (ConsumableButtonBlind)GetField(menuConsumable, field);
-			button.gameObject.AddComponent<AnimatedButton>();
+			button.gameObject.AddComponent<AnimatedButton>().onClick.AddListener(button.OnButtonPressed);
 			consumableButtons.Add(button);
 		}
+		GiveTextsOwnObjects(sceneRoot, true);
 		TutorialIntroSequenceController tutorialIntro = sceneRoot.GetComponent<TutorialIntroSequenceController>();
 		IList steps = (IList)GetField(tutorialIntro, "m_tutorialIntroSteps");
 		foreach (string step in s_tutorialIntroSteps)
