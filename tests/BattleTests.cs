@@ -26,34 +26,51 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ThePotionButtonHealsTheHeroAndTheResultScreenShowsTheDungeonsMaterial()
+	public void ThePotionButtonShowsTheServersPotionsAndHealsTheHeroInAStageBattle()
+	{
+		GEUnit hero = EffectTests.StartStageBattle();
+		InventoryData potion = ServerItem(i => i.Id == ServerCharacter().EquippedItems[InventorySubType.Potion]);
+		int potions = potion.Value;
+		ConsumableButtonBlind button = (ConsumableButtonBlind)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<MenuConsumable>(), "m_potionButton");
+		Game.RunUntil(() => hero.Stats.CurrentHealth < hero.Stats.MaxHealth && !Root.Instance.Gamestate.IsWaitingForNextWave, 900);
+		Assert.Equal(potions.ToString(), ((TMPro.TMP_Text)SceneData.GetField(button, "m_amountLabel")).text);
+		float health = hero.Stats.CurrentHealth;
+		button.GetComponent<AnimatedButton>().onClick.Invoke();
+		Assert.True(hero.Stats.CurrentHealth > health);
+		int looted = Root.Instance.Gamestate.CurrentStageLoot.Where(l => l.Name == potion.Name).Sum(l => l.Value);
+		FinishBattle();
+		Assert.Equal(potions - 1 + looted, ServerItem(i => i.Id == potion.Id).Value);
+	}
+
+	[Fact]
+	public void TwoIronDungeonBattlesInARowThroughTheResultsMapButtonAndAStageBattleAfterThemAreWon()
 	{
 		Game.PlayWarrior();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Dungeon").OnFeatureButtonPressed();
-		RunUntilShown("Menu_Dungeon");
-		IList dungeons = (IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
-		dungeons.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)SceneData.GetField(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron").OnExploreButtonPressed();
-		RunUntilShown("Menu_DifficultySelection");
-		((DungeonDifficultyUIDifficultyBlind)((IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
-		RunUntilShown("Menu_BattlePreparation");
-		Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>().StartBattle();
-		RunUntilShown("Menu_Combat");
-		GEUnit hero = Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
-		InventoryData potion = ServerItem(i => i.Subtype == (int)InventorySubType.Potion);
-		int potions = potion.Value;
-		Game.RunUntil(() => hero.Stats.CurrentHealth < hero.Stats.MaxHealth && !Root.Instance.Gamestate.IsWaitingForNextWave, 900);
-		float health = hero.Stats.CurrentHealth;
-		UnityEngine.Object.FindObjectsOfType<ConsumableButtonBlind>().First(b => b.ConsumableDatabaseId == potion.Id).OnButtonPressed();
-		Assert.True(hero.Stats.CurrentHealth > health);
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
-		RunUntilShown("Menu_BattleResult");
-		Transform loot = ((GameObject)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>(), "m_rewardLootGroup")).transform;
-		Game.RunUntil(() => loot.GetComponentsInChildren<InventoryBlind>().Any(IsMaterial), 600);
-		Assert.Contains(loot.GetComponentsInChildren<InventoryBlind>(), IsMaterial);
-		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
-		RunUntilShown("Menu_Camp");
-		Assert.Equal(potions - 1, ServerItem(i => i.Id == potion.Id).Value);
+		Screens.Press(FeatureType.Dungeon, "Menu_Dungeon");
+		for (int battle = 0; battle < 2; battle++)
+		{
+			IList dungeons = (IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
+			dungeons.Cast<DungeonUiSceneDungeonBlind>().First(b => ((DungeonBalancingData)SceneData.GetField(b, "m_dungeonBalancing")).NameId == "Dungeon_Iron").OnExploreButtonPressed();
+			RunUntilShown("Menu_DifficultySelection");
+			((DungeonDifficultyUIDifficultyBlind)((IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>(), "m_difficultyBinds"))[0]).OnSelectButtonPressed();
+			RunUntilShown("Menu_BattlePreparation");
+			Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>().StartBattle();
+			RunUntilShown("Menu_Combat");
+			Assert.NotNull(Root.Instance.Registry.GetMonoBehaviour<CoreGameplay>().Hero.UnitModelLinker);
+			Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
+			RunUntilShown("Menu_BattleResult");
+			Assert.Equal("Menu_BattleResult", Game.UiRoot.CurrentState);
+			Transform loot = ((GameObject)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>(), "m_rewardLootGroup")).transform;
+			Game.RunUntil(() => loot.GetComponentsInChildren<InventoryBlind>().Any(IsMaterial), 600);
+			Assert.Contains(loot.GetComponentsInChildren<InventoryBlind>(), IsMaterial);
+			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToHotSpotMap();
+			PvPTests.RunUntilShown("Menu_Dungeon", 3000);
+		}
 		Assert.True(ServerCharacter().CharacterStatsData.MapProgress["Stage_Dungeon_Iron_1"].StarsByChapterDifficulty[ChapterDifficulty.None] > 0);
+		Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>().CloseUi();
+		PvPTests.RunUntilShown("Menu_Camp", 3000);
+		EffectTests.StartStageBattle();
+		FinishBattle();
 	}
 
 	[Fact]
@@ -63,7 +80,7 @@ public class BattleTests
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		Assert.False(skill.IsSkillActive);
-		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1), () => skill.IsSkillActive, 300);
+		Game.PressUntil(() => Press("SkillButton_Slot1"), () => skill.IsSkillActive, 300);
 		Assert.True(skill.IsSkillActive);
 		FinishBattle();
 	}
@@ -75,7 +92,7 @@ public class BattleTests
 		WaitForEnemyInReach(hero);
 		BaseSkill skill = Skills(hero)[SkillSlot.Slot1];
 		List<GEUnit> enemies = Enemies();
-		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SkillSlot.Slot1), () => skill.IsSkillActive, 300);
+		Game.PressUntil(() => Press("SkillButton_Slot1"), () => skill.IsSkillActive, 300);
 		float before = enemies.Sum(e => e.Stats.CurrentHealth);
 		Game.RunUntil(() => !skill.IsSkillActive, 300);
 		Assert.True(enemies.Sum(e => e.Stats.CurrentHealth) < before);
@@ -90,6 +107,11 @@ public class BattleTests
 		Game.RunUntil(() => hero.Stats.CurrentHealth < before, 900);
 		Assert.True(hero.Stats.CurrentHealth < before);
 		FinishBattle();
+	}
+
+	internal static void Press(string button)
+	{
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 	}
 
 	private static void WaitForEnemyInReach(GEUnit hero)

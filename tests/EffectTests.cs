@@ -15,12 +15,12 @@ public class EffectTests
 		HashSet<string> spawned = new HashSet<string>();
 		Game.RunUntil(() => Spawned(spawned).Contains("FX_Warrior_Hit(Clone)"), 900);
 		Assert.Contains("FX_Warrior_Hit(Clone)", spawned);
-		Game.PressUntil(() => Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ExecuteSkill((int)SAC.Shared.Enums.SkillSlot.Slot1), () => Spawned(spawned).Contains("FX_Warrior_Whirlwind(Clone)"), 300);
+		Game.PressUntil(() => BattleTests.Press("SkillButton_Slot1"), () => Spawned(spawned).Contains("FX_Warrior_Whirlwind(Clone)"), 300);
 		Assert.Contains("FX_Warrior_Whirlwind(Clone)", spawned);
 		GameObject mesh = hero.GetComponentInChildren<AnimationEventHandler>().gameObject;
 		Assert.True(mesh.GetComponent<AnimationEventControlParticleSystems>().m_ParticleSystems[0].isPlaying);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "Sfx_Battle_Attack_01" && s.spatialBlend == 1f);
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().PauseButtonPressed();
+		BattleTests.Press("PauseButton");
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);
 		ScreenBlur blur = UnityEngine.Object.FindObjectOfType<ScreenBlur>();
 		Assert.True(blur.gameObject.activeInHierarchy);
@@ -53,7 +53,7 @@ public class EffectTests
 		for (int wave = 0; wave < 10 && Game.UiRoot.CurrentState == "Menu_Combat"; wave++)
 		{
 			Game.RunUntil(() => Game.UiRoot.CurrentState != "Menu_Combat" || next.gameObject.activeInHierarchy, 3000);
-			waves.Continue();
+			next.onClick.Invoke();
 		}
 		Game.RunUntil(() => (Game.UiRoot.CurrentState == "Menu_BattleResult" || Game.UiRoot.CurrentState == "Menu_Defeat") && !Game.UiRoot.IsInTransition(), 1000);
 		string result = Game.UiRoot.CurrentState;

@@ -17,7 +17,6 @@ public class SkillBattleTests
 	{
 		Game.PlayHero(heroClass);
 		GEUnit hero = EffectTests.StartStageBattle();
-		BattleUIScene battleUi = Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>();
 		List<string> failed = new List<string>();
 		foreach (SkillSlot slot in s_slots)
 		{
@@ -25,7 +24,7 @@ public class SkillBattleTests
 			Game.RunUntil(() => skill.GetEnemyTargets(false).Count > 0 && skill.GetSkillCooldownState() <= 0f, 900);
 			List<GEUnit> enemies = Enemies();
 			float before = enemies.Sum(e => e.Stats.CurrentHealth);
-			Game.PressUntil(slot == SkillSlot.Ultimate ? (Action)battleUi.ExecuteHeroUltimatSkill : () => battleUi.ExecuteSkill((int)slot), () => skill.IsSkillActive, 300);
+			Game.PressUntil(() => BattleTests.Press(slot == SkillSlot.Ultimate ? "ultimateSkillButtonBlind/UltiSkillButton" : "SkillButton_" + slot.ToString().Replace("Skill", "Slot")), () => skill.IsSkillActive, 300);
 			bool cast = skill.IsSkillActive;
 			Game.RunUntil(() => !skill.IsSkillActive, 600);
 			if (!cast || enemies.Sum(e => e.Stats.CurrentHealth) >= before)
@@ -60,7 +59,7 @@ public class SkillBattleTests
 
 	private static void LeaveBattle()
 	{
-		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().PauseButtonPressed();
+		BattleTests.Press("PauseButton");
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);
 		UnityEngine.Object.FindObjectOfType<PauseUIScene>().GoToCamp();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 2000);
