@@ -17,6 +17,12 @@ public static class Prefabs
 	private const float SkillStateLength = 1f;
 	private const string AttackSound = "AudioAssets/Sfx_Battle_Attack";
 	private const string AudioSource3D = "AudioSource_3D";
+	private const int ResultStars = 3;
+
+	private static readonly Dictionary<string, string> s_defeatBanners = new Dictionary<string, string>
+	{
+		{ "m_levelUpImage", "ui_popup_level_up_level_header" }, { "m_upgradeImage", "ui_menu_camp_feature_upgrade" }, { "m_enhanceImage", "ui_menu_upgrade_tab_enhance" }
+	};
 
 	private static readonly Dictionary<string, string[]> s_unitMeshes = new Dictionary<string, string[]>
 	{
@@ -166,6 +172,16 @@ public static class Prefabs
 			slotBlind.AddComponent<InventoryBlind>();
 			Resources.Register("Prefabs/InventorySlotBlind", slotBlind);
 			SetField(sceneRoot.GetComponent<BattleResultUIScene>(), "m_inventorySlotBlind", slotBlind);
+			SetUpBattleResult(sceneRoot);
+		}
+		if (sceneRoot.name == "Menu_Defeat")
+		{
+			BattleLostUIScene defeat = sceneRoot.GetComponent<BattleLostUIScene>();
+			NewPart<TMPro.TextMeshProUGUI>(sceneRoot, "Header").text = DIContainer.LocaService.Tr("pvp_battle_report_result_defeat");
+			foreach (KeyValuePair<string, string> banner in s_defeatBanners)
+			{
+				NewPart<TMPro.TextMeshProUGUI>(((Component)GetField(defeat, banner.Key)).gameObject, "Caption").text = DIContainer.LocaService.Tr(banner.Value);
+			}
 		}
 		if (sceneRoot.name == "Popup_Revive")
 		{
@@ -199,6 +215,29 @@ public static class Prefabs
 			string[] parts = step.Split(':');
 			steps.Add(NewNested(tutorialIntro, "TutorialIntroStep", "TutorialIntroStepType", parts[0], "StepTrigger", parts[1]));
 		}
+	}
+
+	private static void SetUpBattleResult(GameObject sceneRoot)
+	{
+		BattleResultUIScene result = sceneRoot.GetComponent<BattleResultUIScene>();
+		IList stars = (IList)GetField(result, "m_scoreAnimator");
+		for (int i = 0; i < ResultStars; i++)
+		{
+			RuntimeAnimatorController star = new RuntimeAnimatorController();
+			star.AddLayer(BaseLayer, "Hidden");
+			star.AddTransition(BaseLayer, "Hidden", "Shown", "Show");
+			Animator animator = NewChild(sceneRoot, "Star" + i).AddComponent<Animator>();
+			animator.runtimeAnimatorController = star;
+			stars.Add(animator);
+		}
+		sceneRoot.GetComponent<Animator>().runtimeAnimatorController.AddEvent("Visibility", "Visible", 0.5f, "ShowStarRating");
+		LevelProgress progress = (LevelProgress)GetField(result, "m_levelProgress");
+		SetField(progress, "m_fullBarTimeInSec", 1f);
+		SetField(progress, "m_progressSoundInterval", 0.25f);
+		SetField(progress, "m_progressSound", NewChild(progress.gameObject, "Sfx_UI_Item_Add"));
+		SetField(progress, "m_txtLevel", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "Level"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevel") });
+		SetField(progress, "m_txtLevelUp", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "LevelUp"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevelUp") });
+		((IList)GetField(progress, "m_txtXP")).Add(NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "XP"));
 	}
 
 	private static void AddUnitChildren()

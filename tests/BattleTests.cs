@@ -106,7 +106,7 @@ public class BattleTests
 		RunUntilShown("Menu_Camp");
 	}
 
-	private static void RunUntilShown(string state)
+	internal static void RunUntilShown(string state)
 	{
 		Game.RunUntil(() => Game.UiRoot.CurrentState == state && !Game.UiRoot.IsInTransition(), 3000);
 	}
@@ -117,12 +117,12 @@ public class BattleTests
 		return package != null && package.m_InventoryData.Subtype == (int)InventorySubType.Material_Ingredient;
 	}
 
-	private static CharacterData ServerCharacter()
+	internal static CharacterData ServerCharacter()
 	{
 		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName());
 	}
 
-	private static InventoryData ServerItem(Func<InventoryData, bool> match)
+	internal static InventoryData ServerItem(Func<InventoryData, bool> match)
 	{
 		return ServerCharacter().Inventory.First(match);
 	}

@@ -60,6 +60,18 @@ public class DebugTests
 	}
 
 	[Fact]
+	public void LevelUp1RaisesTheHerosLevelByOneOnTheServer()
+	{
+		Game.PlayWarrior();
+		OpenMenuInTheCamp();
+		int level = Root.Instance.Character.GetCurrentLevel();
+		Press("Character", "Level up 1");
+		Game.RunUntil(() => Root.Instance.Character.GetCurrentLevel() != level, 300);
+		Assert.Equal(level + 1, TestServer.Server.State.Character("Warrior").Level);
+		Assert.Equal(level + 1, Root.Instance.Character.GetCurrentLevel());
+	}
+
+	[Fact]
 	public void ToggleFpsShowsTheMeasuredFrameRateAndHidesItAgain()
 	{
 		OpenMenuInTheCamp();

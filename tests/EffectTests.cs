@@ -60,6 +60,11 @@ public class EffectTests
 		if (result == "Menu_BattleResult")
 		{
 			Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
+			Game.RunUntil(() => Game.UiRoot.CurrentState != result && !Game.UiRoot.IsInTransition(), 1000);
+			if (Game.UiRoot.CurrentState == "Popup_LevelUp")
+			{
+				Root.Instance.Registry.GetMonoBehaviour<LevelUpPopupUIScene>().CloseLevelupPopup();
+			}
 		}
 		else if (result == "Menu_Defeat")
 		{

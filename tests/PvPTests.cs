@@ -26,13 +26,14 @@ public class PvPTests
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
 		RunUntilShown("Menu_PvPResult", 6000);
 		Assert.Equal("Menu_PvPResult", Game.UiRoot.CurrentState);
-		Assert.Equal(enemy.PlayerName, TestServer.Server.State.Data.PvpResults[0].PlayerName);
-		Assert.True(TestServer.Server.State.Data.PvpResults[0].Win);
+		Assert.Equal(enemy.PlayerName, TestServer.Server.State.Data.PvpResults.Last().PlayerName);
+		Assert.True(TestServer.Server.State.Data.PvpResults.Last().Win);
 		Assert.Equal(honor + TestServer.Server.State.Data.PvpWinHonor, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.HonorTokens));
 		Assert.Equal(server.PvpRank, Root.Instance.Character.GetFullCharacterData().PvpRank);
 		Root.Instance.Registry.GetMonoBehaviour<PvPResultUi>().OnConfirmButtonPressed();
 		RunUntilShown("Menu_PvP", 3000);
 		Assert.Equal("Menu_PvP", Game.UiRoot.CurrentState);
+		ReportsShowTheNewestFirst(Root.Instance.Registry.GetMonoBehaviour<PvPUIScene>());
 		Screens.Back("Menu_Camp");
 	}
 
@@ -75,17 +76,7 @@ public class PvPTests
 	[Fact]
 	public void TheBattleReportsShowTheResultsFromTheServer()
 	{
-		PvPUIScene scene = OpenArena();
-		scene.GoToPvPCategory((int)PvPUiState.Rankings);
-		scene.m_categoryRankings.DisplayBattleReportPopup();
-		RunUntilShown("Popup_BattleReport", 600);
-		PvPBattleReportPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<PvPBattleReportPopupUIScene>();
-		PvPBattleReportListElement[] shown = ((IList)Get(popup, "m_battleReportListElements")).Cast<PvPBattleReportListElement>().Where(e => e.gameObject.activeSelf).ToArray();
-		PvpResultData[] results = TestServer.Server.State.Data.PvpResults.AsEnumerable().Reverse().ToArray();
-		Assert.Equal(results.Select(r => r.PlayerName), shown.Select(e => ((UnityEngine.UI.Text)Get(e, "m_playerNameText")).text));
-		Assert.Equal(results.Select(r => DIContainer.LocaService.Tr(r.Win ? "pvp_battle_report_result_victory" : "pvp_battle_report_result_defeat")), shown.Select(e => ((TMP_Text)Get(e, "m_resultText")).text));
-		popup.OnCloseButtonPressed();
-		RunUntilShown("Menu_PvP", 600);
+		ReportsShowTheNewestFirst(OpenArena());
 		Screens.Back("Menu_Camp");
 	}
 
@@ -142,6 +133,20 @@ public class PvPTests
 		PvPUIScene scene = Root.Instance.Registry.GetMonoBehaviour<PvPUIScene>();
 		Game.RunUntil(() => (bool)Get(scene, "m_togglesActivated"), 100);
 		return scene;
+	}
+
+	private static void ReportsShowTheNewestFirst(PvPUIScene scene)
+	{
+		scene.GoToPvPCategory((int)PvPUiState.Rankings);
+		scene.m_categoryRankings.DisplayBattleReportPopup();
+		RunUntilShown("Popup_BattleReport", 600);
+		PvPBattleReportPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<PvPBattleReportPopupUIScene>();
+		PvPBattleReportListElement[] shown = ((IList)Get(popup, "m_battleReportListElements")).Cast<PvPBattleReportListElement>().Where(e => e.gameObject.activeSelf).ToArray();
+		PvpResultData[] results = TestServer.Server.State.Data.PvpResults.OrderByDescending(r => r.PvpTime).ToArray();
+		Assert.Equal(results.Select(r => r.PlayerName), shown.Select(e => ((UnityEngine.UI.Text)Get(e, "m_playerNameText")).text));
+		Assert.Equal(results.Select(r => DIContainer.LocaService.Tr(r.Win ? "pvp_battle_report_result_victory" : "pvp_battle_report_result_defeat")), shown.Select(e => ((TMP_Text)Get(e, "m_resultText")).text));
+		popup.OnCloseButtonPressed();
+		RunUntilShown("Menu_PvP", 600);
 	}
 
 	private static Animator Claim(PvPRewardUIElement element)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 
@@ -74,6 +75,10 @@ namespace GameServerStub
 			{
 				InventoryData copy = JsonConvert.DeserializeObject<InventoryData>(JsonConvert.SerializeObject(item));
 				copy.Value *= times;
+				if (copy.Subtype == (int)InventorySubType.CURRENCY_XP)
+				{
+					copy.Subtype = (int)InventorySubType.Experience;
+				}
 				if (copy.Subtype == (int)InventorySubType.MainHand && copy.WeaponSkill == 0)
 				{
 					copy.WeaponSkill = Balancing.WeaponSkill(copy.Name);
@@ -91,8 +96,28 @@ namespace GameServerStub
 					character.Inventory.Add(copy);
 				}
 				added.Add(copy);
+				if (copy.Subtype == (int)InventorySubType.Experience)
+				{
+					LevelUp(character, stack ?? copy);
+				}
 			}
 			return added;
+		}
+
+		private void LevelUp(CharacterData character, InventoryData experience)
+		{
+			UserProgressBalancingData next;
+			while ((next = Balancing.All<UserProgressBalancingData>().FirstOrDefault(p => p.NameId == (character.Level + 1).ToString())) != null && experience.Value >= next.CharacterXP)
+			{
+				experience.Value -= next.CharacterXP;
+				character.Level++;
+				character.UnlockedFeatures.AddRange(next.UnlockedFeatures.Except(character.UnlockedFeatures).ToList());
+				Add(character, Balancing.Loots(next.ChestRewards));
+				foreach (KeyValuePair<InventorySubType, int> reward in next.CurrencyRewards)
+				{
+					Earn(character, reward.Key, reward.Value);
+				}
+			}
 		}
 
 		public void Spend(CharacterData character, InventorySubType currency, int amount)

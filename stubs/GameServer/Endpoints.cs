@@ -673,7 +673,7 @@ namespace GameServerStub
 					enemy.Character.PvpRank = rank;
 				}
 			}
-			m_state.Data.PvpResults.Insert(0, new PvpResultData { EnemyCharacterId = r.EnemyCharacterId, PlayerName = enemy.PlayerName, Level = enemy.Character.Level, PvpTime = AccountState.Now, RankChange = rankChange, Win = r.Win });
+			m_state.Data.PvpResults.Add(new PvpResultData { EnemyCharacterId = r.EnemyCharacterId, PlayerName = enemy.PlayerName, Level = enemy.Character.Level, PvpTime = AccountState.Now, RankChange = rankChange, Win = r.Win });
 			return new PvpEndResponseDto { Character = c, InventoryBlob = m_state.Blob(c) };
 		}
 
