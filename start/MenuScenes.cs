@@ -1,4 +1,4 @@
-// The start's audio assets, text styles, language selection and toast: what the boot scene's AudioManager, the Resources and the menus' prefabs hold.
+// The start's audio assets and the sounds that prefabs name, text styles, settings, language selection and toast: what the boot scene's AudioManager, the Resources and the menus' prefabs hold.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +8,7 @@ using Chimera.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static SceneData;
 
@@ -15,7 +16,7 @@ public static class MenuScenes
 {
 	private static readonly string[] s_music = { "Mus_Menu", "Mus_Character", "Mus_Battle", "Mus_PvP", "Mus_Boss" };
 
-	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip", "Sfx_Battle_Attack", "Sfx_UI_ToggleOn", "Sfx_UI_ToggleOff" };
+	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip", "Sfx_Battle_Attack", "Sfx_UI_ToggleOn", "Sfx_UI_ToggleOff", "Sfx_UI_ButtonClick", "Sfx_UI_XpProgress" };
 
 	private static readonly KeyValuePair<string, int>[] s_textStyleRegions =
 	{
@@ -76,6 +77,14 @@ public static class MenuScenes
 
 	public static void SetUp(GameObject sceneRoot)
 	{
+		foreach (ForceTouchButton button in sceneRoot.GetComponentsInChildren<ForceTouchButton>(true))
+		{
+			button.m_submitSound = NewSound(button.gameObject, "Sfx_UI_ButtonClick");
+		}
+		foreach (LevelProgress progress in sceneRoot.GetComponentsInChildren<LevelProgress>(true))
+		{
+			SetField(progress, "m_progressSound", NewSound(progress.gameObject, "Sfx_UI_XpProgress"));
+		}
 		if (sceneRoot.name == "Menu_LanguageSelection")
 		{
 			MonoBehaviour scene = Array.Find(sceneRoot.GetComponents<MonoBehaviour>(), behaviour => behaviour.GetType().Name == "LanguageSelectionUIScene");
@@ -110,6 +119,12 @@ public static class MenuScenes
 			((AnimatedToggle)GetField(settings, "m_soundToggle")).onValueChanged.AddListener(settings.ToggleSound);
 			((Slider)GetField(settings, "m_musicSlider")).onValueChanged.AddListener(value => settings.OnMusicSliderChanged());
 			((Slider)GetField(settings, "m_soundSlider")).onValueChanged.AddListener(value => settings.OnSoundSliderChanged());
+			foreach (SacLocalNotificationType type in Enum.GetValues(typeof(SacLocalNotificationType)))
+			{
+				AnimatedToggle toggle = NewChild(sceneRoot, "Toggle_" + type + "Notifications").AddComponent<AnimatedToggle>();
+				toggle.onValueChanged.AddListener((UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityAction<bool>), settings, "Toggle" + type + "Notifications"));
+				AddEntry(settings, "m_notificationSettings", "m_SacLocalNotificationType", type, "m_SettingsToggle", toggle);
+			}
 			foreach (AnimatedToggle toggle in sceneRoot.GetComponentsInChildren<AnimatedToggle>(true))
 			{
 				SetSounds(toggle);
@@ -154,10 +169,15 @@ public static class MenuScenes
 
 	private static void SetSounds(AnimatedToggle toggle)
 	{
-		toggle.m_OnSound = NewChild(toggle.gameObject, "Sfx_UI_ToggleOn");
-		toggle.m_OffSound = NewChild(toggle.gameObject, "Sfx_UI_ToggleOff");
-		toggle.m_OnSound.SetActive(false);
-		toggle.m_OffSound.SetActive(false);
+		toggle.m_OnSound = NewSound(toggle.gameObject, "Sfx_UI_ToggleOn");
+		toggle.m_OffSound = NewSound(toggle.gameObject, "Sfx_UI_ToggleOff");
+	}
+
+	private static GameObject NewSound(GameObject owner, string sound)
+	{
+		GameObject soundObject = NewChild(owner, sound);
+		soundObject.SetActive(false);
+		return soundObject;
 	}
 
 	private static GenericAssetProvider Provider(string name)

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -25,6 +27,32 @@ public class AudioTests
 		Assert.Equal(0.7f, played.volume, 3);
 		Assert.True(played.isPlaying);
 		Assert.False(played.loop);
+	}
+
+	[Fact]
+	public void PressingTheShortcutsToggleACampButtonAndAStageMarkerLogsNoAudioError()
+	{
+		Game.ReachCamp();
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			AnimatedToggle shortcuts = (AnimatedToggle)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<ShortcutsUIElement>(), "m_animatedToggle");
+			shortcuts.OnPointerClick(null);
+			shortcuts.OnPointerClick(null);
+			Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").GetComponent<AnimatedButton>().onClick.Invoke();
+			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
+			Game.RunUntil(() => false, 100);
+			BattlePreparationUIScene preparation = WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>(), 1));
+			WorldMapTests.BackToCamp(preparation);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
+		Assert.DoesNotContain("Failed to load audio asset", log.ToString());
 	}
 
 	[Fact]

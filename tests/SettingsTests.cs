@@ -37,12 +37,7 @@ public class SettingsTests
 	[Fact]
 	public void MovingTheSoundSliderPlaysTheExampleSoundAndTheMusicTogglePlaysItsSounds()
 	{
-		Game.ReachCamp();
-		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
-		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSettingsButtonPressed();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Settings" && !Game.UiRoot.IsInTransition(), 600);
-		SettingsUIScene settings = Root.Instance.Registry.GetMonoBehaviour<SettingsUIScene>();
+		SettingsUIScene settings = OpenSettings();
 		((Slider)SceneData.GetField(settings, "m_soundSlider")).value = 0.5f;
 		Assert.Contains("Sfx_UI_Notification_01", Playing());
 		AnimatedToggle music = (AnimatedToggle)SceneData.GetField(settings, "m_musicToggle");
@@ -50,6 +45,39 @@ public class SettingsTests
 		Assert.Contains("Sfx_UI_ToggleOff_01", Playing());
 		music.isOn = true;
 		Assert.Contains("Sfx_UI_ToggleOn_01", Playing());
+		CloseSettings();
+	}
+
+	[Fact]
+	public void TheNotificationTogglesShowAndStoreTheChoiceOfEachType()
+	{
+		SettingsUIScene settings = OpenSettings();
+		SacLocalNotificationType[] types = (SacLocalNotificationType[])System.Enum.GetValues(typeof(SacLocalNotificationType));
+		AnimatedToggle[] toggles = types.Select(type => settings.transform.Find("Toggle_" + type + "Notifications").GetComponent<AnimatedToggle>()).ToArray();
+		Assert.All(toggles, toggle => Assert.True(toggle.isOn));
+		toggles[0].OnPointerClick(null);
+		Assert.Equal(0, DIContainer.StorageService.GetInt(Root.Instance.Balancing.GetSettingsNameForNotificationType(types[0]), 1));
+		CloseSettings();
+		OpenSettings();
+		Assert.False(toggles[0].isOn);
+		Assert.All(toggles.Skip(1), toggle => Assert.True(toggle.isOn));
+		toggles[0].OnPointerClick(null);
+		Assert.Equal(1, DIContainer.StorageService.GetInt(Root.Instance.Balancing.GetSettingsNameForNotificationType(types[0]), 0));
+		CloseSettings();
+	}
+
+	private static SettingsUIScene OpenSettings()
+	{
+		Game.ReachCamp();
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnSettingsButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Settings" && !Game.UiRoot.IsInTransition(), 600);
+		return Root.Instance.Registry.GetMonoBehaviour<SettingsUIScene>();
+	}
+
+	private static void CloseSettings()
+	{
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
 		ControllerContainer.UiStack.Back();

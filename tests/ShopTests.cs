@@ -8,10 +8,12 @@ using Xunit;
 public class ShopTests
 {
 	[Fact]
-	public void TheResourceBarsGoldAndDiamondButtonsOpenTheirShopsAndTheGoldOfferTradesDiamondsForGold()
+	public void TheResourceBarsGoldAndDiamondButtonsOpenTheirShopsUnderTheirOwnHeadersAndTheGoldOfferTradesDiamondsForGold()
 	{
 		Assert.Contains(Open(bar => bar.GoToDiamondShop(), "DiamondCategory"), o => o.gameObject.activeInHierarchy && o.ShopOfferBalancingData.NameId == "Offer_Diamonds_Small");
+		Assert.Equal("Shop - Diamonds", CurrencyHeader());
 		List<ShopOfferUIElement> offers = Open(bar => bar.GoToGoldShop(), "GoldCategory");
+		Assert.Equal("Shop - Gold", CurrencyHeader());
 		int gold = Amount(InventorySubType.Gold);
 		int diamonds = Amount(InventorySubType.Diamond);
 		offers.Single(o => o.gameObject.activeInHierarchy).OnBuyButtonPressed();
@@ -86,6 +88,11 @@ public class ShopTests
 		Game.RunUntil(() => offers().Count > 0 && !offers().Intersect(previous).Any(), 600);
 		Assert.Equal("Menu_Shop", Game.UiRoot.CurrentState);
 		return offers();
+	}
+
+	private static string CurrencyHeader()
+	{
+		return CampTests.Text(SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>(), "m_currencyCategoryTopBar"), "m_shopHeaderText");
 	}
 
 	private static int Amount(InventorySubType currency)
