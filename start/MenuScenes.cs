@@ -18,6 +18,12 @@ public static class MenuScenes
 
 	private static readonly string[] s_sounds = { "Sfx_UI_Notification", "Sfx_UI_TooltipOpen", "Sfx_UI_SwitchPillar", "Sfx_UI_SelectAlly", "Sfx_UI_Item_Add", "Sfx_UI_Equip", "Sfx_Battle_Attack", "Sfx_UI_ToggleOn", "Sfx_UI_ToggleOff", "Sfx_UI_ButtonClick", "Sfx_UI_XpProgress" };
 
+	private static readonly string[][] s_prefabSounds =
+	{
+		new[] { "ForceTouchButton", "m_submitSound", "Sfx_UI_ButtonClick" }, new[] { "LevelProgress", "m_progressSound", "Sfx_UI_XpProgress" },
+		new[] { "MessageUIList", "m_claimSfx", "Sfx_UI_Item_Add" }, new[] { "MessageUIListElement", "m_claimSfx", "Sfx_UI_Item_Add" }
+	};
+
 	private static readonly KeyValuePair<string, int>[] s_textStyleRegions =
 	{
 		new KeyValuePair<string, int>("English", 30), new KeyValuePair<string, int>("German", 26), new KeyValuePair<string, int>("French", 28)
@@ -77,13 +83,15 @@ public static class MenuScenes
 
 	public static void SetUp(GameObject sceneRoot)
 	{
-		foreach (ForceTouchButton button in sceneRoot.GetComponentsInChildren<ForceTouchButton>(true))
+		foreach (MonoBehaviour behaviour in sceneRoot.GetComponentsInChildren<MonoBehaviour>(true))
 		{
-			button.m_submitSound = NewSound(button.gameObject, "Sfx_UI_ButtonClick");
-		}
-		foreach (LevelProgress progress in sceneRoot.GetComponentsInChildren<LevelProgress>(true))
-		{
-			SetField(progress, "m_progressSound", NewSound(progress.gameObject, "Sfx_UI_XpProgress"));
+			foreach (string[] sound in s_prefabSounds)
+			{
+				if (behaviour.GetType().Name == sound[0])
+				{
+					SetField(behaviour, sound[1], NewSound(behaviour.gameObject, sound[2]));
+				}
+			}
 		}
 		if (sceneRoot.name == "Menu_LanguageSelection")
 		{

@@ -604,7 +604,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject))
 			{
-				return fieldName.EndsWith("Sound") ? null : NewChild(go, fieldName).gameObject;
+				return fieldName.EndsWith("Sound") || fieldName.EndsWith("Sfx", StringComparison.OrdinalIgnoreCase) ? null : NewChild(go, fieldName).gameObject;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
