@@ -83,7 +83,7 @@ public static class Boot
 	private static readonly Dictionary<string, string[]> s_visibleEvents = new Dictionary<string, string[]>
 	{
 		{ "Menu_TutorialIntro", new[] { "3", "OnIntroFinished" } },
-		{ "Menu_BattleResult", new[] { "0", "SpawnHero" } },
+		{ "Menu_BattleResult", new[] { "0", "SpawnHero", "0.5", "ShowStarRating" } },
 		{ "Menu_EnemyIntro", new[] { "0.5", "TriggerEnemyIntroductionSkill", "2", "StartNextWave", "2", "SwitchUIToBattle" } }
 	};
 

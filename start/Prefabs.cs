@@ -242,11 +242,9 @@ public static class Prefabs
 			animator.runtimeAnimatorController = star;
 			stars.Add(animator);
 		}
-		sceneRoot.GetComponent<Animator>().runtimeAnimatorController.AddEvent("Visibility", "Visible", 0.5f, "ShowStarRating");
 		LevelProgress progress = (LevelProgress)GetField(result, "m_levelProgress");
 		SetField(progress, "m_fullBarTimeInSec", 1f);
 		SetField(progress, "m_progressSoundInterval", 0.25f);
-		SetField(progress, "m_progressSound", NewChild(progress.gameObject, "Sfx_UI_Item_Add"));
 		SetField(progress, "m_txtLevel", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "Level"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevel") });
 		SetField(progress, "m_txtLevelUp", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "LevelUp"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevelUp") });
 		((IList)GetField(progress, "m_txtXP")).Add(NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "XP"));
