@@ -142,6 +142,16 @@ public static class MenuScenes
 		{
 			SetUpRotatingElements(sceneRoot.GetComponent<CharacterSelectionUIScene>());
 		}
+		else if (sceneRoot.name == "Element_Loading")
+		{
+			LoadingUIScene loading = sceneRoot.GetComponent<LoadingUIScene>();
+			GiveTextsOwnObjects(sceneRoot, false);
+			((IList)GetField(loading, "m_txtLoadingMessage")).Add(NewChild(sceneRoot, "LoadingMessage").AddComponent<TextMeshProUGUI>());
+			for (int i = 0; i < 2; i++)
+			{
+				((IList)GetField(loading, "m_backgroundImages")).Add(NewChild(sceneRoot, "Background" + i).AddComponent<Image>());
+			}
+		}
 		else if (sceneRoot.name == "Toast")
 		{
 			GameObject toast = NewChild(sceneRoot, "GenericToast");

@@ -41,7 +41,7 @@ public class AudioTests
 			AnimatedToggle shortcuts = (AnimatedToggle)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<ShortcutsUIElement>(), "m_animatedToggle");
 			shortcuts.OnPointerClick(null);
 			shortcuts.OnPointerClick(null);
-			Array.Find(UnityEngine.Object.FindObjectsOfType<CampFeature>(), f => f.name == "CampFeature_Worldmap").GetComponent<AnimatedButton>().onClick.Invoke();
+			Game.PressCampFeature(SAC.Shared.Enums.FeatureType.Worldmap);
 			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
 			Game.RunUntil(() => false, 100);
 			BattlePreparationUIScene preparation = WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>(), 1));
