@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -33,26 +31,15 @@ public class AudioTests
 	public void PressingTheShortcutsToggleACampButtonAndAStageMarkerLogsNoAudioError()
 	{
 		Game.ReachCamp();
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
+		string log = Game.CaptureLog(() =>
 		{
 			AnimatedToggle shortcuts = (AnimatedToggle)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<ShortcutsUIElement>(), "m_animatedToggle");
 			shortcuts.OnPointerClick(null);
 			shortcuts.OnPointerClick(null);
-			Game.PressCampFeature(SAC.Shared.Enums.FeatureType.Worldmap);
-			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);
-			Game.RunUntil(() => false, 100);
-			BattlePreparationUIScene preparation = WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(Root.Instance.Registry.GetMonoBehaviour<WorldMapUIScene>(), 1));
-			WorldMapTests.BackToCamp(preparation);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+			WorldMapTests.BackToCamp(WorldMapTests.PressStageMarker(WorldMapTests.PressChapter(WorldMapTests.OpenWorldMap(), 1)));
+		});
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
-		Assert.DoesNotContain("Failed to load audio asset", log.ToString());
+		Assert.DoesNotContain("Failed to load audio asset", log);
 	}
 
 	[Fact]

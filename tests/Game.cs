@@ -150,6 +150,22 @@ static class Game
 		}, maxFrames);
 	}
 
+	public static string CaptureLog(Action play)
+	{
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.IO.TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			play();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public static void RunUntil(Func<bool> condition, int maxFrames)
 	{
 		for (int i = 0; i < maxFrames && !condition(); i++)

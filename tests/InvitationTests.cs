@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using SAC.Shared.Enums;
 using UnityEngine;
 using Xunit;
@@ -14,20 +13,13 @@ public class InvitationTests
 		FriendlistUIScene scene = Root.Instance.Registry.GetMonoBehaviour<FriendlistUIScene>();
 		scene.GoToCategory("Invite");
 		InviteButtonController button = scene.transform.Find("Invite/EMailInvite").GetComponent<InviteButtonController>();
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
+		string log = Game.CaptureLog(() =>
 		{
 			button.OnInviteClick();
 			EngineLoop.RunFrames(2);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		Assert.Contains("[Application] OpenURL mailto:?subject=", log.ToString());
-		Assert.Contains(Uri.EscapeDataString(string.Format(DIContainer.LocaService.Tr("email_txt_invitemessage_content"), string.Empty)), log.ToString());
+		});
+		Assert.Contains("[Application] OpenURL mailto:?subject=", log);
+		Assert.Contains(Uri.EscapeDataString(string.Format(DIContainer.LocaService.Tr("email_txt_invitemessage_content"), string.Empty)), log);
 		Screens.Back("Menu_Camp");
 	}
 }

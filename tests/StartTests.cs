@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,19 +6,9 @@ public class StartTests
 	[Fact]
 	public void BootLogsInAsGuestAndReachesTheCampWithTheStandInsPlayerWithoutAnException()
 	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			Game.ReachCamp();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		string log = Game.CaptureLog(() => Game.ReachCamp());
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 		Assert.Equal(TestServer.Server.State.Data.Account.AccountId, ControllerContainer.Account.GetAccountId());
-		Assert.DoesNotContain("[Exception]", log.ToString());
+		Assert.DoesNotContain("[Exception]", log);
 	}
 }
