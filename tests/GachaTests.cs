@@ -33,34 +33,49 @@ public class GachaTests
 	}
 
 	[Fact]
-	public void OpeningTenAtOnceChargesTheOpenTenCostAndShowsTheTenItemsInTheSecondRow()
+	public void OpeningTenAtOnceChargesTheGoldOpenTenCostWhileGoldLastsThenTheDiamondPriceThatTheButtonShows()
 	{
 		GachaUIScene gacha = OpenGacha();
 		GachaBalancingData bronze = DIContainer.BalancingProvider.GetBalancingData<GachaBalancingData>("Gacha_Bronze");
-		int gold = Amount(InventorySubType.Gold);
-		int potions = Amount(InventorySubType.Potion);
-		gacha.OpenRegularGacha(true);
-		Game.RunUntil(() => ((Transform[])Field(gacha, "m_gachaItemParents"))[1].GetComponentsInChildren<GachaItemUIElement>().Length == 10, 900);
-		Assert.Equal(gold - bronze.OpenTenCost[InventorySubType.Gold], Amount(InventorySubType.Gold));
-		Assert.Equal(potions + 10, Amount(InventorySubType.Potion));
-		Assert.Equal(10, ((Transform[])Field(gacha, "m_gachaItemParents"))[1].GetComponentsInChildren<GachaItemUIElement>().Length);
-		gacha.CloseGacha();
+		Assert.Equal(GachaCostType.Gold, Button(gacha, "m_TryTenButton").GachaCostType);
+		while (Button(gacha, "m_TryTenButton").GachaCostType == GachaCostType.Gold)
+		{
+			int gold = Amount(InventorySubType.Gold);
+			int potions = Amount(InventorySubType.Potion);
+			OpenTenAndClose(gacha);
+			Assert.Equal(gold - bronze.OpenTenCost[InventorySubType.Gold], Amount(InventorySubType.Gold));
+			Assert.Equal(potions + 10, Amount(InventorySubType.Potion));
+		}
+		Assert.Equal(GachaCostType.Diamond, Button(gacha, "m_TryTenButton").GachaCostType);
+		Assert.Equal(bronze.OpenTenCost[InventorySubType.Diamond].ToString(), ButtonText(gacha, "m_TryTenButton"));
+		int goldLeft = Amount(InventorySubType.Gold);
+		int diamonds = Amount(InventorySubType.Diamond);
+		Assert.True(goldLeft < bronze.OpenTenCost[InventorySubType.Gold]);
+		OpenTenAndClose(gacha);
+		Assert.Equal(diamonds - bronze.OpenTenCost[InventorySubType.Diamond], Amount(InventorySubType.Diamond));
+		Assert.Equal(goldLeft, Amount(InventorySubType.Gold));
 		LeaveGacha();
 	}
 
 	[Fact]
-	public void TooFewDiamondsForTheGoldChestOpenTheMissingCurrencyPopupAndSpendNothing()
+	public void TooLittleGoldForTheSilverChestsTenShowsItsDiamondPriceAndTooFewDiamondsOpenTheMissingCurrencyPopupAndSpendNothing()
 	{
 		GachaUIScene gacha = OpenGacha();
-		gacha.SetCurrentGachaChest(GachaChestType.Gold);
-		Game.RunUntil(() => Button(gacha, "m_TryTenButton").GachaCostType == GachaCostType.Diamond, 120);
+		GachaBalancingData silver = DIContainer.BalancingProvider.GetBalancingData<GachaBalancingData>("Gacha_Item");
+		gacha.SetCurrentGachaChest(GachaChestType.Silver);
+		Game.RunUntil(() => ButtonText(gacha, "m_TryTenButton") == silver.OpenTenCost[InventorySubType.Diamond].ToString(), 120);
+		Assert.True(Amount(InventorySubType.Gold) < silver.OpenTenCost[InventorySubType.Gold]);
+		Assert.Equal(silver.OpenTenCost[InventorySubType.Diamond].ToString(), ButtonText(gacha, "m_TryTenButton"));
+		Assert.Equal(GachaCostType.Diamond, Button(gacha, "m_TryTenButton").GachaCostType);
 		int diamonds = Amount(InventorySubType.Diamond);
-		Assert.True(diamonds < DIContainer.BalancingProvider.GetBalancingData<GachaBalancingData>("Gacha_Gem").OpenTenCost[InventorySubType.Diamond]);
+		int gold = Amount(InventorySubType.Gold);
+		Assert.True(diamonds < silver.OpenTenCost[InventorySubType.Diamond]);
 		gacha.OpenRegularGacha(true);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_MissingCurrency", 300);
 		Assert.Equal("Popup_MissingCurrency", Game.UiRoot.CurrentState);
 		Game.RunUntil(() => false, 30);
 		Assert.Equal(diamonds, Amount(InventorySubType.Diamond));
+		Assert.Equal(gold, Amount(InventorySubType.Gold));
 		Assert.Equal(0, ShownItems(gacha));
 		Root.Instance.Registry.GetMonoBehaviour<MissingCurrencyPopupUIScene>().CloseMissingCurrencyPopup();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Gacha", 300);
@@ -88,6 +103,16 @@ public class GachaTests
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
+	private static void OpenTenAndClose(GachaUIScene gacha)
+	{
+		gacha.OpenRegularGacha(true);
+		Animator after = (Animator)Field(gacha, "m_afterGachaAnimator");
+		Game.RunUntil(() => ((Transform[])Field(gacha, "m_gachaItemParents"))[1].GetComponentsInChildren<GachaItemUIElement>().Length == 10 && after.GetCurrentAnimatorStateInfo(0).IsName("Visible"), 900);
+		Assert.Equal(10, ((Transform[])Field(gacha, "m_gachaItemParents"))[1].GetComponentsInChildren<GachaItemUIElement>().Length);
+		gacha.CloseGacha();
+		Game.RunUntil(() => ShownItems(gacha) == 0 && after.GetCurrentAnimatorStateInfo(0).IsName("Hidden"), 300);
+	}
+
 	private static int ShownItems(GachaUIScene gacha)
 	{
 		return ((Transform[])Field(gacha, "m_gachaItemParents")).Sum(p => p.GetComponentsInChildren<GachaItemUIElement>().Length);
@@ -96,6 +121,11 @@ public class GachaTests
 	private static GachaFrontUIElement Button(GachaUIScene gacha, string field)
 	{
 		return (GachaFrontUIElement)Field(gacha, field);
+	}
+
+	private static string ButtonText(GachaUIScene gacha, string field)
+	{
+		return ((TMPro.TextMeshProUGUI)Field(Button(gacha, field), "m_buttonText")).text;
 	}
 
 	private static object Field(object target, string name)
