@@ -1,4 +1,4 @@
-// The start's shop and VIP scenes: the parts that their prefabs hold (category slots, offer prefabs, panel animators, VIP perk rows).
+// The start's shop, refresh and VIP scenes: the parts that their prefabs hold (category slots, offer prefabs, panel animators, refresh offer blinds, VIP perk rows and level buttons).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -15,9 +15,40 @@ public static class ShopScenes
 		{
 			SetUpShop(sceneRoot);
 		}
+		else if (sceneRoot.name == "Popup_Refresh")
+		{
+			SetUpRefreshOffers(sceneRoot.GetComponent<RefreshPopupUIScene>());
+		}
 		else if (sceneRoot.name == "Menu_Vip")
 		{
+			GiveTextsOwnObjects(sceneRoot, true);
+			SetUpVipLevelButtons(sceneRoot.GetComponent<VipUIScene>());
 			SetUpVipPerks(sceneRoot.GetComponentInChildren<VipPerkDisplayElement>(true));
+		}
+	}
+
+	private static void SetUpRefreshOffers(RefreshPopupUIScene popup)
+	{
+		GiveTextsOwnObjects(popup.gameObject, true);
+		foreach (bool adOffer in new[] { true, false })
+		{
+			RefreshOfferBlind blind = (RefreshOfferBlind)GetField(popup, adOffer ? "m_leftRefreshOfferBlind" : "m_rightRefreshOfferBlind");
+			AnimatedButton buy = NewPart<AnimatedButton>(blind.gameObject, "BuyButton");
+			buy.onClick.AddListener(() => popup.PurchaseRefreshOffer(adOffer));
+			SetField(blind, "m_buyButton", buy);
+			SetField(blind, "m_buyButtonPriceImage", NewPart<UnityEngine.UI.Image>(buy.gameObject, "PriceImage"));
+			SetField(blind, "m_refillImage", NewPart<UnityEngine.UI.Image>(blind.gameObject, "RefillImage"));
+		}
+	}
+
+	private static void SetUpVipLevelButtons(VipUIScene vip)
+	{
+		foreach (bool next in new[] { true, false })
+		{
+			AnimatedButton button = NewPart<AnimatedButton>(vip.gameObject, next ? "NextVipLevel" : "PreviousVipLevel");
+			button.onClick.AddListener(() => vip.DisplayNextVipPerkDisplay(next));
+			button.onClick.AddListener(vip.InitializeVipDataDisplay);
+			SetField(vip, next ? "m_showNextVipPerkButton" : "m_showPreviousVipPerkButton", button);
 		}
 	}
 

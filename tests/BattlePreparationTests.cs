@@ -32,7 +32,7 @@ public class BattlePreparationTests
 	}
 
 	[Fact]
-	public void TooLittleStaminaOpensTheRefreshPopupWhoseBundleRefillsOnTheServer()
+	public void TooLittleStaminaOpensTheRefreshPopupWithItsTitleWhoseAdBundleRefillsOnTheServerAndWhosePaidBundleWaitsForVip()
 	{
 		Game.PlayWarrior();
 		BattlePreparationUIScene preparation = OpenPreparation(ChapterDifficulty.Elite);
@@ -42,9 +42,21 @@ public class BattlePreparationTests
 		preparation.StartBattle();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Refresh" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal(stamina, ServerStamina());
-		Root.Instance.Registry.GetMonoBehaviour<RefreshPopupUIScene>().PurchaseRefreshOffer(false);
+		RefreshPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<RefreshPopupUIScene>();
+		Assert.Equal(DIContainer.LocaService.Tr("refresh_offer_stamina_name"), CampTests.Text(popup, "m_headerNameText"));
+		Assert.Equal(DIContainer.LocaService.Tr("refresh_offer_stamina_desc"), CampTests.Text(popup, "m_headerDescriptionText"));
+		RefreshOfferBlind adOffer = (RefreshOfferBlind)SceneData.GetField(popup, "m_leftRefreshOfferBlind");
+		RefreshOfferBlind paidOffer = (RefreshOfferBlind)SceneData.GetField(popup, "m_rightRefreshOfferBlind");
+		Assert.Equal(string.Format(DIContainer.LocaService.Tr("txt_refills_left"), 1), CampTests.Text(adOffer, "m_refillsText"));
+		Assert.Equal(string.Format(DIContainer.LocaService.Tr("txt_refills_left"), ControllerContainer.Account.GetCurrentVipBalancingData().StaminaRefill), CampTests.Text(paidOffer, "m_refillsText"));
+		Assert.Equal("+ " + DIContainer.BalancingProvider.GetBalancingData<LootBalancingData>("Loot_Stamina_Refill").Value, CampTests.Text(paidOffer, "m_refillAmountText"));
+		((AnimatedButton)SceneData.GetField(paidOffer, "m_buyButton")).OnPointerClick(null);
+		Game.RunUntil(() => false, 120);
+		Assert.Equal("Popup_Refresh", Game.UiRoot.CurrentState);
+		Assert.Equal(stamina, ServerStamina());
+		((AnimatedButton)SceneData.GetField(adOffer, "m_buyButton")).OnPointerClick(null);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition() && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
-		Assert.Equal(stamina + DIContainer.BalancingProvider.GetBalancingData<LootBalancingData>("Loot_Stamina_Refill").Value, ServerStamina());
+		Assert.Equal(stamina + DIContainer.BalancingProvider.GetBalancingData<LootBalancingData>("Loot_Stamina_Small").Value, ServerStamina());
 		Assert.Equal(ServerStamina(), Root.Instance.Stamina.GetCurrentCurrencyValue());
 		preparation.OnBackButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_WorldMap" && !Game.UiRoot.IsInTransition(), 1500);

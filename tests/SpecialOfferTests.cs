@@ -1,4 +1,5 @@
 using System.Reflection;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
@@ -7,7 +8,7 @@ using Xunit;
 public class SpecialOfferTests
 {
 	[Fact]
-	public void EnteringTheCampShowsTheStarterOfferItsShortcutReopensItsStorePurchaseStaysUnpaidAndVipShowsItsPercentages()
+	public void EnteringTheCampShowsTheStarterOfferItsShortcutReopensItsStorePurchaseStaysUnpaidAndVipShowsThePlayersLevelTheNextAndEachLevelsPerks()
 	{
 		Game.ReachCamp();
 		Assert.Contains((System.Collections.Generic.HashSet<string>)SceneData.GetField(ControllerContainer.SpecialOfferController, "m_displayedSpecialOffers"), key => key.Contains("SpecialOffer_Starter"));
@@ -28,11 +29,23 @@ public class SpecialOfferTests
 		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToVipUI();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Vip" && !Game.UiRoot.IsInTransition(), 600);
 		VipUIScene vip = Root.Instance.Registry.GetMonoBehaviour<VipUIScene>();
-		Transform perks = vip.GetComponentInChildren<VipPerkDisplayElement>().transform;
-		Assert.Equal("5%", perks.Find("XPperCentIncrease/Bonus").GetComponent<TextMeshProUGUI>().text);
-		vip.DisplayNextVipPerkDisplay(true);
-		vip.InitializeVipDataDisplay();
-		Assert.Equal("10%", perks.Find("SCperCentIncrease/Bonus").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("VIP 0", Text(vip, "m_currentVipLevel"));
+		Assert.Equal("VIP 1", Text(vip, "m_nextVipLevel"));
+		VipPerkDisplayElement display = vip.GetComponentInChildren<VipPerkDisplayElement>();
+		AnimatedButton next = (AnimatedButton)SceneData.GetField(vip, "m_showNextVipPerkButton");
+		for (int level = 1; level <= 10; level++)
+		{
+			VIPBalancingData data = DIContainer.BalancingProvider.GetBalancingData<VIPBalancingData>(level.ToString());
+			Assert.Equal("VIP " + level, Text(display, "m_perkLevelHeaderText"));
+			Assert.Equal(data.DiamondsPurchased + " diamonds", Text(display, "m_neededDiamondsText"));
+			Assert.Equal(data.StaminaRefill.ToString(), display.transform.Find("StaminaRefill/Bonus").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal((int)System.Math.Round(data.XPperCentIncrease * 100) + "%", display.transform.Find("XPperCentIncrease/Bonus").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(level < 10, next.gameObject.activeSelf);
+			next.OnPointerClick(null);
+		}
+		((AnimatedButton)SceneData.GetField(vip, "m_showPreviousVipPerkButton")).OnPointerClick(null);
+		Assert.Equal("VIP 9", Text(display, "m_perkLevelHeaderText"));
+		Assert.Equal("VIP 0", Text(vip, "m_currentVipLevel"));
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
 	}

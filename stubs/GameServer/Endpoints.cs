@@ -497,7 +497,9 @@ namespace GameServerStub
 			{
 				throw AccountState.Wrong("shop offer '" + r.ShopOfferNameId + "' is sold through the app store only");
 			}
+			List<long> vipRefills = VipRefills(r);
 			m_state.Spend(c, offer.CostType, offer.Cost);
+			vipRefills?.Add(AccountState.Now);
 			m_state.Add(c, offer.Items);
 			Func<int, int> refill = used => r.ShopOfferNameId.StartsWith("Reduce") ? Math.Max(0, used - 1) : 0;
 			string[] ids;
@@ -526,6 +528,27 @@ namespace GameServerStub
 				}
 			}
 			return new BuyShopOfferResponseDTO { Character = c, InventoryBlob = m_state.Blob(c), VipData = m_state.Data.Vip, PurchaseEvents = m_state.Data.PurchaseEvents };
+		}
+
+		private List<long> VipRefills(BuyShopOfferRequestDTO r)
+		{
+			PlayerVipData vip = m_state.Data.Vip;
+			VIPBalancingData level = m_state.Balancing.All<VIPBalancingData>().Where(v => v.DiamondsPurchased <= vip.Diamonds).OrderBy(v => v.DiamondsPurchased).Last();
+			string[] ids;
+			Func<bool> veteran = () => r.TriggerParameters != null && r.TriggerParameters.TryGetValue(FunctionTriggerType.EnterWorldMapStage, out ids) && m_state.Balancing.Get<StageBalancingData>(ids[0]).Difficulty == ChapterDifficulty.Veteran;
+			(List<long> used, int allowed) = r.ShopOfferNameId switch
+			{
+				"StaminaBundleLarge" => (vip.RefillStaminaTimestamp, level.StaminaRefill),
+				"SkillPointsLarge" => (vip.RefreshSkillPointsTimestamp, level.SkillPointRefresh),
+				"ResetLimitedTries" => veteran() ? (vip.ResetLimitedTriesVeteranTimestamp, level.RefreshLimitedTriesVeteran) : (vip.ResetLimitedTriesEliteTimestamp, level.RefreshLimitedTriesElite),
+				_ => (null, 0)
+			};
+			used?.RemoveAll(t => AccountState.Now - t > 86400);
+			if (used != null && used.Count >= allowed)
+			{
+				throw AccountState.Wrong("VIP level " + level.NameId + " has no '" + r.ShopOfferNameId + "' refill left today");
+			}
+			return used;
 		}
 
 		private BaseResponseDTO BattleStart(BattleStartRequestDTO r)

@@ -63,11 +63,11 @@ public class VipPerkDisplayElement : MonoBehaviour
         switch (vipPerkType)
         {
             case VipPerkType.SCperCentIncrease:
-                display = (vipBalancingData.SCperCentIncrease)*100 + "%";
+                display = Mathf.Round(vipBalancingData.SCperCentIncrease * 100) + "%";
                 active = vipBalancingData.SCperCentIncrease > 0;
                 break;
             case VipPerkType.XPperCentIncrease:
-                display = (vipBalancingData.XPperCentIncrease)*100 + "%";
+                display = Mathf.Round(vipBalancingData.XPperCentIncrease * 100) + "%";
                 active = vipBalancingData.XPperCentIncrease > 0;
                 break;
             case VipPerkType.StaminaRefill:
