@@ -38,7 +38,9 @@ public class UpgradeTests
 		Assert.Equal("Popup_Evolve", Game.UiRoot.CurrentState);
 		Assert.Equal("MainHand_Warrior_1_2", TestServer.Server.State.Balancing.NameOf(ServerItem("Warrior_14").Name));
 		Assert.Equal(gold - 200, ServerGold());
-		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEvolve>().OnOkPressed();
+		UpgradeUIPopupEvolve popup = Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEvolve>();
+		Assert.Equal(new[] { "Common", "Uncommon" }, new[] { Text(popup, "m_txtOldItemRarity"), Text(popup, "m_txtNewItemRarity") });
+		popup.OnOkPressed();
 		Leave();
 	}
 
