@@ -19,6 +19,10 @@ public class InventoryTests
 		Assert.Equal(DIContainer.LocaService.Tr("SkillHeroWarriorDeadlyStrike_name"), ((TMPro.TMP_Text)SceneData.GetField(popup, "m_txtSkillName")).text);
 		popup.OnEquipButtonPressed();
 		Assert.Equal("Warrior_15", Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand).Id);
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 300);
+		InventoryInfoPopup potion = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_8"));
+		Assert.Equal(new[] { "Common - Potion", "Use it in battle." }, new[] { "m_txtItemDesc", "m_txtFusionLevel" }.Select(f => ((TMPro.TMP_Text)SceneData.GetField(SceneData.GetField(potion, "m_itemInfoBox"), f)).text));
+		potion.ClosePopup();
 		CloseInventory();
 		Assert.Equal("Warrior_15", ServerCharacter().EquippedItems[InventorySubType.MainHand]);
 	}
