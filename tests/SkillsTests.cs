@@ -57,10 +57,22 @@ public class SkillsTests
 		Assert.Equal("Popup_NewSpirit", Game.UiRoot.CurrentState);
 		Root.Instance.Registry.GetMonoBehaviour<NewSpiritPopupUIScene>().OnOkButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		for (int level = 3; level <= 4; level++)
+		{
+			detail.UpgradeSkill();
+			Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_NewSpirit" && !Game.UiRoot.IsInTransition(), 600);
+			Root.Instance.Registry.GetMonoBehaviour<NewSpiritPopupUIScene>().OnOkButtonPressed();
+			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		}
+		detail.UpgradeSkill();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_MissingCurrency" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Not enough Spirit dust", ((TextMeshProUGUI)Field(Root.Instance.Registry.GetMonoBehaviour<MissingCurrencyPopupUIScene>(), "m_headerText")).text);
+		Root.Instance.Registry.GetMonoBehaviour<MissingCurrencyPopupUIScene>().CloseMissingCurrencyPopup();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
-		Assert.Equal(2, ServerItem("Warrior_9").Value);
-		Assert.Equal(dust - 20, ServerItem("Warrior_18").Value);
+		Assert.Equal(4, ServerItem("Warrior_9").Value);
+		Assert.Equal(dust - 20 - 30 - 40, ServerItem("Warrior_18").Value);
 	}
 
 	private static object Field(object target, string name)
