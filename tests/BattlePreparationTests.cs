@@ -43,7 +43,7 @@ public class BattlePreparationTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Refresh" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal(stamina, ServerStamina());
 		RefreshPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<RefreshPopupUIScene>();
-		Assert.Equal(DIContainer.LocaService.Tr("refresh_offer_stamina_name"), CampTests.Text(popup, "m_headerNameText"));
+		Assert.Equal("Refill stamina", CampTests.Text(popup, "m_headerNameText"));
 		Assert.Equal(DIContainer.LocaService.Tr("refresh_offer_stamina_desc"), CampTests.Text(popup, "m_headerDescriptionText"));
 		RefreshOfferBlind adOffer = (RefreshOfferBlind)SceneData.GetField(popup, "m_leftRefreshOfferBlind");
 		RefreshOfferBlind paidOffer = (RefreshOfferBlind)SceneData.GetField(popup, "m_rightRefreshOfferBlind");
