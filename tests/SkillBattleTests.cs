@@ -57,7 +57,7 @@ public class SkillBattleTests
 		Assert.NotNull(hit);
 	}
 
-	private static void LeaveBattle()
+	internal static void LeaveBattle()
 	{
 		BattleTests.Press("PauseButton");
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Pause" && !Game.UiRoot.IsInTransition(), 600);

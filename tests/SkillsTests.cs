@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using TMPro;
@@ -35,7 +36,7 @@ public class SkillsTests
 	}
 
 	[Fact]
-	public void UpgradingTheEquippedSpiritShowsItsDustCostSpendsTheDustAndShowsTheNewSpiritPopup()
+	public void UpgradingTheEquippedSpiritShowsItsDustCostSpendsTheDustShowsItsBonusAndRaisesTheHerosArmorInBattle()
 	{
 		Game.PlayWarrior();
 		Object.FindObjectOfType<ShortcutsUIElement>().OpenSkills();
@@ -55,12 +56,25 @@ public class SkillsTests
 		detail.UpgradeSkill();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_NewSpirit" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal("Popup_NewSpirit", Game.UiRoot.CurrentState);
-		Root.Instance.Registry.GetMonoBehaviour<NewSpiritPopupUIScene>().OnOkButtonPressed();
+		float bonus = 2 * DIContainer.BalancingProvider.GetBalancingData<PassiveSkillBalancingData>("SpiritArmorRating").BonusPerLevel;
+		NewSpiritPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<NewSpiritPopupUIScene>();
+		Assert.Equal(DIContainer.LocaService.Tr("SpiritArmorRating_bonus").Replace("{value}", bonus.ToString()), ((TextMeshProUGUI)Field(popup, "m_spiritPassiveBonus")).text);
+		popup.OnOkButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Skills" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal(DIContainer.LocaService.Tr("SpiritArmorRating_desc").Replace("{value}", bonus.ToString()), ((TextMeshProUGUI)Field(detail, "m_skillDescription")).text);
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal(2, ServerItem("Warrior_9").Value);
 		Assert.Equal(dust - 20, ServerItem("Warrior_18").Value);
+		GEUnit hero = EffectTests.StartStageBattle();
+		float armor = Global("HeroArmor") + Global("HeroArmorPerLevel") * (hero.Stats.Level - 1);
+		Assert.Equal(armor + bonus, hero.Stats.Armor.GetAttributeValueWithoutCap());
+		SkillBattleTests.LeaveBattle();
+	}
+
+	private static float Global(string nameId)
+	{
+		return DIContainer.BalancingProvider.GetBalancingData<GlobalBalancingData>(nameId).NumberValue;
 	}
 
 	private static object Field(object target, string name)

@@ -7,5 +7,7 @@ namespace SAC.Shared.BalancingData
 		public string NameId { get; set; }
 		public string IconName { get; set; }
 		public SpiritSlot SkillSlot { get; set; }
+		public string BonusAttribute { get; set; }
+		public float BonusPerLevel { get; set; }
 	}
 }

@@ -41,6 +41,11 @@ public class LocaParsing
 		{
 			parameters = skillBalancingData.SkillParameters;
 		}
+		PassiveSkillBalancingData passiveSkillBalancingData;
+		if (isSpirit && DIContainer.BalancingProvider.TryGetBalancingData(skillNameId, out passiveSkillBalancingData))
+		{
+			parameters = new Dictionary<string, float> { { "value", passiveSkillBalancingData.BonusPerLevel } };
+		}
 		return ReplaceParameters(GetLocalizedStringWithColorTags(locaKey), parameters, level);
 	}
 

@@ -64,6 +64,7 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 			if (!characterSetup.m_IsMonster)
 			{
 				AddEquipment();
+				AddSpirits();
 			}
 		}
 
@@ -178,6 +179,26 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 				{
 					AddAttributeModifierSet(equipment.AdditionalStats, equippedItem.Key + "Secondary");
 				}
+			}
+		}
+
+		private void AddSpirits()
+		{
+			if (m_characterSetup.m_EquippedSpirits == null)
+			{
+				return;
+			}
+
+			foreach (KeyValuePair<SpiritSlot, string> equippedSpirit in m_characterSetup.m_EquippedSpirits)
+			{
+				InventoryData spirit = m_characterSetup.m_FullInventory.Find(inventoryData => inventoryData.Id == equippedSpirit.Value);
+				PassiveSkillBalancingData passiveSkill;
+				if (spirit == null || !m_balancing.TryGetBalancingData(m_balancing.DatabaseIdToNameId(spirit.Name), out passiveSkill) || string.IsNullOrEmpty(passiveSkill.BonusAttribute))
+				{
+					m_logger.Warn(GetType(), "No spirit bonus for equipped spirit " + equippedSpirit.Value);
+					continue;
+				}
+				AddAttributeModifierSet(new Dictionary<string, float> { { passiveSkill.BonusAttribute, passiveSkill.BonusPerLevel * spirit.Value } }, equippedSpirit.Key + "Spirit");
 			}
 		}
 
