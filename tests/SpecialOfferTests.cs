@@ -1,4 +1,3 @@
-using System.Reflection;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using TMPro;
@@ -16,7 +15,7 @@ public class SpecialOfferTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_SpecialOffer" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal("Popup_SpecialOffer", Game.UiRoot.CurrentState);
 		SpecialOfferPopupUIScene popup = Root.Instance.Registry.GetMonoBehaviour<SpecialOfferPopupUIScene>();
-		Assert.Contains("4.99", Text(popup, "m_specialPriceText"));
+		Assert.Contains("4.99", CampTests.Text(popup, "m_specialPriceText"));
 		int diamonds = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Diamond);
 		popup.OnPurchaseButtonPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Notification" && !Game.UiRoot.ActiveUiElements.Contains("Element_LoadingSpinner"), 600);
@@ -29,29 +28,24 @@ public class SpecialOfferTests
 		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToVipUI();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Vip" && !Game.UiRoot.IsInTransition(), 600);
 		VipUIScene vip = Root.Instance.Registry.GetMonoBehaviour<VipUIScene>();
-		Assert.Equal("VIP 0", Text(vip, "m_currentVipLevel"));
-		Assert.Equal("VIP 1", Text(vip, "m_nextVipLevel"));
+		Assert.Equal("VIP 0", CampTests.Text(vip, "m_currentVipLevel"));
+		Assert.Equal("VIP 1", CampTests.Text(vip, "m_nextVipLevel"));
 		VipPerkDisplayElement display = vip.GetComponentInChildren<VipPerkDisplayElement>();
 		AnimatedButton next = (AnimatedButton)SceneData.GetField(vip, "m_showNextVipPerkButton");
 		for (int level = 1; level <= 10; level++)
 		{
 			VIPBalancingData data = DIContainer.BalancingProvider.GetBalancingData<VIPBalancingData>(level.ToString());
-			Assert.Equal("VIP " + level, Text(display, "m_perkLevelHeaderText"));
-			Assert.Equal(data.DiamondsPurchased + " diamonds", Text(display, "m_neededDiamondsText"));
+			Assert.Equal("VIP " + level, CampTests.Text(display, "m_perkLevelHeaderText"));
+			Assert.Equal(data.DiamondsPurchased + " diamonds", CampTests.Text(display, "m_neededDiamondsText"));
 			Assert.Equal(data.StaminaRefill.ToString(), display.transform.Find("StaminaRefill/Bonus").GetComponent<TextMeshProUGUI>().text);
 			Assert.Equal((int)System.Math.Round(data.XPperCentIncrease * 100) + "%", display.transform.Find("XPperCentIncrease/Bonus").GetComponent<TextMeshProUGUI>().text);
 			Assert.Equal(level < 10, next.gameObject.activeSelf);
 			next.OnPointerClick(null);
 		}
 		((AnimatedButton)SceneData.GetField(vip, "m_showPreviousVipPerkButton")).OnPointerClick(null);
-		Assert.Equal("VIP 9", Text(display, "m_perkLevelHeaderText"));
-		Assert.Equal("VIP 0", Text(vip, "m_currentVipLevel"));
+		Assert.Equal("VIP 9", CampTests.Text(display, "m_perkLevelHeaderText"));
+		Assert.Equal("VIP 0", CampTests.Text(vip, "m_currentVipLevel"));
 		ControllerContainer.UiStack.Back();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
-	}
-
-	private static string Text(object owner, string field)
-	{
-		return ((TextMeshProUGUI)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).text;
 	}
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +20,7 @@ public class UpgradeTests
 		int level = ServerItem("Warrior_15").Value;
 		Assert.InRange(level, 2, 10);
 		Assert.DoesNotContain(ServerCharacter().Inventory, i => i.Id == "Warrior_17");
-		Assert.Equal("+" + (level - 1) + " " + DIContainer.LocaService.Tr("txt_level"), Text(Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEnhanced>(), "m_txtLevelUps"));
+		Assert.Equal("+" + (level - 1) + " " + DIContainer.LocaService.Tr("txt_level"), CampTests.Text(Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEnhanced>(), "m_txtLevelUps"));
 		Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEnhanced>().OnOkPressed();
 		Leave();
 	}
@@ -30,8 +29,8 @@ public class UpgradeTests
 	public void EvolvingACommonWeaponShowsTheUncommonCostsAndTurnsItIntoTheUncommonWeapon()
 	{
 		UpgradeUICategoryEvolve evolve = Select<UpgradeUICategoryEvolve>(1, "Warrior_14");
-		Assert.Equal("200", Text(evolve, "m_txtGoldCost"));
-		Assert.Equal(new[] { "2/1", "6/2" }, evolve.GetComponentsInChildren<UpgradeUIEvolveMaterial>().Select(m => Text(m, "m_txtAmount")).OrderBy(t => t));
+		Assert.Equal("200", CampTests.Text(evolve, "m_txtGoldCost"));
+		Assert.Equal(new[] { "2/1", "6/2" }, evolve.GetComponentsInChildren<UpgradeUIEvolveMaterial>().Select(m => CampTests.Text(m, "m_txtAmount")).OrderBy(t => t));
 		int gold = ServerGold();
 		evolve.StartEvolving();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Evolve" && !Game.UiRoot.IsInTransition(), 600);
@@ -39,7 +38,7 @@ public class UpgradeTests
 		Assert.Equal("MainHand_Warrior_1_2", TestServer.Server.State.Balancing.NameOf(ServerItem("Warrior_14").Name));
 		Assert.Equal(gold - 200, ServerGold());
 		UpgradeUIPopupEvolve popup = Root.Instance.Registry.GetMonoBehaviour<UpgradeUIPopupEvolve>();
-		Assert.Equal(new[] { "Common", "Uncommon" }, new[] { Text(popup, "m_txtOldItemRarity"), Text(popup, "m_txtNewItemRarity") });
+		Assert.Equal(new[] { "Common", "Uncommon" }, new[] { CampTests.Text(popup, "m_txtOldItemRarity"), CampTests.Text(popup, "m_txtNewItemRarity") });
 		popup.OnOkPressed();
 		Leave();
 	}
@@ -51,8 +50,8 @@ public class UpgradeTests
 		int iron = ServerItem("Warrior_10").Value;
 		int runes = ServerItem("Warrior_11").Value;
 		int gold = ServerGold();
-		Assert.Equal("100", Text(forge, "m_txtGoldCost"));
-		Assert.Equal(iron + "/2", Text(forge.GetComponentInChildren<UpgradeUIEvolveMaterial>(), "m_txtAmount"));
+		Assert.Equal("100", CampTests.Text(forge, "m_txtGoldCost"));
+		Assert.Equal(iron + "/2", CampTests.Text(forge.GetComponentInChildren<UpgradeUIEvolveMaterial>(), "m_txtAmount"));
 		forge.StartForging();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Forge" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal("Popup_Forge", Game.UiRoot.CurrentState);
@@ -85,11 +84,6 @@ public class UpgradeTests
 	private static InventoryBlind Blind(UpgradeUIItemList list, string itemId)
 	{
 		return list.GetComponentsInChildren<InventoryBlind>().First(b => ((InventoryDataPackage)SceneData.GetField(b, "m_inventoryDataPackage"))?.m_InventoryData.Id == itemId);
-	}
-
-	private static string Text(object owner, string field)
-	{
-		return ((TMP_Text)SceneData.GetField(owner, field)).text;
 	}
 
 	private static InventoryData ServerItem(string id)
