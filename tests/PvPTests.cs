@@ -139,6 +139,7 @@ public class PvPTests
 		PvpResultData[] results = TestServer.Server.State.Data.PvpResults.OrderByDescending(r => r.PvpTime).ToArray();
 		Assert.Equal(results.Select(r => r.PlayerName), shown.Select(e => ((UnityEngine.UI.Text)Get(e, "m_playerNameText")).text));
 		Assert.Equal(results.Select(r => DIContainer.LocaService.Tr(r.Win ? "pvp_battle_report_result_victory" : "pvp_battle_report_result_defeat")), shown.Select(e => ((TMP_Text)Get(e, "m_resultText")).text));
+		Assert.All(shown, e => Assert.DoesNotContain("match_time", ((TMP_Text)Get(e, "m_matchTimeText")).text));
 		popup.OnCloseButtonPressed();
 		RunUntilShown("Menu_PvP", 600);
 	}
