@@ -107,11 +107,16 @@ public class PvPTests
 		Assert.True(((AnimatedButton)Get(blitz, "m_blitzButton")).interactable);
 		int tickets = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.BlitzbattleTicket);
 		int gold = Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold);
+		Func<int> experience = () => TestServer.Server.State.Character("Warrior").Inventory.Where(i => i.Subtype == (int)InventorySubType.Experience).Sum(i => i.Value);
+		int before = experience();
 		blitz.StartBlitzBattle();
 		RunUntilShown("Popup_Blitz", 600);
 		Assert.Equal("Popup_Blitz", Game.UiRoot.CurrentState);
 		Assert.Equal(tickets - 1, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.BlitzbattleTicket));
 		Assert.True(Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold) > gold);
+		object shownExperience = ((IList)Get(Root.Instance.Registry.GetMonoBehaviour<BlitzBattleRewardPopupUIScene>(), "m_currencyRewardDisplay")).Cast<object>().Single(d => (InventorySubType)Get(d, "InventorySubType") == InventorySubType.Experience);
+		Assert.True(((GameObject)Get(shownExperience, "CurrencyRewardRoot")).activeSelf);
+		Assert.Equal(DIContainer.FormattingHelper.FormatNumberToDK(experience() - before), ((TMP_Text)Get(shownExperience, "CurrencyRewardText")).text);
 		Root.Instance.Registry.GetMonoBehaviour<BlitzBattleRewardPopupUIScene>().OnClaimButtonPressed();
 		RunUntilShown("Menu_BattlePreparation", 600);
 		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);

@@ -579,6 +579,11 @@ namespace GameServerStub
 				m_battleLoot.AddRange(stage.Items);
 				m_battleLoot.AddRange(stage.Chances.Where(c => m_random.Next(100) < c.Value).Select(c => m_state.Balancing.Loot(c.Key)));
 			}
+			if (r.BlitzAmount > 0)
+			{
+				m_battleLoot.AddRange(new[] { Catalog.Currency(m_state.Data, m_state.Balancing, InventorySubType.Experience, m_battleExperience) }.Where(i => i != null));
+				m_battleExperience = 0;
+			}
 			return new BattleStartResponseDTO { StageLootInventoryBlob = AccountState.Blob(m_battleLoot) };
 		}
 
