@@ -498,13 +498,19 @@ namespace GameServerStub
 				throw AccountState.Wrong("shop offer '" + r.ShopOfferNameId + "' is sold through the app store only");
 			}
 			List<long> vipRefills = VipRefills(r);
-			m_state.Spend(c, offer.CostType, offer.Cost);
+			string[] ids;
+			FriendBundleData ally = r.TriggerParameters != null && r.TriggerParameters.TryGetValue(FunctionTriggerType.AccountId, out ids) ? m_state.Friend(ids[0]) : null;
+			m_state.Spend(c, offer.CostType, offer.Cost * (ally != null ? ally.RefreshFriendCharacterAmount + 1 : 1));
 			vipRefills?.Add(AccountState.Now);
 			m_state.Add(c, offer.Items);
 			Func<int, int> refill = used => r.ShopOfferNameId.StartsWith("Reduce") ? Math.Max(0, used - 1) : 0;
-			string[] ids;
 			StageStatsData tries;
-			if (r.ShopOfferNameId.Contains("LimitedPvPTries"))
+			if (ally != null)
+			{
+				ally.LastUsedCharacterTimestamp = 0;
+				ally.RefreshFriendCharacterAmount++;
+			}
+			else if (r.ShopOfferNameId.Contains("LimitedPvPTries"))
 			{
 				c.CharacterStatsData.NumberOfPvpTriesToday = refill(c.CharacterStatsData.NumberOfPvpTriesToday);
 			}
@@ -566,6 +572,11 @@ namespace GameServerStub
 				}
 			}
 			m_state.Spend(c, stage.CostType, stage.Cost * runs);
+			foreach (FriendBundleData ally in m_state.Data.Friends.Where(f => f.FriendStatus == FriendStatus.Friend && r.CharactersOfOtherPlayers != null && r.CharactersOfOtherPlayers.ContainsKey(f.CharacterBundle.AccountId)))
+			{
+				ally.RefreshFriendCharacterAmount = ally.LastUsedCharacterTimestamp > 0 && ally.LastUsedCharacterTimestamp + Global("BattleFriendsCooldown") <= AccountState.Now ? 0 : ally.RefreshFriendCharacterAmount;
+				ally.LastUsedCharacterTimestamp = AccountState.Now;
+			}
 			if (!string.IsNullOrEmpty(r.DungeonNameId))
 			{
 				c.CharacterStatsData.DungeonChancesUsedToday[r.DungeonNameId] = c.CharacterStatsData.DungeonChancesUsedToday.TryGetValue(r.DungeonNameId, out int used) ? used + 1 : 1;
