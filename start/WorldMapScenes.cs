@@ -26,7 +26,9 @@ public static class WorldMapScenes
 				SetUpBattlePreparation(sceneRoot.GetComponent<BattlePreparationUIScene>());
 				break;
 			case "Popup_AllySelection":
-				SetField(sceneRoot.GetComponent<AllySelectionUIScene>(), "m_allyBlindPrefab", NewPrefab<FriendlistBlind>(sceneRoot.transform, "AllyBlind").transform);
+				FriendlistBlind allyBlind = NewPrefab<FriendlistBlind>(sceneRoot.transform, "AllyBlind");
+				SetField(sceneRoot.GetComponent<AllySelectionUIScene>(), "m_allyBlindPrefab", allyBlind.transform);
+				GiveTextsOwnObjects(sceneRoot, true);
 				break;
 			case "Popup_StoryDialog":
 				StoryDialogPopupUIScene story = sceneRoot.GetComponent<StoryDialogPopupUIScene>();
