@@ -1,6 +1,8 @@
 using System;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
+using SAC.Shared.Models;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,13 +13,9 @@ public class BattlePreparationTests
 	{
 		BattlePreparationUIScene preparation = OpenPreparation(ChapterDifficulty.Normal);
 		Assert.Equal("-" + DIContainer.BalancingProvider.GetBalancingData<StageBalancingData>("Stage_c1_1_m_normal").StaminaCost, CampTests.Text(preparation, "m_costText"));
-		preparation.CharacterSelection.ShowAllySelection();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_AllySelection" && !Game.UiRoot.IsInTransition(), 600);
-		AllySelectionUIScene allySelection = Root.Instance.Registry.GetMonoBehaviour<AllySelectionUIScene>();
-		Game.RunUntil(() => allySelection.GetComponentsInChildren<FriendlistBlind>().Length > 1, 300);
-		FriendlistBlind brann = Array.Find(allySelection.GetComponentsInChildren<FriendlistBlind>(), b => ((Text)SceneData.GetField(b, "m_txtPlayerName")).text == "Brann");
+		FriendlistBlind brann = ShowAllySelection(preparation);
 		brann.OnSelectButtonPressed();
-		allySelection.OnConfirmPressed();
+		Root.Instance.Registry.GetMonoBehaviour<AllySelectionUIScene>().OnConfirmPressed();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 600);
 		Assert.Equal("Brann", ((Text[])SceneData.GetField(preparation.CharacterSelection, "m_allyNameText"))[0].text);
 		preparation.StartBattle();
@@ -29,6 +27,25 @@ public class BattlePreparationTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattleResult" && !Game.UiRoot.IsInTransition(), 3000);
 		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
+		FriendBundleData brannOnServer = TestServer.Server.State.Friend("standin-friend-1");
+		Assert.True(brannOnServer.LastUsedCharacterTimestamp > 0);
+		preparation = OpenPreparation(ChapterDifficulty.Normal);
+		ShopOfferBalancingData refresh = DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("RefreshFriendCharacter");
+		int diamonds = ServerAmount(InventorySubType.Diamond);
+		string log = Game.CaptureLog(() => brann = ShowAllySelection(preparation));
+		Assert.DoesNotContain("Exception", log);
+		Assert.True(((GameObject)SceneData.GetField(brann, "m_refreshButtonGameObject")).activeSelf);
+		Assert.False(brann.SelectButton.gameObject.activeSelf);
+		Assert.Equal(refresh.Price.Value.ToString(), CampTests.Text(brann, "m_refreshButtonCurrencyAmount"));
+		brann.OnRefreshButtonPressed();
+		Game.RunUntil(() => brann.SelectButton.gameObject.activeSelf && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(diamonds - (int)refresh.Price.Value, ServerAmount(InventorySubType.Diamond));
+		Assert.Equal(0, brannOnServer.LastUsedCharacterTimestamp);
+		Assert.False(((GameObject)SceneData.GetField(brann, "m_refreshButtonGameObject")).activeSelf);
+		Root.Instance.Registry.GetMonoBehaviour<AllySelectionUIScene>().OnConfirmPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattlePreparation" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.Equal("Menu_BattlePreparation", Game.UiRoot.CurrentState);
+		WorldMapTests.BackToCamp(preparation);
 	}
 
 	[Fact]
@@ -69,7 +86,22 @@ public class BattlePreparationTests
 
 	private static int ServerStamina()
 	{
-		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).Inventory.Find(i => i.Subtype == (int)InventorySubType.Stamina).Value;
+		return ServerAmount(InventorySubType.Stamina);
+	}
+
+	private static int ServerAmount(InventorySubType currency)
+	{
+		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).Inventory.Find(i => i.Subtype == (int)currency).Value;
+	}
+
+	private static FriendlistBlind ShowAllySelection(BattlePreparationUIScene preparation)
+	{
+		preparation.CharacterSelection.ShowAllySelection();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_AllySelection" && !Game.UiRoot.IsInTransition(), 600);
+		AllySelectionUIScene allySelection = Root.Instance.Registry.GetMonoBehaviour<AllySelectionUIScene>();
+		Game.RunUntil(() => allySelection.GetComponentsInChildren<FriendlistBlind>().Length > 1, 300);
+		Game.RunUntil(() => false, 30);
+		return Array.Find(allySelection.GetComponentsInChildren<FriendlistBlind>(), b => ((Text)SceneData.GetField(b, "m_txtPlayerName")).text == "Brann");
 	}
 
 	private static BattlePreparationUIScene OpenPreparation(ChapterDifficulty difficulty)
