@@ -12,9 +12,15 @@ public class DungeonTests
 	[Fact]
 	public void AChosenDungeonAndDifficultyOpenTheBattlePreparationOfOneOfItsStages()
 	{
-		IList blinds = OpenDungeons();
+		OpenDungeons();
+		Screens.Escape("Menu_Camp");
+		Screens.Press(FeatureType.Dungeon, "Menu_Dungeon");
+		IList blinds = (IList)PvPTests.Get(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
 		List<DungeonBalancingData> dungeons = TestServer.Server.State.Balancing.All<DungeonBalancingData>();
 		Assert.Equal(dungeons.Select(d => d.NameId), blinds.Cast<object>().Take(dungeons.Count).Select(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId));
+		((DungeonUiSceneDungeonBlind)blinds[1]).OnExploreButtonPressed();
+		PvPTests.RunUntilShown("Menu_DifficultySelection", 1500);
+		Screens.Escape("Menu_Dungeon");
 		((DungeonUiSceneDungeonBlind)blinds[1]).OnExploreButtonPressed();
 		PvPTests.RunUntilShown("Menu_DifficultySelection", 1500);
 		DungeonDifficultyUiScene difficulties = Root.Instance.Registry.GetMonoBehaviour<DungeonDifficultyUiScene>();
@@ -26,7 +32,7 @@ public class DungeonTests
 		Assert.Contains(Root.Instance.Gamestate.CurrentStageId, dungeons[1].DifficultyStages[1]);
 		Close(Root.Instance.Registry.GetMonoBehaviour<BattlePreparationUIScene>(), "Menu_DifficultySelection");
 		Close(difficulties, "Menu_Dungeon");
-		Close(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "Menu_Camp");
+		Screens.Escape("Menu_Camp");
 	}
 
 	[Fact]
@@ -51,7 +57,7 @@ public class DungeonTests
 
 	private static void Close(Chimera.UI.BaseUIScene scene, string state)
 	{
-		scene.CloseUi();
+		scene.OnBackButtonPressed();
 		PvPTests.RunUntilShown(state, 1500);
 		Assert.Equal(state, Game.UiRoot.CurrentState);
 	}

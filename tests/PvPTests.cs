@@ -169,6 +169,16 @@ static class Screens
 		Assert.Equal(state, Game.UiRoot.CurrentState);
 	}
 
+	public static void Escape(string state)
+	{
+		Game.RunUntil(() => !Game.UiRoot.IsInTransition() && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, true);
+		Game.RunUntil(() => false, 1);
+		UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, false);
+		PvPTests.RunUntilShown(state, 1500);
+		Assert.Equal(state, Game.UiRoot.CurrentState);
+	}
+
 	public static void Press(FeatureType feature, string state)
 	{
 		Game.ReachCamp();

@@ -45,7 +45,6 @@ public class SpecialOfferTests
 		((AnimatedButton)SceneData.GetField(vip, "m_showPreviousVipPerkButton")).OnPointerClick(null);
 		Assert.Equal("VIP 9", CampTests.Text(display, "m_perkLevelHeaderText"));
 		Assert.Equal("VIP 0", CampTests.Text(vip, "m_currentVipLevel"));
-		ControllerContainer.UiStack.Back();
-		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 600);
+		Screens.Escape("Menu_Camp");
 	}
 }

@@ -2,7 +2,7 @@ using Chimera.UI;
 
 public partial class SACUILoading
 {
-	private void InitializeUiScene<TSceneType>(IUiSceneParameters parameters)
+	private void InitializeUiScene<TSceneType>(IUiSceneParameters parameters, bool addToUiStack = false)
 		where TSceneType : BaseUIScene
 	{
 		TSceneType uiScene = m_root.Registry.GetMonoBehaviour<TSceneType>();
@@ -13,5 +13,9 @@ public partial class SACUILoading
 		}
 
 		uiScene.Init(parameters);
+		if (addToUiStack)
+		{
+			ControllerContainer.UiStack.AddUiStateToStack(parameters.NextUiScene, uiScene.CloseUi);
+		}
 	}
 }

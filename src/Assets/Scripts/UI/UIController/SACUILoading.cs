@@ -451,7 +451,7 @@ public partial class SACUILoading
                     {
                         m_uiRoot.SwitchUiState(parameters.NextUiScene, () =>
                         {
-                            InitializeUiScene<TSceneType>(parameters);
+                            InitializeUiScene<TSceneType>(parameters, true);
                         }, () =>
                         {
                             CleanupAfterUiSwitch(true);
@@ -465,7 +465,7 @@ public partial class SACUILoading
         {
             m_uiRoot.SwitchUiState(parameters.NextUiScene, () =>
             {
-                InitializeUiScene<TSceneType>(parameters);
+                InitializeUiScene<TSceneType>(parameters, true);
             }, () => { CleanupAfterUiSwitch(true); }, forceKeepOverlay);
         }
     }
