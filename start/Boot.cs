@@ -71,7 +71,7 @@ public static class Boot
 		{ "Element_ItemPreview", new[] { "ItemPreviewUIElement" } },
 		{ "Element_Loading", new[] { "LoadingUIScene" } },
 		{ "Element_LoadingSpinner", new[] { "BaseUIElement", "RotateLoadingSpinner", "Chimera.UI.BaseUIDisabler" } },
-		{ "Element_Resources", new[] { "ResourcesUIElement" } },
+		{ "Element_Resources", new[] { "ResourcesUIElement", "Chimera.UI.BaseUIDisabler" } },
 		{ "Element_Shortcuts", new[] { "ShortcutsUIElement" } },
 		{ "Element_Tutorial", new[] { "TutorialUiElement" } },
 		{ "Element_Victory", new[] { "BaseUIElement" } },

@@ -31,5 +31,6 @@ public class LevelUpTests
 		popup.CloseLevelupPopup();
 		BattleTests.RunUntilShown("Menu_Camp");
 		Assert.Equal(level + 1, Root.Instance.Character.GetCurrentLevel());
+		Assert.Equal((level + 1).ToString(), CampTests.Text(Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>(), "m_playerLevelText"));
 	}
 }
