@@ -24,7 +24,7 @@ public static class Boot
 		{ "Menu_Expedition", new[] { "HarvestUIScene" } },
 		{ "Menu_Friends", new[] { "FriendlistUIScene" } },
 		{ "Menu_Gacha", new[] { "GachaUIScene" } },
-		{ "Menu_Inventory", new[] { "CharacterUIScene", "UIElementAttributes" } },
+		{ "Menu_Inventory", new[] { "CharacterUIScene" } },
 		{ "Menu_LanguageSelection", new[] { "LanguageSelectionUIScene" } },
 		{ "Menu_Leaderboards", new[] { "LeaderboardUIScene" } },
 		{ "Menu_Messages", new[] { "MessageUIScene" } },

@@ -1,4 +1,4 @@
-// The start's inventory scenes: the parts that their prefabs hold (the inventory slot prefab, the equipment slots, the two item info popups).
+// The start's inventory scenes: the parts that their prefabs hold (the inventory slot prefab, the equipment slots, the attribute window, the two item info popups).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +24,10 @@ public static class InventoryScenes
 			slot.transform.SetParent(sceneRoot.transform, false);
 			SetField(inventory, "m_inventorySlotPrefab", slot);
 			SetField(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
+			UIElementAttributes attributes = NewPart<UIElementAttributes>(sceneRoot, "Attributes");
+			GiveTextsOwnObjects(attributes.gameObject, false);
+			SetField(attributes, "m_attributeUIAnimator", ShopScenes.NewPanelAnimator(attributes.gameObject, "AttributeWindow", "Hidden"));
+			SetField(attributes, "m_shortInfoAnimator", ShopScenes.NewPanelAnimator(attributes.gameObject, "ShortInfo", "Visible"));
 		}
 		else if (sceneRoot.name == "Popup_Inventory")
 		{

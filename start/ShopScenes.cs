@@ -106,7 +106,7 @@ public static class ShopScenes
 		}
 	}
 
-	private static Animator NewPanelAnimator(GameObject sceneRoot, string name, string startState)
+	internal static Animator NewPanelAnimator(GameObject sceneRoot, string name, string startState)
 	{
 		RuntimeAnimatorController controller = new RuntimeAnimatorController();
 		controller.AddLayer("Visibility", startState);

@@ -11,6 +11,9 @@ public class InventoryTests
 	public void TheCampsInventoryListsTheItemsShowsMaxLevelStatAndSkillAndSavesTheEquippedWeaponOnClose()
 	{
 		OpenInventory();
+		UIElementAttributes attributes = Root.Instance.Registry.GetMonoBehaviour<UIElementAttributes>();
+		ToggleAttributes(attributes, "Visible");
+		Assert.True(int.Parse(CampTests.Text(attributes, "m_txtCombatPowerValue")) > 0);
 		List<InventoryBlind> blinds = ShownBlinds();
 		Assert.Equal(Root.Instance.Inventory.GetDisplayedInventoryCount(), blinds.Select(b => DataOf(b).Id).Distinct().Count());
 		InventoryInfoPopup popup = Select(blinds.First(b => DataOf(b).Id == "Warrior_15"));
@@ -20,6 +23,8 @@ public class InventoryTests
 		popup.OnEquipButtonPressed();
 		Assert.Equal("Warrior_15", Root.Instance.Character.GetEquippedInventory(InventorySubType.MainHand).Id);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 300);
+		Assert.Equal(DIContainer.LocaService.Tr("txt_bag") + " " + Root.Instance.Inventory.GetDisplayedInventoryCount() + " / " + Root.Instance.Character.GetInventoryCapacity(), CampTests.Text(Root.Instance.Registry.GetMonoBehaviour<CharacterUIScene>().GetComponentInChildren<CharacterUIInventory>(), "m_txtInventoryCount"));
+		ToggleAttributes(attributes, "Hidden");
 		InventoryInfoPopup potion = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_8"));
 		Assert.Equal(new[] { "Common - Potion", "Use it in battle." }, new[] { "m_txtItemDesc", "m_txtFusionLevel" }.Select(f => ((TMPro.TMP_Text)SceneData.GetField(SceneData.GetField(potion, "m_itemInfoBox"), f)).text));
 		potion.ClosePopup();
@@ -62,6 +67,15 @@ public class InventoryTests
 		Game.PressCampFeature(FeatureType.Inventory);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition() && ShownBlinds().Count == Root.Instance.Inventory.GetDisplayedInventoryCount(), 1200);
 		Game.RunUntil(() => false, 60);
+	}
+
+	private static void ToggleAttributes(UIElementAttributes attributes, string state)
+	{
+		attributes.ToggleAttributeWindow();
+		Animator window = (Animator)SceneData.GetField(attributes, "m_attributeUIAnimator");
+		Game.RunUntil(() => window.GetCurrentAnimatorStateInfo(0).IsName(state), 120);
+		Assert.True(window.GetCurrentAnimatorStateInfo(0).IsName(state));
+		Assert.Equal(state == "Visible", attributes.IsAttributeWindowOpen);
 	}
 
 	private static InventoryInfoPopup Select(InventoryBlind blind)
