@@ -185,7 +185,15 @@ public static class Prefabs
 		}
 		if (sceneRoot.name == "Popup_Revive")
 		{
-			SetField(sceneRoot.GetComponent<RevivePopupUIScene>(), "m_countdownAnimator", NewChild(sceneRoot, "Countdown").AddComponent<Animator>());
+			RevivePopupUIScene revive = sceneRoot.GetComponent<RevivePopupUIScene>();
+			SetField(revive, "m_countdownAnimator", NewChild(sceneRoot, "Countdown").AddComponent<Animator>());
+			AnimatedButton reviveButton = NewPart<AnimatedButton>(sceneRoot, "ReviveButton");
+			reviveButton.onClick.AddListener(revive.TryPurchaseRevive);
+			GameObject currencyCost = NewChild(reviveButton.gameObject, "CurrencyCost");
+			SetField(revive, "m_currencyCostParent", currencyCost);
+			SetField(revive, "m_currencyCostImage", NewPart<UnityEngine.UI.Image>(currencyCost, "CurrencyCostImage"));
+			SetField(revive, "m_currencyCostAmountText", NewPart<TMPro.TextMeshProUGUI>(currencyCost, "CurrencyCostAmount"));
+			SetField(revive, "m_scrollCostParent", NewChild(reviveButton.gameObject, "ScrollCost"));
 		}
 		if (sceneRoot.name != "Menu_Combat")
 		{

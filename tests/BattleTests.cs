@@ -109,6 +109,43 @@ public class BattleTests
 		FinishBattle();
 	}
 
+	[Fact]
+	public void AKilledHeroStandsUpAfterTheRevivePopupSellsAScrollForDiamondsAndWinsAndAPriceAboveTheDiamondsOpensTheMissingCurrencyPopup()
+	{
+		DebugTests.OpenMenuInTheCamp();
+		GEUnit hero = EffectTests.StartStageBattle();
+		int diamonds = ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value;
+		KeyValuePair<InventorySubType, float> price = DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("ReviveScrollInBattle").Price;
+		RevivePopupUIScene popup = KillHero();
+		Assert.Equal(price.Value.ToString("N0"), CampTests.Text(popup, "m_currencyCostAmountText"));
+		popup.transform.Find("ReviveButton").GetComponent<AnimatedButton>().onClick.Invoke();
+		Game.RunUntil(() => hero.Stats.CurrentHealth > 0 && !Root.Instance.Gamestate.IsWaitingForNextWave, 600);
+		Assert.Equal(hero.Stats.MaxHealth, hero.Stats.CurrentHealth);
+		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
+		Assert.Equal(diamonds - (int)price.Value, ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value);
+		FinishBattle();
+		Assert.Equal(0, DebugTests.Owned("Equipment_Scroll_Revive"));
+		EffectTests.StartStageBattle();
+		popup = KillHero();
+		Assert.Equal((2 * price.Value).ToString("N0"), CampTests.Text(popup, "m_currencyCostAmountText"));
+		popup.transform.Find("ReviveButton").GetComponent<AnimatedButton>().onClick.Invoke();
+		RunUntilShown("Popup_MissingCurrency");
+		Assert.Equal("Popup_MissingCurrency", Game.UiRoot.CurrentState);
+		Assert.Equal(diamonds - (int)price.Value, ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value);
+		Root.Instance.Registry.GetMonoBehaviour<MissingCurrencyPopupUIScene>().CloseMissingCurrencyPopup();
+		RunUntilShown("Menu_Defeat");
+		UnityEngine.Object.FindObjectOfType<BattleLostUIScene>().GoToCamp();
+		RunUntilShown("Menu_Camp");
+	}
+
+	private static RevivePopupUIScene KillHero()
+	{
+		DebugTests.Press("Battle", "Kill Hero");
+		RunUntilShown("Popup_Revive");
+		Assert.Equal("Popup_Revive", Game.UiRoot.CurrentState);
+		return Root.Instance.Registry.GetMonoBehaviour<RevivePopupUIScene>();
+	}
+
 	internal static void Press(string button)
 	{
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
