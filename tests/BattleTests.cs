@@ -67,7 +67,7 @@ public class BattleTests
 			PvPTests.RunUntilShown("Menu_Dungeon", 3000);
 		}
 		Assert.True(ServerCharacter().CharacterStatsData.MapProgress["Stage_Dungeon_Iron_1"].StarsByChapterDifficulty[ChapterDifficulty.None] > 0);
-		Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>().CloseUi();
+		Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>().OnBackButtonPressed();
 		PvPTests.RunUntilShown("Menu_Camp", 3000);
 		EffectTests.StartStageBattle();
 		FinishBattle();
