@@ -91,7 +91,7 @@ public class BattlePreparationTests
 
 	private static int ServerAmount(InventorySubType currency)
 	{
-		return TestServer.Server.State.Character(Root.Instance.Character.GetCharacterName()).Inventory.Find(i => i.Subtype == (int)currency).Value;
+		return BattleTests.ServerItem(i => i.Subtype == (int)currency).Value;
 	}
 
 	private static FriendlistBlind ShowAllySelection(BattlePreparationUIScene preparation)

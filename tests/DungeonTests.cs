@@ -14,8 +14,7 @@ public class DungeonTests
 	{
 		OpenDungeons();
 		Screens.Escape("Menu_Camp");
-		Screens.Press(FeatureType.Dungeon, "Menu_Dungeon");
-		IList blinds = (IList)PvPTests.Get(Root.Instance.Registry.GetMonoBehaviour<DungeonUiScene>(), "m_dungeonBlinds");
+		IList blinds = OpenDungeons();
 		List<DungeonBalancingData> dungeons = TestServer.Server.State.Balancing.All<DungeonBalancingData>();
 		Assert.Equal(dungeons.Select(d => d.NameId), blinds.Cast<object>().Take(dungeons.Count).Select(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId));
 		((DungeonUiSceneDungeonBlind)blinds[1]).OnExploreButtonPressed();
