@@ -8,26 +8,45 @@ using Xunit;
 public class HarvestTests
 {
 	[Fact]
-	public void AnExpeditionStartedFromTheCampIsClaimedWithItsRewardsAfterItsTime()
+	public void ARecalledExpeditionGrantsWhatItGatheredAndAFinishedOneIsCollectedWithAllItsRewards()
 	{
 		Game.PlayWarrior();
 		HarvestUIExpeditionBlind blind = OpenExpeditions();
 		ExpeditionBalancingData expedition = (ExpeditionBalancingData)SceneData.GetField(blind, "m_expeditionBalancing");
+		ExpeditionData running = Start(blind, expedition);
+		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_recall"), CampTests.Text(blind, "m_txtStartButton"));
+		running.StartTime -= 2 * expedition.UpdateFrequency;
+		InventoryData gold = BattleTests.ServerItem(i => i.Subtype == (int)InventorySubType.Gold);
+		int before = gold.Value;
+		int all = TestServer.Server.State.Data.Expeditions[expedition.NameId].Items.Where(r => r.Subtype == gold.Subtype).Sum(r => r.Value);
 		blind.OnStartExpedition();
-		CharacterData server = TestServer.Server.State.Character("Warrior");
-		Game.RunUntil(() => server.CharacterStatsData.CurrentExpedition != null && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
-		ExpeditionData running = server.CharacterStatsData.CurrentExpedition;
-		Assert.Equal(expedition.NameId, running.NameId);
-		Assert.Equal(ExpeditionStatus.Started, running.Status);
-		Screens.Back("Menu_Camp");
-		running.StartTime -= (long)expedition.Duration;
-		InventoryData reward = running.Rewards.First(r => r.IsStackable());
-		int before = Root.Instance.Inventory.GetStackableInventoryValueBySubType((InventorySubType)reward.Subtype);
-		OpenExpeditions().OnStartExpedition();
-		Game.RunUntil(() => running.Status == ExpeditionStatus.Claimed && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Game.RunUntil(() => Root.Instance.Character.GetFullCharacterData().CharacterStatsData.CurrentExpedition == null, 600);
+		int gathered = running.Rewards.Where(r => r.Subtype == gold.Subtype).Sum(r => r.Value);
 		Assert.Equal(ExpeditionStatus.Claimed, running.Status);
-		Assert.Equal(before + running.Rewards.Where(r => r.Subtype == reward.Subtype).Sum(r => r.Value), Root.Instance.Inventory.GetStackableInventoryValueBySubType((InventorySubType)reward.Subtype));
+		Assert.InRange(gathered, 1, all - 1);
+		Assert.Equal(before + gathered, gold.Value);
+		Assert.Equal(gold.Value, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold));
+		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_start"), CampTests.Text(blind, "m_txtStartButton"));
+		running = Start(blind, expedition);
+		running.StartTime -= (long)expedition.Duration;
+		Root.Instance.Character.GetFullCharacterData().Timers[TimerType.ExpeditionUpdateTimestamp] -= expedition.UpdateFrequency;
+		Game.RunUntil(() => Root.Instance.Character.GetFullCharacterData().CharacterStatsData.CurrentExpedition.Status == ExpeditionStatus.Finished && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_collect"), CampTests.Text(blind, "m_txtStartButton"));
+		Assert.NotEqual("txt_expedition_collect", CampTests.Text(blind, "m_txtStartButton"));
+		before = gold.Value;
+		blind.OnStartExpedition();
+		Game.RunUntil(() => running.Status == ExpeditionStatus.Claimed && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(before + all, gold.Value);
 		Screens.Back("Menu_Camp");
+	}
+
+	private static ExpeditionData Start(HarvestUIExpeditionBlind blind, ExpeditionBalancingData expedition)
+	{
+		CharacterData server = BattleTests.ServerCharacter();
+		blind.OnStartExpedition();
+		Game.RunUntil(() => server.CharacterStatsData.CurrentExpedition != null && server.CharacterStatsData.CurrentExpedition.Status == ExpeditionStatus.Started && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(expedition.NameId, server.CharacterStatsData.CurrentExpedition.NameId);
+		return server.CharacterStatsData.CurrentExpedition;
 	}
 
 	private static HarvestUIExpeditionBlind OpenExpeditions()

@@ -46,6 +46,7 @@ namespace GameServerStub
 			{
 				CostType = InventorySubType.None,
 				Duration = (int)e.Duration,
+				UpdateFrequency = (int)e.UpdateFrequency,
 				Items = balancing.Loots(Pool(seed, e.NameId))
 			});
 			seed.Missions = balancing.All<MissionBalancingData>().ToDictionary(m => m.NameId, m => new CatalogEntry { Items = balancing.Loots(new[] { m.RewardChestId }) });

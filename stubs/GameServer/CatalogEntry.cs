@@ -10,6 +10,7 @@ namespace GameServerStub
 		public InventorySubType CostType { get; set; }
 		public int Cost { get; set; }
 		public int Duration { get; set; }
+		public int UpdateFrequency { get; set; }
 		public int Points { get; set; }
 		public string Loot { get; set; }
 		public List<InventoryData> Items { get; set; }

@@ -327,7 +327,7 @@ namespace GameServerStub
 					throw AccountState.Wrong("an expedition is still running");
 				}
 				state.Spend(c, expedition.CostType, expedition.Cost);
-				stats.CurrentExpedition = new ExpeditionData { NameId = r.ExpeditionNameId, StartTime = AccountState.Now, Status = ExpeditionStatus.Started, Rewards = expedition.Items };
+				stats.CurrentExpedition = new ExpeditionData { NameId = r.ExpeditionNameId, StartTime = AccountState.Now, Status = ExpeditionStatus.Started, Rewards = new List<InventoryData>() };
 				return new ExpeditionStartResponseDto { CurrentExpedition = stats.CurrentExpedition };
 			});
 			On<ExpeditionUpdateRequestDto>("expedition/update", r => new ExpeditionUpdateResponseDto { CharacterData = UpdateExpedition(r.CharacterId) });
@@ -335,9 +335,9 @@ namespace GameServerStub
 			{
 				CharacterData c = UpdateExpedition(r.CharacterId);
 				ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
-				if (expedition == null || expedition.Status != ExpeditionStatus.Finished)
+				if (expedition == null || expedition.Status == ExpeditionStatus.Claimed)
 				{
-					throw AccountState.Wrong("no finished expedition to claim");
+					throw AccountState.Wrong("no expedition to claim");
 				}
 				expedition.Status = ExpeditionStatus.Claimed;
 				state.Add(c, expedition.Rewards);
@@ -721,8 +721,15 @@ namespace GameServerStub
 			CharacterData c = m_state.Character(characterId);
 			c.Timers[TimerType.ExpeditionUpdateTimestamp] = AccountState.Now;
 			ExpeditionData expedition = c.CharacterStatsData.CurrentExpedition;
-			if (expedition != null && expedition.Status == ExpeditionStatus.Started
-				&& AccountState.Now >= expedition.StartTime + AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition").Duration)
+			if (expedition == null || expedition.Status != ExpeditionStatus.Started)
+			{
+				return c;
+			}
+			CatalogEntry entry = AccountState.Entry(m_state.Data.Expeditions, expedition.NameId, "expedition");
+			long shares = entry.Duration / entry.UpdateFrequency;
+			long gathered = Math.Min((AccountState.Now - expedition.StartTime) / entry.UpdateFrequency, shares);
+			expedition.Rewards = entry.Items.Select(i => new InventoryData { Name = i.Name, Type = i.Type, Subtype = i.Subtype, Value = (int)(i.Value * gathered / shares) }).Where(i => i.Value > 0).ToList();
+			if (AccountState.Now >= expedition.StartTime + entry.Duration)
 			{
 				expedition.Status = ExpeditionStatus.Finished;
 			}
