@@ -24,6 +24,7 @@ public static class RewardScenes
 				break;
 			case "Menu_Expedition":
 				AddToPrefab<HarvestUIExpeditionBlind>(GetField(sceneRoot.GetComponent<HarvestUIScene>(), "m_expeditionBlindPrefab"));
+				GiveTextsOwnObjects((GameObject)GetField(sceneRoot.GetComponent<HarvestUIScene>(), "m_expeditionBlindPrefab"), true);
 				break;
 		}
 	}

@@ -15,6 +15,7 @@ public class HarvestTests
 		ExpeditionBalancingData expedition = (ExpeditionBalancingData)SceneData.GetField(blind, "m_expeditionBalancing");
 		ExpeditionData running = Start(blind, expedition);
 		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_recall"), CampTests.Text(blind, "m_txtStartButton"));
+		Assert.Equal(DIContainer.LocaService.Tr("txt_Expedition_Forest_name"), CampTests.Text(blind, "m_txtHeader"));
 		running.StartTime -= 2 * expedition.UpdateFrequency;
 		InventoryData gold = BattleTests.ServerItem(i => i.Subtype == (int)InventorySubType.Gold);
 		int before = gold.Value;
