@@ -500,7 +500,12 @@ namespace GameServerStub
 			List<long> vipRefills = VipRefills(r);
 			string[] ids;
 			FriendBundleData ally = r.TriggerParameters != null && r.TriggerParameters.TryGetValue(FunctionTriggerType.AccountId, out ids) ? m_state.Friend(ids[0]) : null;
-			m_state.Spend(c, offer.CostType, offer.Cost * (ally != null ? ally.RefreshFriendCharacterAmount + 1 : 1));
+			string[] daily = { "ReviveScrollInBattle", "RerollPvPEnemies", "ResetLimitedPvPTries", "StaminaBundleLarge", "SkillPointsLarge" };
+			KeyValuePair<int, long> bought;
+			Dictionary<string, KeyValuePair<int, long>> history = c.CharacterStatsData.BoughtShopOffer;
+			int count = history.TryGetValue(r.ShopOfferNameId, out bought) && !(daily.Contains(r.ShopOfferNameId) && AccountState.Now - bought.Value >= 86400) ? bought.Key : 0;
+			bool repeatPriced = daily.Concat(new[] { "ExpandInventorySlots", "ResetLimitedTries", "ResetLimitedDungeonTries" }).Contains(r.ShopOfferNameId);
+			m_state.Spend(c, offer.CostType, offer.Cost * (ally != null ? ally.RefreshFriendCharacterAmount + 1 : repeatPriced ? count + 1 : 1));
 			vipRefills?.Add(AccountState.Now);
 			m_state.Add(c, offer.Items);
 			Func<int, int> refill = used => r.ShopOfferNameId.StartsWith("Reduce") ? Math.Max(0, used - 1) : 0;
@@ -522,9 +527,7 @@ namespace GameServerStub
 			{
 				tries.NumberOfTriesToday = refill(tries.NumberOfTriesToday);
 			}
-			KeyValuePair<int, long> bought;
-			Dictionary<string, KeyValuePair<int, long>> history = c.CharacterStatsData.BoughtShopOffer;
-			history[r.ShopOfferNameId] = new KeyValuePair<int, long>((history.TryGetValue(r.ShopOfferNameId, out bought) ? bought.Key : 0) + 1, AccountState.Now);
+			history[r.ShopOfferNameId] = new KeyValuePair<int, long>(count + 1, AccountState.Now);
 			string category = m_state.Balancing.Get<ShopOfferBalancingData>(r.ShopOfferNameId).CategoryId;
 			foreach (EventBalancingData e in m_state.Balancing.All<EventBalancingData>().Where(e => (e.ActiveInShopOffers != null && e.ActiveInShopOffers.Contains(r.ShopOfferNameId)) || (!string.IsNullOrEmpty(e.ActiveInShopCategory) && e.ActiveInShopCategory == category)))
 			{
