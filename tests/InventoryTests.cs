@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
 using UnityEngine;
@@ -30,6 +31,33 @@ public class InventoryTests
 		potion.ClosePopup();
 		CloseInventory();
 		Assert.Equal("Warrior_15", ServerCharacter().EquippedItems[InventorySubType.MainHand]);
+	}
+
+	[Fact]
+	public void TheCharacterScreenNamesTheHeroAndItsCombatPowerAndEachBoughtBagExpansionShowsItsSlotsAtOnceAndCostsWhatTheButtonShowed()
+	{
+		OpenInventory();
+		CharacterUIScene screen = Root.Instance.Registry.GetMonoBehaviour<CharacterUIScene>();
+		Assert.Equal("Warrior", CampTests.Text(screen, "m_txtName"));
+		Assert.Equal("CP " + Root.Instance.Character.GetCombatPower(), CampTests.Text(screen, "m_txtCombatPower"));
+		CharacterUIInventory inventory = screen.InventoryUI;
+		AnimatedButton button = inventory.transform.Find("ExpansionButton").GetComponent<AnimatedButton>();
+		int price = (int)DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("ExpandInventorySlots").Price.Value;
+		for (int bought = 1; bought <= 2; bought++)
+		{
+			int diamonds = BattleTests.ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value;
+			int capacity = Root.Instance.Character.GetInventoryCapacity();
+			Assert.Equal((bought * price).ToString(), CampTests.Text(inventory, "m_txtInventoryExpansionPrice"));
+			button.onClick.Invoke();
+			string bag = DIContainer.LocaService.Tr("txt_bag") + " " + Root.Instance.Inventory.GetDisplayedInventoryCount() + " / ";
+			Game.RunUntil(() => Root.Instance.Character.GetInventoryCapacity() > capacity && CampTests.Text(inventory, "m_txtInventoryCount") == bag + Root.Instance.Character.GetInventoryCapacity(), 300);
+			Assert.Equal(bag + Root.Instance.Character.GetInventoryCapacity(), CampTests.Text(inventory, "m_txtInventoryCount"));
+			Assert.True(button.interactable);
+			Assert.Equal(Root.Instance.Character.GetFreeInventoryCapacity(), ((List<GameObject>)SceneData.GetField(inventory, "m_emptySlotInstances")).Count(s => s.activeInHierarchy));
+			Assert.Equal(((bought + 1) * price).ToString(), CampTests.Text(inventory, "m_txtInventoryExpansionPrice"));
+			Assert.Equal(diamonds - bought * price, BattleTests.ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value);
+		}
+		CloseInventory();
 	}
 
 	[Fact]
