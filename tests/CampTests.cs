@@ -88,6 +88,20 @@ public class CampTests
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
+	internal static float Drag()
+	{
+		Transform camera = Root.Instance.Registry.GetMonoBehaviour<Camp>().CameraScrollCamp.transform;
+		float x = camera.localPosition.x;
+		Input.mousePosition = new Vector3(300f, 300f, 0f);
+		Input.SetMouseButton(0, true);
+		Game.RunUntil(() => false, 1);
+		Input.mousePosition = new Vector3(700f, 300f, 0f);
+		Game.RunUntil(() => false, 1);
+		Input.SetMouseButton(0, false);
+		Game.RunUntil(() => false, 1);
+		return camera.localPosition.x - x;
+	}
+
 	internal static string Text(object target, string field)
 	{
 		object text = SceneData.GetField(target, field);

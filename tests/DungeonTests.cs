@@ -14,6 +14,7 @@ public class DungeonTests
 	{
 		OpenDungeons();
 		Screens.Escape("Menu_Camp");
+		Assert.NotEqual(0f, CampTests.Drag());
 		IList blinds = OpenDungeons();
 		List<DungeonBalancingData> dungeons = TestServer.Server.State.Balancing.All<DungeonBalancingData>();
 		Assert.Equal(dungeons.Select(d => d.NameId), blinds.Cast<object>().Take(dungeons.Count).Select(b => ((DungeonBalancingData)PvPTests.Get(b, "m_dungeonBalancing")).NameId));

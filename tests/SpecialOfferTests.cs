@@ -46,5 +46,6 @@ public class SpecialOfferTests
 		Assert.Equal("VIP 9", CampTests.Text(display, "m_perkLevelHeaderText"));
 		Assert.Equal("VIP 0", CampTests.Text(vip, "m_currentVipLevel"));
 		Screens.Escape("Menu_Camp");
+		Assert.NotEqual(0f, CampTests.Drag());
 	}
 }

@@ -26,6 +26,7 @@ public class CampUIScene : BaseUIScene
         m_uiChild.AddStarted.AddListener(
             () =>
             {
+                m_root.Registry.GetMonoBehaviour<Camp>()?.ActivateCamp();
                 m_root.AudioManager.FadeAmbientVolumeOverTime(1.0f);
             });
         m_uiChild.AddFinished.AddListener(
