@@ -159,6 +159,11 @@ namespace SAC.Shared.Services.UnitAttributeSystem
 					m_WeaponSkillName = m_balancing.DatabaseIdToNameId(item.WeaponSkill);
 				}
 
+				if (!item.IsEquipment())
+				{
+					continue;
+				}
+
 				EquipmentBalancingData equipment;
 				if (!m_balancing.TryGetBalancingData(m_balancing.DatabaseIdToNameId(item.Name), out equipment))
 				{
