@@ -27,6 +27,18 @@ namespace UnityEngine.Events
 			return m_listeners.ToArray();
 		}
 
+		internal void CopyListenersTo(UnityEventBase copy, Dictionary<object, object> map)
+		{
+			foreach (Delegate listener in m_listeners)
+			{
+				object target;
+				if (listener.Target != null && map.TryGetValue(listener.Target, out target))
+				{
+					copy.m_listeners.Add(Delegate.CreateDelegate(listener.GetType(), target, listener.Method));
+				}
+			}
+		}
+
 		public void RemoveAllListeners()
 		{
 			m_listeners.Clear();

@@ -160,6 +160,13 @@ namespace UnityEngine
 					RemapFields(component, map);
 				}
 			}
+			if (sourceGo.m_isAsset)
+			{
+				foreach (KeyValuePair<object, object> pair in map)
+				{
+					(pair.Key as UI.Button)?.onClick.CopyListenersTo(((UI.Button)pair.Value).onClick, map);
+				}
+			}
 			Transform t = clone.transform;
 			if (position.HasValue)
 			{
