@@ -1,3 +1,6 @@
 public enum FeatureLootChance
 {
+	Low,
+	Medium,
+	High
 }

@@ -332,7 +332,7 @@ public class CharacterUIScene : BaseUIScene
             if (m_inventoryPopupUiScene != null)
             {
                 m_root.AudioManager.PlayFromAsset("Sfx_UI_TooltipOpen");
-                m_inventoryPopupUiScene.OpenInfoPopup(InfoPopupPositioning.LeftRight, itemsToShow, inventoryBlindSettings, InfoPopupCloseCallback, CloseInventory);
+                m_inventoryPopupUiScene.OpenInfoPopup(InfoPopupPositioning.LeftRight, itemsToShow, inventoryBlindSettings, InfoPopupCloseCallback, CloseInventory, "Menu_Inventory");
                 ControllerContainer.UiStack.AddUiStateToStack("InventoryPopupUIScene", m_inventoryPopupUiScene.CloseStartCallback);
             }
         } , null);
