@@ -61,6 +61,28 @@ public class InventoryTests
 		CloseInventory();
 	}
 
+	[Fact]
+	public void AnItemsInfoPopupShowsOnlyItsOwnSectionsAndAMaterialsWhereToGetListOpensThatFeature()
+	{
+		OpenInventory();
+		InventoryInfoPopup potion = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_8"));
+		Assert.False(((Component)SceneData.GetField(potion, "m_equipButton")).gameObject.activeInHierarchy);
+		Assert.DoesNotContain((List<TMPro.TextMeshProUGUI>)SceneData.GetField(potion, "m_txtStatNames"), t => t.gameObject.activeInHierarchy);
+		ClosePopup(potion);
+		InventoryInfoPopup sword = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_15"));
+		Assert.False(((Component)SceneData.GetField(sword, "m_txtNonEquipmentDescription")).gameObject.activeInHierarchy);
+		ClosePopup(sword);
+		InventoryInfoPopup iron = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_10"));
+		Game.RunUntil(() => false, 30);
+		List<LootLocationGoToListElement> sources = iron.GetComponentsInChildren<LootLocationGoToListElement>().ToList();
+		Assert.Equal(new[] { "Dungeons Low", "Expeditions High" }, sources.Select(s => CampTests.Text(s, "m_lootFeatureNameText") + " " + CampTests.Text(s, "m_lootChanceText")));
+		sources[0].GetComponentInChildren<AnimatedButton>().onClick.Invoke();
+		PvPTests.RunUntilShown("Menu_Dungeon", 1500);
+		Assert.Equal("Menu_Dungeon", Game.UiRoot.CurrentState);
+		Screens.Escape("Menu_Inventory");
+		CloseInventory();
+	}
+
 	private static void OpenInventory()
 	{
 		Game.PlayWarrior();
@@ -84,6 +106,12 @@ public class InventoryTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Popup_Inventory" && !Game.UiRoot.IsInTransition(), 300);
 		Assert.Equal("Popup_Inventory", Game.UiRoot.CurrentState);
 		return ((List<InventoryInfoPopup>)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<InventoryPopupUIScene>(), "m_infoPopups"))[1];
+	}
+
+	private static void ClosePopup(InventoryInfoPopup popup)
+	{
+		popup.ClosePopup();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Inventory" && !Game.UiRoot.IsInTransition(), 300);
 	}
 
 	private static void CloseInventory()
