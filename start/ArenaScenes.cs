@@ -106,6 +106,15 @@ public static class ArenaScenes
 		{
 			AddEntry(bottomBar.gameObject, bottomBar, "m_dailyRankRewards", reward + "RankReward", "InventorySubType", reward);
 		}
+		foreach (string displayField in new[] { "m_playerCharacterDisplay", "m_enemyCharacterDisplay" })
+		{
+			object display = GetField(scene.m_categoryArena, displayField);
+			GameObject holder = NewChild(scene.m_categoryArena.gameObject, displayField.Substring(2));
+			foreach (FieldInfo text in display.GetType().GetFields())
+			{
+				text.SetValue(display, NewChild(holder, text.Name).AddComponent(text.FieldType));
+			}
+		}
 		AddToPrefab<PvPRewardUIElement>(GetField(scene.m_categoryRewards, "m_pvpRewardUiPrefab"));
 		GameObject rankPrefab = (GameObject)GetField(scene.m_categoryRankings, "m_pvpRankingUiElementPrefab");
 		AddToPrefab<AnimatedToggle>(rankPrefab);

@@ -14,6 +14,10 @@ public class PvPTests
 	public void AFightWonInTheArenaRaisesTheRankAndGrantsHonorAndBackReturnsToTheCamp()
 	{
 		PvPUIScene scene = OpenArena();
+		object player = Get(scene.m_categoryArena, "m_playerCharacterDisplay");
+		Assert.Equal(TestServer.Server.State.Data.PlayerName, CampTests.Text(player, "NameText"));
+		Assert.Equal("CP " + Root.Instance.Character.GetCombatPower(), CampTests.Text(player, "CombatPowerText"));
+		Assert.Equal("Rank " + TestServer.Server.State.Character("Warrior").PvpRank, CampTests.Text(player, "RankText"));
 		PvPEnemySelection selection = scene.m_categoryArena.GetComponentInChildren<PvPEnemySelection>();
 		IList displays = (IList)Get(selection, "m_enemyDisplays");
 		Assert.Equal(TestServer.Server.State.Data.PvpEnemies.Select(e => e.AccountId), displays.Cast<object>().Select(d => ((CharacterBundleData)Get(d, "CharacterBundleData")).AccountId));
