@@ -85,7 +85,6 @@ public class InventoryHelper
 			case InventorySubType.StageStamina:
 			case InventorySubType.CharacterXp:
 			case InventorySubType.CharacterReputation:
-			case InventorySubType.FRIENDREPUTATION:
 			case InventorySubType.BlitzbattleTicket:
 			case InventorySubType.AdventureTokens:
 				return InventoryType.Currency;
