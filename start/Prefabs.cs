@@ -18,6 +18,7 @@ public static class Prefabs
 	private const string AttackSound = "AudioAssets/Sfx_Battle_Attack";
 	private const string AudioSource3D = "AudioSource_3D";
 	private const int ResultStars = 3;
+	private const int ResultAllies = 2;
 
 	private static readonly Dictionary<string, string> s_defeatBanners = new Dictionary<string, string>
 	{
@@ -256,6 +257,12 @@ public static class Prefabs
 		SetField(progress, "m_txtLevel", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "Level"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevel") });
 		SetField(progress, "m_txtLevelUp", new[] { NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "LevelUp"), NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "NextLevelUp") });
 		((IList)GetField(progress, "m_txtXP")).Add(NewPart<TMPro.TextMeshProUGUI>(progress.gameObject, "XP"));
+		IList friendSetups = (IList)GetField(result, "m_friendSetups");
+		for (int i = 0; i < ResultAllies; i++)
+		{
+			GameObject friend = NewChild(sceneRoot, "Friend" + i);
+			friendSetups.Add(NewNested(result, "FriendSetup", "m_FriendRoot", friend, "m_TxtPlayerName", NewPart<UnityEngine.UI.Text>(friend, "PlayerName"), "m_FriendIconRawImage", NewPart<UnityEngine.UI.RawImage>(friend, "Avatar"), "m_FriendReputationDisplay", NewPart<FriendReputationDisplay>(friend, "Reputation")));
+		}
 	}
 
 	private static void AddUnitChildren()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using SAC.Shared.BalancingData;
 using SAC.Shared.Enums;
 using SAC.Shared.Models;
@@ -25,6 +26,14 @@ public class BattlePreparationTests
 		Assert.Equal("Warrior", ally.Stats.UnitType);
 		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_BattleResult" && !Game.UiRoot.IsInTransition(), 3000);
+		object allyResult = ((IList)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>(), "m_friendSetups"))[0];
+		FriendReputationDisplay reputation = (FriendReputationDisplay)SceneData.GetField(allyResult, "m_FriendReputationDisplay");
+		Image reputationBar = (Image)SceneData.GetField(reputation, "m_reputationXpImage");
+		Game.RunUntil(() => reputationBar.fillAmount > 0, 1500);
+		Assert.True(((GameObject)SceneData.GetField(allyResult, "m_FriendRoot")).activeSelf);
+		Assert.Equal("Brann", CampTests.Text(allyResult, "m_TxtPlayerName"));
+		Assert.Equal(DIContainer.LocaService.Tr("friendship_level_0"), CampTests.Text(reputation, "m_reputationStateNameText"));
+		Assert.Equal(DIContainer.BalancingProvider.GetBalancingData<FriendsBalancingData>("0").ReputationBattleIncrease / (float)DIContainer.BalancingProvider.GetBalancingData<FriendsBalancingData>("1").RequiredReputation, reputationBar.fillAmount);
 		Root.Instance.Registry.GetMonoBehaviour<BattleResultUIScene>().GoBackToCamp();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
 		FriendBundleData brannOnServer = TestServer.Server.State.Friend("standin-friend-1");
