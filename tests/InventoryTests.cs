@@ -107,6 +107,7 @@ public class InventoryTests
 		sources[0].GetComponentInChildren<AnimatedButton>().onClick.Invoke();
 		PvPTests.RunUntilShown("Menu_Dungeon", 1500);
 		Assert.Equal("Menu_Dungeon", Game.UiRoot.CurrentState);
+		Game.RunUntil(() => false, 60);
 		Screens.Escape("Menu_Inventory");
 		CloseInventory();
 	}
