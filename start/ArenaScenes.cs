@@ -54,10 +54,7 @@ public static class ArenaScenes
 				AddToPrefab<InventoryBlind>(GetField(blitz, "m_inventoryBlindPrefab"));
 				Animator claim = sceneRoot.GetComponent<Animator>();
 				RuntimeAnimatorController controller = claim.runtimeAnimatorController;
-				controller.AddLayer("Claim", "Idle");
-				controller.AddState("Claim", "Claimed", 1f);
-				controller.AddTransition("Claim", "Idle", "Claimed", "Claim");
-				controller.AddTransition("Claim", "Claimed", "Idle", null);
+				AddTriggeredState(controller, "Claim", "Claimed", "Claim");
 				controller.AddEvent("Claim", "Claimed", 0.5f, "ClosePopup");
 				claim.runtimeAnimatorController = controller;
 				SetField(blitz, "m_claimAnimator", claim);
@@ -131,11 +128,8 @@ public static class ArenaScenes
 
 	private static RuntimeAnimatorController CategoryController(string defaultState)
 	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", defaultState);
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		RuntimeAnimatorController controller = VisibilityController(defaultState);
 		controller.AddTransition("Visibility", "Hidden", "Visible", "SetActive");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
 		return controller;
 	}
 

@@ -159,10 +159,7 @@ public static class Boot
 
 	private static void AddVisibilityController(GameObject sceneRoot)
 	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", "Hidden");
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		RuntimeAnimatorController controller = SceneData.VisibilityController("Hidden");
 		string[] visibleEvent;
 		if (s_visibleEvents.TryGetValue(sceneRoot.name, out visibleEvent))
 		{

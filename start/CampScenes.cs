@@ -42,7 +42,7 @@ public static class CampScenes
 				GameObject display = new GameObject(((ResourcesUIElement.ResourceState)i) + "Display");
 				display.transform.SetParent(sceneRoot.transform, false);
 				displays[i] = display.AddComponent<Animator>();
-				displays[i].runtimeAnimatorController = VisibilityController();
+				displays[i].runtimeAnimatorController = VisibilityController("Hidden");
 			}
 			SetField(sceneRoot.GetComponent<ResourcesUIElement>(), "m_resourceDisplayAnimator", displays);
 		}
@@ -50,14 +50,5 @@ public static class CampScenes
 		{
 			GiveTextsOwnObjects(sceneRoot, false);
 		}
-	}
-
-	private static RuntimeAnimatorController VisibilityController()
-	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", "Hidden");
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
-		return controller;
 	}
 }

@@ -63,15 +63,4 @@ public static class GachaScenes
 		SetField(item, "m_inventoryItemSlot", NewPart<InventoryBlind>(item.gameObject, "InventoryBlind"));
 		SetField(gacha, "m_gachaItemPrefab", item.gameObject);
 	}
-
-	private static Animator NewPanelAnimator(GameObject sceneRoot, string name, string startState)
-	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", startState);
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
-		Animator animator = NewPart<Animator>(sceneRoot, name);
-		animator.runtimeAnimatorController = controller;
-		return animator;
-	}
 }

@@ -26,10 +26,7 @@ public static class InventoryScenes
 			expansionButton.onClick.AddListener(inventory.BuyInventoryExpansion);
 			SetField(inventory, "m_expansionButton", expansionButton);
 			RuntimeAnimatorController unlock = new RuntimeAnimatorController();
-			unlock.AddLayer("Unlock", "Idle");
-			unlock.AddState("Unlock", "Unlock", 1f);
-			unlock.AddTransition("Unlock", "Idle", "Unlock", "Unlock");
-			unlock.AddTransition("Unlock", "Unlock", "Idle", null);
+			AddTriggeredState(unlock, "Unlock", "Unlock", "Unlock");
 			unlock.AddEvent("Unlock", "Unlock", 0.5f, "AddInventoryExpansionSlots");
 			Animator expansion = inventory.gameObject.AddComponent<Animator>();
 			expansion.runtimeAnimatorController = unlock;
@@ -38,8 +35,8 @@ public static class InventoryScenes
 			SetField(sceneRoot.GetComponentInChildren<CharacterUIEquipment>(true), "m_sortedEquipBlinds", Children<InventoryCharacterEquipBlind>(sceneRoot, "EquipSlot", EquipmentSlots));
 			UIElementAttributes attributes = NewPart<UIElementAttributes>(sceneRoot, "Attributes");
 			GiveTextsOwnObjects(attributes.gameObject, false);
-			SetField(attributes, "m_attributeUIAnimator", ShopScenes.NewPanelAnimator(attributes.gameObject, "AttributeWindow", "Hidden"));
-			SetField(attributes, "m_shortInfoAnimator", ShopScenes.NewPanelAnimator(attributes.gameObject, "ShortInfo", "Visible"));
+			SetField(attributes, "m_attributeUIAnimator", NewPanelAnimator(attributes.gameObject, "AttributeWindow", "Hidden"));
+			SetField(attributes, "m_shortInfoAnimator", NewPanelAnimator(attributes.gameObject, "ShortInfo", "Visible"));
 		}
 		else if (sceneRoot.name == "Popup_Inventory")
 		{

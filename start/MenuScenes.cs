@@ -166,10 +166,7 @@ public static class MenuScenes
 	{
 		GameObject rotating = NewChild(selection.gameObject, "RotatingElements");
 		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Base Layer", "Idle");
-		controller.AddState("Base Layer", "SwitchChests", 1f);
-		controller.AddTransition("Base Layer", "Idle", "SwitchChests", "SwitchChests");
-		controller.AddTransition("Base Layer", "SwitchChests", "Idle", null);
+		AddTriggeredState(controller, "Base Layer", "SwitchChests", "SwitchChests");
 		rotating.AddComponent<Animator>().runtimeAnimatorController = controller;
 		SetField(selection, "m_rotatingElementsAnimator", rotating.GetComponent<Animator>());
 		SetField(selection, "m_rotatingElementsCanvasGroup", rotating.AddComponent<CanvasGroup>());

@@ -1,4 +1,4 @@
-// The start's helpers for scene data: parts and children of a scene, a text object of its own for each text field, and serialized fields set as a scene would set them.
+// The start's helpers for scene data: parts and children of a scene, a text object of its own for each text field, the visibility and triggered-state animator controllers that many scenes share, and serialized fields set as a scene would set them.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -58,6 +58,37 @@ public static class SceneData
 				}
 			}
 		}
+	}
+
+	public static RuntimeAnimatorController VisibilityController(string startState)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddLayer("Visibility", startState);
+		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
+		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
+		return controller;
+	}
+
+	public static Animator NewPanelAnimator(GameObject parent, string name, string startState)
+	{
+		Animator animator = NewPart<Animator>(parent, name);
+		animator.runtimeAnimatorController = VisibilityController(startState);
+		return animator;
+	}
+
+	public static Animator VisibilityAnimator(GameObject target)
+	{
+		Animator animator = target.AddComponent<Animator>();
+		animator.runtimeAnimatorController = VisibilityController("Hidden");
+		return animator;
+	}
+
+	public static void AddTriggeredState(RuntimeAnimatorController controller, string layer, string state, string trigger)
+	{
+		controller.AddLayer(layer, "Idle");
+		controller.AddState(layer, state, 1f);
+		controller.AddTransition(layer, "Idle", state, trigger);
+		controller.AddTransition(layer, state, "Idle", null);
 	}
 
 	public static object GetField(object target, string name)

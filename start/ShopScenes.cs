@@ -105,15 +105,4 @@ public static class ShopScenes
 			perks.Add(perk);
 		}
 	}
-
-	internal static Animator NewPanelAnimator(GameObject sceneRoot, string name, string startState)
-	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", startState);
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
-		Animator animator = NewPart<Animator>(sceneRoot, name);
-		animator.runtimeAnimatorController = controller;
-		return animator;
-	}
 }

@@ -69,15 +69,4 @@ public static class SkillScenes
 		}
 		return selections;
 	}
-
-	private static Animator VisibilityAnimator(GameObject target)
-	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", "Hidden");
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
-		Animator animator = target.AddComponent<Animator>();
-		animator.runtimeAnimatorController = controller;
-		return animator;
-	}
 }

@@ -84,17 +84,6 @@ public static class UpgradeScenes
 		return list;
 	}
 
-	private static Animator VisibilityAnimator(GameObject target)
-	{
-		RuntimeAnimatorController controller = new RuntimeAnimatorController();
-		controller.AddLayer("Visibility", "Hidden");
-		controller.AddTransition("Visibility", "Hidden", "Visible", "Show");
-		controller.AddTransition("Visibility", "Visible", "Hidden", "Hide");
-		Animator animator = target.AddComponent<Animator>();
-		animator.runtimeAnimatorController = controller;
-		return animator;
-	}
-
 	private static InventoryBlind BlindPrefab(GameObject prefabs)
 	{
 		InventoryBlind blind = Prefab<InventoryBlind>(prefabs);
