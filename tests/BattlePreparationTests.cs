@@ -38,6 +38,7 @@ public class BattlePreparationTests
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Camp" && !Game.UiRoot.IsInTransition(), 2000);
 		FriendBundleData brannOnServer = TestServer.Server.State.Friend("standin-friend-1");
 		Assert.True(brannOnServer.LastUsedCharacterTimestamp > 0);
+		Assert.Equal(DIContainer.BalancingProvider.GetBalancingData<FriendsBalancingData>("0").ReputationBattleIncrease, brannOnServer.Reputation);
 		preparation = OpenPreparation(ChapterDifficulty.Normal);
 		ShopOfferBalancingData refresh = DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("RefreshFriendCharacter");
 		int diamonds = ServerAmount(InventorySubType.Diamond);

@@ -28,6 +28,7 @@ namespace GameServerStub
 		private string m_battleStage;
 		private CharacterData m_battleCharacter;
 		private List<InventoryData> m_battleLoot;
+		private List<FriendBundleData> m_battleAllies;
 		private int m_battleExperience;
 		private CharacterBundleData m_pvpEnemy;
 
@@ -575,7 +576,8 @@ namespace GameServerStub
 				}
 			}
 			m_state.Spend(c, stage.CostType, stage.Cost * runs);
-			foreach (FriendBundleData ally in m_state.Data.Friends.Where(f => f.FriendStatus == FriendStatus.Friend && r.CharactersOfOtherPlayers != null && r.CharactersOfOtherPlayers.ContainsKey(f.CharacterBundle.AccountId)))
+			m_battleAllies = m_state.Data.Friends.Where(f => f.FriendStatus == FriendStatus.Friend && r.CharactersOfOtherPlayers != null && r.CharactersOfOtherPlayers.ContainsKey(f.CharacterBundle.AccountId)).ToList();
+			foreach (FriendBundleData ally in m_battleAllies)
 			{
 				ally.RefreshFriendCharacterAmount = ally.LastUsedCharacterTimestamp > 0 && ally.LastUsedCharacterTimestamp + Global("BattleFriendsCooldown") <= AccountState.Now ? 0 : ally.RefreshFriendCharacterAmount;
 				ally.LastUsedCharacterTimestamp = AccountState.Now;
@@ -627,6 +629,11 @@ namespace GameServerStub
 				ChapterDifficulty difficulty = m_state.Balancing.Get<StageBalancingData>(r.Stage).Difficulty;
 				stats.StarsByChapterDifficulty[difficulty] = Math.Max(r.Stars, stats.StarsByChapterDifficulty.TryGetValue(difficulty, out stars) ? stars : 0);
 				stats.NumberOfTriesToday++;
+				foreach (FriendBundleData ally in m_battleAllies)
+				{
+					FriendsBalancingData friendship = m_state.Balancing.All<FriendsBalancingData>().Where(f => f.RequiredReputation <= ally.Reputation).OrderBy(f => f.RequiredReputation).Last();
+					ally.Reputation += string.IsNullOrEmpty(ally.GamecenterId) ? friendship.ReputationBattleIncrease : friendship.GamecenterReputationBattleIncrease;
+				}
 			}
 			return new BattleEndResponseDTO { Character = c, InventoryBlob = m_state.Blob(c) };
 		}
