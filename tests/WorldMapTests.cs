@@ -22,6 +22,16 @@ public class WorldMapTests
 		Assert.Equal(preparation.GetPreviewEnemyList("Stage_c1_1_m_normal").Count, preparation.GetComponentsInChildren<EnemyBlind>().Length);
 		BackToCamp(preparation);
 		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
+		EffectTests.StartStageBattle();
+		EffectTests.FinishBattle(true);
+		map = OpenWorldMap();
+		Assert.False(Root.Instance.Gamestate.m_WorldChapterMapIsVisible);
+		Game.RunUntil(() => false, 150);
+		Screens.Escape("Menu_WorldMap");
+		Assert.True(Root.Instance.Gamestate.m_WorldChapterMapIsVisible);
+		PressChapter(map, 1);
+		MapBackToCamp();
+		Assert.Equal("Menu_Camp", Game.UiRoot.CurrentState);
 	}
 
 	internal static WorldMapUIScene OpenWorldMap(ChapterDifficulty difficulty = ChapterDifficulty.Normal)

@@ -425,8 +425,8 @@ public class CampFeature : MonoBehaviour
     {
         m_worldMapUiScene.Initialize();
         m_worldMapUiScene.DifficultyToggles.RefreshToggles();
-        m_uiRoot.SwitchUiState("Menu_WorldMap", m_loadingUiScene.HideLoadingScreen);
         ControllerContainer.UiStack.AddUiStateToStack("Menu_WorldMap", m_worldMapUiScene.GoBack);
+        m_uiRoot.SwitchUiState("Menu_WorldMap", m_loadingUiScene.HideLoadingScreen);
         m_root.SACUiLoader.SetFeatureLoading(false);
     }
 
