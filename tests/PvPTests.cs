@@ -20,7 +20,8 @@ public class PvPTests
 		Assert.Equal("Rank " + TestServer.Server.State.Character("Warrior").PvpRank, CampTests.Text(player, "RankText"));
 		PvPEnemySelection selection = scene.m_categoryArena.GetComponentInChildren<PvPEnemySelection>();
 		IList displays = (IList)Get(selection, "m_enemyDisplays");
-		Assert.Equal(TestServer.Server.State.Data.PvpEnemies.Select(e => e.AccountId), displays.Cast<object>().Select(d => ((CharacterBundleData)Get(d, "CharacterBundleData")).AccountId));
+		string[] shown = displays.Cast<object>().Select(d => ((CharacterBundleData)Get(d, "CharacterBundleData")).AccountId).ToArray();
+		Assert.Equal(TestServer.Server.State.Data.PvpEnemies.Where(e => shown.Contains(e.AccountId)).OrderByDescending(e => e.Character.PvpRank).Select(e => e.AccountId), shown);
 		selection.OnSelectEnemy(1);
 		CharacterBundleData enemy = selection.GetCurrentlySelectedEnemy();
 		CharacterData server = TestServer.Server.State.Character("Warrior");
@@ -42,16 +43,20 @@ public class PvPTests
 	}
 
 	[Fact]
-	public void RerollingTheOpponentsPaysTheRerollOfferOnTheServerAndShowsTheOpponentsAgain()
+	public void RerollingTheOpponentsPaysTheRerollOfferOnTheServerAndShowsOtherOpponents()
 	{
 		PvPUIScene scene = OpenArena();
+		IList displays = (IList)Get(scene.m_categoryArena.GetComponentInChildren<PvPEnemySelection>(), "m_enemyDisplays");
+		Func<string[]> shown = () => displays.Cast<object>().Where(d => ((GameObject)Get(d, "DisplayRoot")).activeSelf).Select(d => ((CharacterBundleData)Get(d, "CharacterBundleData")).AccountId).ToArray();
+		string[] opponents = shown();
 		Func<int> gold = () => TestServer.Server.State.Character("Warrior").Inventory.First(i => i.Subtype == (int)InventorySubType.Gold).Value;
 		int before = gold();
 		scene.m_categoryArena.RerollEnemies();
 		Game.RunUntil(() => gold() != before, 600);
 		RunUntilShown("Menu_PvP", 600);
 		Assert.Equal(before - (int)DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("RerollPvPEnemies").Price.Value, gold());
-		Assert.Equal(3, ((IList)Get(scene.m_categoryArena.GetComponentInChildren<PvPEnemySelection>(), "m_enemyDisplays")).Cast<object>().Count(d => Get(d, "CharacterBundleData") != null));
+		Assert.Equal(3, shown().Length);
+		Assert.Empty(shown().Intersect(opponents));
 		Screens.Back("Menu_Camp");
 	}
 

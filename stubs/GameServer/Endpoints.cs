@@ -30,6 +30,8 @@ namespace GameServerStub
 		private List<InventoryData> m_battleLoot;
 		private int m_battleExperience;
 		private CharacterBundleData m_pvpEnemy;
+		private readonly Dictionary<string, KeyValuePair<int, long>> m_pvpRerollsSeen = new Dictionary<string, KeyValuePair<int, long>>();
+		private readonly Dictionary<string, int> m_pvpFirstEnemy = new Dictionary<string, int>();
 
 		public Endpoints(AccountState state, Func<AssetInfoResponseDTO> listAssets)
 		{
@@ -242,8 +244,16 @@ namespace GameServerStub
 			});
 			On<PvpRequestDto>("pvp/enemies", r =>
 			{
-				state.Character(r.CharacterId);
-				List<CharacterBundleData> e = d.PvpEnemies;
+				KeyValuePair<int, long> bought, seen;
+				int first;
+				state.Character(r.CharacterId).CharacterStatsData.BoughtShopOffer.TryGetValue("RerollPvPEnemies", out bought);
+				m_pvpFirstEnemy.TryGetValue(r.CharacterId, out first);
+				if (m_pvpRerollsSeen.TryGetValue(r.CharacterId, out seen) && !seen.Equals(bought))
+				{
+					first = m_pvpFirstEnemy[r.CharacterId] = (first + 3) % d.PvpEnemies.Count;
+				}
+				m_pvpRerollsSeen[r.CharacterId] = bought;
+				List<CharacterBundleData> e = d.PvpEnemies.Skip(first).Take(3).OrderByDescending(b => b.Character.PvpRank).ToList();
 				return new PvpResponseDto
 				{
 					Enemies = new List<PvpEnemyData>
