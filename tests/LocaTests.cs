@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SAC.Shared.Enums;
@@ -24,6 +25,25 @@ public class LocaTests
 		Screens.Press(feature, state);
 		Assert.Empty(RawKeys());
 		Screens.Back("Menu_Camp");
+	}
+
+	[Fact]
+	public void EachLanguageHoldsEveryEnglishTextWithItsPlaceholdersAndTags()
+	{
+		Game.ReachCamp();
+		Dictionary<string, string> english;
+		Assert.True(DIContainer.GetLocaLoader().TryGetTexts("English", out english));
+		foreach (string language in DIContainer.LocaService.SupportedLanguages)
+		{
+			Dictionary<string, string> texts;
+			Assert.True(DIContainer.GetLocaLoader().TryGetTexts(language, out texts));
+			Assert.Empty(english.Where(entry => !texts.ContainsKey(entry.Key) || Markup(texts[entry.Key]) != Markup(entry.Value)).Select(entry => language + ": " + entry.Key));
+		}
+	}
+
+	private static string Markup(string text)
+	{
+		return string.Join(" ", Regex.Matches(text, @"\{[^}]*\}|<[^>]*>").Cast<Match>().Select(m => m.Value).OrderBy(m => m));
 	}
 
 	private static string[] RawKeys()

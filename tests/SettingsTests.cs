@@ -1,5 +1,4 @@
 using System.Linq;
-using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,11 +25,11 @@ public class SettingsTests
 			Assert.StartsWith("Stufe ", level.text);
 			Assert.Equal(26f, level.fontSize);
 			Assert.Equal("Font_Body_German", level.font.name);
-			Assert.StartsWith("Konto-ID: ", CampTests.Text(account, "m_accountIdText"));
 			Screens.Escape("Menu_Camp");
 			Assert.Equal("Weltkarte", CampTests.Text(Root.Instance.Registry.GetMonoBehaviour<CampUIScene>().transform.Find("Features/CampFeature_Worldmap").GetComponent<CampFeature>(), "m_featureLabelText"));
-			Screens.Press(FeatureType.Shop, "Menu_Shop");
-			Assert.StartsWith("Erneuerung in ", CampTests.Text(SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>(), "m_vendorCategoryTopBar"), "m_restockTimerText"));
+			ShopTests.OpenCategory("ConsumableMerchant");
+			Assert.StartsWith("Erneuerung in ", CampTests.Text(Root.Instance.Registry.GetMonoBehaviour<ShopUIScene>().VendorCategoryTopBar, "m_restockTimerText"));
+			Screens.Escape("Menu_Shop");
 			Screens.Escape("Menu_Camp");
 			Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
 			Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);

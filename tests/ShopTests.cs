@@ -65,7 +65,7 @@ public class ShopTests
 		Assert.Equal(restocks + 1, shop.GetNumberOfRestocks("ConsumableMerchant"));
 	}
 
-	private static List<ShopOfferUIElement> OpenCategory(string category)
+	internal static List<ShopOfferUIElement> OpenCategory(string category)
 	{
 		return Open(bar => Game.PressCampFeature(FeatureType.Shop), null, category);
 	}
