@@ -266,7 +266,7 @@ namespace UnityEngine
 						IList copy = (IList)Activator.CreateInstance(field.FieldType);
 						foreach (object element in list)
 						{
-							copy.Add(element != null && map.TryGetValue(element, out mapped) ? mapped : element);
+							copy.Add(element != null && map.TryGetValue(element, out mapped) ? mapped : element != null && IsSerializedObject(field, element) ? CopySerializedObject(element, map) : element);
 						}
 						field.SetValue(target, copy);
 					}
@@ -276,22 +276,27 @@ namespace UnityEngine
 					}
 					else if (IsSerializedObject(field, value))
 					{
-						object copy = Activator.CreateInstance(value.GetType());
-						for (Type t = value.GetType(); t != null; t = t.BaseType)
-						{
-							foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-							{
-								if (!f.IsInitOnly && (f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField), true)))
-								{
-									f.SetValue(copy, f.GetValue(value));
-								}
-							}
-						}
-						RemapFields(copy, map);
-						field.SetValue(target, copy);
+						field.SetValue(target, CopySerializedObject(value, map));
 					}
 				}
 			}
+		}
+
+		private static object CopySerializedObject(object value, Dictionary<object, object> map)
+		{
+			object copy = Activator.CreateInstance(value.GetType());
+			for (Type t = value.GetType(); t != null; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsInitOnly && (f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField), true)))
+					{
+						f.SetValue(copy, f.GetValue(value));
+					}
+				}
+			}
+			RemapFields(copy, map);
+			return copy;
 		}
 
 		private static bool IsSerializedObject(FieldInfo field, object value)
