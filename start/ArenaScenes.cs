@@ -143,7 +143,7 @@ public static class ArenaScenes
 		return list;
 	}
 
-	private static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
+	public static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
 	{
 		IList list = (IList)GetField(target, listField);
 		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);

@@ -8,6 +8,7 @@ using static SceneData;
 public static class RewardScenes
 {
 	private const int DailyRewardDays = 28;
+	private const int RewardPreviews = 2;
 
 	public static void SetUp(GameObject sceneRoot)
 	{
@@ -23,8 +24,7 @@ public static class RewardScenes
 				AddToPrefab<EventListElement>(GetField(sceneRoot.GetComponent<EventPopupUIScene>(), "m_eventListElementPrefab"));
 				break;
 			case "Menu_Expedition":
-				AddToPrefab<HarvestUIExpeditionBlind>(GetField(sceneRoot.GetComponent<HarvestUIScene>(), "m_expeditionBlindPrefab"));
-				GiveTextsOwnObjects((GameObject)GetField(sceneRoot.GetComponent<HarvestUIScene>(), "m_expeditionBlindPrefab"), true);
+				SetUpExpeditionBlind((GameObject)GetField(sceneRoot.GetComponent<HarvestUIScene>(), "m_expeditionBlindPrefab"));
 				break;
 		}
 	}
@@ -38,6 +38,19 @@ public static class RewardScenes
 			AddToPrefab<MissionListElement>(GetField(category, "m_missionListElementPrefab"));
 			AddEntry(scene, "m_categories", "m_CategoryName", name, "m_CategoryTab", category, "m_NotificationMarker", NewChild(sceneRoot, name + "Notification"));
 		}
+	}
+
+	private static void SetUpExpeditionBlind(GameObject prefab)
+	{
+		AddToPrefab<HarvestUIExpeditionBlind>(prefab);
+		GiveTextsOwnObjects(prefab, true);
+		HarvestUIExpeditionBlind blind = prefab.GetComponent<HarvestUIExpeditionBlind>();
+		for (int i = 0; i < RewardPreviews; i++)
+		{
+			ArenaScenes.AddEntry(((Transform)GetField(blind, "m_rewardContainer")).gameObject, blind, "m_rewardPreviewElements", "RewardPreview" + i);
+		}
+		((IList)GetField(blind, "m_activateOnStartEx")).Add(((Component)GetField(blind, "m_progressBar")).gameObject);
+		((IList)GetField(blind, "m_deactivateOnStartEx")).Add(((Component)GetField(blind, "m_txtTimer")).gameObject);
 	}
 
 	private static void SetUpDailyRewards(GameObject sceneRoot)

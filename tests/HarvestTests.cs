@@ -13,10 +13,15 @@ public class HarvestTests
 		Game.PlayWarrior();
 		HarvestUIExpeditionBlind blind = OpenExpeditions();
 		ExpeditionBalancingData expedition = (ExpeditionBalancingData)SceneData.GetField(blind, "m_expeditionBalancing");
+		Assert.Equal(new[] { "Medium", "Low" }, Loot(blind));
 		ExpeditionData running = Start(blind, expedition);
 		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_recall"), CampTests.Text(blind, "m_txtStartButton"));
 		Assert.Equal(DIContainer.LocaService.Tr("txt_Expedition_Forest_name"), CampTests.Text(blind, "m_txtHeader"));
+		Assert.Equal(new[] { true, false }, new[] { "m_progressBar", "m_txtTimer" }.Select(f => ((Component)SceneData.GetField(blind, f)).gameObject.activeInHierarchy));
 		running.StartTime -= 2 * expedition.UpdateFrequency;
+		Root.Instance.Character.GetFullCharacterData().Timers[TimerType.ExpeditionUpdateTimestamp] -= expedition.UpdateFrequency;
+		Game.RunUntil(() => Loot(blind).Length > 0 && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
+		Assert.Equal(running.Rewards.Select(r => r.Value.ToString()), Loot(blind));
 		InventoryData gold = BattleTests.ServerItem(i => i.Subtype == (int)InventorySubType.Gold);
 		int before = gold.Value;
 		int all = TestServer.Server.State.Data.Expeditions[expedition.NameId].Items.Where(r => r.Subtype == gold.Subtype).Sum(r => r.Value);
@@ -28,6 +33,7 @@ public class HarvestTests
 		Assert.Equal(before + gathered, gold.Value);
 		Assert.Equal(gold.Value, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold));
 		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_start"), CampTests.Text(blind, "m_txtStartButton"));
+		Assert.Equal(new[] { false, true }, new[] { "m_progressBar", "m_txtTimer" }.Select(f => ((Component)SceneData.GetField(blind, f)).gameObject.activeInHierarchy));
 		running = Start(blind, expedition);
 		running.StartTime -= (long)expedition.Duration;
 		Root.Instance.Character.GetFullCharacterData().Timers[TimerType.ExpeditionUpdateTimestamp] -= expedition.UpdateFrequency;
@@ -48,6 +54,11 @@ public class HarvestTests
 		Game.RunUntil(() => server.CharacterStatsData.CurrentExpedition != null && server.CharacterStatsData.CurrentExpedition.Status == ExpeditionStatus.Started && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
 		Assert.Equal(expedition.NameId, server.CharacterStatsData.CurrentExpedition.NameId);
 		return server.CharacterStatsData.CurrentExpedition;
+	}
+
+	private static string[] Loot(HarvestUIExpeditionBlind blind)
+	{
+		return ((Transform)SceneData.GetField(blind, "m_rewardContainer")).GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
 	}
 
 	private static HarvestUIExpeditionBlind OpenExpeditions()
