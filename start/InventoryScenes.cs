@@ -56,6 +56,7 @@ public static class InventoryScenes
 	private static void AddSections(InventoryInfoPopup popup)
 	{
 		GiveTextsOwnObjects(popup.gameObject, false);
+		((Component)GetField(popup, "m_txtRequiredLevelHeader")).transform.SetParent(((GameObject)GetField(popup, "m_requiredLevelHeaderRoot")).transform, false);
 		((GameObject)GetField(popup, "m_noSkillsIndicator")).AddComponent<TextMeshProUGUI>();
 		GameObject stats = Section(popup, "Stats", "m_noAttributesIndicator");
 		for (int i = 0; i < StatRows; i++)
@@ -72,6 +73,7 @@ public static class InventoryScenes
 		GameObject recipe = Section(popup, "RuneRecipe", "m_runeRecipeTooltipRoot", "m_createInForgeButton");
 		AddWhereToGet(popup);
 		AddToPrefab<UpgradeUIEvolveMaterial>(GetField(popup, "m_runeRecipePrefab"));
+		SetField(((GameObject)GetField(popup, "m_runeRecipePrefab")).GetComponent<UpgradeUIEvolveMaterial>(), "m_notEnoughResourceHexColorCode", UpgradeScenes.NotEnoughResourceColor);
 		AddAssignment(popup, new List<InventorySubType> { InventorySubType.None }, NestedTooltipState.CrystalLocation, null, stats, skill, buttons, description, whereToGet, recipe);
 		AddAssignment(popup, Subtypes(InventoryType.Hands, InventoryType.Armor, InventoryType.Jewelry), NestedTooltipState.CrystalLocation, null, stats, skill, buttons);
 		AddAssignment(popup, Subtypes(InventoryType.Consumable), NestedTooltipState.CrystalLocation, null, description);

@@ -8,6 +8,8 @@ using static SceneData;
 
 public static class UpgradeScenes
 {
+	public const string NotEnoughResourceColor = "FF0000";
+
 	public static void SetUp(GameObject sceneRoot)
 	{
 		if (sceneRoot.name == "Menu_Upgrade")
@@ -22,9 +24,9 @@ public static class UpgradeScenes
 			};
 			SetField(setups[0].m_CategoryScript, "m_selectedItemPrefab", MaterialPrefab(prefabs).gameObject);
 			SetField(setups[1].m_CategoryScript, "m_statChangePrefab", Prefab<AttributeStatChangeBlind>(prefabs).gameObject);
-			SetField(setups[1].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(setups[1].m_CategoryScript, "m_materialPrefab", EvolveMaterialPrefab(prefabs).gameObject);
 			SetField(setups[2].m_CategoryScript, "m_itemsPrefab", MaterialPrefab(prefabs).gameObject);
-			SetField(setups[2].m_CategoryScript, "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(setups[2].m_CategoryScript, "m_materialPrefab", EvolveMaterialPrefab(prefabs).gameObject);
 			SetField(sceneRoot.GetComponent<UpgradeUIScene>(), "m_categorySetups", setups);
 		}
 		else if (sceneRoot.name == "Popup_Evolve")
@@ -47,7 +49,7 @@ public static class UpgradeScenes
 		{
 			GameObject prefabs = NewChild(sceneRoot, "Prefabs");
 			prefabs.SetActive(false);
-			SetField(sceneRoot.GetComponent<UpgradeUIPopupForge>(), "m_materialPrefab", Prefab<UpgradeUIEvolveMaterial>(prefabs).gameObject);
+			SetField(sceneRoot.GetComponent<UpgradeUIPopupForge>(), "m_materialPrefab", EvolveMaterialPrefab(prefabs).gameObject);
 		}
 	}
 
@@ -99,6 +101,13 @@ public static class UpgradeScenes
 		NewChild(multiplier, "MultiplierText").AddComponent<TextMeshProUGUI>();
 		multiplier.SetActive(false);
 		SetField(material, "m_multiplier", multiplier);
+		return material;
+	}
+
+	private static UpgradeUIEvolveMaterial EvolveMaterialPrefab(GameObject prefabs)
+	{
+		UpgradeUIEvolveMaterial material = Prefab<UpgradeUIEvolveMaterial>(prefabs);
+		SetField(material, "m_notEnoughResourceHexColorCode", NotEnoughResourceColor);
 		return material;
 	}
 

@@ -95,6 +95,7 @@ public class InventoryTests
 		OpenInventory();
 		InventoryInfoPopup potion = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_8"));
 		Assert.False(((Component)SceneData.GetField(potion, "m_equipButton")).gameObject.activeInHierarchy);
+		Assert.False(((Component)SceneData.GetField(potion, "m_txtRequiredLevelHeader")).gameObject.activeInHierarchy);
 		Assert.DoesNotContain((List<TMPro.TextMeshProUGUI>)SceneData.GetField(potion, "m_txtStatNames"), t => t.gameObject.activeInHierarchy);
 		ClosePopup(potion);
 		InventoryInfoPopup sword = Select(ShownBlinds().First(b => DataOf(b).Id == "Warrior_15"));
