@@ -9,8 +9,6 @@ using static SceneData;
 
 public static class ArenaScenes
 {
-	private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	private static readonly FeatureType[] s_campFeatures = { FeatureType.Pvp, FeatureType.Dungeon };
 
 	private static readonly EnemyDifficulty[] s_enemySlots = { EnemyDifficulty.LowerEnemy, EnemyDifficulty.HigherEnemy, EnemyDifficulty.HighestEnemy };
@@ -141,35 +139,5 @@ public static class ArenaScenes
 			list.Add(NewPart<T>(sceneRoot, typeof(T).Name + i));
 		}
 		return list;
-	}
-
-	public static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
-	{
-		IList list = (IList)GetField(target, listField);
-		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
-		for (int i = 0; i < fieldsAndValues.Length; i += 2)
-		{
-			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
-		}
-		GameObject holder = new GameObject(name);
-		holder.transform.SetParent(parent.transform, false);
-		foreach (FieldInfo field in entry.GetType().GetFields(AnyInstance))
-		{
-			if (field.GetValue(entry) != null)
-			{
-				continue;
-			}
-			if (field.FieldType == typeof(GameObject))
-			{
-				field.SetValue(entry, holder);
-			}
-			else if (typeof(Component).IsAssignableFrom(field.FieldType))
-			{
-				GameObject child = new GameObject(field.Name);
-				child.transform.SetParent(holder.transform, false);
-				field.SetValue(entry, child.AddComponent(field.FieldType));
-			}
-		}
-		list.Add(entry);
 	}
 }

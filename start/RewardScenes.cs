@@ -47,7 +47,7 @@ public static class RewardScenes
 		HarvestUIExpeditionBlind blind = prefab.GetComponent<HarvestUIExpeditionBlind>();
 		for (int i = 0; i < RewardPreviews; i++)
 		{
-			ArenaScenes.AddEntry(((Transform)GetField(blind, "m_rewardContainer")).gameObject, blind, "m_rewardPreviewElements", "RewardPreview" + i);
+			AddEntry(((Transform)GetField(blind, "m_rewardContainer")).gameObject, blind, "m_rewardPreviewElements", "RewardPreview" + i);
 		}
 		((IList)GetField(blind, "m_activateOnStartEx")).Add(((Component)GetField(blind, "m_progressBar")).gameObject);
 		((IList)GetField(blind, "m_deactivateOnStartEx")).Add(((Component)GetField(blind, "m_txtTimer")).gameObject);

@@ -1,4 +1,4 @@
-// The start's helpers for scene data: parts and children of a scene, a text object of its own for each text field, the visibility and triggered-state animator controllers that many scenes share, and serialized fields set as a scene would set them.
+// The start's helpers for scene data: parts and children of a scene, list entries with objects of their own, a text object of its own for each text field, the visibility and triggered-state animator controllers that many scenes share, and serialized fields set as a scene would set them.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -32,7 +32,7 @@ public static class SceneData
 		transform.SetParent(parent, false);
 	}
 
-	public static void AddEntry(object target, string listField, params object[] fieldsAndValues)
+	public static object AddEntry(object target, string listField, params object[] fieldsAndValues)
 	{
 		IList list = (IList)GetField(target, listField);
 		object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
@@ -41,6 +41,28 @@ public static class SceneData
 			SetField(entry, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
 		}
 		list.Add(entry);
+		return entry;
+	}
+
+	public static void AddEntry(GameObject parent, object target, string listField, string name, params object[] fieldsAndValues)
+	{
+		object entry = AddEntry(target, listField, fieldsAndValues);
+		GameObject holder = NewChild(parent, name);
+		foreach (FieldInfo field in entry.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (field.GetValue(entry) != null)
+			{
+				continue;
+			}
+			if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(entry, holder);
+			}
+			else if (typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(entry, NewChild(holder, field.Name).AddComponent(field.FieldType));
+			}
+		}
 	}
 
 	public static void GiveTextsOwnObjects(GameObject root, bool withChildren)

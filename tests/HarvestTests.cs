@@ -17,7 +17,7 @@ public class HarvestTests
 		ExpeditionData running = Start(blind, expedition);
 		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_recall"), CampTests.Text(blind, "m_txtStartButton"));
 		Assert.Equal(DIContainer.LocaService.Tr("txt_Expedition_Forest_name"), CampTests.Text(blind, "m_txtHeader"));
-		Assert.Equal(new[] { true, false }, new[] { "m_progressBar", "m_txtTimer" }.Select(f => ((Component)SceneData.GetField(blind, f)).gameObject.activeInHierarchy));
+		Assert.Equal(new[] { true, false }, BarAndTimerShown(blind));
 		running.StartTime -= 2 * expedition.UpdateFrequency;
 		Root.Instance.Character.GetFullCharacterData().Timers[TimerType.ExpeditionUpdateTimestamp] -= expedition.UpdateFrequency;
 		Game.RunUntil(() => Loot(blind).Length > 0 && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
@@ -33,7 +33,7 @@ public class HarvestTests
 		Assert.Equal(before + gathered, gold.Value);
 		Assert.Equal(gold.Value, Root.Instance.Inventory.GetStackableInventoryValueBySubType(InventorySubType.Gold));
 		Assert.Equal(DIContainer.LocaService.Tr("txt_expedition_start"), CampTests.Text(blind, "m_txtStartButton"));
-		Assert.Equal(new[] { false, true }, new[] { "m_progressBar", "m_txtTimer" }.Select(f => ((Component)SceneData.GetField(blind, f)).gameObject.activeInHierarchy));
+		Assert.Equal(new[] { false, true }, BarAndTimerShown(blind));
 		running = Start(blind, expedition);
 		running.StartTime -= (long)expedition.Duration;
 		Root.Instance.Character.GetFullCharacterData().Timers[TimerType.ExpeditionUpdateTimestamp] -= expedition.UpdateFrequency;
@@ -54,6 +54,11 @@ public class HarvestTests
 		Game.RunUntil(() => server.CharacterStatsData.CurrentExpedition != null && server.CharacterStatsData.CurrentExpedition.Status == ExpeditionStatus.Started && !Game.UiRoot.GetUIElementForState("Element_LoadingSpinner").isActiveAndEnabled, 600);
 		Assert.Equal(expedition.NameId, server.CharacterStatsData.CurrentExpedition.NameId);
 		return server.CharacterStatsData.CurrentExpedition;
+	}
+
+	private static bool[] BarAndTimerShown(HarvestUIExpeditionBlind blind)
+	{
+		return new[] { "m_progressBar", "m_txtTimer" }.Select(f => ((Component)SceneData.GetField(blind, f)).gameObject.activeInHierarchy).ToArray();
 	}
 
 	private static string[] Loot(HarvestUIExpeditionBlind blind)
