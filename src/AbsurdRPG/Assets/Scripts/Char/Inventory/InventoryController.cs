@@ -627,7 +627,7 @@ public class InventoryController
         Dictionary<SpiritSlot, List<InventoryData>> playerSpirits = GetPlayerSpirits();
         List<InventoryData> returnData = new List<InventoryData>();
 
-        if (playerSpirits != null && (int)spiritSlot <= playerSpirits.Count - 1)
+        if (playerSpirits != null && (int)spiritSlot <= playerSpirits.Count - 1 && playerSpirits.ContainsKey(spiritSlot))
         {
             if (playerSpirits[spiritSlot] != null && playerSpirits[spiritSlot].Count > 0)
             {
@@ -868,6 +868,7 @@ public class InventoryController
     {
         if (m_soldItemsCache.Count > 0)
         {
+            Dictionary<string, int> sentItems = new Dictionary<string, int>(m_soldItemsCache);
             DIContainer.SACWebClient.SellInventoryItems((SellInventoryItemResponseDTO result) =>
             {
                 if (result != null)
@@ -887,14 +888,20 @@ public class InventoryController
                     }
                 }
 
-                m_soldItemsCache.Clear();
+                if (result != null)
+                {
+                    foreach (string soldId in sentItems.Keys)
+                    {
+                        m_soldItemsCache.Remove(soldId);
+                    }
+                }
 
                 if (savingFinishedCallback != null)
                 {
                     savingFinishedCallback();
                 }
 
-            }, m_characterId, m_soldItemsCache);
+            }, m_characterId, sentItems);
         }
         else // No items to save
         {
