@@ -23,7 +23,7 @@ public class ScreenBlur : MonoBehaviour
             m_screenCaptured = image;
         }
 
-        if (m_camera == null)
+        if (doBlur && m_camera == null)
         {
             foreach (Camera cam in Camera.allCameras)
             {
@@ -53,7 +53,7 @@ public class ScreenBlur : MonoBehaviour
 
             GetCameraScreenImage();
         }
-        else
+        else if (!doBlur && m_camera != null)
         {
             Destroy(m_camera.gameObject);
             m_mainCamera.enabled = true;
