@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class AIFriend : AINpc
 {
-    private static float m_skillTimer = 0;
+    private float m_skillTimer = 0;
     private float m_skillTimerInterval = 3;
 
     protected override void Start()
