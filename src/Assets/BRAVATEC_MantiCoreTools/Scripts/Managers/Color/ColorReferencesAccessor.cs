@@ -33,6 +33,9 @@ public static class ColorReferencesAccessor
         if (m_ColorReferences == null)
             m_ColorReferences = Resources.Load(m_ReferenceListPath) as ColorReferences;
 
+        if (m_ColorReferences == null)
+            return false;
+
         for (int i = 0; i < m_ColorReferences.m_ColorDatas.Count; i++)
         {
             ColorData data = m_ColorReferences.m_ColorDatas[i];
