@@ -70,7 +70,10 @@ namespace Chimera.UI
 				}
 			}
 
-			m_canvas.planeDistance = m_uiRoot.GetZValueBySortingLayer(m_canvas.sortingLayerName);
+			if (m_uiRoot != null)
+			{
+				m_canvas.planeDistance = m_uiRoot.GetZValueBySortingLayer(m_canvas.sortingLayerName);
+			}
 
 			m_uiElementInfo = GetComponent<UIElementInfo>();
 			m_graphicRaycaster = GetComponent<GraphicRaycaster>();
