@@ -71,6 +71,7 @@ namespace Chimera.UI
             if (!foundInfo.m_LoadAsynch)
             {
                 SceneManager.LoadScene(foundInfo.m_LevelName, LoadSceneMode.Additive);
+                yield return null;
                 FindSceneAndRegister(foundInfo);
 
                 if (foundInfo.m_LevelRootObject != null)
@@ -84,6 +85,7 @@ namespace Chimera.UI
                     }
                 }
 
+                foundInfo.m_LoadingState = UILoadingState.Loaded;
                 yield break;
             }
 
@@ -163,23 +165,7 @@ namespace Chimera.UI
             if (!foundInfo.m_LoadAsynch)
             {
                 SceneManager.LoadScene(foundInfo.m_LevelName, LoadSceneMode.Additive);
-                FindSceneAndRegister(foundInfo);
-
-                if (foundInfo.m_LevelRootObject != null)
-                {
-                    foundInfo.m_LevelRootObject.transform.parent = m_SceneRoot;
-
-                    BaseUIDisabler uiDisabler = foundInfo.m_LevelRootObject.GetComponent<BaseUIDisabler>();
-                    if (uiDisabler != null)
-                    {
-                        uiDisabler.EnableUI(false);
-                    }
-                }
-
-                if (callback != null)
-                {
-                    callback(foundInfo);
-                }
+                StartCoroutine(RegisterAfterSynchLoad(foundInfo, callback));
                 return true;
             }
 
@@ -198,6 +184,31 @@ namespace Chimera.UI
             }
 
             return true;
+        }
+
+        private IEnumerator RegisterAfterSynchLoad(UILoadingInfo foundInfo, Action<UILoadingInfo> callback)
+        {
+            yield return null;
+
+            FindSceneAndRegister(foundInfo);
+
+            if (foundInfo.m_LevelRootObject != null)
+            {
+                foundInfo.m_LevelRootObject.transform.parent = m_SceneRoot;
+
+                BaseUIDisabler uiDisabler = foundInfo.m_LevelRootObject.GetComponent<BaseUIDisabler>();
+                if (uiDisabler != null)
+                {
+                    uiDisabler.EnableUI(false);
+                }
+            }
+
+            foundInfo.m_LoadingState = UILoadingState.Loaded;
+
+            if (callback != null)
+            {
+                callback(foundInfo);
+            }
         }
 
         private IEnumerator TakeActionAfterLevelLoaded(AsyncOperation aop, Action<UILoadingInfo> callback,
@@ -268,7 +279,7 @@ namespace Chimera.UI
 
             loadingInfo.m_LoadingState = UILoadingState.StartUnloading;
 
-            UIChild childToUnload = loadingInfo.m_LevelRootObject.GetComponent<UIChild>();
+            UIChild childToUnload = loadingInfo.m_LevelRootObject != null ? loadingInfo.m_LevelRootObject.GetComponent<UIChild>() : null;
             if (childToUnload != null)
             {
                 childToUnload.GetComponent<UIChild>().Unload();
