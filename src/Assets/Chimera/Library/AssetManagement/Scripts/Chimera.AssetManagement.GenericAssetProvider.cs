@@ -201,9 +201,9 @@ namespace Chimera.AssetManagement
         {
             List<UnityEngine.Object> assets = new List<UnityEngine.Object>();
 
-            foreach (var assetInfo in m_AssetInfos)
+            foreach (var assetId in m_UsedAssets.Keys)
             {
-                var asset = GetObject(assetInfo.NameId);
+                var asset = GetObject(assetId);
                 if (asset)
                 {
                     assets.Add(asset);
@@ -333,6 +333,10 @@ namespace Chimera.AssetManagement
                 case LoadingType.FromWWW:
                     StartCoroutine(HandleLoadFromWWWAsynch(assetName, loadingInfo, callback));
                     break;
+
+                case LoadingType.FromMemory:
+                    callback(loadingInfo.Asset);
+                    break;
             }
         }
 
@@ -342,7 +346,7 @@ namespace Chimera.AssetManagement
             if (IsSubasset(info))
             {
                 AssetLoadingInfo mainHandle;
-                if (m_UsedAssets.TryGetValue(assetName, out mainHandle))
+                if (m_UsedAssets.TryGetValue(info.MainAssetName.ToLower(), out mainHandle))
                 {
                     UnityEngine.Object[] subAssets = Resources.LoadAll("Generated/" + mainHandle.LoadPath);
 
@@ -383,7 +387,7 @@ namespace Chimera.AssetManagement
 
             foreach (UnityEngine.Object subAsset in subAssets)
             {
-                if (subAsset.name == assetName)
+                if (string.Equals(subAsset.name, assetName, StringComparison.OrdinalIgnoreCase))
                 {
                     info.Asset = subAsset;
                     break;
@@ -413,7 +417,7 @@ namespace Chimera.AssetManagement
             if (IsSubasset(info))
             {
                 AssetLoadingInfo mainHandle;
-                if (m_UsedAssets.TryGetValue(assetName, out mainHandle))
+                if (m_UsedAssets.TryGetValue(info.MainAssetName.ToLower(), out mainHandle))
                 {
                     foreach (UnityEngine.Object subAsset in m_bundle.LoadAssetWithSubAssets(mainHandle.LoadPath))
                     {
@@ -427,7 +431,7 @@ namespace Chimera.AssetManagement
             }
             else
             {
-                info.Asset = m_bundle.LoadAsset(assetName);
+                info.Asset = m_bundle.LoadAsset(info.LoadPath);
             }
 
             return info;
@@ -454,7 +458,7 @@ namespace Chimera.AssetManagement
             {
                 foreach (UnityEngine.Object subAsset in requestAssetBundleWithSubassets.allAssets)
                 {
-                    if (subAsset.name == assetName)
+                    if (string.Equals(subAsset.name, assetName, StringComparison.OrdinalIgnoreCase))
                     {
                         info.Asset = subAsset;
                     }
