@@ -343,7 +343,7 @@ public class AccountController
         DebugLog.Log(string.Format("Social username: '{0}'", socialUserName));
 
         // Universal rename removal of spaces
-        socialUserName = socialUserName.Replace(" ", string.Empty);
+        socialUserName = socialUserName != null ? socialUserName.Replace(" ", string.Empty) : null;
 
         if (!string.IsNullOrEmpty(socialUserName) && !socialUserName.Equals(PlayerName))
         {
