@@ -185,7 +185,7 @@ public class Projectile : MonoBehaviour
                     yield break;
                 }
                 
-                float distanceToTarget = Mathf.Abs(m_transform.position.z - targetTransform.position.z) 
+                float distanceToTarget = Vector3.Dot(targetTransform.position - m_transform.position, m_transform.forward)
                     - Mathf.Abs((transform.forward * m_speed * Time.deltaTime).magnitude);
                 
                 if (distanceToTarget > 0f)
