@@ -36,7 +36,7 @@ public class SkillHeroSeraphimWingShards : BaseSkillWithCooldown, IRangedSkill
 
         m_targets = GetEnemyTargets ();
         if(m_targets.Count > 3)
-            m_targets.RemoveRange(2, m_targets.Count - 3);
+            m_targets.RemoveRange(3, m_targets.Count - 3);
 
         if (m_targets.Count > 0 && m_targets[0] != null)
         {
