@@ -179,7 +179,7 @@ public class ShopOfferUIElement : MonoBehaviour
 			ToggleEarnedCurrencyDisplay(true);
 		}
 			
-		if(m_shopCategoryBalancingData.ShopCategoryType == ShopCategoryType.MISCELLANOUS)
+		if(m_shopCategoryBalancingData != null && m_shopCategoryBalancingData.ShopCategoryType == ShopCategoryType.MISCELLANOUS)
 		{
 			InitializeCurrencyOfferImage();
 			InitializeTimedPayoutDisplay();
