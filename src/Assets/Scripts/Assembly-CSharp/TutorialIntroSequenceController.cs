@@ -141,9 +141,10 @@ public class TutorialIntroSequenceController : MonoBehaviour
 
                 break;
             case TutorialIntroStepType.Trigger:
+                m_currentIntroStepIndex++;
                 StartCoroutine(CheckForTriggerActivation(m_currentTutorialIntroStep.StepTrigger));
                 //leaving this method to wait for trigger
-                break;
+                return;
             case TutorialIntroStepType.VictoryDisplay:
                 m_root.Gamestate.IsWaitingForNextSequenceStep = true;
 
