@@ -57,6 +57,6 @@ public class ExternalAssetSetup
 
     public bool FileExistsCheck()
     {
-        return File.Exists(this.GetFilePathWithPixedFileTripleSlashes().Replace("file:///", string.Empty));
+        return File.Exists(this.AssetDownloadPath.StartsWith("/") ? this.AssetDownloadPath : this.GetFilePathWithPixedFileTripleSlashes().Replace("file:///", string.Empty));
     }
 }
