@@ -5,7 +5,7 @@ public class AIEnemy : AINpc
 {
     private static float m_skillInterval = 0.025f;
     public Transform MovemetTarget;
-    private static float m_skillTimer;
+    private float m_skillTimer;
 
     protected override void Start()
     {
