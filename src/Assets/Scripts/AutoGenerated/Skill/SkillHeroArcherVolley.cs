@@ -64,7 +64,7 @@ public class SkillHeroArcherVolley : BaseSkillWithCooldown, IRangedSkill
 
         Queue<GEUnit> targetQueue = new Queue<GEUnit>();
 
-        if (m_targets.Count > 0 && m_targets[0] != null)
+        if (m_targets.Count > 0)
         {
             targetQueue.Enqueue(m_targets[0]);
             if (m_targets[0] == null)
