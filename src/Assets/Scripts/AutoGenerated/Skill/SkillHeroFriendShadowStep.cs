@@ -52,7 +52,7 @@ public class SkillHeroFriendShadowStep: BaseSkill
     public override bool Cleanup(bool forceCleanup = false)
     {
         m_unit.SetAdditionalSkill(null);
-        return base.Cleanup(false);
+        return base.Cleanup(forceCleanup);
     }
     
     private void StepDisappear()
