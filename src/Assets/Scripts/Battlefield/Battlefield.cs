@@ -380,7 +380,7 @@ public class Battlefield : MonoBehaviour
         {
             foreach (IGridElement gridElement in battleLane.GridElementsOnLane)
             {
-                if (gridElement is GEUnit)
+                if (gridElement is GEUnit && !units.Contains(gridElement as GEUnit))
                 {
                     units.Add(gridElement as GEUnit);
                 }
