@@ -30,7 +30,7 @@ public class InventoryPopupUIScene : Chimera.UI.BaseUIScene
 
 	public void OpenInfoPopup(InfoPopupPositioning elementPositioning, List<InventoryData> contentToShow, InventoryBlind.InventoryBlindSettings inventoryBlindSettings, System.Action<InventorySubType, bool> closeCallback, System.Action<System.Action> saveInventoryChangesCallback, string callingMenu = null)
 	{
-		if (m_callbackAction == null)
+		if (m_callbackAction != closeCallback)
 		{
 			m_callbackAction = closeCallback;
 		}
