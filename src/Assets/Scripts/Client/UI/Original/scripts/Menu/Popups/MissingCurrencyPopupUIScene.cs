@@ -73,7 +73,7 @@ public class MissingCurrencyPopupUIScene : Chimera.UI.BaseUIScene
 		}
 		else
 		{
-			SwitchUIToShop(true);
+			SwitchUIToShop(m_shopUIScene != null);
 		}
 
 		if(m_lastUIScene != "Menu_Shop")
