@@ -114,9 +114,18 @@ public class DailyRewardController
             return;
         }
 
-        var startDay = DIContainer.TimingService.GetDateTimeFromTimestamp(m_dailyLoginRewardData.StartDay);
-        var elapsedTimeDuring28Days = DIContainer.TimingService.GetPresentTime() - startDay;
-        var currentDayNumber = elapsedTimeDuring28Days.Days;
+        var currentDayNumber = 1000;
+
+        for (int i = 0; i < 28; i++)
+        {
+            DailyLoginRewardDayData rewardDayData;
+
+            if (m_dailyLoginRewardData.Days.TryGetValue(i.ToString(), out rewardDayData) && rewardDayData.ClaimTime == 0)
+            {
+                currentDayNumber = i;
+                break;
+            }
+        }
 
         if (m_dailyLoginRewardData.Days.ContainsKey(currentDayNumber.ToString()))
         {
