@@ -405,7 +405,14 @@ public class PvPDataController
                 ControllerContainer.UpsightController.IncrementConditionalMilestoneValue(UpsightScope.player_pvp_less_than_two_times);
 
                 m_root.HideLoadingSpinner();
-                OnPvPBattleStartResponse();
+                if (response != null && response.Result == RESTResultEnum.Ok)
+                {
+                    OnPvPBattleStartResponse();
+                }
+                else
+                {
+                    DIContainer.PopupService.DisplayNotificationPopup("txt_server_error");
+                }
             }, m_root.Character.GetCharacterName(), enemyCharacterBundleData.AccountId, enemyCharacterBundleData.Character.CharacterId);
     }
 
@@ -602,7 +609,7 @@ public class PvPDataController
         {
             m_root.HideLoadingSpinner();
 
-            if (response != null)
+            if (response != null && response.Result == RESTResultEnum.Ok)
             {
                 if (response.Character != null)
                 {
