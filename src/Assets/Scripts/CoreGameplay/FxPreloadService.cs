@@ -87,5 +87,17 @@ public class FxPreloadService
                 prefabInstanceList.Clear();
             }
         }
+
+        if (prefabInstanceList.Count > 0)
+        {
+            yield return null;
+
+            foreach (var go in prefabInstanceList)
+            {
+                Object.Destroy(go);
+            }
+
+            prefabInstanceList.Clear();
+        }
     }
 }
