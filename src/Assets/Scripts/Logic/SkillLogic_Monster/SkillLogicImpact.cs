@@ -196,7 +196,7 @@ public class SkillLogicImpact
 
 						DIContainer.Buffs.GetBuffEffectsForBuffType(m_skillImpactBalancing.BuffType, out debuffEffect, out debuffEffectFeedback);
 
-						if (debuffEffect == BuffEffect.Silenced || debuffEffect == BuffEffect.Stunned) 
+						if ((debuffEffect == BuffEffect.Silenced || debuffEffect == BuffEffect.Stunned) && target != null) 
 						{
 							// cancel all ccurrent skills on target
 							target.CancelAllSkills (true, true);
