@@ -200,7 +200,7 @@ public class TargetingService
                         Caster = source,
                         ExcludeDeadUnits = true,
                         RangeType = RangeType.None,
-                        TargetOpponentsOfCaster = true       
+                        TargetOpponentsOfCaster = false
                     }));
                     
                     if (result.Count == 0)
