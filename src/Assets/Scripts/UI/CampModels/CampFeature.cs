@@ -365,6 +365,11 @@ public class CampFeature : MonoBehaviour
             }
             m_leaderboardUiScene.Initialize(LeaderboardUiState.Power, OnLeaderboardUiInitializedCallback, "Menu_Camp");
         }
+        else
+        {
+            ControllerContainer.LoadingSpinnerController.RemoveLoadingSpinnerReason("ShowLeaderboardScreen");
+            m_root.SACUiLoader.SetFeatureLoading(false);
+        }
     }
 
     private void OnLeaderboardUiInitializedCallback()
@@ -383,6 +388,8 @@ public class CampFeature : MonoBehaviour
             {
                 if (m_pvpUiScene == null)
                 {
+                    ControllerContainer.LoadingSpinnerController.RemoveLoadingSpinnerReason("ShowPvPScreen");
+                    m_root.SACUiLoader.SetFeatureLoading(false);
                     return;
                 }
 
@@ -436,6 +443,10 @@ public class CampFeature : MonoBehaviour
         {
             m_shopUIScene.Initialize(m_uiRoot.CurrentState, SwitchUiToShop, false);
         }
+        else
+        {
+            m_root.SACUiLoader.SetFeatureLoading(false);
+        }
 
         DIContainer.GetAnalyticsSystem().LogEventWithParameters(
             "shop_open",
@@ -454,6 +465,10 @@ public class CampFeature : MonoBehaviour
         {
             m_friendsUiScene.Initialize(OnFriendScrennInitCallback);
         }
+        else
+        {
+            m_root.SACUiLoader.SetFeatureLoading(false);
+        }
     }
 
     private void OnFriendScrennInitCallback()
@@ -467,6 +482,7 @@ public class CampFeature : MonoBehaviour
         if (m_characterUIScene == null)
         {
             DebugLog.Error(GetType(), "Character ui scene is not loaded!");
+            m_root.SACUiLoader.SetFeatureLoading(false);
             return;
         }
 
