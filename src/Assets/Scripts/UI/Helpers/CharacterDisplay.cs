@@ -39,6 +39,11 @@ public class CharacterDisplay : MonoBehaviour
 
     public void SetCharacter(GEUnit character, string characterName = null)
     {
+        if (m_character != null)
+        {
+            m_character.Stats.OnCurrentHealthChange -= RefreshHealthbar;
+        }
+
         if (character == null || string.IsNullOrEmpty(character.Stats.UnitType) || character.Stats.UnitType == "None")
         {
             gameObject.SetActive(false);
@@ -73,6 +78,14 @@ public class CharacterDisplay : MonoBehaviour
             case "Seraphim_Tutorial":
                 m_characterPortrait.sprite = m_tutorialAvatarSprite;
                 break;
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (m_character != null)
+        {
+            m_character.Stats.OnCurrentHealthChange -= RefreshHealthbar;
         }
     }
 
