@@ -278,7 +278,9 @@ public class RevivePopupUIScene : BaseUIScene
         m_reviveScrollData = GetReviveConsumableFromInventory();
         if (!successfulPurchase || m_reviveScrollData == null)
         {
-            DIContainer.PopupService.DisplayNotificationPopup("txt_server_error", null, null, false, null);
+            DIContainer.PopupService.DisplayNotificationPopup("txt_server_error", ContinueReviveCountdown, ContinueReviveCountdown, false, null);
+            m_isClosing = false;
+            m_uiChild.AddStarted.AddListener(ResumeReviveCountdownPaused);
             return;
         }
 
