@@ -64,6 +64,7 @@ public class MissionTopBarElement : MonoBehaviour
             return;
         }
 
+        bool isNewMission = m_missionBundleData != missionBundleData;
         m_missionBundleData = missionBundleData;
         if (missionUiCategory != null)
         {
@@ -120,6 +121,11 @@ public class MissionTopBarElement : MonoBehaviour
                 }
                 else
                 {
+                    if (isNewMission)
+                    {
+                        m_animator.SetBool("Claimed", false);
+                        m_claimButton.interactable = true;
+                    }
                     m_animator.SetBool("Complete", m_missionBundleData.IsFulfilled);
                 }
             });
@@ -175,6 +181,9 @@ public class MissionTopBarElement : MonoBehaviour
 
     public void OnClaimAnimationFinished()
     {
-        m_resourcesUiElement.DisplayLocalInventoryChange(m_missionRewardLootBalancingData.InventorySubType, m_missionRewardLootBalancingData.Value);
+        if (m_missionRewardLootBalancingData != null)
+        {
+            m_resourcesUiElement.DisplayLocalInventoryChange(m_missionRewardLootBalancingData.InventorySubType, m_missionRewardLootBalancingData.Value);
+        }
     }
 }
