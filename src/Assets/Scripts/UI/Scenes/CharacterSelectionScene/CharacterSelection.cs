@@ -171,7 +171,7 @@ public class CharacterSelection : MonoBehaviour {
     {
         StartCoroutine(ControllerContainer.FriendData.GetAllySelectionFriendlist(4, (allySelectionFriends) =>
             {
-                allySelectionFriends = allySelectionFriends.GetRange(0, Mathf.Max(0, Mathf.Min(m_stageBalancing.Players - 1, allySelectionFriends.Count - 1)));
+                allySelectionFriends = allySelectionFriends.GetRange(0, Mathf.Max(0, Mathf.Min(m_stageBalancing.Players - 1, allySelectionFriends.Count)));
                 if (friendsFetchedCallback != null)
                 {
                     friendsFetchedCallback(allySelectionFriends);
