@@ -546,7 +546,15 @@ public class WorldMapUIScene : BaseUIScene
         {
             ChapterDifficultyIcon marker = m_chapterMarker[chapterId - 1];
 
-            allCompleted = IsChapterFinished(currentChapters.Find(chapter => chapter.ChapterID == chapterId));
+            Chapter currentChapter = currentChapters.Find(chapter => chapter.ChapterID == chapterId);
+
+            if (currentChapter == null)
+            {
+                DebugLog.Error("There is not chapter saved with the chapterId: " + chapterId);
+                continue;
+            }
+
+            allCompleted = IsChapterFinished(currentChapter);
 
             marker.gameObject.SetActive(true);
 
