@@ -389,6 +389,9 @@ public partial class SACUILoading
         Resources.UnloadUnusedAssets();
         GC.Collect();
 
+        if (loadScenes)
+            m_isBusy = false;
+
         // Invoke finish callback
         if (finishCallback != null)
             finishCallback();
