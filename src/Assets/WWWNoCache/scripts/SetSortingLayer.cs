@@ -140,7 +140,7 @@ public class SetSortingLayer : MonoBehaviour
 				{
 					continue;
 				}
-				effectRenderer.sharedMaterial.SetFloat("_Alpha", Mathf.Clamp (animation.Evaluate (animationTime / fadeDuration), 0, m_maxAlpha));
+				effectRenderer.sharedMaterial.SetFloat("_Alpha", Mathf.Clamp (animation.Evaluate (Mathf.Min (animationTime, fadeDuration)), 0, m_maxAlpha));
 			}
 			yield return null;
 		}
