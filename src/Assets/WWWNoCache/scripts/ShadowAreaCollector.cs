@@ -78,7 +78,7 @@ public class ShadowAreaCollector : MonoBehaviour
 		for( int i = 0; i < value.Count; i++)
         {
             Debug.DrawRay(transform.position + value[i].Offset, Vector3.down, Color.red, value[i].Offset .y *2 );
-            if (Physics.Raycast(transform.position + value[i].Offset, Vector3.down, out value[i].Hit, value[i].Offset.y * 2f, Layer))
+            if (Physics.Raycast(transform.position + value[i].Offset, Vector3.down, out value[i].Hit, value[i].Offset.y * 2f, Layer) && (value[i].Hit.collider.tag)==("Shadow"))
             {
                 if ((value[i].Hit.collider.tag)==("Shadow"))
                 {
