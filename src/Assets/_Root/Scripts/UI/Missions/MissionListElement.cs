@@ -151,7 +151,10 @@ public class MissionListElement : MonoBehaviour
 
 	public void OnClaimAnimationFinished()
 	{
-		m_resourcesUiElement.DisplayLocalInventoryChange(m_missionRewardLootBalancingData.InventorySubType, m_missionRewardLootBalancingData.Value);
+		if (m_missionRewardLootBalancingData != null)
+		{
+			m_resourcesUiElement.DisplayLocalInventoryChange(m_missionRewardLootBalancingData.InventorySubType, m_missionRewardLootBalancingData.Value);
+		}
 
 		if (!string.IsNullOrEmpty(m_missionBundleData.m_MissionBalancingData.FollowUp))
 		{
