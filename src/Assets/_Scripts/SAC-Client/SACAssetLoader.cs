@@ -109,7 +109,7 @@ public class SACAssetLoader
             else
             {
                 int lastStoredAssetVersion = PlayerPrefs.GetInt(LastAssetVersionPlayerPrefsKey, -1);
-                foreach (KeyValuePair<string, DownloadableAssetInfo> keyValue in dto.AssetFilesMap)
+                foreach (KeyValuePair<string, DownloadableAssetInfo> keyValue in dto.AssetFilesMap ?? new Dictionary<string, DownloadableAssetInfo>())
                 {
                     if(lastStoredAssetVersion != keyValue.Value.VersionNumber)
                     {
@@ -223,7 +223,7 @@ public class SACAssetLoader
         using(MemoryStream ms = new MemoryStream(data))
         {
             int checksum = crc32.GetCrc32(ms);
-            if(checksum == givenCrc32)
+            if(unchecked((uint)checksum) == givenCrc32)
             {
                 return true;
             }
