@@ -146,11 +146,11 @@ public class RangeBeastmanAttack : BaseMobSkill, IAoeSkillWithTargetPoint
 
     public List<GEUnit> GetAoeEnemyTargets()
     {
-        return DIContainer.Targeting.GetAoeTargets(m_unit, m_unit.UnitTransform.position, m_aoeRadius, false);
+        return DIContainer.Targeting.GetAoeTargets(m_unit, m_hitPosition, m_aoeRadius, false);
     }
 
     public List<GEUnit> GetAoePlayerTargets()
     {
-        return DIContainer.Targeting.GetAoeTargets(m_unit, m_unit.UnitTransform.position, m_aoeRadius, false);
+        return DIContainer.Targeting.GetAoeTargets(m_unit, m_hitPosition, m_aoeRadius, false);
     }
 }
