@@ -83,6 +83,7 @@ public class BuffManagement
         List<BuffEffect> effects = new List<BuffEffect>(m_unit.Stats.ActiveBuffs.Keys);
         effects.AddRange(m_unit.Stats.ActiveDebuffs.Keys);
         RemoveBuffVisuals(effects);
+        m_buffCoroutine = null;
     }
 
     private void ApplyBuffEffect(BuffEffect buffEffect, BuffValues buffEffectValues, bool isDebuff, bool showVisuals)
@@ -95,11 +96,14 @@ public class BuffManagement
     private void ApplyBuffEffects(HashSet<BuffEffect> buffEffects, BuffValues buffEffectValues, bool isDebuff, bool showVisuals)
     {
         Dictionary<BuffEffect, BuffValues> container = isDebuff ? m_unit.Stats.ActiveDebuffs : m_unit.Stats.ActiveBuffs;
+        bool isFirstEffect = true;
         foreach (BuffEffect effect in buffEffects)
         {
+            BuffValues effectValues = isFirstEffect ? buffEffectValues : CopyBuffValues(buffEffectValues);
+            isFirstEffect = false;
             if (!container.ContainsKey(effect))
             {
-                container.Add(effect, buffEffectValues);
+                container.Add(effect, effectValues);
                 SetBuffSpecialActive(effect, true);
                 if (showVisuals)
                 {
@@ -113,7 +117,7 @@ public class BuffManagement
                 {
                     CreateBuffEffectVisual(effect);
                 }
-                container[effect] = buffEffectValues;
+                container[effect] = effectValues;
             }
         }
 
@@ -121,6 +125,17 @@ public class BuffManagement
         {
             m_buffCoroutine = m_unit.StartCoroutine(BuffManagementCoroutine());
         }
+    }
+
+    private static BuffValues CopyBuffValues(BuffValues source)
+    {
+        BuffValues copy = new BuffValues();
+        copy.Duration = source.Duration;
+        copy.StartDuration = source.StartDuration;
+        copy.Value = source.Value;
+        copy.BuffMarker = source.BuffMarker;
+        copy.DamageType = source.DamageType;
+        return copy;
     }
 
     private void CreateBuffEffectVisual(BuffEffect buffEffect)
