@@ -337,7 +337,16 @@ public class EventPopupUIScene : BaseUIScene
             }
             var num = formatString.IndexOf("}", startIndex) - startIndex;
             var actualNumber = formatString.Substring(startIndex, num);
-            var intFromString = Convert.ToInt32(actualNumber);
+            var separatorIndex = actualNumber.IndexOfAny(new[] { ',', ':' });
+            if (separatorIndex >= 0)
+            {
+                actualNumber = actualNumber.Substring(0, separatorIndex);
+            }
+            int intFromString;
+            if (!int.TryParse(actualNumber.Trim(), out intFromString))
+            {
+                continue;
+            }
             if (intFromString >= range)
             {
                 return false;
