@@ -309,7 +309,7 @@ namespace Chimera.UI
         {
             if (IsInTransition())
             {
-                EnqueueTransition(MenuTransition.Hide, string.Empty, null, null, false);
+                EnqueueTransition(MenuTransition.Hide, string.Empty, null, null, keepOverlay);
                 return;
             }
 
@@ -478,7 +478,7 @@ namespace Chimera.UI
                         break;
 
                     case MenuTransition.Hide:
-                        RemoveUiState();
+                        RemoveUiState(queuedTransition.m_ForceKeepOverlay);
                         break;
 
                     case MenuTransition.Switch:
@@ -622,7 +622,7 @@ namespace Chimera.UI
                 return;
             }
             
-            if (m_showOverlayStack.Count > 0)
+            if (overlayType != "Overlay_Blur" && m_showOverlayStack.Count > 0)
             {
                 m_showOverlayStack.Pop();
             }
