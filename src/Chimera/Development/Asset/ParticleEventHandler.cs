@@ -148,7 +148,7 @@ public class AnimationEventHandler : MonoBehaviour
 
 	public void Logic(int index)
 	{
-		GEUnit geunit = base.transform.parent.GetComponent<GEUnit>();
+		GEUnit geunit = (base.transform.parent != null) ? base.transform.parent.GetComponent<GEUnit>() : null;
 		if (geunit == null)
 		{
 			geunit = base.GetComponent<GEUnit>();
