@@ -96,7 +96,6 @@ public class BuffService
                 break;
             case SkillBuffType.AttackSpeed:
                 buffEffectFlat = BuffEffect.AttackSpeed;
-                buffEffectFlat = BuffEffect.SpiderFeed;
                 break;
             case SkillBuffType.MagicShield:
                 buffEffectFlat = BuffEffect.MagicShield;
