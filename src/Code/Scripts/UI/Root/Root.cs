@@ -91,6 +91,8 @@ public class Root : MonoBehaviour
 
     public CurrencyTimer SkillPoints { get { return m_skillPointsTimer; } }
 
+    private Coroutine m_currencyRegenerationCoroutine = null;
+
     private UnlockController m_unlockController = new UnlockController();
 
     public UnlockController Unlocks { get { return m_unlockController; } }
@@ -259,7 +261,11 @@ public class Root : MonoBehaviour
        Registry.GetMonoBehaviour<CharacterSlotHandler>().SetSetupActive(ScreenType.Camp, true);
        Registry.GetMonoBehaviour<CharacterSlotHandler>().ReparentCharacter(CharacterType.Hero, ScreenType.Camp, false);
        InitializeTimers();
-       StartCoroutine(UpdateCurrencyRegenerationCoroutine());
+       if (m_currencyRegenerationCoroutine != null)
+       {
+           StopCoroutine(m_currencyRegenerationCoroutine);
+       }
+       m_currencyRegenerationCoroutine = StartCoroutine(UpdateCurrencyRegenerationCoroutine());
        StartCoroutine(LoadAdditionalData());
 
         ControllerContainer.Event.ScheduleSpecialEventNotifications();
