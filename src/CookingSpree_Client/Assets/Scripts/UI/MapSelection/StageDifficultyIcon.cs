@@ -267,6 +267,8 @@ public class StageDifficultyIcon : MonoBehaviour
     {
         m_difficulty = stageDifficulty;
 
+        m_score = (m_root.Character != null) ? m_root.Character.GetStageScore(m_stageId, m_difficulty) : 0;
+
         UpdateState();
 
         Sprite currentDifficultySprite;
