@@ -179,7 +179,7 @@ public class EnemyFactory : MonoBehaviour
         if (waveData.MonsterSetup == null || waveData.MonsterSetup.Count == 0)
         {
             DebugLog.Error(GetType(), "No monster setup defined for wave id: " + waveData.NameId);
-            return null;
+            return new List<EnemySetupElement>();
         }
 
         //copy monster setup because of seletion and removing
@@ -356,7 +356,7 @@ public class EnemyFactory : MonoBehaviour
             }
         }
 
-        if (additionalAttributeModifier.Count > 0)
+        if (additionalAttributeModifier.Count > 0 || !isStageModifier)
         {
             if (isStageModifier)
             {
