@@ -681,7 +681,7 @@ public class DebugUIManager : MonoBehaviour
 		
 		List<InventoryData> currentInventoryList = m_root.Inventory.GetAllDataUnsorted();
 		
-		List<InventoryData> inventoryDataListToAdd = testEquipmentNeeded;
+		List<InventoryData> inventoryDataListToAdd = new List<InventoryData>(testEquipmentNeeded);
 		inventoryDataListToAdd.RemoveAll(equipment => currentInventoryList.Exists(inventoryData => inventoryData.Name == equipment.Name));
 		
 		AddLootToInventoryAndUpdateData(inventoryDataListToAdd, () =>
