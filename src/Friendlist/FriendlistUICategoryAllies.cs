@@ -214,7 +214,7 @@ public class FriendlistUICategoryAllies : CategorizedBaseUISceneTab
 
         DIContainer.SACWebClient.SendResources(delegate(SendResourcesResponseDto response)
         {
-            foreach (var cr in m_friendDataCollections)
+            foreach (var cr in giftableFriends)
             {
                 cr.LastKeySendTimestamp = DIContainer.TimingService.GetCurrentTimestamp();
             }
