@@ -68,7 +68,7 @@ public class AnimationEventControlParticleSystems : AnimationEventBase
 			}
 			else
 			{
-				List<ParticleSystem> list = this.m_ParticleSystems.FindAll((ParticleSystem particleSystem) => particleSystem.name == name);
+				List<ParticleSystem> list = this.m_ParticleSystems.FindAll((ParticleSystem particleSystem) => particleSystem != null && particleSystem.name == name);
 				if (list.Count > 0)
 				{
 					for (int i = 0; i < list.Count; i++)
