@@ -130,6 +130,8 @@ public class UICurrency : MonoBehaviour
   {
     int deltaValue = currency - m_currentCurrency;
 
+    m_valueText.text = currency.ToString();
+    m_changeText.text = deltaValue.ToString("+#;-#;0");
     m_changeText.gameObject.SetActive(withChangeIndicator && deltaValue != 0);
 
     if (withChangeIndicator)
