@@ -28,6 +28,8 @@ public class AudioManager : MonoBehaviour
 
     private bool m_crossfadeInProgress;
 
+    private int m_crossfadeId;
+
     [SerializeField]
     [Header("Sounds")]
     private AudioMixerGroup m_soundMaster;
@@ -291,7 +293,7 @@ public class AudioManager : MonoBehaviour
 
     public void FadeOutAndStopMusic(float fadeOutDuration)
     {
-        StartCoroutine(StartFadingToAudioMixerGroup(m_musicTrack1IsUsed ? m_musicTrack1 : m_musicTrack2, m_musicTrack1IsUsed ? m_musicTrack1Volume : m_musicTrack2Volume, m_musicTrack1IsUsed ? m_musicAudioSources[0] : m_musicAudioSources[1], null, string.Empty, 0.0f, fadeOutDuration, true));
+        StartCoroutine(StartFadingToAudioMixerGroup(m_musicTrack1, m_musicTrack1Volume, m_musicTrack1IsUsed ? m_musicAudioSources[0] : m_musicAudioSources[1], null, string.Empty, 0.0f, fadeOutDuration, true));
     }
 
     private AudioSource AssignNewMainAudioSource(AudioClip clip, float volume, AudioMixerGroup audioMixerGroupToUse)
@@ -315,11 +317,12 @@ public class AudioManager : MonoBehaviour
 
     private IEnumerator StartFadingToAudioMixerGroup(AudioMixerGroup fadeOut, string fadeOutVolumeName, AudioSource fadeOutAudioSource, AudioMixerGroup fadeIn, string fadeInVolumeName, float targetVolumeInDb, float crossFadeDuration, bool ignoreInitialDelay = false)
     {
-        if (m_crossfadeInProgress)
+        if (m_crossfadeInProgress && fadeIn == null)
         {
             yield break;
         }
         m_crossfadeInProgress = true;
+        int crossfadeId = ++m_crossfadeId;
 
         if (!ignoreInitialDelay)
         {
@@ -329,6 +332,10 @@ public class AudioManager : MonoBehaviour
         bool fadeOutComplete = false;
         while (true)
         {
+            if (crossfadeId != m_crossfadeId)
+            {
+                yield break;
+            }
             float dbTimeFactor = Mathf.Abs(targetVolumeInDb) + Mathf.Abs(GetUnnormalizedVolumeDb(0.0f)) * (1.0f / crossFadeDuration) * Time.unscaledDeltaTime;
 
             //Fade in
@@ -662,6 +669,10 @@ public class AudioManager : MonoBehaviour
 
     private void CreateLoopFade(int index, float fadetime)
     {
+        if (m_fadeEffects.Exists(f => f.m_source == m_loopAudioSources[index]))
+        {
+            return;
+        }
         AudioFadeEffect re = new AudioFadeEffect();
         re.m_source = m_loopAudioSources[index];
         re.m_fadeTime = fadetime;
