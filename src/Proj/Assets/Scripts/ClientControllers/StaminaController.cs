@@ -113,7 +113,7 @@ public class StaminaController
 
         if (refilltimeModifier > 0)
         {
-            m_tempClientStamina += refilltimeModifier;
+            m_tempClientStamina = Mathf.Max(m_tempClientStamina, Mathf.Min(m_tempClientStamina + refilltimeModifier, m_staminaCap));
             m_staminaTimer += refilltimeModifier * m_staminaRefillTime;
 
             if (OnStaminaChange != null)
