@@ -93,8 +93,9 @@ public class InventoryContainer
 
             foreach (var newData in updateData.Values)
             {
-                m_content.Add(newData.Id, newData);
-                HasUnwitnessedContent = true;
+                if (!m_content.ContainsKey(newData.Id))
+                    HasUnwitnessedContent = true;
+                m_content[newData.Id] = newData;
             }
         }
     }
