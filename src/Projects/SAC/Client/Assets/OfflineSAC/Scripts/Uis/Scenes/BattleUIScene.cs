@@ -224,7 +224,7 @@ public class BattleUIScene : BaseUIScene
 
     void OnApplicationFocus(bool focusStatus)
 	{
-		if(!focusStatus)
+		if(!focusStatus && !m_Paused)
 		{
 			PauseButtonPressed();
 		}
@@ -939,15 +939,11 @@ public class BattleUIScene : BaseUIScene
                 m_uiRoot.SwitchUiState("Menu_Combat");
             }
 
-            m_uiChild.AddFinished.AddListener(() =>
-                {
-                    RestartConsumableCooldown(0);
-                });
+            m_uiChild.AddFinished.RemoveListener(RestartFirstConsumableCooldown);
+            m_uiChild.AddFinished.AddListener(RestartFirstConsumableCooldown);
 
-            m_uiChild.AddFinished.AddListener(() =>
-                {
-                    RestartConsumableCooldown(1);
-                });
+            m_uiChild.AddFinished.RemoveListener(RestartSecondConsumableCooldown);
+            m_uiChild.AddFinished.AddListener(RestartSecondConsumableCooldown);
 
             ControllerContainer.UiStack.AddUiStateToStack("Menu_Pause", PauseButtonPressed);
         }
@@ -961,10 +957,25 @@ public class BattleUIScene : BaseUIScene
         }
 
         StartCoroutine(m_consumableButtons[index].RunCooldownCoroutine());
-        m_uiChild.AddFinished.RemoveListener(() =>
-            {
-                RestartConsumableCooldown(index);
-            });
+
+        if(index == 0)
+        {
+            m_uiChild.AddFinished.RemoveListener(RestartFirstConsumableCooldown);
+        }
+        else if(index == 1)
+        {
+            m_uiChild.AddFinished.RemoveListener(RestartSecondConsumableCooldown);
+        }
+    }
+
+    private void RestartFirstConsumableCooldown()
+    {
+        RestartConsumableCooldown(0);
+    }
+
+    private void RestartSecondConsumableCooldown()
+    {
+        RestartConsumableCooldown(1);
     }
 
     public void RestartAllConsumableCooldowns()
