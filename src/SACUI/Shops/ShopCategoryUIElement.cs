@@ -375,7 +375,8 @@ public class ShopCategoryUIElement : MonoBehaviour
         foreach (var shopOffer in shopOffers)
         {
             // handle slot conflicts by increasing the OfferSlotId by 1, so that no existing offer wil be replaced
-            if (m_shopOfferForThisCategory.ContainsKey(shopOffer.SlotId))
+            IdOffset = 0;
+            while (m_shopOfferForThisCategory.ContainsKey(shopOffer.SlotId + IdOffset))
             {
                 IdOffset++;
             }
@@ -401,10 +402,14 @@ public class ShopCategoryUIElement : MonoBehaviour
         // reverse it so that we will inster the higher sort prio first in the dictionary, otherwise 2, 1 (inverted order of slotId 1, 2)
         remainingOffers.Reverse();
 
-        int nextFreeId = m_shopOfferForThisCategory.Count + 1;
+        int nextFreeId = 1;
 
         foreach (var remainingOffer in remainingOffers)
         {
+            while (m_shopOfferForThisCategory.ContainsKey(nextFreeId))
+            {
+                nextFreeId++;
+            }
             m_shopOfferForThisCategory.Add(nextFreeId, remainingOffer);
             nextFreeId++;
         }
