@@ -141,6 +141,8 @@ public class GEUnit : MonoBehaviour, IGridElement
 
     private Coroutine m_combatTextCoroutine;
 
+    private Coroutine m_healthRegenerationCoroutine;
+
 
     private void Update()
     {
@@ -377,7 +379,7 @@ public class GEUnit : MonoBehaviour, IGridElement
 
         m_isInitialized = true;
 
-        StartCoroutine(ApplyHealthRegenerationCoroutine());
+        m_healthRegenerationCoroutine = StartCoroutine(ApplyHealthRegenerationCoroutine());
     }
 
     public void SetAnimator(Animator animator)
@@ -544,6 +546,8 @@ public class GEUnit : MonoBehaviour, IGridElement
 
         CancelAllSkills(true, false);
         StopAllCoroutines();
+        m_combatTextCoroutine = null;
+        m_healthRegenerationCoroutine = null;
 
         m_root.CallDelayed(new WaitForEndOfFrame(), () => { m_animator.SetTrigger("Die"); });
     }
@@ -930,6 +934,11 @@ public class GEUnit : MonoBehaviour, IGridElement
                 Stats.CurrentUltiloadAmount = 0;
 
                 m_ai.ActivateAIElements();
+
+                if (m_healthRegenerationCoroutine == null)
+                {
+                    m_healthRegenerationCoroutine = StartCoroutine(ApplyHealthRegenerationCoroutine());
+                }
             });
         }
     }
