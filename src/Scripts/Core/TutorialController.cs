@@ -386,7 +386,7 @@ public class TutorialController : MonoBehaviour
         DIContainer.SACWebClient.TutorialTaskFinished(delegate(TutorialTaskFinishedResponseDto response)
         {
             m_root.HideLoadingSpinner();
-            if (response != null && response.Result == RESTResultEnum.RESTValidationFailed)
+            if (response != null && response.Result != RESTResultEnum.RESTValidationFailed)
             {
                 DebugLog.Log(string.Format("Completed tutorial-sequence: '{0}'", sequenceName));
                 if (callback != null)
