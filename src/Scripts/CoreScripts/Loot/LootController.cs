@@ -201,6 +201,10 @@ public class LootController
     private List<LootBalancingData> RollVariableChests(StageLootDatas stageLootDatas)
     {
         var list = new List<LootBalancingData>();
+        if (stageLootDatas.StageBalancingData.VariableChest == null)
+        {
+            return list;
+        }
         int num = UnityEngine.Random.Range(stageLootDatas.StageBalancingData.MinNumberOfChest, stageLootDatas.StageBalancingData.MaxNumberOfChest + 1);
         var num2 = 0;
         foreach (var num3 in stageLootDatas.StageBalancingData.VariableChest.Values)
