@@ -438,7 +438,7 @@ public class SkillDataController
                     {
                         m_spiritSoulstoneLootFromStages[invSubType].Add(stageBalancingDataList[i]);
                     }
-                    else
+                    else if (!m_spiritSoulstoneLootFromStages.ContainsKey(invSubType))
                     {
                         m_spiritSoulstoneLootFromStages.Add(invSubType, new List<StageBalancingData>() { stageBalancingDataList[i] });
                     }
