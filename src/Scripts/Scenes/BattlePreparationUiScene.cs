@@ -125,6 +125,10 @@ public class BattlePreparationUIScene : BaseUIScene {
 	}
 
 	public override void CloseUi() {
+		if (m_sceneParameters == null) {
+			GoBackToWorldMap();
+			return;
+		}
 		m_uiRoot.SwitchUiState(m_sceneParameters.PreviousScene);
 	}
 
@@ -249,7 +253,7 @@ public class BattlePreparationUIScene : BaseUIScene {
 			if (friend.FriendStatus == FriendStatus.Friend) {
 				var balancingData = DIContainer.BalancingProvider.GetFriendsBalancingData(friend.Reputation);
 				friend.LastUsedCharacterTimestamp = DIContainer.TimingService.GetCurrentTimestamp();
-				var increase = !string.IsNullOrEmpty(friend.GamecenterId) ? balancingData.GamecenterReputationBattleIncrease : balancingData.ReputationBattleIncrease;
+				var increase = balancingData == null ? 1 : !string.IsNullOrEmpty(friend.GamecenterId) ? balancingData.GamecenterReputationBattleIncrease : balancingData.ReputationBattleIncrease;
 				var friendReputationData = new InventoryData {
 					Name = DIContainer.BalancingProvider.NameIdToDatabaseId("FriendshipReputation"),
 					Id = friend.CharacterBundle.AccountId,
