@@ -488,6 +488,11 @@ public class HarvestUIExpeditionBlind : MonoBehaviour
             ControllerContainer.LoadingSpinnerController.AddLoadingSpinnerReason("StartExpedition");
             ControllerContainer.Harvest.StartExpedition(this.m_expeditionBalancing.NameId, (success) =>
             {
+                if (!success)
+                {
+                    ControllerContainer.LoadingSpinnerController.RemoveLoadingSpinnerReason("StartExpedition");
+                    return;
+                }
                 ControllerContainer.UpsightController.IncrementConditionalMilestoneValue(UpsightScope.player_expedition_less_than_two_times);
 
                 UpdateRewards();
