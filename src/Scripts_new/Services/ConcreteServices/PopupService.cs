@@ -400,7 +400,8 @@ public class PopupService
         {
             closeCallback += m_root.Registry.GetMonoBehaviour<ResourcesUIElement>().RefreshResourceBar;
             // Add level up popup to display after closing of this popup if player leveled up
-            closeCallback += m_blitzBattleRewardPopupUiScene.DisplayLevelPopup;
+            if (m_blitzBattleRewardPopupUiScene != null)
+                closeCallback += m_blitzBattleRewardPopupUiScene.DisplayLevelPopup;
             SetPopupData(PopupType.Blitz, null, closeCallback, keepOverlay);
 
             if (m_blitzBattleRewardPopupUiScene != null)
@@ -418,7 +419,7 @@ public class PopupService
         // Initializes the popup contents, when the scene was loaded and attached by the root.
         DisplayPopup(PopupType.FriendInfo, () =>
         {
-            SetPopupData(PopupType.FriendInfo, null, m_friendInfoPopupUiScene.Close, false);
+            SetPopupData(PopupType.FriendInfo, null, m_friendInfoPopupUiScene != null ? (Action)m_friendInfoPopupUiScene.Close : null, false);
 
             if (m_friendInfoPopupUiScene != null)
             {
