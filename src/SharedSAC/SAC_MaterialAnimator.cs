@@ -161,12 +161,12 @@ public class MaterialAnimator : MonoBehaviour
 
         while (changeTimer < animDuration)
         {
+            changeTimer += Time.deltaTime*m_animationSpeed;
             foreach (var property in materialProperty)
             {
                 var changeCurve = property.ValueCurv;
-                if (changeTimer >= changeCurve.keys[property.ValueCurv.length - 1].time) 
+                if (changeTimer - Time.deltaTime*m_animationSpeed >= changeCurve.keys[property.ValueCurv.length - 1].time) 
                     continue;
-                changeTimer += Time.deltaTime*m_animationSpeed;
 
                 var curveValue = changeCurve.Evaluate(changeTimer);
                 if (property.ShaderVariable == "_Alpha")
