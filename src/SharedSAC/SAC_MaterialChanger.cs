@@ -44,6 +44,10 @@ public class MaterialChanger : MonoBehaviour
     private Dictionary<string, Dictionary<Material, Material>> m_currentlyAddedMaterialIdents
         = new Dictionary<string, Dictionary<Material, Material>>();
 
+    private HashSet<string> m_pendingRemovalIdents = new HashSet<string>();
+
+    private Dictionary<string, int> m_removalVersions = new Dictionary<string, int>();
+
     private List<Renderer> m_renderers = new List<Renderer>();
 
     private string m_disolveOnName = "DISOLVE_ON";
@@ -123,7 +127,9 @@ public class MaterialChanger : MonoBehaviour
 
     public void SetMaterialActive(string materialIdent, bool activeValue)
     {
-        if (activeValue == m_currentlyAddedMaterialIdents.ContainsKey(materialIdent))
+        bool isActive = m_currentlyAddedMaterialIdents.ContainsKey(materialIdent)
+            && !m_pendingRemovalIdents.Contains(materialIdent);
+        if (activeValue == isActive)
             return;
 
         CheckRenderers();
@@ -137,6 +143,8 @@ public class MaterialChanger : MonoBehaviour
 
         if (activeValue)
         {
+            if (m_pendingRemovalIdents.Remove(materialIdent))
+                RemoveMaterial(materialIdent);
             m_currentlyAddedMaterialIdents.Add(materialIdent, new Dictionary<Material, Material>());
             foreach (var setup in preparedList)
             {
@@ -154,6 +162,10 @@ public class MaterialChanger : MonoBehaviour
         }
         else
         {
+            m_pendingRemovalIdents.Add(materialIdent);
+            int version;
+            m_removalVersions.TryGetValue(materialIdent, out version);
+            m_removalVersions[materialIdent] = version + 1;
             foreach (var setup in preparedList)
             {
                 StartCoroutine(RemoveMaterialCoroutine(materialIdent, setup));
@@ -239,6 +251,8 @@ public class MaterialChanger : MonoBehaviour
 
     private IEnumerator RemoveMaterialCoroutine(string materialIdent, MaterialChangerSetup setup)
     {
+        int removalVersion;
+        m_removalVersions.TryGetValue(materialIdent, out removalVersion);
         Dictionary<Material, Material> materialSet;
         if (m_currentlyAddedMaterialIdents.TryGetValue(materialIdent, out materialSet))
         {
@@ -253,6 +267,11 @@ public class MaterialChanger : MonoBehaviour
             }
         }
         yield return new WaitForSeconds(setup.OutCurve.keys[setup.OutCurve.length - 1].time);        
+
+        int currentVersion;
+        m_removalVersions.TryGetValue(materialIdent, out currentVersion);
+        if (currentVersion != removalVersion || !m_pendingRemovalIdents.Remove(materialIdent))
+            yield break;
 
         RemoveMaterial(materialIdent);
     }
