@@ -13,6 +13,10 @@ public class GachaDataController
         {
             for (int i = 0; i < currentGachaIds.Length; i++)
             {
+                if (currentGachaIds[i] == null)
+                {
+                    continue;
+                }
                 bool matchingChestType = currentGachaIds[i].ChestType == GetChestTypeFromTimerType(timerType.Value.TimerType);
                 bool matchingInventorySubType = currentGachaIds[i].Cost.ContainsKey(timerType.Key) || currentGachaIds[i].ValidAdSubType == timerType.Key;
 
