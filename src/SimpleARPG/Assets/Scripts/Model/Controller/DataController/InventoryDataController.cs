@@ -97,9 +97,10 @@ public class InventoryDataController
             int rarity = equipmentBalancing.Rarity;
             int maxRarity = equipmentBalancing.MaxRarity;
 
-            if (DIContainer.InventoryHelper.IsItemEvolvable(rarity, maxRarity, inventory.Value))
+            if (DIContainer.InventoryHelper.IsItemEvolvable(rarity, maxRarity, inventory.Value)
+                && HasCharacterEnoughEvolveMaterials(equipmentBalancing.Tier, rarity, (InventoryType)inventory.Type))
             {
-                return HasCharacterEnoughEvolveMaterials(equipmentBalancing.Tier, rarity, (InventoryType)inventory.Type);
+                return true;
             }
         }
         return false;
