@@ -28,7 +28,7 @@ public class InviteButtonController : MonoBehaviour
             }
             else
             {
-                DIContainerConfiguration.GetSystemInfo().CanOpenUrl(urlScheme);
+                m_appIsInstalled = DIContainerConfiguration.GetSystemInfo().CanOpenUrl(urlScheme);
             }
         }
 	}
