@@ -66,7 +66,7 @@ public class FriendReputationDisplay : MonoBehaviour
             {
                 m_reputationXpImage.fillAmount = (reputationToUse 
                                                   - friendsBalancingData.RequiredReputation) 
-                                                 / (float)reputationLevelToUse;
+                                                 / (float)Mathf.Max(1, reputationLevelToUse - friendsBalancingData.RequiredReputation);
             }
         }
     }
