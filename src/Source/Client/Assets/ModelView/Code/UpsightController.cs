@@ -51,6 +51,8 @@ public class UpsightController
     {
         m_currentCharacter = character;
         m_currentBillboardTryAmount = 0;
+        m_displayedScopeList = null;
+        m_openScopeList = null;
 
         UpdateScopeList();
         RetriggerMilestones();
