@@ -33,6 +33,7 @@ public class LoadingSpinnerController
     {
         if (m_currentLoadingSpinnerReasons.Count < 1)
         {
+            m_isLoadingSpinnerBlocked &= setBlocked;
             return false;
         }
 
@@ -46,6 +47,7 @@ public class LoadingSpinnerController
         if (m_currentLoadingSpinnerReasons.Count > 0)
         {
             m_currentLoadingSpinnerReasons.Clear();
+            UpdateLoadingSpinnerState();
         }
     }
 
