@@ -109,9 +109,11 @@ public class MissionDataCache
             m_root.Character.UpdateCharacterData(response.Character, false);
             m_root.Inventory.ReceiveInitialUpdate(DIContainer.InventoryBlobHelper.ToInventoryList(response.InventoryBlob), false);
 
-            m_localMissionChanges.RemoveAll(
-                (KeyValuePair<MissionBalancingData, MissionResult> missionChange) =>
-                    validChangeSetToSendTogether.Exists((KeyValuePair<MissionBalancingData, MissionResult> savedMissionChange) => savedMissionChange.Key.NameId == missionChange.Key.NameId));
+            foreach (KeyValuePair<MissionBalancingData, MissionResult> savedMissionChange in validChangeSetToSendTogether)
+            {
+                m_localMissionChanges.Remove(savedMissionChange);
+            }
+            m_localMissionChanges.RemoveAll((KeyValuePair<MissionBalancingData, MissionResult> missionChange) => missionChange.Key == null);
 
             SerializeAndUpdateLocalChangesInPlayerPrefs(m_localMissionChanges);
 
@@ -146,7 +148,7 @@ public class MissionDataCache
         {
             if (missionChanges[missionChangeIndex].Key != null 
                 && (ControllerContainer.MissionDataController.IsMissionNameIdProgressMission(missionChanges[missionChangeIndex].Key.NameId)
-                || !missionChanges.Exists((KeyValuePair<MissionBalancingData, MissionResult> missionChange) => missionChange.Key.FollowUp == missionChanges[missionChangeIndex].Key.NameId)))
+                || !missionChanges.Exists((KeyValuePair<MissionBalancingData, MissionResult> missionChange) => missionChange.Key != null && missionChange.Key.FollowUp == missionChanges[missionChangeIndex].Key.NameId)))
             {
                 validChangeSetToSendTogether.Add(missionChanges[missionChangeIndex]);
             }
