@@ -84,6 +84,7 @@ public class VisualEffectReferenceData : ReferenceData
 		
 		m_visualEffectData = new List<VisualEffectDataSpawn>();
 		m_visualCameraData = new List<VisualEffectDataCamera>();
+		m_audioData = new List<VisualEffectDataAudio>();
 		
 		for(int i=0; i < fullSet.Count; i++)
 		{
