@@ -69,7 +69,7 @@ public class CreditsUIScene : BaseUIScene {
 				}
 
 				if( m_creditsScrollRect.verticalNormalizedPosition > 0f ) {
-					m_creditsScrollRect.verticalNormalizedPosition = Mathf.Clamp( m_creditsScrollRect.verticalNormalizedPosition - (m_autoScrollSpeed / 100f), 0f, 1f );
+					m_creditsScrollRect.verticalNormalizedPosition = Mathf.Clamp( m_creditsScrollRect.verticalNormalizedPosition - (m_autoScrollSpeed / 100f) * Time.deltaTime, 0f, 1f );
 				}
 			} else {
 				if( m_reEnablingScrollAllowed ) {
