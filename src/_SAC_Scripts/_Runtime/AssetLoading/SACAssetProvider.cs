@@ -78,7 +78,11 @@ public class SACAssetProvider : MonoBehaviour
 
         foreach(AssetBundleMetaData assetBundle in m_assetBundles)
         {
-            GenericAssetProvider provider = m_assetProviders[assetBundle.AssetProviderCategory];
+            GenericAssetProvider provider;
+            if (!m_assetProviders.TryGetValue(assetBundle.AssetProviderCategory, out provider))
+            {
+                continue;
+            }
             string defaultAssetBundleFilename = assetBundle.DefaultFilename;
 
             Debug.Log("Start LoadAssetBundle: " + defaultAssetBundleFilename);
