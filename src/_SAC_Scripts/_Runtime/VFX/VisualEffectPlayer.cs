@@ -113,11 +113,11 @@ public class VisualEffectPlayer : MonoBehaviour
                 }
                 else
                 {
-                    if (vfxData.m_TargetAnchor == VisualEffectTargetAnchor.AboveHead && linker.AboveHead != null)
+                    if (vfxData.m_TargetAnchor == VisualEffectTargetAnchor.AboveHead && linker != null && linker.AboveHead != null)
                     {
                         targetTransforms.Add(linker.AboveHead);
                     }
-                    else if ((vfxData.m_TargetAnchor == VisualEffectTargetAnchor.Body || vfxData.m_TargetAnchor == VisualEffectTargetAnchor.BodyRoot) && linker.Body != null)
+                    else if ((vfxData.m_TargetAnchor == VisualEffectTargetAnchor.Body || vfxData.m_TargetAnchor == VisualEffectTargetAnchor.BodyRoot) && linker != null && linker.Body != null)
                     {
                         targetTransforms.Add(linker.Body);
                     }
@@ -242,7 +242,10 @@ public class VisualEffectPlayer : MonoBehaviour
                 effectInstance.transform.localScale = effectSetting.m_LocalScale;
                 break;
             case VisualEffectScale.Target:
-                effectInstance.transform.localScale = invoker.m_MeshTransform.localScale;
+                if (invoker != null)
+                {
+                    effectInstance.transform.localScale = invoker.m_MeshTransform.localScale;
+                }
                 break;
             default:
                 break;
