@@ -63,6 +63,7 @@ public class LevelProgress : MonoBehaviour
     private BattleResultUIScene m_battleResultUIScene;
 
     private int m_previousLevel;
+    private bool m_previousWasMaxLevel;
     private int m_previousXP;
     private float m_gainedXP;
     private float m_xpNeededForNextLevel;
@@ -192,6 +193,7 @@ public class LevelProgress : MonoBehaviour
     public void SaveCurrentExperience()
     {
         bool isMaxLevel = m_root.Character.IsMaxLevel();
+        m_previousWasMaxLevel = isMaxLevel;
         if (isMaxLevel)
         {
             m_previousLevel = m_root.Character.GetCurrentChampionLevel();
@@ -264,7 +266,7 @@ public class LevelProgress : MonoBehaviour
         else
         {
             gainedXp += (isChampionLevel ? progressData.ChampionXP : progressData.CharacterXP) - m_previousXP;
-            for (int i = m_previousLevel + 1; i < currentLevel; i++)
+            for (int i = m_previousLevel + 2; i <= currentLevel; i++)
             {
                 UserProgressBalancingData progress;
                 if (DIContainer.BalancingProvider.TryGetBalancingData<UserProgressBalancingData>(i.ToString(), out progress))
@@ -468,7 +470,7 @@ public class LevelProgress : MonoBehaviour
 
     public bool HadPlayerLevelUp()
     {
-        if (m_root.Character.IsMaxLevel())
+        if (m_root.Character.IsMaxLevel() && m_previousWasMaxLevel)
         {
             return m_root.Character.GetCurrentChampionLevel() > m_previousLevel;
         }
