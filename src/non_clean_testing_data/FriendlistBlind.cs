@@ -490,9 +490,11 @@ public class FriendlistBlind : MonoBehaviour
         m_uiRoot.ShowUIElement("Element_LoadingSpinner");
         DIContainer.SACWebClient.SendResources((response) =>
         {
-            if (response != null && response.Result != RESTResultEnum.Success )
+            if (response == null || response.Result != RESTResultEnum.Success )
             {
-                DebugLog.Error(GetType(), "Send gift result: " + response.Result);
+                DebugLog.Error(GetType(), "Send gift result: " + (response != null ? response.Result.ToString() : "null"));
+                m_root.HideLoadingSpinner();
+                return;
             }
             else if (ControllerContainer.EventRegistry.OnGiftSent != null)
             {
