@@ -65,4 +65,20 @@ public class AudioTests
 		Assert.False(old.isPlaying);
 		Assert.True(current.isPlaying);
 	}
+
+	[Fact]
+	public void TheBossMusicFadesOutWhenTheLastWaveOfAStageIsWonInsteadOfStoppingAtOnce()
+	{
+		Game.ReachCamp();
+		EffectTests.StartStageBattle();
+		Root.Instance.Registry.GetMonoBehaviour<BattleUIScene>().ToggleAutoBattle(true);
+		UnityEngine.UI.Button next = (UnityEngine.UI.Button)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<WaitForUserInput>(), "m_continue");
+		Game.PressUntil(() => { if (next.gameObject.activeInHierarchy) next.onClick.Invoke(); }, () => Root.Instance.Gamestate.StoppedMusicThisBattle, 6000);
+		AudioSource boss = System.Array.Find(Root.Instance.AudioManager.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "Mus_Boss_01");
+		Game.RunUntil(() => false, 30);
+		Assert.True(boss.isPlaying);
+		Game.RunUntil(() => !boss.isPlaying, 300);
+		Assert.False(boss.isPlaying);
+		EffectTests.FinishBattle(true);
+	}
 }
