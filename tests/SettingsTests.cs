@@ -74,6 +74,20 @@ public class SettingsTests
 		CloseSettings();
 	}
 
+	[Fact]
+	public void TheCreditsScrollDownSlowlyFromTheTop()
+	{
+		Game.ReachCamp();
+		Root.Instance.Registry.GetMonoBehaviour<ResourcesUIElement>().GoToAccountSettings();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Account" && !Game.UiRoot.IsInTransition(), 600);
+		Root.Instance.Registry.GetMonoBehaviour<AccountUIScene>().OnCreditsButtonPressed();
+		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Credits" && !Game.UiRoot.IsInTransition(), 600);
+		ScrollRect credits = (ScrollRect)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<CreditsUIScene>(), "m_creditsScrollRect");
+		Game.RunUntil(() => false, 30);
+		Assert.InRange(credits.verticalNormalizedPosition, 0.5f, 0.99f);
+		CloseSettings();
+	}
+
 	private static SettingsUIScene OpenSettings()
 	{
 		Game.ReachCamp();
