@@ -59,6 +59,18 @@ public class BattlePreparationTests
 	}
 
 	[Fact]
+	public void AutoSelectFillsBothAllySlotsWhenTwoAlliesAreOnOffer()
+	{
+		BattlePreparationUIScene preparation = OpenPreparation(ChapterDifficulty.Normal);
+		Text[] names = (Text[])SceneData.GetField(preparation.CharacterSelection, "m_allyNameText");
+		preparation.CharacterSelection.AutoSelectFriends();
+		Game.RunUntil(() => names[0].text != DIContainer.LocaService.Tr("txt_empty"), 600);
+		Game.RunUntil(() => false, 30);
+		Assert.Equal(new[] { "Brann", "Odo" }, new[] { names[0].text, names[1].text });
+		WorldMapTests.BackToCamp(preparation);
+	}
+
+	[Fact]
 	public void TooLittleStaminaOpensTheRefreshPopupWithItsTitleWhoseAdBundleRefillsOnTheServerAndWhosePaidBundleWaitsForVip()
 	{
 		Game.PlayWarrior();
