@@ -51,7 +51,7 @@ public class SkillHeroWarriorShockwave : BaseSkill
 
 	public override bool Cleanup(bool forceCleanup = false)
 	{
-		if (!base.Cleanup())
+		if (!base.Cleanup(forceCleanup))
 		{
 			return false;
 		}
