@@ -116,11 +116,15 @@ public class BattleTests
 		GEUnit hero = EffectTests.StartStageBattle();
 		int diamonds = ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value;
 		KeyValuePair<InventorySubType, float> price = DIContainer.BalancingProvider.GetBalancingData<ShopOfferBalancingData>("ReviveScrollInBattle").Price;
+		Game.RunUntil(() => hero.Stats.CurrentHealth < hero.Stats.MaxHealth, 900);
 		RevivePopupUIScene popup = KillHero();
 		Assert.Equal(price.Value.ToString("N0"), CampTests.Text(popup, "m_currencyCostAmountText"));
 		popup.transform.Find("ReviveButton").GetComponent<AnimatedButton>().onClick.Invoke();
 		Game.RunUntil(() => hero.Stats.CurrentHealth > 0 && !Root.Instance.Gamestate.IsWaitingForNextWave, 600);
 		Assert.Equal(hero.Stats.MaxHealth, hero.Stats.CurrentHealth);
+		int damageTexts = DamageTextsOver(hero);
+		Game.RunUntil(() => DamageTextsOver(hero) > damageTexts, 900);
+		Assert.True(DamageTextsOver(hero) > damageTexts);
 		Assert.Equal("Menu_Combat", Game.UiRoot.CurrentState);
 		Assert.Equal(diamonds - (int)price.Value, ServerItem(i => i.Subtype == (int)InventorySubType.Diamond).Value);
 		FinishBattle();
@@ -144,6 +148,11 @@ public class BattleTests
 		RunUntilShown("Popup_Revive");
 		Assert.Equal("Popup_Revive", Game.UiRoot.CurrentState);
 		return Root.Instance.Registry.GetMonoBehaviour<RevivePopupUIScene>();
+	}
+
+	private static int DamageTextsOver(GEUnit unit)
+	{
+		return Root.Instance.GarbageCollector.GetComponentsInChildren<DamageText>().Count(t => Mathf.Abs(t.transform.position.z - unit.transform.position.z) < 1f && Mathf.Abs(t.transform.position.x - unit.transform.position.x) < 1f);
 	}
 
 	internal static void Press(string button)
