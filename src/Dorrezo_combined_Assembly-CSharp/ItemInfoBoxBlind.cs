@@ -86,30 +86,30 @@ public class ItemInfoBoxBlind : MonoBehaviour
 		{
 			if (m_itemBlindContainer != null && m_inventoryBlindPrefab != null)
 			{
-				List<GameObject> list = new List<GameObject>();
-				foreach (Transform item2 in m_itemBlindContainer.transform)
+				List<GameObject> oldBlinds = new List<GameObject>();
+				foreach (Transform child in m_itemBlindContainer.transform)
 				{
-					if (item2 != null && item2.gameObject != null)
+					if (child != null && child.gameObject != null)
 					{
-						list.Add(item2.gameObject);
+						oldBlinds.Add(child.gameObject);
 					}
 				}
-				for (int num = 0; num < list.Count; num++)
+				for (int i = 0; i < oldBlinds.Count; i++)
 				{
-					Root.Instance.ReparentAndDestroy(list[num]);
+					Root.Instance.ReparentAndDestroy(oldBlinds[i]);
 				}
-				GameObject gameObject = UnityEngine.Object.Instantiate(m_inventoryBlindPrefab);
-				m_instantiatedInventoryBlind = gameObject.GetComponent<InventoryBlind>();
+				GameObject blindObject = UnityEngine.Object.Instantiate(m_inventoryBlindPrefab);
+				m_instantiatedInventoryBlind = blindObject.GetComponent<InventoryBlind>();
 				if (m_instantiatedInventoryBlind != null)
 				{
 					m_instantiatedInventoryBlind.Initialize(m_inventoryDataPackage.m_InventoryData, null, inventoryBlindSettings);
 				}
-				gameObject.transform.SetParent(m_itemBlindContainer, true);
-				gameObject.transform.localScale = Vector3.one;
-				RectTransform component = gameObject.GetComponent<RectTransform>();
-				if (component != null)
+				blindObject.transform.SetParent(m_itemBlindContainer, true);
+				blindObject.transform.localScale = Vector3.one;
+				RectTransform rectTransform = blindObject.GetComponent<RectTransform>();
+				if (rectTransform != null)
 				{
-					component.anchoredPosition = Vector3.zero;
+					rectTransform.anchoredPosition = Vector3.zero;
 				}
 			}
 		});
@@ -122,17 +122,17 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			return;
 		}
 		ItemRarity itemRarity = (m_inventoryDataPackage.m_ItemBalancingData == null) ? ItemRarity.Common : (ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity;
-		string stringPart = string.Empty;
-		string item = string.Empty;
-		if (m_rarityColorAssignments.TryGetValue(itemRarity, out stringPart))
+		string rarityColor = string.Empty;
+		string rarityText = string.Empty;
+		if (m_rarityColorAssignments.TryGetValue(itemRarity, out rarityColor))
 		{
-			item = $"<#{stringPart}>{DIContainer.LocaService.Tr("rarity_" + (int)itemRarity)}</color>";
+			rarityText = $"<#{rarityColor}>{DIContainer.LocaService.Tr("rarity_" + (int)itemRarity)}</color>";
 		}
 		else
 		{
-			item = DIContainer.LocaService.Tr("rarity_" + (int)itemRarity);
+			rarityText = DIContainer.LocaService.Tr("rarity_" + (int)itemRarity);
 		}
-		string text = string.Empty;
+		string subtypeText = string.Empty;
 		if (DIContainer.InventoryHelper.IsSpiritSoul((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype))
 		{
 			string spiritNameFromSpiritSoul = DIContainer.InventoryHelper.GetSpiritNameFromSpiritSoul(m_inventoryDataPackage.m_InventoryName);
@@ -142,15 +142,15 @@ public class ItemInfoBoxBlind : MonoBehaviour
 		{
 			if (DIContainer.InventoryHelper.GetInventoryTypeFromInventorySubType((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype) == InventoryType.Currency)
 			{
-				text = "txt_currency";
+				subtypeText = "txt_currency";
 			}
 			else
 			{
-				text = "equipment_";
-				text += ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower();
+				subtypeText = "equipment_";
+				subtypeText += ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower();
 			}
-			text = DIContainer.LocaService.Tr(text);
-			m_txtItemDesc.text = ((m_inventoryDataPackage.m_ItemBalancingData != null && (ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity >= ItemRarity.Common) ? (item + " - " + text) : text);
+			subtypeText = DIContainer.LocaService.Tr(subtypeText);
+			m_txtItemDesc.text = ((m_inventoryDataPackage.m_ItemBalancingData != null && (ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity >= ItemRarity.Common) ? (rarityText + " - " + subtypeText) : subtypeText);
 		}
 	}
 
@@ -158,10 +158,10 @@ public class ItemInfoBoxBlind : MonoBehaviour
 	{
 		if (!(m_txtFusionLevel == null))
 		{
-			string empty = string.Empty;
-			bool flag = m_inventoryDataPackage.m_InventoryData.IsDisplayedInInventory();
-			m_txtFusionLevel.gameObject.SetActive(flag);
-			if (!flag)
+			string fusionText = string.Empty;
+			bool isDisplayed = m_inventoryDataPackage.m_InventoryData.IsDisplayedInInventory();
+			m_txtFusionLevel.gameObject.SetActive(isDisplayed);
+			if (!isDisplayed)
 			{
 				return;
 			}
@@ -169,24 +169,24 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			{
 				if ((ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity > ItemRarity.Common)
 				{
-					int num = (int)(m_inventoryDataPackage.m_ItemBalancingData.Rarity - 1) * 10;
-					empty = DIContainer.LocaService.Tr("txt_fusion_level") + " " + m_inventoryDataPackage.m_InventoryData.Value + "/" + num;
+					int maxFusionLevel = (int)(m_inventoryDataPackage.m_ItemBalancingData.Rarity - 1) * 10;
+					fusionText = DIContainer.LocaService.Tr("txt_fusion_level") + " " + m_inventoryDataPackage.m_InventoryData.Value + "/" + maxFusionLevel;
 				}
 			}
 			else if (DIContainer.InventoryHelper.IsSpiritSoul((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype))
 			{
 				PassiveSkillBalancingData balancingData = DIContainer.BalancingProvider.GetBalancingData<PassiveSkillBalancingData>(DIContainer.InventoryHelper.GetSpiritNameFromSpiritSoul(m_inventoryDataPackage.m_InventoryName));
-				empty = ((balancingData != null) ? DIContainer.LocaService.Tr(balancingData.SkillSlot + "_name") : string.Empty);
+				fusionText = ((balancingData != null) ? DIContainer.LocaService.Tr(balancingData.SkillSlot + "_name") : string.Empty);
 			}
 			else
 			{
-				empty = DIContainer.LocaService.Tr("ui_inventory_popup_subtype_desc_" + ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower());
+				fusionText = DIContainer.LocaService.Tr("ui_inventory_popup_subtype_desc_" + ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower());
 			}
-			bool flag2 = !string.IsNullOrEmpty(empty);
-			m_txtFusionLevel.gameObject.SetActive(flag2);
-			if (flag2)
+			bool hasFusionText = !string.IsNullOrEmpty(fusionText);
+			m_txtFusionLevel.gameObject.SetActive(hasFusionText);
+			if (hasFusionText)
 			{
-				m_txtFusionLevel.text = empty;
+				m_txtFusionLevel.text = fusionText;
 			}
 		}
 	}
@@ -216,8 +216,8 @@ public class ItemInfoBoxBlind : MonoBehaviour
 				m_txtPrimaryStatType.enabled = true;
 			}
 			float value = 0f;
-			string text = "none";
-			string[] array = new string[4]
+			string statName = "none";
+			string[] primaryStatKeys = new string[4]
 			{
 				"AttackPowerFlat",
 				"ArmorFlat",
@@ -226,12 +226,12 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			};
 			if (equipmentBalancingData.PrimaryStats != null)
 			{
-				string[] array2 = array;
-				foreach (string text2 in array2)
+				string[] array2 = primaryStatKeys;
+				foreach (string statKey in array2)
 				{
-					if (equipmentBalancingData.PrimaryStats.TryGetValue(text2, out value))
+					if (equipmentBalancingData.PrimaryStats.TryGetValue(statKey, out value))
 					{
-						text = DIContainer.LocaService.Tr("attribute_" + text2.ToLower());
+						statName = DIContainer.LocaService.Tr("attribute_" + statKey.ToLower());
 						break;
 					}
 				}
@@ -240,17 +240,17 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			{
 				DebugLog.Error("Primary stat is not defined in balancing!");
 			}
-			float value2 = 0f;
+			float enhancementLevelFactor = 0f;
 			GlobalBalancingData balancingData = DIContainer.BalancingProvider.GetBalancingData<GlobalBalancingData>("EnhancementLevelFactor");
-			value2 = ((balancingData == null) ? value2 : balancingData.NumberValue);
-			value += value * value2 * (float)m_inventoryDataPackage.m_InventoryData.Value;
+			enhancementLevelFactor = ((balancingData == null) ? enhancementLevelFactor : balancingData.NumberValue);
+			value += value * enhancementLevelFactor * (float)m_inventoryDataPackage.m_InventoryData.Value;
 			if (m_txtPrimaryStatType == null)
 			{
-				m_txtPrimaryStatValue.text = text + " " + DIContainer.FormattingHelper.FormatNumberToDK(Mathf.RoundToInt(value));
+				m_txtPrimaryStatValue.text = statName + " " + DIContainer.FormattingHelper.FormatNumberToDK(Mathf.RoundToInt(value));
 				return;
 			}
 			m_txtPrimaryStatValue.text = DIContainer.FormattingHelper.FormatNumberToDK(Mathf.RoundToInt(value));
-			m_txtPrimaryStatType.text = text;
+			m_txtPrimaryStatType.text = statName;
 		}
 	}
 }
