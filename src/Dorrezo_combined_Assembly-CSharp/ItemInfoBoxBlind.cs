@@ -226,8 +226,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			};
 			if (equipmentBalancingData.PrimaryStats != null)
 			{
-				string[] array2 = primaryStatKeys;
-				foreach (string statKey in array2)
+				foreach (string statKey in primaryStatKeys)
 				{
 					if (equipmentBalancingData.PrimaryStats.TryGetValue(statKey, out value))
 					{
@@ -243,7 +242,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			float enhancementLevelFactor = 0f;
 			GlobalBalancingData balancingData = DIContainer.BalancingProvider.GetBalancingData<GlobalBalancingData>("EnhancementLevelFactor");
 			enhancementLevelFactor = ((balancingData == null) ? enhancementLevelFactor : balancingData.NumberValue);
-			value += value * enhancementLevelFactor * (float)m_inventoryDataPackage.m_InventoryData.Value;
+			value += value * enhancementLevelFactor * m_inventoryDataPackage.m_InventoryData.Value;
 			if (m_txtPrimaryStatType == null)
 			{
 				m_txtPrimaryStatValue.text = statName + " " + DIContainer.FormattingHelper.FormatNumberToDK(Mathf.RoundToInt(value));
