@@ -126,11 +126,11 @@ public class ItemInfoBoxBlind : MonoBehaviour
 		string rarityText = string.Empty;
 		if (m_rarityColorAssignments.TryGetValue(itemRarity, out rarityColor))
 		{
-			rarityText = $"<#{rarityColor}>{DIContainer.LocaService.Tr("rarity_" + (int)itemRarity)}</color>";
+			rarityText = $"<#{rarityColor}>{DIContainer.LocaService.Tr(RarityLocaPrefix + (int)itemRarity)}</color>";
 		}
 		else
 		{
-			rarityText = DIContainer.LocaService.Tr("rarity_" + (int)itemRarity);
+			rarityText = DIContainer.LocaService.Tr(RarityLocaPrefix + (int)itemRarity);
 		}
 		string subtypeText = string.Empty;
 		if (DIContainer.InventoryHelper.IsSpiritSoul((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype))
@@ -146,7 +146,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 			}
 			else
 			{
-				subtypeText = "equipment_";
+				subtypeText = EquipmentSubtypeLocaPrefix;
 				subtypeText += ((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype).ToString().ToLower();
 			}
 			subtypeText = DIContainer.LocaService.Tr(subtypeText);
@@ -170,7 +170,7 @@ public class ItemInfoBoxBlind : MonoBehaviour
 				if ((ItemRarity)m_inventoryDataPackage.m_ItemBalancingData.Rarity > ItemRarity.Common)
 				{
 					int maxFusionLevel = (int)(m_inventoryDataPackage.m_ItemBalancingData.Rarity - 1) * 10;
-					fusionText = DIContainer.LocaService.Tr("txt_fusion_level") + " " + m_inventoryDataPackage.m_InventoryData.Value + "/" + maxFusionLevel;
+					fusionText = DIContainer.LocaService.Tr(FusionLevelLocaIdent) + " " + m_inventoryDataPackage.m_InventoryData.Value + "/" + maxFusionLevel;
 				}
 			}
 			else if (DIContainer.InventoryHelper.IsSpiritSoul((InventorySubType)m_inventoryDataPackage.m_InventoryData.Subtype))
