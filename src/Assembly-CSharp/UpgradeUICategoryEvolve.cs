@@ -91,9 +91,9 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 		{
 			return;
 		}
-		for (int num = m_statChangeContainer.childCount - 1; num >= 0; num--)
+		for (int i = m_statChangeContainer.childCount - 1; i >= 0; i--)
 		{
-			Root.Instance.ReparentAndDestroy(m_statChangeContainer.GetChild(num).gameObject, 0f);
+			Root.Instance.ReparentAndDestroy(m_statChangeContainer.GetChild(i).gameObject, 0f);
 		}
 		if (!(m_selectedItemDataPackage.m_ItemBalancingData is EquipmentBalancingData equipmentBalancingData))
 		{
@@ -120,23 +120,23 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 				m_newStats.Add(additionalStat2.Key, additionalStat2.Value);
 			}
 		}
-		foreach (KeyValuePair<string, float> m_newStat in m_newStats)
+		foreach (KeyValuePair<string, float> newStatEntry in m_newStats)
 		{
-			string statKey = m_newStat.Key;
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_statChangePrefab);
-			if (gameObject == null)
+			string statKey = newStatEntry.Key;
+			GameObject statChangeObject = UnityEngine.Object.Instantiate(m_statChangePrefab);
+			if (statChangeObject == null)
 			{
 				continue;
 			}
-			gameObject.transform.SetParent(m_statChangeContainer);
-			gameObject.transform.localScale = Vector3.one;
-			AttributeStatChangeBlind component = gameObject.GetComponent<AttributeStatChangeBlind>();
-			if (component == null)
+			statChangeObject.transform.SetParent(m_statChangeContainer);
+			statChangeObject.transform.localScale = Vector3.one;
+			AttributeStatChangeBlind statChangeBlind = statChangeObject.GetComponent<AttributeStatChangeBlind>();
+			if (statChangeBlind == null)
 			{
 				continue;
 			}
 			float oldStat;
-			float newStat = m_newStat.Value;
+			float newStat = newStatEntry.Value;
 			if (!equipmentBalancingData.PrimaryStats.TryGetValue(statKey, out oldStat))
 			{
 				equipmentBalancingData.AdditionalStats.TryGetValue(statKey, out oldStat);
@@ -147,7 +147,7 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 				oldStat *= 100f;
 				newStat *= 100f;
 			}
-			component.Initialize(statKey, oldStat, newStat, isPercent);
+			statChangeBlind.Initialize(statKey, oldStat, newStat, isPercent);
 		}
 	}
 
@@ -155,9 +155,9 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 	{
 		if (!(m_materialContainer == null))
 		{
-			for (int num = m_materialContainer.childCount - 1; num >= 0; num--)
+			for (int i = m_materialContainer.childCount - 1; i >= 0; i--)
 			{
-				Root.Instance.ReparentAndDestroy(m_materialContainer.GetChild(num).gameObject, 0f);
+				Root.Instance.ReparentAndDestroy(m_materialContainer.GetChild(i).gameObject, 0f);
 			}
 		}
 	}
@@ -185,50 +185,50 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 			m_txtGoldCost.text = balancingData.GoldCost.ToString();
 		}
 		m_evolveCost = new KeyValuePair<InventorySubType, float>(InventorySubType.GOLD, (float)balancingData.GoldCost);
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> neededResources = new Dictionary<string, int>();
 		switch ((InventoryType)m_itemToUpgrade.Type)
 		{
 		case InventoryType.ARMOR:
-			dictionary = balancingData.EvolveResourcesArmor;
+			neededResources = balancingData.EvolveResourcesArmor;
 			break;
 		case InventoryType.WEAPON:
-			dictionary = balancingData.EvolveResourcesWeapon;
+			neededResources = balancingData.EvolveResourcesWeapon;
 			break;
 		case InventoryType.JEWELRY:
-			dictionary = balancingData.EvolveResourcesJewelry;
+			neededResources = balancingData.EvolveResourcesJewelry;
 			break;
 		}
-		if (dictionary == null || dictionary.Count == 0)
+		if (neededResources == null || neededResources.Count == 0)
 		{
 			DebugLog.Error(GetType(), "No needed materials found for evolution balancing name: " + name);
 			return;
 		}
-		foreach (KeyValuePair<string, int> item in dictionary)
+		foreach (KeyValuePair<string, int> neededResource in neededResources)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_materialPrefab);
-			if (gameObject == null)
+			GameObject materialObject = UnityEngine.Object.Instantiate(m_materialPrefab);
+			if (materialObject == null)
 			{
 				continue;
 			}
-			gameObject.transform.SetParent(m_materialContainer);
-			gameObject.transform.localScale = Vector3.one;
-			UpgradeUIEvolveMaterial component = gameObject.GetComponent<UpgradeUIEvolveMaterial>();
-			if (component == null)
+			materialObject.transform.SetParent(m_materialContainer);
+			materialObject.transform.localScale = Vector3.one;
+			UpgradeUIEvolveMaterial material = materialObject.GetComponent<UpgradeUIEvolveMaterial>();
+			if (material == null)
 			{
 				continue;
 			}
-			int num = 0;
-			NamesBalancingData materialNameBalancing = DIContainer.BalancingProvider.GetBalancingData<NamesBalancingData>(item.Key);
+			int ownedAmount = 0;
+			NamesBalancingData materialNameBalancing = DIContainer.BalancingProvider.GetBalancingData<NamesBalancingData>(neededResource.Key);
 			if (materialNameBalancing != null)
 			{
 				InventoryData ownedMaterial = m_root.Inventory.GetInventoryByType(InventoryType.RUNE).Find((InventoryData inventoryData) => inventoryData.Name == materialNameBalancing.DatabaseId);
 				if (ownedMaterial != null)
 				{
-					num = ownedMaterial.Value;
+					ownedAmount = ownedMaterial.Value;
 				}
 			}
-			component.Initialize(item.Key, num, item.Value, 1, ShowTooltip);
-			if (num < item.Value)
+			material.Initialize(neededResource.Key, ownedAmount, neededResource.Value, 1, ShowTooltip);
+			if (ownedAmount < neededResource.Value)
 			{
 				m_canEvolve = false;
 			}
@@ -257,10 +257,10 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 		{
 			if (response.InventoryBlob != null)
 			{
-				List<InventoryData> list = DIContainer.InventoryBlobHelper.ToInventoryList(response.InventoryBlob);
-				if (list != null)
+				List<InventoryData> inventory = DIContainer.InventoryBlobHelper.ToInventoryList(response.InventoryBlob);
+				if (inventory != null)
 				{
-					m_root.Inventory.ReceiveInitialUpdate(list);
+					m_root.Inventory.ReceiveInitialUpdate(inventory);
 				}
 			}
 			m_root.Character.UpdateCharacterData(response.Character);

@@ -87,15 +87,15 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 			{
 				m_selectedItemBlind.transform.SetParent(m_selectedItemContainer);
 				m_selectedItemBlind.transform.localScale = Vector3.one;
-				RectTransform component = m_selectedItemBlind.GetComponent<RectTransform>();
-				if (component != null)
+				RectTransform rectTransform = m_selectedItemBlind.GetComponent<RectTransform>();
+				if (rectTransform != null)
 				{
-					component.anchoredPosition = Vector3.zero;
+					rectTransform.anchoredPosition = Vector3.zero;
 				}
-				UpgradeUIEnhancementMaterial component2 = m_selectedItemBlind.GetComponent<UpgradeUIEnhancementMaterial>();
-				if (component2 != null)
+				UpgradeUIEnhancementMaterial selectedMaterial = m_selectedItemBlind.GetComponent<UpgradeUIEnhancementMaterial>();
+				if (selectedMaterial != null)
 				{
-					component2.Initialize(m_itemToUpgrade, m_selectedAmount, DecreaseSelectedAmount, destroyOnPress: false);
+					selectedMaterial.Initialize(m_itemToUpgrade, m_selectedAmount, DecreaseSelectedAmount, destroyOnPress: false);
 				}
 			}
 			if (m_txtSelectedItemName != null)
@@ -113,21 +113,21 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 			DebugLog.Error(GetType(), "Couldn't find blueprint balancing data for blueprint name: " + databaseId);
 			return;
 		}
-		string databaseId2 = m_blueprintBalancingData.Product;
+		string runeId = m_blueprintBalancingData.Product;
 		m_resultRuneBalancing = null;
-		if (!DIContainer.BalancingProvider.TryGetBalancingData<ResourceBalancingData>(databaseId2, out m_resultRuneBalancing))
+		if (!DIContainer.BalancingProvider.TryGetBalancingData<ResourceBalancingData>(runeId, out m_resultRuneBalancing))
 		{
-			DebugLog.Error(GetType(), "Couldn't find resources balancing data for rune name: " + databaseId2);
+			DebugLog.Error(GetType(), "Couldn't find resources balancing data for rune name: " + runeId);
 			return;
 		}
-		if (!DIContainer.BalancingProvider.TryGetBalancingData<NamesBalancingData>(databaseId2, out var value))
+		if (!DIContainer.BalancingProvider.TryGetBalancingData<NamesBalancingData>(runeId, out var runeNameBalancing))
 		{
-			DebugLog.Error(GetType(), "Couldn't find names balancing data for rune name: " + databaseId2);
+			DebugLog.Error(GetType(), "Couldn't find names balancing data for rune name: " + runeId);
 			return;
 		}
 		InventoryDataPackage inventoryDataPackageForItem = new InventoryDataPackage(new InventoryData
 		{
-			Name = value.DatabaseId,
+			Name = runeNameBalancing.DatabaseId,
 			Type = 8,
 			Subtype = 56
 		});
@@ -136,15 +136,15 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 		{
 			m_runeItemBlind.transform.SetParent(m_resultItemContainer);
 			m_runeItemBlind.transform.localScale = Vector3.one;
-			RectTransform component3 = m_runeItemBlind.GetComponent<RectTransform>();
-			if (component3 != null)
+			RectTransform runeRectTransform = m_runeItemBlind.GetComponent<RectTransform>();
+			if (runeRectTransform != null)
 			{
-				component3.anchoredPosition = Vector3.zero;
+				runeRectTransform.anchoredPosition = Vector3.zero;
 			}
-			UpgradeUIEnhancementMaterial component4 = m_runeItemBlind.GetComponent<UpgradeUIEnhancementMaterial>();
-			if (component4 != null)
+			UpgradeUIEnhancementMaterial runeMaterial = m_runeItemBlind.GetComponent<UpgradeUIEnhancementMaterial>();
+			if (runeMaterial != null)
 			{
-				component4.Initialize(inventoryDataPackageForItem.m_InventoryData, m_selectedAmount, null, destroyOnPress: false);
+				runeMaterial.Initialize(inventoryDataPackageForItem.m_InventoryData, m_selectedAmount, null, destroyOnPress: false);
 			}
 		}
 		if (m_txtResultItemName != null)
@@ -191,9 +191,9 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 	{
 		if (!(m_materialContainer == null))
 		{
-			for (int num = m_materialContainer.childCount - 1; num >= 0; num--)
+			for (int i = m_materialContainer.childCount - 1; i >= 0; i--)
 			{
-				Root.Instance.ReparentAndDestroy(m_materialContainer.GetChild(num).gameObject, 0f);
+				Root.Instance.ReparentAndDestroy(m_materialContainer.GetChild(i).gameObject, 0f);
 			}
 		}
 	}
@@ -211,32 +211,32 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 			DebugLog.Error(GetType(), "No needed materials found for evolution balancing name: " + m_blueprintBalancingData.NameId);
 			return;
 		}
-		foreach (KeyValuePair<string, int> item in neededResources)
+		foreach (KeyValuePair<string, int> neededResource in neededResources)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_materialPrefab);
-			if (gameObject == null)
+			GameObject materialObject = UnityEngine.Object.Instantiate(m_materialPrefab);
+			if (materialObject == null)
 			{
 				continue;
 			}
-			gameObject.transform.SetParent(m_materialContainer);
-			gameObject.transform.localScale = Vector3.one;
-			UpgradeUIEvolveMaterial component = gameObject.GetComponent<UpgradeUIEvolveMaterial>();
-			if (component == null)
+			materialObject.transform.SetParent(m_materialContainer);
+			materialObject.transform.localScale = Vector3.one;
+			UpgradeUIEvolveMaterial material = materialObject.GetComponent<UpgradeUIEvolveMaterial>();
+			if (material == null)
 			{
 				continue;
 			}
-			int num = 0;
-			NamesBalancingData materialNameBalancing = DIContainer.BalancingProvider.GetBalancingData<NamesBalancingData>(item.Key);
+			int ownedAmount = 0;
+			NamesBalancingData materialNameBalancing = DIContainer.BalancingProvider.GetBalancingData<NamesBalancingData>(neededResource.Key);
 			if (materialNameBalancing != null)
 			{
 				InventoryData ownedMaterial = m_root.Inventory.GetInventoryByType(InventoryType.RUNE).Find((InventoryData inventoryData) => inventoryData.Name == materialNameBalancing.DatabaseId);
 				if (ownedMaterial != null)
 				{
-					num = ownedMaterial.Value;
+					ownedAmount = ownedMaterial.Value;
 				}
 			}
-			component.Initialize(item.Key, num, item.Value, 1, ShowTooltip);
-			m_materialInstances.Add(component);
+			material.Initialize(neededResource.Key, ownedAmount, neededResource.Value, 1, ShowTooltip);
+			m_materialInstances.Add(material);
 		}
 		UpdateMaterials();
 	}
@@ -300,10 +300,10 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 		{
 			if (response.InventoryBlob != null)
 			{
-				List<InventoryData> list = DIContainer.InventoryBlobHelper.ToInventoryList(response.InventoryBlob);
-				if (list != null)
+				List<InventoryData> inventory = DIContainer.InventoryBlobHelper.ToInventoryList(response.InventoryBlob);
+				if (inventory != null)
 				{
-					m_root.Inventory.ReceiveInitialUpdate(list);
+					m_root.Inventory.ReceiveInitialUpdate(inventory);
 				}
 			}
 			if (ControllerContainer.EventRegistry.OnForgeItem != null && m_resultRuneBalancing != null)
