@@ -184,7 +184,7 @@ public class UpgradeUICategoryEvolve : UpgradeUICategory
 		{
 			m_txtGoldCost.text = balancingData.GoldCost.ToString();
 		}
-		m_evolveCost = new KeyValuePair<InventorySubType, float>(InventorySubType.GOLD, (float)balancingData.GoldCost);
+		m_evolveCost = new KeyValuePair<InventorySubType, float>(InventorySubType.GOLD, balancingData.GoldCost);
 		Dictionary<string, int> neededResources = new Dictionary<string, int>();
 		switch ((InventoryType)m_itemToUpgrade.Type)
 		{
