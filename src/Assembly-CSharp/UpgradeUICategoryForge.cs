@@ -128,8 +128,8 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 		InventoryDataPackage inventoryDataPackageForItem = new InventoryDataPackage(new InventoryData
 		{
 			Name = runeNameBalancing.DatabaseId,
-			Type = 8,
-			Subtype = 56
+			Type = (int)InventoryType.RUNE,
+			Subtype = (int)InventorySubType.Material_Ingredient
 		});
 		m_runeItemBlind = UnityEngine.Object.Instantiate(m_itemsPrefab);
 		if (m_runeItemBlind != null)
@@ -259,7 +259,7 @@ public class UpgradeUICategoryForge : UpgradeUICategory
 		{
 			return true;
 		}
-		if (itemInventoryData.Subtype != 72)
+		if (itemInventoryData.Subtype != (int)InventorySubType.Resource_Blueprint)
 		{
 			return false;
 		}
