@@ -177,9 +177,9 @@ public class LootController
     public List<InventoryData> RollLootForStage(string stageId, List<InventoryData> inventoryList)
     {
         var stageLootDatas = GetAllLootByStageID(stageId);
-        var stageLootDatas2 = new StageLootDatas { FixedLootData = new List<LootBalancingData>(stageLootDatas.FixedLootData), VariableLootData = RollVariableChests(stageLootDatas) };
-        var inventoryList2 = new List<InventoryData>();
-        foreach (var lootBalancingData in stageLootDatas2.AllLoot)
+        var rolledLootDatas = new StageLootDatas { FixedLootData = new List<LootBalancingData>(stageLootDatas.FixedLootData), VariableLootData = RollVariableChests(stageLootDatas) };
+        var rolledLoot = new List<InventoryData>();
+        foreach (var lootBalancingData in rolledLootDatas.AllLoot)
         {
             if (!DIContainer.RequirementService.IsRequirementFulfilled(lootBalancingData.Requirement, Root.Instance.Character.GetFullCharacterData(), stageLootDatas.StageBalancingData, inventoryList))
             {
@@ -189,13 +189,13 @@ public class LootController
             if (lootBalancingData.Span > 0f)
             {
                 var value = inventoryData.Value;
-                var num = value - lootBalancingData.Span;
-                num = num < 0f ? 0f : num;
-                inventoryData.Value = (int)UnityEngine.Random.Range(num, value + lootBalancingData.Span);
+                var minValue = value - lootBalancingData.Span;
+                minValue = minValue < 0f ? 0f : minValue;
+                inventoryData.Value = (int)UnityEngine.Random.Range(minValue, value + lootBalancingData.Span);
             }
-            inventoryList2.Add(inventoryData);
+            rolledLoot.Add(inventoryData);
         }
-        return inventoryList2;
+        return rolledLoot;
     }
 
     private List<LootBalancingData> RollVariableChests(StageLootDatas stageLootDatas)
@@ -206,19 +206,19 @@ public class LootController
             return list;
         }
         int num = UnityEngine.Random.Range(stageLootDatas.StageBalancingData.MinNumberOfChest, stageLootDatas.StageBalancingData.MaxNumberOfChest + 1);
-        var num2 = 0;
-        foreach (var num3 in stageLootDatas.StageBalancingData.VariableChest.Values)
+        var totalWeight = 0;
+        foreach (var weight in stageLootDatas.StageBalancingData.VariableChest.Values)
         {
-            num2 += num3;
+            totalWeight += weight;
         }
         for (var i = 0; i < num; i++)
         {
-            var randomValue = UnityEngine.Random.Range(0, num2);
-            var num4 = 0;
+            var randomValue = UnityEngine.Random.Range(0, totalWeight);
+            var cumulativeWeight = 0;
             foreach (var keyValuePair in stageLootDatas.StageBalancingData.VariableChest)
             {
-                num4 += keyValuePair.Value;
-                if (num4 <= randomValue)
+                cumulativeWeight += keyValuePair.Value;
+                if (cumulativeWeight <= randomValue)
                 {
                     continue;
                 }
