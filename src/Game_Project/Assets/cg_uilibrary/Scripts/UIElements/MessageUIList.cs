@@ -97,16 +97,16 @@ public class MessageUIList : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_listElementPrefab);
-			if (!(gameObject == null))
+			GameObject listElementObject = UnityEngine.Object.Instantiate(m_listElementPrefab);
+			if (!(listElementObject == null))
 			{
-				gameObject.transform.SetParent(m_listElementContainer);
-				gameObject.transform.localScale = Vector3.one;
-				MessageUIListElement component = gameObject.GetComponent<MessageUIListElement>();
-				if (!(component == null))
+				listElementObject.transform.SetParent(m_listElementContainer);
+				listElementObject.transform.localScale = Vector3.one;
+				MessageUIListElement listElement = listElementObject.GetComponent<MessageUIListElement>();
+				if (!(listElement == null))
 				{
-					component.Initialize(messageData, this, m_category);
-					m_messageInstances.Add(gameObject);
+					listElement.Initialize(messageData, this, m_category);
+					m_messageInstances.Add(listElementObject);
 				}
 			}
 		}
@@ -116,9 +116,9 @@ public class MessageUIList : MonoBehaviour
 	{
 		if (!(m_listElementContainer == null))
 		{
-			for (int num = m_listElementContainer.childCount - 1; num >= 0; num--)
+			for (int i = m_listElementContainer.childCount - 1; i >= 0; i--)
 			{
-				m_root.ReparentAndDestroy(m_listElementContainer.GetChild(num).gameObject);
+				m_root.ReparentAndDestroy(m_listElementContainer.GetChild(i).gameObject);
 			}
 		}
 	}
@@ -129,26 +129,26 @@ public class MessageUIList : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int requiredSlots = 0;
 		foreach (GameObject messageInstance in m_messageInstances)
 		{
 			if (messageInstance != null)
 			{
-				num += messageInstance.GetComponent<MessageUIListElement>().RequiredInventorySlots;
+				requiredSlots += messageInstance.GetComponent<MessageUIListElement>().RequiredInventorySlots;
 			}
 		}
-		if (!ControllerContainer.InventoryData.HasCharacterEnoughInventoryCapacity(num, "Menu_Messages"))
+		if (!ControllerContainer.InventoryData.HasCharacterEnoughInventoryCapacity(requiredSlots, "Menu_Messages"))
 		{
 			return;
 		}
 		m_root.Registry.GetMonoBehaviour<Chimera.UI.UIRoot>().ShowUIElement("Element_LoadingSpinner");
 		m_claimStartTime = DIContainer.TimingService.GetCurrentTimestampWithMs();
 		m_audioManager.PlayFromAsset(m_claimSfx.name);
-		foreach (GameObject messageInstance2 in m_messageInstances)
+		foreach (GameObject messageInstance in m_messageInstances)
 		{
-			if (messageInstance2 != null)
+			if (messageInstance != null)
 			{
-				messageInstance2.GetComponent<MessageUIListElement>().TriggerClaimAnimation();
+				messageInstance.GetComponent<MessageUIListElement>().TriggerClaimAnimation();
 			}
 		}
 		ControllerContainer.MessageData.ReadMessages(m_root.Character.GetCharacterName(), m_messageDataList, OnMessagesReadCallback, m_category);
@@ -166,8 +166,8 @@ public class MessageUIList : MonoBehaviour
 		{
 			messageData.IsRead = true;
 		}
-		float num = (float)(DIContainer.TimingService.GetCurrentTimestampWithMs() - m_claimStartTime);
-		float delay = m_claimAnimationLength - num;
+		float elapsedTime = (float)(DIContainer.TimingService.GetCurrentTimestampWithMs() - m_claimStartTime);
+		float delay = m_claimAnimationLength - elapsedTime;
 		m_root.CallDelayed(Mathf.Max(delay, 0f), delegate
 		{
 			foreach (GameObject messageInstance in m_messageInstances)
@@ -213,23 +213,23 @@ public class MessageUIList : MonoBehaviour
 	{
 		if (!(m_txtMessageAmount == null) && !(m_btnAcceptAll == null) && !(m_noMessagesgGameObject == null))
 		{
-			int num = 0;
+			int unreadCount = 0;
 			if (m_messageDataList != null)
 			{
 				foreach (MessageData messageData in m_messageDataList)
 				{
 					if (messageData != null && !messageData.IsRead)
 					{
-						num++;
+						unreadCount++;
 					}
 				}
 			}
 			if (m_txtMessageAmount != null)
 			{
-				m_txtMessageAmount.text = string.Format(DIContainer.LocaService.Tr("txt_menu_messages_totalamount"), num);
+				m_txtMessageAmount.text = string.Format(DIContainer.LocaService.Tr("txt_menu_messages_totalamount"), unreadCount);
 			}
-			m_btnAcceptAll.interactable = num > 0;
-			m_noMessagesgGameObject.SetActive(num == 0);
+			m_btnAcceptAll.interactable = unreadCount > 0;
+			m_noMessagesgGameObject.SetActive(unreadCount == 0);
 		}
 	}
 }
