@@ -36,56 +36,56 @@ public class AnimationEventControlAnimators : AnimationEventBase
 	{
 		if (!string.IsNullOrEmpty(parseString))
 		{
-			string[] array = parseString.Split(m_separators, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length > 1)
+			string[] parts = parseString.Split(m_separators, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length > 1)
 			{
-				string text = array[0];
-				string text2 = array[1];
-				int num;
-				if (int.TryParse(text, out num))
+				string animatorKey = parts[0];
+				string parameterName = parts[1];
+				int animatorIndex;
+				if (int.TryParse(animatorKey, out animatorIndex))
 				{
-					if (num >= 0 && num < this.m_Animators.Count && this.m_Animators[num] != null)
+					if (animatorIndex >= 0 && animatorIndex < this.m_Animators.Count && this.m_Animators[animatorIndex] != null)
 					{
 						switch (type)
 						{
 							case AnimatorEventType.BoolTrue:
-								this.m_Animators[num].SetBool(text2, true);
+								this.m_Animators[animatorIndex].SetBool(parameterName, true);
 								break;
 							case AnimatorEventType.BoolFalse:
-								this.m_Animators[num].SetBool(text2, false);
+								this.m_Animators[animatorIndex].SetBool(parameterName, false);
 								break;
 							case AnimatorEventType.Trigger:
-								this.m_Animators[num].SetTrigger(text2);
+								this.m_Animators[animatorIndex].SetTrigger(parameterName);
 								break;
 						}
 					}
 					else
 					{
-						Debug.LogWarning(base.GetType() + " - Set" + type.ToString() + ": Animators[" + num + "] is missing!", base.gameObject);
+						Debug.LogWarning(base.GetType() + " - Set" + type.ToString() + ": Animators[" + animatorIndex + "] is missing!", base.gameObject);
 					}
 				}
 				else
 				{
 					for (int i = 0; i < this.m_Animators.Count; i++)
 					{
-						if (this.m_Animators[i] != null && this.m_Animators[i].name == text)
+						if (this.m_Animators[i] != null && this.m_Animators[i].name == animatorKey)
 						{
 							switch (type)
 							{
 								case AnimatorEventType.BoolTrue:
-									this.m_Animators[i].SetBool(text2, true);
+									this.m_Animators[i].SetBool(parameterName, true);
 									break;
 								case AnimatorEventType.BoolFalse:
-									this.m_Animators[i].SetBool(text2, false);
+									this.m_Animators[i].SetBool(parameterName, false);
 									break;
 								case AnimatorEventType.Trigger:
-									this.m_Animators[i].SetTrigger(text2);
+									this.m_Animators[i].SetTrigger(parameterName);
 									break;
 							}
 						}
 						else
 						{
-							Debug.LogWarning(base.GetType() + " - Set" + type.ToString() + ": Animator '" + text + "' is missing!", base.gameObject);
+							Debug.LogWarning(base.GetType() + " - Set" + type.ToString() + ": Animator '" + animatorKey + "' is missing!", base.gameObject);
 						}
 					}
 				}

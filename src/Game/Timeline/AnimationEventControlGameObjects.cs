@@ -20,19 +20,19 @@ public class AnimationEventControlGameObjects : AnimationEventBase
 
 	private void EnableGameObject(string name, bool isEnabled)
 	{
-		string str = (!isEnabled) ? "Deactivate" : "Activate";
+		string eventName = (!isEnabled) ? "Deactivate" : "Activate";
 		if (!string.IsNullOrEmpty(name))
 		{
-			int num;
-			if (int.TryParse(name, out num))
+			int objectIndex;
+			if (int.TryParse(name, out objectIndex))
 			{
-				if (num >= 0 && num < this.m_GameObjects.Count && this.m_GameObjects[num] != null)
+				if (objectIndex >= 0 && objectIndex < this.m_GameObjects.Count && this.m_GameObjects[objectIndex] != null)
 				{
-					this.m_GameObjects[num].SetActive(isEnabled);
+					this.m_GameObjects[objectIndex].SetActive(isEnabled);
 				}
 				else
 				{
-					Debug.LogWarning(base.GetType() + " - " + str + ": GameObjects[" + num + "] is missing!", base.gameObject);
+					Debug.LogWarning(base.GetType() + " - " + eventName + ": GameObjects[" + objectIndex + "] is missing!", base.gameObject);
 				}
 			}
 			else
@@ -45,14 +45,14 @@ public class AnimationEventControlGameObjects : AnimationEventBase
 					}
 					else
 					{
-						Debug.LogWarning(base.GetType() + " - " + str + ": GameObject '" + name + "' is missing!", base.gameObject);
+						Debug.LogWarning(base.GetType() + " - " + eventName + ": GameObject '" + name + "' is missing!", base.gameObject);
 					}
 				}
 			}
 		}
 		else
 		{
-			Debug.LogWarning(base.GetType() + " - " + str + ": Parameter string is empty!", base.gameObject);
+			Debug.LogWarning(base.GetType() + " - " + eventName + ": Parameter string is empty!", base.gameObject);
 		}
 	}
 
@@ -90,16 +90,16 @@ public class AnimationEventControlGameObjects : AnimationEventBase
 	{
 		if (!string.IsNullOrEmpty(name))
 		{
-			int num;
-			if (int.TryParse(name, out num))
+			int objectIndex;
+			if (int.TryParse(name, out objectIndex))
 			{
-				if (num >= 0 && num < this.m_GameObjects.Count && this.m_GameObjects[num] != null)
+				if (objectIndex >= 0 && objectIndex < this.m_GameObjects.Count && this.m_GameObjects[objectIndex] != null)
 				{
-					UnityEngine.Object.Destroy(this.m_GameObjects[num]);
+					UnityEngine.Object.Destroy(this.m_GameObjects[objectIndex]);
 				}
 				else
 				{
-					Debug.LogWarning(base.GetType() + " - Destroy: GameObjects[" + num + "] is missing!", base.gameObject);
+					Debug.LogWarning(base.GetType() + " - Destroy: GameObjects[" + objectIndex + "] is missing!", base.gameObject);
 				}
 			}
 			else

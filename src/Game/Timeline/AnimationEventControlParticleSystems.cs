@@ -40,30 +40,30 @@ public class AnimationEventControlParticleSystems : AnimationEventBase
 	{
 		if (!string.IsNullOrEmpty(name))
 		{
-			int num;
-			if (int.TryParse(name, out num))
+			int systemIndex;
+			if (int.TryParse(name, out systemIndex))
 			{
-				if (num >= 0 && num < this.m_ParticleSystems.Count && this.m_ParticleSystems[num] != null)
+				if (systemIndex >= 0 && systemIndex < this.m_ParticleSystems.Count && this.m_ParticleSystems[systemIndex] != null)
 				{
 					switch (type)
 					{
 						case ParticleEventType.Play:
-							this.m_ParticleSystems[num].Play();
+							this.m_ParticleSystems[systemIndex].Play();
 							break;
 						case ParticleEventType.Pause:
-							this.m_ParticleSystems[num].Pause();
+							this.m_ParticleSystems[systemIndex].Pause();
 							break;
 						case ParticleEventType.Stop:
-							this.m_ParticleSystems[num].Stop();
+							this.m_ParticleSystems[systemIndex].Stop();
 							break;
 						case ParticleEventType.Clear:
-							this.m_ParticleSystems[num].Clear();
+							this.m_ParticleSystems[systemIndex].Clear();
 							break;
 					}
 				}
 				else
 				{
-					Debug.LogWarning(base.GetType() + " - " + type.ToString() + "Pfx: ParticleSystems[" + num + "] is missing!", base.gameObject);
+					Debug.LogWarning(base.GetType() + " - " + type.ToString() + "Pfx: ParticleSystems[" + systemIndex + "] is missing!", base.gameObject);
 				}
 			}
 			else

@@ -34,26 +34,26 @@ public class AnimationEventControlSounds : AnimationEventBase
 		{
 			return;
 		}
-		string text = (!playGlobal) ? "PlayMappedSfx" : "PlayMappedSfxGlobal";
+		string eventName = (!playGlobal) ? "PlayMappedSfx" : "PlayMappedSfxGlobal";
 		if (!string.IsNullOrEmpty(name))
 		{
-			int num;
-			if (int.TryParse(name, out num))
+			int assetIndex;
+			if (int.TryParse(name, out assetIndex))
 			{
-				if (num >= 0 && num < this.m_AudioAssets.Count && this.m_AudioAssets[num] != null)
+				if (assetIndex >= 0 && assetIndex < this.m_AudioAssets.Count && this.m_AudioAssets[assetIndex] != null)
 				{
 					if (playGlobal)
 					{
-						this.m_audioManager.PlayFromAsset(this.m_AudioAssets[num].name);
+						this.m_audioManager.PlayFromAsset(this.m_AudioAssets[assetIndex].name);
 					}
 					else
 					{
-						this.m_audioManager.PlayFromAsset(this.m_AudioAssets[num].name, base.gameObject);
+						this.m_audioManager.PlayFromAsset(this.m_AudioAssets[assetIndex].name, base.gameObject);
 					}
 				}
 				else
 				{
-					DebugLog.Warn(base.GetType(), text + ": AudioAssets[" + num + "] is missing!", base.gameObject);
+					DebugLog.Warn(base.GetType(), eventName + ": AudioAssets[" + assetIndex + "] is missing!", base.gameObject);
 				}
 			}
 			else
@@ -73,14 +73,14 @@ public class AnimationEventControlSounds : AnimationEventBase
 					}
 					else
 					{
-						DebugLog.Warn(base.GetType(), text + ": AudioAsset '" + name + "' is missing!", base.gameObject);
+						DebugLog.Warn(base.GetType(), eventName + ": AudioAsset '" + name + "' is missing!", base.gameObject);
 					}
 				}
 			}
 		}
 		else
 		{
-			DebugLog.Warn(base.GetType(), text + ": Parameter string is empty!", base.gameObject);
+			DebugLog.Warn(base.GetType(), eventName + ": Parameter string is empty!", base.gameObject);
 		}
 	}
 }

@@ -21,19 +21,19 @@ public class AnimationEventControlTrails : AnimationEventBase
 
 	private void EnableTrail(string name, bool isEnabled)
 	{
-		string str = (!isEnabled) ? "StopTrail" : "StartTrail";
+		string eventName = (!isEnabled) ? "StopTrail" : "StartTrail";
 		if (!string.IsNullOrEmpty(name))
 		{
-			int num;
-			if (int.TryParse(name, out num))
+			int trailIndex;
+			if (int.TryParse(name, out trailIndex))
 			{
-				if (num >= 0 && num < this.m_Trails.Count && this.m_Trails[num] != null)
+				if (trailIndex >= 0 && trailIndex < this.m_Trails.Count && this.m_Trails[trailIndex] != null)
 				{
-					this.m_Trails[num].Emit = isEnabled;
+					this.m_Trails[trailIndex].Emit = isEnabled;
 				}
 				else
 				{
-					Debug.LogWarning(base.GetType() + " - " + str + ": Trails[" + num + "] is missing!", base.gameObject);
+					Debug.LogWarning(base.GetType() + " - " + eventName + ": Trails[" + trailIndex + "] is missing!", base.gameObject);
 				}
 			}
 			else
@@ -46,14 +46,14 @@ public class AnimationEventControlTrails : AnimationEventBase
 					}
 					else
 					{
-						Debug.LogWarning(base.GetType() + " - " + str + ": Trail '" + name + "' is missing!", base.gameObject);
+						Debug.LogWarning(base.GetType() + " - " + eventName + ": Trail '" + name + "' is missing!", base.gameObject);
 					}
 				}
 			}
 		}
 		else
 		{
-			Debug.LogWarning(base.GetType() + " - " + str + ": Parameter string is empty!", base.gameObject);
+			Debug.LogWarning(base.GetType() + " - " + eventName + ": Parameter string is empty!", base.gameObject);
 		}
 	}
 
