@@ -56,10 +56,10 @@ public class AnimationEventHandler : MonoBehaviour
 	{
 		if (prefab != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
-			Transform transform = gameObject.transform;
-			transform.localScale = this.m_transform.localScale;
-			transform.parent = this.m_transform.parent;
+			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
+			Transform spawnedTransform = spawnedObject.transform;
+			spawnedTransform.localScale = this.m_transform.localScale;
+			spawnedTransform.parent = this.m_transform.parent;
 		}
 		else
 		{
@@ -71,12 +71,12 @@ public class AnimationEventHandler : MonoBehaviour
 	{
 		if (prefab != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
-			Transform transform = gameObject.transform;
-			transform.parent = this.m_transform;
-			transform.localPosition = Vector3.zero;
-			transform.localRotation = Quaternion.identity;
-			transform.localScale = this.m_transform.localScale;
+			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
+			Transform spawnedTransform = spawnedObject.transform;
+			spawnedTransform.parent = this.m_transform;
+			spawnedTransform.localPosition = Vector3.zero;
+			spawnedTransform.localRotation = Quaternion.identity;
+			spawnedTransform.localScale = this.m_transform.localScale;
 		}
 		else
 		{
