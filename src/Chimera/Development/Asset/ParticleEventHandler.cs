@@ -56,7 +56,7 @@ public class AnimationEventHandler : MonoBehaviour
 	{
 		if (prefab != null)
 		{
-			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
+			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation);
 			Transform spawnedTransform = spawnedObject.transform;
 			spawnedTransform.localScale = this.m_transform.localScale;
 			spawnedTransform.parent = this.m_transform.parent;
@@ -71,7 +71,7 @@ public class AnimationEventHandler : MonoBehaviour
 	{
 		if (prefab != null)
 		{
-			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation) as GameObject;
+			GameObject spawnedObject = UnityEngine.Object.Instantiate(prefab, this.m_transform.position, this.m_transform.rotation);
 			Transform spawnedTransform = spawnedObject.transform;
 			spawnedTransform.parent = this.m_transform;
 			spawnedTransform.localPosition = Vector3.zero;
