@@ -103,9 +103,9 @@ public class SpiritInfoStageListElement : MonoBehaviour
 		{
 			m_stageNameText.text = ControllerContainer.StageData.GetLocalizedStageName(spiritLootData.m_StageBalancingData);
 		}
-		bool flag = spiritLootData.m_StageBalancingData.Chances > 0;
-		m_chapterChancesText.enabled = flag;
-		if (flag)
+		bool hasChances = spiritLootData.m_StageBalancingData.Chances > 0;
+		m_chapterChancesText.enabled = hasChances;
+		if (hasChances)
 		{
 			m_chapterChancesText.text = $"{spiritLootData.m_ChancesLeft}/{spiritLootData.m_StageBalancingData.Chances}";
 		}

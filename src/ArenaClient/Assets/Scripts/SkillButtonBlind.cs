@@ -84,14 +84,14 @@ public class SkillButtonBlind : MonoBehaviour
 
 	private string GetFormattedSkillName(string skillName)
 	{
-		string[] array = new string[4] { "Warrior", "Archer", "Skill", "Hero" };
-		string text = string.Empty;
-		text = skillName;
-		foreach (string oldValue in array)
+		string[] removedWords = new string[4] { "Warrior", "Archer", "Skill", "Hero" };
+		string formattedName = string.Empty;
+		formattedName = skillName;
+		foreach (string removedWord in removedWords)
 		{
-			text = text.Replace(oldValue, string.Empty);
+			formattedName = formattedName.Replace(removedWord, string.Empty);
 		}
-		return text;
+		return formattedName;
 	}
 
 	private void SetSkillImage(string skillName, bool lockedSkill)

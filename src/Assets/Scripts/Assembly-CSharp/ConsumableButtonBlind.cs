@@ -186,11 +186,11 @@ public class ConsumableButtonBlind : MonoBehaviour
 			{
 				return;
 			}
-			int num = Mathf.RoundToInt(m_consumableBase.GetCurrentCooldown());
-			m_cooldownText.gameObject.SetActive(num > 0);
-			if (num > 0)
+			int cooldownSeconds = Mathf.RoundToInt(m_consumableBase.GetCurrentCooldown());
+			m_cooldownText.gameObject.SetActive(cooldownSeconds > 0);
+			if (cooldownSeconds > 0)
 			{
-				m_cooldownText.text = string.Empty + num;
+				m_cooldownText.text = string.Empty + cooldownSeconds;
 			}
 		}
 	}
@@ -281,27 +281,27 @@ public class ConsumableButtonBlind : MonoBehaviour
 		}
 		if (m_consumablesBalancingData.Impacts.Contains("ModerateHealFriends"))
 		{
-			List<GEUnit> targets2 = DIContainer.Targeting.GetTargets(m_consumablesBalancingData.TargetType, m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero, null, false);
-			return targets2.Where((GEUnit t) => t.Stats.CurrentHealth < t.Stats.MaxHealth).Count() > 0;
+			List<GEUnit> targets = DIContainer.Targeting.GetTargets(m_consumablesBalancingData.TargetType, m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero, null, false);
+			return targets.Where((GEUnit t) => t.Stats.CurrentHealth < t.Stats.MaxHealth).Count() > 0;
 		}
 		if (m_consumablesBalancingData.Impacts.Contains("ConsumablesFillUltimate"))
 		{
-			GEUnit hero2 = m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
-			return hero2.Stats.CurrentUltiloadAmount < 1000f;
+			GEUnit hero = m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero;
+			return hero.Stats.CurrentUltiloadAmount < 1000f;
 		}
 		if (m_consumablesBalancingData.Impacts.Contains("RemoveAllDebuffs"))
 		{
-			List<GEUnit> targets3 = DIContainer.Targeting.GetTargets(m_consumablesBalancingData.TargetType, m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero, null, false);
-			if (targets3.Count > 0)
+			List<GEUnit> targets = DIContainer.Targeting.GetTargets(m_consumablesBalancingData.TargetType, m_root.Registry.GetMonoBehaviour<CoreGameplay>().Hero, null, false);
+			if (targets.Count > 0)
 			{
-				foreach (GEUnit item in targets3)
+				foreach (GEUnit target in targets)
 				{
-					UnitParty party = item.Stats.Party;
-					if ((party == UnitParty.Hero || party == UnitParty.Friend) && item.Stats.ActiveDebuffs.Count > 0)
+					UnitParty party = target.Stats.Party;
+					if ((party == UnitParty.Hero || party == UnitParty.Friend) && target.Stats.ActiveDebuffs.Count > 0)
 					{
 						return true;
 					}
-					if ((party == UnitParty.Monster || party == UnitParty.PvPEnemy) && item.Stats.ActiveBuffs.Count > 0)
+					if ((party == UnitParty.Monster || party == UnitParty.PvPEnemy) && target.Stats.ActiveBuffs.Count > 0)
 					{
 						return true;
 					}
