@@ -85,8 +85,7 @@ public class SkillButtonBlind : MonoBehaviour
 	private string GetFormattedSkillName(string skillName)
 	{
 		string[] removedWords = new string[4] { "Warrior", "Archer", "Skill", "Hero" };
-		string formattedName = string.Empty;
-		formattedName = skillName;
+		string formattedName = skillName;
 		foreach (string removedWord in removedWords)
 		{
 			formattedName = formattedName.Replace(removedWord, string.Empty);
