@@ -124,8 +124,8 @@ public class ForceTouchButton : AnimatedButton
 	private void HandleForceTouch()
 	{
 		NativeTouchExtraData touchData = ForceTouchPlugin.GetTouchExtraData(m_fingerId);
-		float num = touchData.force / touchData.maxforce;
-		if (num >= m_forceThreshold)
+		float forceRatio = touchData.force / touchData.maxforce;
+		if (forceRatio >= m_forceThreshold)
 		{
 			m_onForceTouch.Invoke();
 			onClick.RemoveListener(OnClick);
@@ -138,8 +138,8 @@ public class ForceTouchButton : AnimatedButton
 		}
 		else if (m_glowImage != null)
 		{
-			m_glowImage.color = Color.Lerp(m_glowAlphaOff, m_glowAlphaOn, num / m_forceThreshold);
-			m_onForceTouchChange.Invoke(num / m_forceThreshold);
+			m_glowImage.color = Color.Lerp(m_glowAlphaOff, m_glowAlphaOn, forceRatio / m_forceThreshold);
+			m_onForceTouchChange.Invoke(forceRatio / m_forceThreshold);
 		}
 	}
 

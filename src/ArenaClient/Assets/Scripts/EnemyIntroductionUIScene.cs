@@ -30,10 +30,10 @@ public class EnemyIntroductionUIScene : BaseUIScene
 
 	public void TriggerEnemyIntroductionSkill()
 	{
-		string text = m_battleField.TriggerEnemyIntroductionSkill();
-		if (!string.IsNullOrEmpty(text))
+		string enemyText = m_battleField.TriggerEnemyIntroductionSkill();
+		if (!string.IsNullOrEmpty(enemyText))
 		{
-			m_enemyText.text = text;
+			m_enemyText.text = enemyText;
 		}
 		else
 		{

@@ -98,12 +98,12 @@ public class MenuConsumable : MonoBehaviour
 			DebugLog.Error("Couldn't find targets for consumable impact: " + consumablesBalancingData.NameId);
 			return false;
 		}
-		foreach (GEUnit item in targets)
+		foreach (GEUnit target in targets)
 		{
-			skillLogicImpact.SingleHit(item, 1f, crit: false);
+			skillLogicImpact.SingleHit(target, 1f, crit: false);
 			if (skillLogicImpact.SkillImpactBalancing != null)
 			{
-				StartVfxForSkillImpact(item, skillLogicImpact.SkillImpactBalancing);
+				StartVfxForSkillImpact(target, skillLogicImpact.SkillImpactBalancing);
 			}
 		}
 		return true;
@@ -112,10 +112,10 @@ public class MenuConsumable : MonoBehaviour
 	private void StartVfxForSkillImpact(GEUnit target, SkillImpactBalancingData skillImpactBalancing)
 	{
 		string effectName = skillImpactBalancing.EffectName;
-		VisualEffectPlayer component = m_root.Registry.GetComponent<VisualEffectPlayer>();
-		if (!(component == null) && m_coreGameplay != null && m_coreGameplay.Hero.IsInitialized && m_coreGameplay.Hero.Stats.CurrentHealth > 0f)
+		VisualEffectPlayer visualEffectPlayer = m_root.Registry.GetComponent<VisualEffectPlayer>();
+		if (!(visualEffectPlayer == null) && m_coreGameplay != null && m_coreGameplay.Hero.IsInitialized && m_coreGameplay.Hero.Stats.CurrentHealth > 0f)
 		{
-			component.TryPlayEffectSetting(target.gameObject, "Vfx_" + effectName, VFXTrigger.Start, 0, null);
+			visualEffectPlayer.TryPlayEffectSetting(target.gameObject, "Vfx_" + effectName, VFXTrigger.Start, 0, null);
 		}
 	}
 
@@ -140,12 +140,12 @@ public class MenuConsumable : MonoBehaviour
 		{
 			return;
 		}
-		foreach (KeyValuePair<string, int> item in m_consumablesUsedThisBattle)
+		foreach (KeyValuePair<string, int> usedConsumable in m_consumablesUsedThisBattle)
 		{
-			InventoryData inventory = m_root.Inventory.GetInventory(InventoryType.CONSUMABLE, item.Key);
+			InventoryData inventory = m_root.Inventory.GetInventory(InventoryType.CONSUMABLE, usedConsumable.Key);
 			if (inventory != null)
 			{
-				inventory.Value -= item.Value;
+				inventory.Value -= usedConsumable.Value;
 				m_root.Inventory.GetInventoryContainerByType(InventoryType.CONSUMABLE).ApplyTempUpdate(ContentUpdateType.Change, inventory.Id, inventory);
 			}
 		}

@@ -46,8 +46,8 @@ public class UltimateSkillButtonBlind : MonoBehaviour
 		InventoryData equippedSkill = m_root.Character.GetEquippedSkill(SkillSlot.Ultimate);
 		if (equippedSkill != null)
 		{
-			string text = DIContainer.BalancingProvider.DatabaseIdToNameId(equippedSkill.Name);
-			SkillBalancingData balancingData = DIContainer.BalancingProvider.GetBalancingData<SkillBalancingData>(text);
+			string skillNameId = DIContainer.BalancingProvider.DatabaseIdToNameId(equippedSkill.Name);
+			SkillBalancingData balancingData = DIContainer.BalancingProvider.GetBalancingData<SkillBalancingData>(skillNameId);
 			if (balancingData != null)
 			{
 				m_UltiGreySprite = null;
