@@ -289,40 +289,40 @@ public class GachaUIScene : BaseUIScene
         }
 
         Dictionary<InventorySubType, int> activeCosts = useOpenTenCost ? m_currentGachaBalancing.OpenTenCost : m_currentGachaBalancing.Cost;
-        InventorySubType reichWidthOfCost = InventorySubType.enum_check_default;
+        InventorySubType costType = InventorySubType.enum_check_default;
 
         
         if(CheckAndUpdateButtonForFreeTry(gachaFrontUiElement, activeCosts))
         {
-            reichWidthOfCost = InventorySubType.enum_check_default;
+            costType = InventorySubType.enum_check_default;
         }
         else if (CheckAndUpdateButtonForKeyTry(gachaFrontUiElement, activeCosts))
         {
-            reichWidthOfCost = GetCurrentKeyCost(activeCosts).Key;
+            costType = GetCurrentKeyCost(activeCosts).Key;
         }
         else if (CheckAndUpdateButtonForGoldTry(gachaFrontUiElement, activeCosts))
         {
-            reichWidthOfCost = InventorySubType.gold;
+            costType = InventorySubType.gold;
         }
         else if (CheckAndUpdateButtonForDiamondTry(gachaFrontUiElement, activeCosts))
         {
-            reichWidthOfCost = InventorySubType.diamond;
+            costType = InventorySubType.diamond;
         }
 
         if (useOpenTenCost)
         {
-            m_currentOpenTenCost = reichWidthOfCost;
+            m_currentOpenTenCost = costType;
         }
         else
         {
-            m_currentOpenOnceCost = reichWidthOfCost;
+            m_currentOpenOnceCost = costType;
         }
     }
 
     private void UpdateCurrentGachaKeyCounts()
     {
-        var list = m_root.Inventory.GetInventoryByType(InventoryType.currency);
-        foreach (InventoryData data in list)
+        var currencies = m_root.Inventory.GetInventoryByType(InventoryType.currency);
+        foreach (InventoryData data in currencies)
         {
             if (m_gachaKeyAmounts.ContainsKey((InventorySubType)data.Subtype))
             {
@@ -737,17 +737,17 @@ public class GachaUIScene : BaseUIScene
         }
         ToggleBackButtonBehaviour(true);
         m_gachaInProgress = false;
-        string text = string.Empty;
+        string errorLocaIdent = string.Empty;
         if (response != null && response.Result == RESTResultEnum.RESTResult_BalancingOutdated)
         {
-            text = "txt_balancing_error";
+            errorLocaIdent = "txt_balancing_error";
         }
         else
         {
-            text = "txt_server_error";
+            errorLocaIdent = "txt_server_error";
         }
 
-        DIContainer.PopupService.DisplayNotificationPopup(text);
+        DIContainer.PopupService.DisplayNotificationPopup(errorLocaIdent);
     }
 
     private void OnSuccessfulGachaResponse(GachaResponseDto response, bool wasSpreeChest)
