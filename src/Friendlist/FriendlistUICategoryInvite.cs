@@ -62,21 +62,21 @@ public class FriendlistUICategoryInvite : CategorizedBaseUISceneTab
 
         m_inivitedPlayersText.text = invitedFriends.ToString();
 
-        List<FriendInviteRewardBalancingData> balancingLimbs = DIContainer.BalancingProvider.GetBalancingDataProvider<FriendInviteRewardBalancingData>().GetBalancingDataList();
-        balancingLimbs.Sort(delegate(FriendInviteRewardBalancingData balancing1, FriendInviteRewardBalancingData balancing2)
+        List<FriendInviteRewardBalancingData> inviteRewardBalancings = DIContainer.BalancingProvider.GetBalancingDataProvider<FriendInviteRewardBalancingData>().GetBalancingDataList();
+        inviteRewardBalancings.Sort(delegate(FriendInviteRewardBalancingData balancing1, FriendInviteRewardBalancingData balancing2)
         {
-            int val1 = 0;
-            int.TryParse(balancing1.NameId, out val1);
+            int friendsNeeded1 = 0;
+            int.TryParse(balancing1.NameId, out friendsNeeded1);
 
-            int val2 = 0;
-            int.TryParse(balancing2.NameId, out val2);
+            int friendsNeeded2 = 0;
+            int.TryParse(balancing2.NameId, out friendsNeeded2);
 
-            return val1.CompareTo(val2);
+            return friendsNeeded1.CompareTo(friendsNeeded2);
         });
 
-        for (int i = 0; i < balancingLimbs.Count; i++)
+        for (int i = 0; i < inviteRewardBalancings.Count; i++)
         {
-            FriendInviteRewardBalancingData data = balancingLimbs[i];
+            FriendInviteRewardBalancingData data = inviteRewardBalancings[i];
 
             int amountOfFriendsNeeded = 0;
             int.TryParse(data.NameId, out amountOfFriendsNeeded);
