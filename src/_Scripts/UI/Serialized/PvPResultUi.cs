@@ -63,7 +63,7 @@ public class PvPResultUi : BaseUIScene
         long rankDifference = m_lastRankSave - newRank;
 
 
-        string text = DIContainer.LocaService.Tr("ui_pvp_result_rank_change");
+        string rankChangeFormat = DIContainer.LocaService.Tr("ui_pvp_result_rank_change");
 
         string rankDifferenceString = rankDifference > 0 ? "+" + rankDifference : "0";
 
@@ -73,11 +73,11 @@ public class PvPResultUi : BaseUIScene
 
         if (rankDifference > 0)
         {
-            m_positiveRankChangeText.text = string.Format(text, newRank, rankDifferenceString);
+            m_positiveRankChangeText.text = string.Format(rankChangeFormat, newRank, rankDifferenceString);
         }
         else
         {
-            m_neutralRankChangeText.text = string.Format(text, newRank, rankDifferenceString);
+            m_neutralRankChangeText.text = string.Format(rankChangeFormat, newRank, rankDifferenceString);
         }
     }
 

@@ -184,12 +184,12 @@ public class LoadingUIScene : BaseUIElement
 		{
 			progress = FakeProgress + progress * (1f - FakeProgress);
 		}
-		string text = string.Format("{0}%", Mathf.Clamp((int)(progress * 100f), 0, 100));
+		string percentText = string.Format("{0}%", Mathf.Clamp((int)(progress * 100f), 0, 100));
 		if (m_showLoadingHint)
 		{
 			if (m_loadingHintPercent != null)
 			{
-				m_loadingHintPercent.text = text;
+				m_loadingHintPercent.text = percentText;
 			}
 		}
 		else
@@ -200,7 +200,7 @@ public class LoadingUIScene : BaseUIElement
 			}
 			if (m_loadingBarPercent != null)
 			{
-				m_loadingBarPercent.text = text;
+				m_loadingBarPercent.text = percentText;
 			}
 		}
 	}
@@ -211,11 +211,11 @@ public class LoadingUIScene : BaseUIElement
 		{
 			loadingMessage = "Loading";
 		}
-		foreach (TextMeshProUGUI item in m_txtLoadingMessage)
+		foreach (TextMeshProUGUI loadingMessageText in m_txtLoadingMessage)
 		{
-			if (item != null)
+			if (loadingMessageText != null)
 			{
-				item.text = loadingMessage + "...";
+				loadingMessageText.text = loadingMessage + "...";
 			}
 		}
 	}
