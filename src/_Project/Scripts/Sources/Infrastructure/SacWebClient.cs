@@ -1034,24 +1034,24 @@ namespace Assets.Scripts.Infrastructure
 	            m_logger.Debug("You are not logged in!");
 	            return;
 	        }
-	        var bla = CreateDto(new OpenMessagesRequestDTO()
+	        var openMessagesRequestDto = CreateDto(new OpenMessagesRequestDTO()
 	        {
 	            AccountId = AccountData.AccountId,
 	            CharacterId = characterId,
                 MessagesId = messageIds
 	        });
             m_logger.DebugFormat("OpenMessages request. AccountId: '{0}', CharacterId: '{1}', messagesId: '{2}'",
-	            bla.AccountId,
-                bla.CharacterId,
-                String.Join(", ", bla.MessagesId));
+	            openMessagesRequestDto.AccountId,
+                openMessagesRequestDto.CharacterId,
+                String.Join(", ", openMessagesRequestDto.MessagesId));
 
 	        if (m_isBusy)
 	        {
-                m_requestQueue.Enqueue(() => Enqueue(bla, callback));
+                m_requestQueue.Enqueue(() => Enqueue(openMessagesRequestDto, callback));
 	            return;
 	        }
 
-            Enqueue(bla, callback);
+            Enqueue(openMessagesRequestDto, callback);
 	    }
 
         private void OnOpenMessagesResponse(OpenMessagesRequestDTO request, OpenMessagesResponseDTO response, bool timeout, int responseHttpStatus, Action<object> callback)
@@ -1449,22 +1449,22 @@ namespace Assets.Scripts.Infrastructure
 				m_logger.Debug("You are not logged in!");
 				return;
 			}
-			var fruitForReferalReqestDto = CreateDto(new InviteRewardRequestDto
+			var inviteRewardRequestDto = CreateDto(new InviteRewardRequestDto
 			{
                 AccountId = AccountData.AccountId,
 				ReferralCode = referralCode,
                 IsFacebookFriend = isFacebookFriend
 			});
 			m_logger.DebugFormat("InviteRewardByReferalCode request. ReferralCode: '{0}', IsFacebookFriend: '{1}'",
-			   fruitForReferalReqestDto.ReferralCode, fruitForReferalReqestDto.IsFacebookFriend);
+			   inviteRewardRequestDto.ReferralCode, inviteRewardRequestDto.IsFacebookFriend);
 
 			if (m_isBusy)
 			{
-				m_requestQueue.Enqueue(() => Enqueue(fruitForReferalReqestDto, callback));
+				m_requestQueue.Enqueue(() => Enqueue(inviteRewardRequestDto, callback));
 				return;
 			}
 
-			Enqueue(fruitForReferalReqestDto, callback);
+			Enqueue(inviteRewardRequestDto, callback);
 		}
 
 		private void OnInviteRewardResponse(InviteRewardRequestDto request, InviteRewardResponseDto response, bool timeout, int responseHttpStatus, Action<object> callback)
