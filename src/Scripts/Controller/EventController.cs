@@ -98,20 +98,20 @@ public class EventController
 
             if(eventList[i].Key.EventBalancingData.NotificationType == EventNotificationType.PurchaseAndEvent)
             {
-                var pepniPlatformIndependent = new LocalPurchaseEventNotificationPlatformIndependent
+                var purchaseEventNotification = new LocalPurchaseEventNotificationPlatformIndependent
                                                {
                                                    AlertAction = DIContainer.LocaService.Tr("ui_menu_messages_sender_system"),
                                                    AlertSubheader = string.Format(DIContainer.LocaService.Tr("ui_local_notification_event_subheader"), DIContainer.LocaService.Tr(eventList[i].Key.EventBalancingData.Headline)),
                                                    AlertBody = DIContainer.LocaService.Tr(eventList[i].Key.EventBalancingData.NotificationLocaIdent),
                                                    FireDate = DIContainer.TimingService.GetDateTimeFromTimestamp(eventList[i].Key.NextStartTimestamp)
                                                };
-                DIContainer.GetLocalNotificationService().ScheduleLocalNotification(pepniPlatformIndependent);
+                DIContainer.GetLocalNotificationService().ScheduleLocalNotification(purchaseEventNotification);
             }
             else
             {
                 if(eventList[i].Key.EventBalancingData.NotificationType == EventNotificationType.Event)
                 {
-                    var epniPlatformIndependent = new LocalSpecialEventNotificationPlatformIndependent
+                    var specialEventNotification = new LocalSpecialEventNotificationPlatformIndependent
                     {
                         AlertAction = DIContainer.LocaService.Tr("ui_menu_messages_sender_system"),
                         AlertSubheader = string.Format(DIContainer.LocaService.Tr("ui_local_notification_event_subheader"), DIContainer.LocaService.Tr(eventList[i].Key.EventBalancingData.Headline)),
@@ -119,7 +119,7 @@ public class EventController
                         FireDate = DIContainer.TimingService.GetDateTimeFromTimestamp(eventList[i].Key.NextStartTimestamp)
                     };
 
-                    DIContainer.GetLocalNotificationService().ScheduleLocalNotification(epniPlatformIndependent);
+                    DIContainer.GetLocalNotificationService().ScheduleLocalNotification(specialEventNotification);
                 }
             }
         }
