@@ -119,7 +119,7 @@ public class VisualEffectReferenceData : ReferenceData
 		List<VisualEffectDataBase> fullList = new List<VisualEffectDataBase>();
 		//rebuild the list of effecs via the indices of effects saved
 		Dictionary<string, int> indiceOffset = new Dictionary<string, int>();
-		string[] electionTypes = new string[]{"Spawn", "Camera"};
+		string[] effectTypes = new string[]{"Spawn", "Camera"};
 		for(int i=0; i<m_dataIndices.Count; ++i)
 		{
 			string effectName = m_dataIndices[i];
@@ -138,7 +138,7 @@ public class VisualEffectReferenceData : ReferenceData
 			
 			//find what type we like to add
 			bool effectFound = false;
-			foreach(string effect in electionTypes)
+			foreach(string effect in effectTypes)
 			{
 				if(effectName == effect)
 				{
