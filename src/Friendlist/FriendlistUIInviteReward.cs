@@ -29,11 +29,11 @@ public class FriendlistUIInviteReward : MonoBehaviour
 
     #region Methods
 
-    public void Init(FriendInviteRewardBalancingData friedFriendInviteRewardBalancingData, bool claimed, bool freshClaimed)
+    public void Init(FriendInviteRewardBalancingData inviteRewardBalancingData, bool claimed, bool freshClaimed)
     {
-        m_amountOfInvitesNeeded.text = friedFriendInviteRewardBalancingData.NameId;
-        m_rewardText.text = friedFriendInviteRewardBalancingData.Reward.Value.ToString();
-        ControllerContainer.ShopData.SetCurrencySprite(m_rewardImage, friedFriendInviteRewardBalancingData.Reward.Key);
+        m_amountOfInvitesNeeded.text = inviteRewardBalancingData.NameId;
+        m_rewardText.text = inviteRewardBalancingData.Reward.Value.ToString();
+        ControllerContainer.ShopData.SetCurrencySprite(m_rewardImage, inviteRewardBalancingData.Reward.Key);
 
         if (claimed)
         {
