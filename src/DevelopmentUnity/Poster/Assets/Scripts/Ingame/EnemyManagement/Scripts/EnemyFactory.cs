@@ -565,7 +565,7 @@ public class EnemyFactory : MonoBehaviour
     {
         string shadowImagePrefix = "shadowImage_";
         SpawnUnit(1, new EnemyModel { m_UnitType = "PvPGeneric", m_Level = 1 }, shadowImagePrefix);
-        GEUnit unit = m_battlefield.GetAllUnitsInLane(1).Find(unis => unis.name.Contains(shadowImagePrefix));
+        GEUnit unit = m_battlefield.GetAllUnitsInLane(1).Find(spawnedUnit => spawnedUnit.name.Contains(shadowImagePrefix));
 
         if (unit != null)
         {
