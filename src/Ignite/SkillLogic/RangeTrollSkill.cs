@@ -93,7 +93,7 @@ public class RangeTrollSkill : BaseMobSkill, IAoeSkillWithTargetPoint
 		GameObject attackMarerPrefab = null;
 		if(m_root.Registry.GetMonoBehaviour<SACAssetProvider>().TryGetEffect("FX_Generic_AttackMarker", out attackMarerPrefab))
 		{
-			attackMarerPrefab = MonoBehaviour.Instantiate(attackMarerPrefab) as GameObject;
+			attackMarerPrefab = MonoBehaviour.Instantiate(attackMarerPrefab);
 			attackMarerPrefab.transform.parent = m_root.GarbageCollector;
 			attackMarerPrefab.transform.localPosition = Vector3.zero;
 			attackMarerPrefab.transform.position = m_hitPosition;

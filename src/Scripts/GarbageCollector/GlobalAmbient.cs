@@ -392,7 +392,7 @@ public class GlobalAmbient : MonoBehaviour
             return;
         }
 
-        GameObject reflectionContainer = Instantiate(ReflectionManagerPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero)) as GameObject;
+        GameObject reflectionContainer = Instantiate(ReflectionManagerPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
         if (reflectionContainer == null)
         {
             return;

@@ -232,7 +232,7 @@ public class VisualEffectPlayer : MonoBehaviour
             effectPosition.y = 0; 
         }
 
-        GameObject effectInstance = Instantiate(effectPrefab, effectPosition, Quaternion.identity) as GameObject;
+        GameObject effectInstance = Instantiate(effectPrefab, effectPosition, Quaternion.identity);
         switch (effectSetting.m_EffectScale)
         {
             case VisualEffectScale.Original:

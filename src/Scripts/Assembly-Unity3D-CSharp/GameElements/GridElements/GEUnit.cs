@@ -441,7 +441,7 @@ public class GEUnit : MonoBehaviour, IGridElement
             return;
         }
 
-        GameObject heroMarker = Instantiate(resource, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject heroMarker = Instantiate(resource, Vector3.zero, Quaternion.identity);
 
         if (heroMarker == null)
         {

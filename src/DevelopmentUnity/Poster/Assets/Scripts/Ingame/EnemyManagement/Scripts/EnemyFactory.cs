@@ -592,11 +592,11 @@ public class EnemyFactory : MonoBehaviour
         GEUnit currentGEUnit;
         if (!enemyType.Contains("PvP"))
         {
-            currentGEUnit = ((GameObject)Instantiate(m_EnemyPrefab)).GetComponent<GEUnit>();
+            currentGEUnit = Instantiate(m_EnemyPrefab).GetComponent<GEUnit>();
         }
         else
         {
-            currentGEUnit = ((GameObject)Instantiate(m_PvPenemyPrefab)).GetComponent<GEUnit>();
+            currentGEUnit = Instantiate(m_PvPenemyPrefab).GetComponent<GEUnit>();
             m_pvpUnit = currentGEUnit;
         }
         if (currentGEUnit == null)
@@ -629,7 +629,7 @@ public class EnemyFactory : MonoBehaviour
             currentGEUnit.Stats.Party = UnitParty.Monster;
             currentGEUnit.Stats.CurrentLane = lane;
             currentGEUnit.Stats.RemoveDelayAfterDying = 5f;
-            mesh = ((GameObject)Instantiate(meshPrefab));
+            mesh = Instantiate(meshPrefab);
         }
         //PvP had its own character setup in SimplePvPController!
         else if (enemyType == "PvPGeneric")
