@@ -37,7 +37,7 @@ public class ScreenBlur : MonoBehaviour
                 return;
 
             m_mainCamera.enabled = false;
-            GameObject blurCameraClone = Instantiate(m_prefabBlurCamera, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject blurCameraClone = Instantiate(m_prefabBlurCamera, Vector3.zero, Quaternion.identity);
             if (blurCameraClone != null)
             {
                 blurCameraClone.transform.parent = m_mainCamera.transform;

@@ -119,7 +119,7 @@ public class SACAssetProvider : MonoBehaviour
         GameObject assetProviderPrefab = Resources.Load<GameObject>("AssetProviders/" + assetProviderName);
         if (assetProviderPrefab != null)
         {
-            GameObject providerObject = (GameObject)Instantiate(assetProviderPrefab);
+            GameObject providerObject = Instantiate(assetProviderPrefab);
             providerObject.name = assetProviderPrefab.name;
             assetProvider = providerObject.GetComponent<GenericAssetProvider>();
             if (assetProvider != null)

@@ -308,7 +308,7 @@ public class Root : MonoBehaviour
 
     public GameObject Clone(GameObject original, Vector3 position = default(Vector3))
     {
-        return Instantiate(original, position, original.transform.rotation) as GameObject;
+        return Instantiate(original, position, original.transform.rotation);
     }
 
     /// <summary>
