@@ -1756,7 +1756,7 @@ public class DebugUIManager : MonoBehaviour
 		
 		foreach (string categoryKey in m_debugActions.Keys)
 		{
-			GameObject categoryGameObject = Instantiate(m_categoryPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject categoryGameObject = Instantiate(m_categoryPrefab, Vector3.zero, Quaternion.identity);
 			categoryGameObject.transform.SetParent(m_contentFolder);
 			categoryGameObject.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 			categoryGameObject.transform.localScale = Vector3.one;
@@ -1767,7 +1767,7 @@ public class DebugUIManager : MonoBehaviour
 			
 			if (this.m_debugActions[categoryKey].Count > m_maxActionsPerPage)
 			{
-				GameObject pagerGameObject = Instantiate(m_actionPagerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject pagerGameObject = Instantiate(m_actionPagerPrefab, Vector3.zero, Quaternion.identity);
 				DebugPager debugPager = new DebugPager("Pager");
 				pagerGameObject.GetComponent<DebugUIActionPager>().Initialize(debugPager.ActionName, categoryButton);
 				pagerGameObject.name = "01_" + debugPager.ActionName;
@@ -1791,19 +1791,19 @@ public class DebugUIManager : MonoBehaviour
 		GameObject actionButton = null;
 		if (buttonData is DebugSimpleButton)
 		{
-			actionButton = Instantiate(m_actionButtonPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			actionButton = Instantiate(m_actionButtonPrefab, Vector3.zero, Quaternion.identity);
 			DebugSimpleButton debugSimpleButton = buttonData as DebugSimpleButton;
 			actionButton.GetComponent<DebugUIActionButtonSimple>().Initialize(buttonData.ActionName, debugSimpleButton.m_CallAction);
 		}
 		else if (buttonData is DebugSlider)
 		{
-			actionButton = Instantiate(m_actionSlider, Vector3.zero, Quaternion.identity) as GameObject;
+			actionButton = Instantiate(m_actionSlider, Vector3.zero, Quaternion.identity);
 			DebugSlider debugSlider = buttonData as DebugSlider;
 			actionButton.GetComponent<DebugUIActionSlider>().Initialize(debugSlider.ActionName, debugSlider.CallAction, debugSlider.UpdateFunction, debugSlider.MinSliderValue, debugSlider.MaxSliderValue);
 		}
 		else if (buttonData is DebugNumberInput)
 		{
-			actionButton = Instantiate(m_actionNumberInputPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			actionButton = Instantiate(m_actionNumberInputPrefab, Vector3.zero, Quaternion.identity);
 			DebugNumberInput debugNumberInput = buttonData as DebugNumberInput;
 			actionButton.GetComponent<DebugUINumberInput>().Initialize(debugNumberInput.ActionName, debugNumberInput.CallAction);
 		}
