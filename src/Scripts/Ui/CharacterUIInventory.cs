@@ -308,7 +308,7 @@ public class CharacterUIInventory : MonoBehaviour
                 }
             }
 
-            if (emptySlotIndex >= 4 && emptySlotIndex % 4 == 1)
+            if (emptySlotIndex >= SlotsPerFrame && emptySlotIndex % SlotsPerFrame == 1)
             {
                 yield return null;
             }
