@@ -411,8 +411,8 @@ public class WorldMapUIScene : BaseUIScene
 
         Vector2 targetPivot = Vector2.zero;
 
-        int row = (int)Mathf.Floor(mapPointId / 8.0f);
-        int col = (int)((mapPointId / 8.0f - row) * 8 - 1);
+        int row = (int)Mathf.Floor(mapPointId / (float)m_tilesPerRow);
+        int col = (int)((mapPointId / (float)m_tilesPerRow - row) * m_tilesPerRow - 1);
 
 
         // plus 1.5 for half of target tile plus one at the start
