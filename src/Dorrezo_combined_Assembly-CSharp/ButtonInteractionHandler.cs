@@ -39,7 +39,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Highlight", true);
+			m_animator.SetBool(BoolHighlight, true);
 		}
 	}
 
@@ -47,7 +47,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Highlight", false);
+			m_animator.SetBool(BoolHighlight, false);
 		}
 	}
 
@@ -55,7 +55,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Press", true);
+			m_animator.SetBool(BoolPress, true);
 		}
 	}
 
@@ -63,7 +63,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Press", false);
+			m_animator.SetBool(BoolPress, false);
 		}
 	}
 
@@ -71,7 +71,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Highlight", true);
+			m_animator.SetBool(BoolHighlight, true);
 		}
 	}
 
@@ -79,7 +79,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Highlight", false);
+			m_animator.SetBool(BoolHighlight, false);
 		}
 	}
 
@@ -87,7 +87,7 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	{
 		if (m_interactable)
 		{
-			m_animator.SetBool("Press", true);
+			m_animator.SetBool(BoolPress, true);
 			StartCoroutine(OnSubmitFinished());
 		}
 	}
@@ -121,18 +121,18 @@ public class ButtonInteractionHandler : MonoBehaviour, IPointerEnterHandler, IPo
 	private System.Collections.IEnumerator OnSubmitFinished()
 	{
 		yield return null;
-		m_animator.SetBool("Press", false);
+		m_animator.SetBool(BoolPress, false);
 		yield break;
 	}
 
 	private void SetBoolActive(bool active)
 	{
-		m_animator.SetBool("Active", active);
+		m_animator.SetBool(BoolActive, active);
 	}
 
 	private void SetBoolDisable(bool interactable)
 	{
-		m_animator.SetBool("Disable", !interactable);
+		m_animator.SetBool(BoolDisable, !interactable);
 	}
 
 	private const string BoolHighlight = "Highlight";
