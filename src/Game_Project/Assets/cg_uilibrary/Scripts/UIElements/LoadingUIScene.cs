@@ -249,7 +249,7 @@ public class LoadingUIScene : BaseUIElement
 			m_currentLoadingScreenType = nextScreenType;
 			for (int i = 0; i <= 1; i++)
 			{
-				string spriteName = ((nextScreenType != LoadingScreenType.Dungeon) ? $"{"LoadingScreen"}_{m_currentLoadingScreenType}_0{i + 1}" : $"{"LoadingScreen"}_{m_currentLoadingScreenType}_{m_root.Gamestate.CurrentDungeonId}_0{i + 1}");
+				string spriteName = ((nextScreenType != LoadingScreenType.Dungeon) ? $"{BackgroundNamePrefix}_{m_currentLoadingScreenType}_0{i + 1}" : $"{BackgroundNamePrefix}_{m_currentLoadingScreenType}_{m_root.Gamestate.CurrentDungeonId}_0{i + 1}");
 				Sprite value;
 				if (!DIContainer.AssetService.TryGetInterfaceSprite(spriteName, out value))
 				{
