@@ -74,10 +74,10 @@ public class MenuConsumable : MonoBehaviour
 		}
 		if (m_potionButton != null)
 		{
-			InventoryData equippedInventory2 = m_root.Character.GetEquippedInventory(InventorySubType.Potion);
-			if (equippedInventory2 != null)
+			InventoryData equippedInventory = m_root.Character.GetEquippedInventory(InventorySubType.Potion);
+			if (equippedInventory != null)
 			{
-				m_potionButton.Initialize(equippedInventory2, AddToUsedConsumables);
+				m_potionButton.Initialize(equippedInventory, AddToUsedConsumables);
 			}
 			else
 			{

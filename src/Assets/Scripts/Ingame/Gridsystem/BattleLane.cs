@@ -37,9 +37,9 @@ public class BattleLane
             }
         }
 
-        foreach (IGridElement element2 in invalidElements)
+        foreach (IGridElement invalidElement in invalidElements)
         {
-            RemoveElementFromLane(element2);
+            RemoveElementFromLane(invalidElement);
         }
 
         if (retVal == null && element.Stats.IsPlayersEnemy && element != m_PlayerSlot)
@@ -76,9 +76,9 @@ public class BattleLane
                 }
             }
 
-            foreach (IGridElement element2 in elementsToRemove)
+            foreach (IGridElement elementToRemove in elementsToRemove)
             {
-                m_enemysOnLane.Remove(element2);
+                m_enemysOnLane.Remove(elementToRemove);
             }
         }
 
@@ -115,9 +115,9 @@ public class BattleLane
             }
         }
 
-        foreach (IGridElement element2 in invalidElements)
+        foreach (IGridElement invalidElement in invalidElements)
         {
-            RemoveElementFromLane(element2);
+            RemoveElementFromLane(invalidElement);
         }
 
         return retVal;
