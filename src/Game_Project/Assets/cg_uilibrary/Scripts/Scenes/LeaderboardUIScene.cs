@@ -159,10 +159,10 @@ public class LeaderboardUIScene : BaseUIScene
 		{
 			leaderboardUICategory.CategoryAnimator.SetTrigger("Hide");
 		}
-		LeaderboardUICategory leaderboardUICategory2 = m_leaderboardUiCategories.Find((LeaderboardUICategory pvpUiCategory) => pvpUiCategory.LeaderboardUiState == m_leaderboardUiStateToDisplay);
-		if (leaderboardUICategory2 != null && leaderboardUICategory2.CategoryAnimator != null)
+		LeaderboardUICategory categoryToDisplay = m_leaderboardUiCategories.Find((LeaderboardUICategory pvpUiCategory) => pvpUiCategory.LeaderboardUiState == m_leaderboardUiStateToDisplay);
+		if (categoryToDisplay != null && categoryToDisplay.CategoryAnimator != null)
 		{
-			leaderboardUICategory2.CategoryAnimator.SetTrigger("Show");
+			categoryToDisplay.CategoryAnimator.SetTrigger("Show");
 		}
 		m_currentDisplayedLeaderboardUiState = m_leaderboardUiStateToDisplay;
 	}
