@@ -68,8 +68,8 @@ public class DebugUIManager : MonoBehaviour
 			{
 				DebugLog.Log("Branch.io", "Got short url share link " + url);
 
-				string message2 = Uri.EscapeDataString(String.Format("{0} {1}", message, url)).Replace("%20", "+");
-				string linkUri = String.Format("twitter://post?message={0}", message2);
+				string escapedMessage = Uri.EscapeDataString(String.Format("{0} {1}", message, url)).Replace("%20", "+");
+				string linkUri = String.Format("twitter://post?message={0}", escapedMessage);
 			
 				DebugLog.Log("Branch.io", "Opening Twitter app link escaped is " + linkUri);
 				Application.OpenURL(linkUri);
