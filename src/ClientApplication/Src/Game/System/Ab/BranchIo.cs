@@ -47,8 +47,8 @@ public class BranchIoReferralServiceImpl
             DebugLog.Log(GetType(), "Universal Object: " + universalObject.ToJsonString());
             DebugLog.Log(GetType(), "Link Properties: " + linkProperties.ToJsonString());
 
-            BranchUniversalObject universalObject2 = Branch.getLatestReferringBranchUniversalObject();
-            BranchLinkProperties linkProperties2 = Branch.getLatestReferringBranchLinkProperties();
+            BranchUniversalObject latestUniversalObject = Branch.getLatestReferringBranchUniversalObject();
+            BranchLinkProperties latestLinkProperties = Branch.getLatestReferringBranchLinkProperties();
             Dictionary<string, object> referredParameters = Branch.getLatestReferringParams();
 
             m_Initialized = true;
