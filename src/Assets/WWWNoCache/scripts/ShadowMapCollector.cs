@@ -194,7 +194,6 @@ public class ShadowMapCollector : MonoBehaviour
       			    float posX = r.Hit.point.x;
 			        float posZ = r.Hit.point.z;
                     
-                    // [MPC-1843] Fixed Color Issue
                     if (IsValidNumber(uvX) &&
                         IsValidNumber(uvY) &&
                         IsValidNumber(posX) &&
