@@ -200,18 +200,18 @@ public class LootController
 
     private List<LootBalancingData> RollVariableChests(StageLootDatas stageLootDatas)
     {
-        var list = new List<LootBalancingData>();
+        var chestLoot = new List<LootBalancingData>();
         if (stageLootDatas.StageBalancingData.VariableChest == null)
         {
-            return list;
+            return chestLoot;
         }
-        int num = UnityEngine.Random.Range(stageLootDatas.StageBalancingData.MinNumberOfChest, stageLootDatas.StageBalancingData.MaxNumberOfChest + 1);
+        int chestCount = UnityEngine.Random.Range(stageLootDatas.StageBalancingData.MinNumberOfChest, stageLootDatas.StageBalancingData.MaxNumberOfChest + 1);
         var totalWeight = 0;
         foreach (var weight in stageLootDatas.StageBalancingData.VariableChest.Values)
         {
             totalWeight += weight;
         }
-        for (var i = 0; i < num; i++)
+        for (var i = 0; i < chestCount; i++)
         {
             var randomValue = UnityEngine.Random.Range(0, totalWeight);
             var cumulativeWeight = 0;
@@ -222,11 +222,11 @@ public class LootController
                 {
                     continue;
                 }
-                list.AddRange(stageLootDatas.m_VariableSlotAssignment[keyValuePair.Key]);
+                chestLoot.AddRange(stageLootDatas.m_VariableSlotAssignment[keyValuePair.Key]);
                 break;
             }
         }
-        return list;
+        return chestLoot;
     }
 
     private class StageLootDatas

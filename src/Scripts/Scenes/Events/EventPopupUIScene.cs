@@ -335,8 +335,8 @@ public class EventPopupUIScene : BaseUIScene
             {
                 return true;
             }
-            var num = formatString.IndexOf("}", startIndex) - startIndex;
-            var actualNumber = formatString.Substring(startIndex, num);
+            var numberLength = formatString.IndexOf("}", startIndex) - startIndex;
+            var actualNumber = formatString.Substring(startIndex, numberLength);
             var separatorIndex = actualNumber.IndexOfAny(new[] { ',', ':' });
             if (separatorIndex >= 0)
             {
