@@ -97,12 +97,6 @@ internal class StringOfPearlsController : MonoBehaviour
     // ===================================================
     public void AnimateDistance(float distance, System.Action animationCompleteCallback = null)
     {
-        if (m_animationCoroutine != null)
-        {
-            StopCoroutine(m_animationCoroutine);
-            m_animationCoroutine = null;
-        }
-
         m_isAnimating = true;
         m_distance = distance;
         m_animationCompleteCallback = animationCompleteCallback;
