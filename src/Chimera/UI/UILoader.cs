@@ -71,21 +71,7 @@ namespace Chimera.UI
             if (!foundInfo.m_LoadAsynch)
             {
                 SceneManager.LoadScene(foundInfo.m_LevelName, LoadSceneMode.Additive);
-                yield return null;
-                FindSceneAndRegister(foundInfo);
-
-                if (foundInfo.m_LevelRootObject != null)
-                {
-                    foundInfo.m_LevelRootObject.transform.parent = m_SceneRoot;
-
-                    BaseUIDisabler uiDisabler = foundInfo.m_LevelRootObject.GetComponent<BaseUIDisabler>();
-                    if (uiDisabler != null)
-                    {
-                        uiDisabler.EnableUI(false);
-                    }
-                }
-
-                foundInfo.m_LoadingState = UILoadingState.Loaded;
+                yield return StartCoroutine(RegisterAfterSynchLoad(foundInfo, null));
                 yield break;
             }
 
