@@ -17,11 +17,12 @@ public class SkillBattleTests
 	{
 		Game.PlayHero(heroClass);
 		GEUnit hero = EffectTests.StartStageBattle();
+		UnityEngine.UI.Button next = (UnityEngine.UI.Button)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<WaitForUserInput>(), "m_continue");
 		List<string> failed = new List<string>();
 		foreach (SkillSlot slot in s_slots)
 		{
 			BaseSkill skill = Skills(hero)[slot];
-			Game.RunUntil(() => skill.GetEnemyTargets(false).Count > 0 && skill.GetSkillCooldownState() <= 0f, 900);
+			Game.PressUntil(() => { if (next.gameObject.activeInHierarchy) next.onClick.Invoke(); }, () => skill.GetEnemyTargets(false).Count > 0 && skill.GetSkillCooldownState() <= 0f, 900);
 			List<GEUnit> enemies = Enemies();
 			float before = enemies.Sum(e => e.Stats.CurrentHealth);
 			Game.PressUntil(() => BattleTests.Press(slot == SkillSlot.Ultimate ? "ultimateSkillButtonBlind/UltiSkillButton" : "SkillButton_" + slot.ToString().Replace("Skill", "Slot")), () => skill.IsSkillActive, 300);
