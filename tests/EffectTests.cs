@@ -25,8 +25,11 @@ public class EffectTests
 		ScreenBlur blur = UnityEngine.Object.FindObjectOfType<ScreenBlur>();
 		Assert.True(blur.gameObject.activeInHierarchy);
 		Assert.NotNull(((RawImage)SceneData.GetField(blur, "m_screenCaptured")).texture);
+		Camera battlefieldCamera = ((CameraController)SceneData.GetField(Root.Instance.Registry.GetMonoBehaviour<Battlefield>(), "m_cameraController")).BattlefieldCamera;
+		Assert.False(battlefieldCamera.enabled);
 		UnityEngine.Object.FindObjectOfType<PauseUIScene>().ResumePause();
 		Game.RunUntil(() => Game.UiRoot.CurrentState == "Menu_Combat" && !Game.UiRoot.IsInTransition(), 600);
+		Assert.True(battlefieldCamera.enabled);
 		FinishBattle(true);
 		Assert.Equal(Root.Instance.AudioManager.AmbientSounds, GameObject.Find("AmbientSound").GetComponent<AudioSource>().outputAudioMixerGroup);
 	}

@@ -32,6 +32,12 @@ namespace Chimera.UI
             base.OnStartShow();
 
             m_blurEffect.SetBlur(true, null);
+        }
+
+        public override void OnStartHide()
+        {
+            base.OnStartHide();
+
             m_blurEffect.SetBlur(false, null);
         }
     }
