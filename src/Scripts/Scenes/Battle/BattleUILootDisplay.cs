@@ -58,7 +58,7 @@ public class BattleUILootDisplay : MonoBehaviour {
 
         foreach (var item in lootToShow)
         {
-            if(!m_subtypesToShowAsLoot.Contains(item.Type))
+            if(!m_subtypesToShowAsLoot.Contains(item.Subtype))
             {
                 continue;
             }
