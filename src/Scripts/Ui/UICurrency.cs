@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Chimera.UI;
+using SAC.Shared.Enums;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,6 +66,7 @@ public class UICurrency : MonoBehaviour
     var element = new CurrencyQueueElement();
     element.Id = currencyType;
     element.WithChangeIndicator = withChangeIndicator;
+    element.CurrentAmount = Root.Instance.Inventory.GetStackableInventoryValueBySubType((InventorySubType)System.Enum.Parse(typeof(InventorySubType), currencyType));
 
     if (!withChangeIndicator)
     {
