@@ -82,6 +82,7 @@ public class DailyRewardListElement : MonoBehaviour
 
                 break;
             case InventoryType.ClaimableResource:
+            case InventoryType.ResourceFragment:
                 if (!spirit)
                 {
                     if (m_res_icon != null)
