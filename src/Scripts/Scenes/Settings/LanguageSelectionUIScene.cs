@@ -29,11 +29,11 @@ internal class LanguageSelectionUIScene : BaseUIScene {
 	}
 
 	public void Initialize( string previousUiState ) {
+		m_previousUiState = previousUiState;
 		if( m_isInitialized ) {
 			return;
 		}
 
-		m_previousUiState = previousUiState;
 		m_currentLanguage = (Language)Enum.Parse( typeof( Language ), DIContainer.LocaService.CurrentLanguageKey );
 
 		foreach( LanguageSetup setup in m_languageSetups ) {
