@@ -114,6 +114,7 @@ public static class ArenaScenes
 		GameObject rankPrefab = (GameObject)GetField(scene.m_categoryRankings, "m_pvpRankingUiElementPrefab");
 		AddToPrefab<AnimatedToggle>(rankPrefab);
 		AddToPrefab<PvPRankUIElement>(rankPrefab);
+		GiveTextsOwnObjects(rankPrefab, false);
 		MonoBehaviour[] categories = { scene.m_categoryArena, scene.m_categoryRewards, scene.m_categoryRankings };
 		foreach (PvPUiState state in Enum.GetValues(typeof(PvPUiState)))
 		{

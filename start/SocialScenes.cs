@@ -82,6 +82,7 @@ public static class SocialScenes
 			GameObject prefab = (GameObject)GetField(rankings, "m_pvpRankingUiElementPrefab");
 			AddToPrefab<AnimatedToggle>(prefab);
 			AddToPrefab<PvPRankUIElement>(prefab);
+			GiveTextsOwnObjects(prefab, false);
 			SetField(scene, "m_" + state.ToString().ToLowerInvariant() + "Rankings", rankings);
 			AddEntry(scene, "m_leaderboardUiCategories", "LeaderboardUiState", state, "CategoryToggle", NewPart<AnimatedToggle>(sceneRoot, state + "Toggle"),
 				"CategoryRoot", rankings.gameObject, "CategoryAnimator", rankings.gameObject.AddComponent<Animator>());

@@ -26,6 +26,9 @@ public class LeaderboardTests
 			PvPCategoryRankings rankings = (PvPCategoryRankings)SceneData.GetField(scene, "m_" + state.ToString().ToLowerInvariant() + "Rankings");
 			Game.RunUntil(() => Ranks(rankings).Count > 0, 600);
 			Assert.Contains(ControllerContainer.Account.PlayerName, Ranks(rankings).Select(r => r.Playername));
+			PvPRankUIElement ownRow = rankings.GetComponentsInChildren<PvPRankUIElement>().First(e => e.gameObject.name.EndsWith("(Clone)") && ((LeaderboardRankData)SceneData.GetField(e, "m_pvpRankData"))?.Playername == ControllerContainer.Account.PlayerName);
+			TMPro.TextMeshProUGUI wins = (TMPro.TextMeshProUGUI)SceneData.GetField(ownRow, "m_secondDataText");
+			Assert.Equal(state == LeaderboardUiState.PvP ? "Wins " + ((LeaderboardRankData)SceneData.GetField(ownRow, "m_pvpRankData")).PvpWins : null, wins.gameObject.activeSelf ? wins.text : null);
 		}
 		Screens.Back("Menu_Camp");
 	}

@@ -52,7 +52,7 @@ public class PvPRankUIElement : MonoBehaviour
         }
 
         m_secondDataText.gameObject.SetActive(leaderboardType == LeaderboardType.Leaderboard_PvP);
-        m_secondDataText.text = string.Format(DIContainer.LocaService.Tr(""), DIContainer.FormattingHelper.FormatNumberToDK(pvpRankData.PvpWins));
+        m_secondDataText.text = string.Format(DIContainer.LocaService.Tr("txt_pvp_wins"), DIContainer.FormattingHelper.FormatNumberToDK(pvpRankData.PvpWins));
 
         if(m_rankTrendText != null)
         {
