@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -15,7 +16,7 @@ public class LoadingPipeline : MonoBehaviour
 		}
 
 		SceneManager.LoadScene(sceneName, LoadSceneMode.Single);
-		OnSceneLoaded(sceneName, onSceneLoaded);
+		StartCoroutine(OnSceneLoadedNextFrame(sceneName, onSceneLoaded));
 	}
 
 	public void UnloadScene(string sceneName)
@@ -27,6 +28,12 @@ public class LoadingPipeline : MonoBehaviour
 			return;
 		}
 		Destroy(sceneRoot);
+	}
+
+	private IEnumerator OnSceneLoadedNextFrame(string sceneName, Action onSceneLoaded)
+	{
+		yield return null;
+		OnSceneLoaded(sceneName, onSceneLoaded);
 	}
 
 	private void OnSceneLoaded(string sceneName, Action onSceneLoaded)
