@@ -23,11 +23,11 @@ public class LootService
 			level = Math.Min(level, maxLevel);
 		}
 		LootBalancingData chosenLoot = null;
-		int chosenWeight = int.MinValue;
+		int totalWeight = 0;
 		foreach (KeyValuePair<string, int> content in chestBalancingData.ChestContent)
 		{
 			LootBalancingData lootBalancingData;
-			if (content.Value <= chosenWeight || !DIContainer.BalancingProvider.TryGetBalancingData(content.Key, out lootBalancingData))
+			if (content.Value <= 0 || !DIContainer.BalancingProvider.TryGetBalancingData(content.Key, out lootBalancingData))
 			{
 				continue;
 			}
@@ -35,8 +35,11 @@ public class LootService
 			{
 				continue;
 			}
-			chosenLoot = lootBalancingData;
-			chosenWeight = content.Value;
+			totalWeight += content.Value;
+			if (UnityEngine.Random.Range(0, totalWeight) < content.Value)
+			{
+				chosenLoot = lootBalancingData;
+			}
 		}
 		return ApplyLootModifier(chosenLoot, lootModifier);
 	}
